@@ -1,0 +1,7 @@
+namespace SpaceCraft
+{
+    public enum DeconstructStatus
+    {
+        Ok, SomethingInside, InventoryNotEmpty
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace SpaceCraft
+{
+    public class EnvironmentOtherPlanet : MonoBehaviour
+    {
+    }
+}

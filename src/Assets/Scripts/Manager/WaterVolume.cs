@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace SpaceCraft
+{
+    public class WaterVolume : MonoBehaviour
+    {
+        public bool ignoreForEnergyDetection = false;
+
+        public bool GetIgnoreForEnergyDetection() { return ignoreForEnergyDetection; }
+    }
+}

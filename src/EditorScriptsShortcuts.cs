@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace SpaceCraft
+{
+    public class EditorScriptsShortcuts : MonoBehaviour
+    {
+    }
+}

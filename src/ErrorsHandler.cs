@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace SpaceCraft
+{
+    public static class ErrorsHandler
+    {
+        public static void CriticalError(string errorLog, GameObject gameObject = null, bool _stopPlayMode = true)
+        {
+        }
+    }
+}

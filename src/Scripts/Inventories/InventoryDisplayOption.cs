@@ -1,0 +1,7 @@
+namespace SpaceCraft
+{
+    public class InventoryDisplayOptions
+    {
+        public bool showMoveAll { get; set; }
+    }
+}

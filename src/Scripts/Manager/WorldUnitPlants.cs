@@ -1,0 +1,18 @@
+using DataConfig;
+using System.Collections.Generic;
+
+namespace SpaceCraft
+{
+    public class WorldUnitPlants : WorldUnit
+    {
+        public WorldUnitPlants(List<string> unitLabels, WorldUnitType worldUnitType) : base(unitLabels, worldUnitType) { }
+
+        public override void DefineFinalValuePerSec()
+        {
+            if (SetIncreaseAndDecreaseForWorldObjects())
+            {
+                base.DefineFinalValuePerSec();
+            }
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System.Collections;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace SpaceCraft
+{
+  public class ScreenTerraLevels : MonoBehaviour
+  {
+    private float checkIfBiomassHasChangedEvery = 30f;
+    private float coroutineInterval = 1f;
+    public GameObject canvasNoBiomass;
+    public GameObject canvasBiomass;
+    private static WorldUnitsHandler worldUnitsHandler;
+
+    void Start()
+    {
+      this.canvasBiomass.SetActive(false);
+      this.canvasNoBiomass.SetActive(false);
+      this.StartCoroutine(this.DisplayDependingOnBiomass());
+    }
+
+    private IEnumerator DisplayDependingOnBiomass()
+    {
+      while (true)
+      {
+        this.SetDisplayDependingOnBiomass();
+        yield return (object) new WaitForSeconds(this.coroutineInterval);
+      }
+    }
+
+    private void SetDisplayDependingOnBiomass()
+    {
+      if ((Object) ScreenTerraLevels.worldUnitsHandler == (Object) null)
+        ScreenTerraLevels.worldUnitsHandler = Managers.GetManager<WorldUnitsHandler>();
+      if (!((Object) ScreenTerraLevels.worldUnitsHandler != (Object) null) || !ScreenTerraLevels.worldUnitsHandler.AreUnitsInited())
+        return;
+      this.coroutineInterval = this.checkIfBiomassHasChangedEvery;
+      bool flag = (double) ScreenTerraLevels.worldUnitsHandler.GetUnit(DataConfig.WorldUnitType.Biomass).GetValue() > 0.0;
+      this.canvasBiomass.SetActive(flag);
+      this.canvasNoBiomass.SetActive(!flag);
+      if (!flag)
+        return;
+      this.StopAllCoroutines();
+    }
+  }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SpaceCraft
+{
+    public class PlanetScene : MonoBehaviour
+    {
+        public PlanetList planetList;
+    }
+}
