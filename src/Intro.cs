@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Behaviour = UnityEngine.Behaviour;
-using static EventTriggerCallbackData;
+using static SpaceCraft.EventTriggerCallbackData;
 
 namespace SpaceCraft
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Vallanex.Minibase.Manager;
 using UnityEngine;
 
 namespace SpaceCraft

@@ -1,4 +1,3 @@
-using Vallanex.Minibase.Manager;
 using System.Collections;
 using UnityEngine;
 

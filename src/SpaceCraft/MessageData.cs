@@ -1,4 +1,4 @@
-using DataConfig;
+using static SpaceCraft.DataConfig;
 using UnityEngine;
 
 namespace SpaceCraft

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using static DataConfig;
+using static SpaceCraft.DataConfig;
 
 namespace SpaceCraft
 {

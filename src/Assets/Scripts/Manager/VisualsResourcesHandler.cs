@@ -1,4 +1,4 @@
-using DataConfig;
+using static SpaceCraft.DataConfig;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Unity.Mathematics;
-using DataConfig;
+using static SpaceCraft.DataConfig;
 
 namespace SpaceCraft
 {

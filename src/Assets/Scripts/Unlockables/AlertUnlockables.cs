@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using static DataConfig;
+using static SpaceCraft.DataConfig;
 
 namespace SpaceCraft
 {

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using DataConfig;
+using static SpaceCraft.DataConfig;
 using Unity.Netcode;
 using UnityEngine;
 

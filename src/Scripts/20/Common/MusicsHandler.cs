@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using static DataConfig;
+using static SpaceCraft.DataConfig;
 
 namespace SpaceCraft
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Unity.Mathematics;
 using UnityEngine;
-using static DataConfig;
+using static SpaceCraft.DataConfig;
 using static SpaceCraft.ConstructibleGhost;
 
 namespace SpaceCraft

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using DataConfig;
+using static SpaceCraft.DataConfig;
 using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using DataConfig;
+using static SpaceCraft.DataConfig;
 using UnityEngine;
 
 namespace SpaceCraft

@@ -1,5 +1,5 @@
 using UnityEngine;
-using static DataConfig;
+using static SpaceCraft.DataConfig;
 
 namespace SpaceCraft
 {

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using GameOptionsUtility;
-using DataConfig;
+using static SpaceCraft.DataConfig;
 using static UnityEngine.InputSystem.InputSettings;
 
 namespace SpaceCraft

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using DataConfig;
+using static SpaceCraft.DataConfig;
 
 namespace SpaceCraft
 {

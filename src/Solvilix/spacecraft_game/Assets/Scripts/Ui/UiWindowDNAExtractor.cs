@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using UnityEngine;
 using UnityEngine.UI;
-using DataConfig;
+using static SpaceCraft.DataConfig;
 using UnityEngine.EventSystems;
 
 namespace SpaceCraft

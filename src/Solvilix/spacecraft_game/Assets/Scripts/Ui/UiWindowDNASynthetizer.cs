@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using SpaceCraft;
 using UnityEngine;
-using DataConfig;
+using static SpaceCraft.DataConfig;
 
 namespace SpaceCraft
 {

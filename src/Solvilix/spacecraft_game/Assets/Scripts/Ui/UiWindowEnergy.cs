@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.UI;
 
-using DataConfig;
+using static SpaceCraft.DataConfig;
 
 namespace SpaceCraft
 {

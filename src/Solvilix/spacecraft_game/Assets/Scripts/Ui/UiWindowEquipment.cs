@@ -1,6 +1,6 @@
 using UnityEngine;
 using TMPro;
-using DataConfig;
+using static SpaceCraft.DataConfig;
 
 namespace SpaceCraft
 {

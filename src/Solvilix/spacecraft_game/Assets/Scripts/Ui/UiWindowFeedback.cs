@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using DataConfig;
+using static SpaceCraft.DataConfig;
 using TMPro;
 
 namespace SpaceCraft

@@ -2,7 +2,7 @@ using SpaceCraft;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using DataConfig;
+using static SpaceCraft.DataConfig;
 using TMPro;
 using System.Linq;
 using UnityEngine.UI;
