@@ -65,6 +65,12 @@ namespace SpaceCraft
             IncreaseSpeed
         }
 
+        //Emote values seen by the other players (PlayerShareState emote)
+        public enum EmoticonsOtherPlayers
+        {
+            PETTING = 9
+        }
+
         public enum EquipableType
         {
             Null,
@@ -218,6 +224,12 @@ namespace SpaceCraft
             AlwaysHide
         }
 
+        //Setting values of the machines that destroy their inventory content
+        public enum MachineAlarmReactorDestructMode
+        {
+            DestructWhenInventoryIsFull = 1
+        }
+
         //All possible message type
         public enum MessageType
         {
@@ -258,7 +270,8 @@ namespace SpaceCraft
         {
             Null,
             tier1,
-            interplanetary
+            interplanetary,
+            hidden
         }
         
         //All possible tutorial step type

@@ -92,6 +92,14 @@ namespace SpaceCraft
 			}
 		}
 
+		[ServerRpc(RequireOwnership = false)]
+		private void ChangePanelServerRpc(DataConfig.BuildPanelSubType subPanelType, bool refreshIds, bool disolve)
+		{
+			_currentSubPanelType.Value = subPanelType;
+			if (disolve) _disolveOnSwitch.Value = !_disolveOnSwitch.Value;
+			if (refreshIds && GetWorldObjectAssociated() != null) GetWorldObjectAssociated().RefreshPanelsId();
+		}
+
 		public void ChangePanelLocally(DataConfig.BuildPanelSubType subPanelType)
 		{
 			_localPanelType = subPanelType;

@@ -51,6 +51,9 @@ namespace SpaceCraft
 
         public SerializedDictionary<GroupData, int> _joiningPlayersInventory; 
 
+        // Percentages by which the quality level lowers (Moins: raises) these effects, see Performances
+        public enum PlayerEffectsType { Particle = 50, ReflectionProbeUpdateMoins = 50 }
+
         public PlayerAnimations GetAnimations() { return _playerAnimations; }
         public PlayerAimController GetAimController() { return _playerAimController; }
         public PlayerMultitool GetMultitool() { return _playerMultitool; }

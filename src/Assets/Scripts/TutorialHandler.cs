@@ -87,7 +87,7 @@ namespace SpaceCraft
                     List<GroupData> tutorialFitGroups = tutorialStep.GetTutorialStepGroupsData();
                     foreach (var groupData in tutorialFitGroups)
                     {
-                        if (tutorialStep.GetTutorialStepType() == DataConfig.TutorialStepType.Craft && this.CheckIfGroupInInventory(groupData))
+                        if (tutorialStep.GetTutorialStepType() == DataConfig.TutorialStepType.CreateInInventory && this.CheckIfGroupInInventory(groupData))
                         {
                             this.Validate(this.informationsGameObjects["Create" + tutorialFitGroups[0].id]);
                             break;

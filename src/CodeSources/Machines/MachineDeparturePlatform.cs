@@ -34,6 +34,27 @@ namespace SpaceCraft
             StartEndingSequenceServerRpc(endingType);
         }
 
+        [ServerRpc(RequireOwnership = false)]
+        private void StartEndingSequenceServerRpc(EndingType endingType)
+        {
+            if (!_sequenceStarted) StartEndingSequenceClientRpc(endingType);
+        }
+
+        [ClientRpc]
+        private void StartEndingSequenceClientRpc(EndingType endingType)
+        {
+            if (_sequenceStarted) return;
+            _sequenceStarted = true;
+            Managers.GetManager<WindowsHandler>().CloseAllWindows();
+            if (_inputMap != null) _inputMap.Disable();
+            if (_toActivateRoot != null) _toActivateRoot.SetActive(true);
+            var player = Managers.GetManager<PlayersManager>().GetActivePlayerController();
+            player.GetComponent<CharacterController>().enabled = false;
+            player.transform.SetPositionAndRotation(_sitTransform.position, _sitTransform.rotation);
+            _playerFollow = StartCoroutine(PlayerFollowPlatform());
+            StartCoroutine(ProcessEndingSequence(endingType));
+        }
+
         private IEnumerator ProcessEndingSequence(EndingType endingType)
         {
             yield return new WaitForSeconds(0.5f);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Tessera;
 using Unity.Mathematics;
 using Unity.Netcode;
 using UnityEngine;

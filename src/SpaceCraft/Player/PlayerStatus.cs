@@ -142,6 +142,18 @@ namespace SpaceCraft
 			}
 		}
 
+		[ClientRpc]
+		private void HandleDyingConsequencesNotificationClientRpc(DyingConsequencesHandler.Status status, ClientRpcParams clientRpcParams = default)
+		{
+			if (IsOwner) HandleDyingConsequencesNotification(status);
+		}
+
+		[ClientRpc]
+		private void DieAndRespawnClientRpc(bool handleDyingConsequences, DyingConsequencesHandler.Status status, Vector3 respawnPosition, ClientRpcParams clientRpcParams = default)
+		{
+			if (IsOwner) DieAndRespawn(handleDyingConsequences, status, respawnPosition);
+		}
+
 		private void HandleDyingConsequencesNotification(DyingConsequencesHandler.Status status) {
 			if (status == DyingConsequencesHandler.Status.DropItems) {
 				Managers.GetManager<BaseHudHandler>().DisplayCursorText("Dying_Info_Drop_Some_Items", 6);

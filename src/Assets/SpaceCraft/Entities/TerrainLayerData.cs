@@ -81,6 +81,12 @@ namespace SpaceCraft
             return name.ToString();
         }
 
+        public bool Equals(TerrainLayerData other)
+        {
+            return name.Equals(other.name) && smoothness == other.smoothness && metallic == other.metallic && colorBase == other.colorBase
+                && colorCustom == other.colorCustom && colorBaseLerp == other.colorBaseLerp && colorCustomLerp == other.colorCustomLerp;
+        }
+
         public bool EqualsName(string nameToCompare)
         {
             return name.Equals(nameToCompare);

@@ -36,7 +36,7 @@ namespace SpaceCraft
             var homemadeTag = other.gameObject.GetComponent<HomemadeTag>();
             if (homemadeTag != null)
             {
-                if (homemadeTag.GetHomemadeTag() == DataConfig.HomemadeTag.IsBreathable)
+                if (homemadeTag.GetHomemadeTag() == DataConfig.HomemadeTag.IsInsideLivable || homemadeTag.GetHomemadeTag() == DataConfig.HomemadeTag.IsInsideBreathableArea)
                 {
                     _playerStatus.SetLastBreathingPosition(other.gameObject);
                 }

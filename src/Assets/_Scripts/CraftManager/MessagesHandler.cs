@@ -81,6 +81,19 @@ namespace SpaceCraft
             MarkAsReadServerRpc(message);
         }
 
+        [ServerRpc(RequireOwnership = false)]
+        private void MarkAsReadServerRpc(Message message)
+        {
+            for (int i = 0; i < _receivedMessages.Count; i++)
+            {
+                if (_receivedMessages[i].Equals(message))
+                {
+                    _receivedMessages[i] = new Message { hashCode = message.hashCode, isRead = true };
+                    return;
+                }
+            }
+        }
+
         public void AddNewReceivedMessage(MessageData messageData, bool showPopup = true)
         {
             AddNewReceivedMessageServerRpc(messageData.GetMessageHashCode(), showPopup);

@@ -20,10 +20,10 @@ namespace SpaceCraft
 
         public DataConfig.GeneticTraitType GetGeneticTraitType() => traitType;
 
-        [Tooltip("Full black == not defined")]
+        // Full black == not defined
         public Color GetTraitColor() => traitColor;
 
-        [Tooltip("0 == not defined")]
+        // 0 == not defined
         public int GetTraitValue() => traitValue;
 
         public GroupData GetExtractedFromGroup() => extractedFromGroup;

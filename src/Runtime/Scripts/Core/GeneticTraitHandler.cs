@@ -86,6 +86,18 @@ namespace SpaceCraft
             CreateNewTraitWorldObjectServerRpc(geneticTraitData.AsSerializedData(), destination.GetId());
         }
 
+        [ServerRpc(RequireOwnership = false)]
+        private void CreateNewTraitWorldObjectServerRpc(GeneticTraitData.SerializedData geneticTraitData, int inventoryId)
+        {
+            Inventory destination = InventoriesHandler.Instance.GetInventoryById(inventoryId);
+            if (destination == null) return;
+            WorldObject newTraitWorldObject = CreateNewTraitWorldObject(geneticTraitData);
+            InventoriesHandler.Instance.AddItemToInventory(newTraitWorldObject, destination, added =>
+            {
+                if (!added) WorldObjectsHandler.Instance.DestroyWorldObject(newTraitWorldObject);
+            });
+        }
+
         public WorldObject CreateNewTraitWorldObject(GeneticTraitData geneticTraitData, bool save = true)
         {
             return CreateNewTraitWorldObject(geneticTraitData.AsSerializedData(), save);

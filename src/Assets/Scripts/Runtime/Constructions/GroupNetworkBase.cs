@@ -111,6 +111,13 @@ namespace SpaceCraft
             Invoke(nameof(FinalDeconstructServer), time);
         }
 
+        [ClientRpc]
+        private void DeconstructErrorClientRpc(DeconstructStatus status, ClientRpcParams clientRpcParams = default)
+        {
+            if (_actionDeconstruct == null) _actionDeconstruct = GetComponentInChildren<ActionDeconstructible>();
+            if (_actionDeconstruct != null) _actionDeconstruct.DisplayStatus(status);
+        }
+
         private void FinalDeconstructServer()
         {
             var worldObject = gameObject.GetComponentInChildren<WorldObjectAssociated>();

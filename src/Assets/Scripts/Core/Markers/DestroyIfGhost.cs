@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SpaceCraft
+{
+    public class DestroyIfGhost : MonoBehaviour
+    {
+        // Empty class is just to mark
+    }
+}

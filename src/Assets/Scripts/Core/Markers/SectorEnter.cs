@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SpaceCraft
+{
+    public class SectorEnter : MonoBehaviour
+    {
+        // Empty class is just to mark
+    }
+}
