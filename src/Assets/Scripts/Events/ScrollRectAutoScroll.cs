@@ -6,28 +6,21 @@ using UnityEngine.UI;
 namespace SpaceCraft
 {
     // Keeps the selected element of a scroll list in view when moving through it (with a gamepad or the keyboard).
-    [RequireComponent(typeof(ScrollRect))]
     public class ScrollRectAutoScroll : MonoBehaviour
     {
         private ScrollRect _scrollRect;
         private readonly List<GameObject> _selectables = new List<GameObject>();
         private GameObject _lastSelected;
 
-        private void Awake()
-        {
-            _scrollRect = GetComponent<ScrollRect>();
-        }
-
         // Collects the elements now in the list (to call when its content changed).
         public void Refresh()
         {
             _selectables.Clear();
-            foreach (Selectable selectable in GetComponentsInChildren<Selectable>())
+            _scrollRect = GetComponentInParent<ScrollRect>();
+            Component root = _scrollRect != null ? (Component)_scrollRect : this;
+            foreach (Selectable selectable in root.GetComponentsInChildren<Selectable>())
             {
-                if (selectable.gameObject != gameObject)
-                {
-                    _selectables.Add(selectable.gameObject);
-                }
+                _selectables.Add(selectable.gameObject);
             }
             _lastSelected = null;
         }

@@ -11,7 +11,7 @@ namespace SpaceCraft
                 uint hash = 2166136261;
                 foreach (char c in text)
                 {
-                    hash = (hash ^ (c & 0xFF)) * 16777619;
+                    hash = (hash ^ (uint)(c & 0xFF)) * 16777619;
                     hash = (hash ^ (uint)(c >> 8)) * 16777619;
                 }
                 return (int)hash;
