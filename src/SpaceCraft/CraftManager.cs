@@ -58,12 +58,12 @@ namespace SpaceCraft
 
                         if (groupsUsedFromEquipment.Count > 0 && groupItem != null && groupItem.GetEquipableType() != DataConfig.EquipableType.Null)
                         {
-                            playerEquipment.WatchForModifications(firstTime: true);
+                            playerEquipment.WatchForModifications(enabled: true);
                             InventoriesHandler.Instance.TransferItem(playerInventory, playerEquipment.GetInventory(), WorldObjectsHandler.Instance.GetWorldObjectViaId(woId), delegate (bool a)
                             {
                                 if (groupsUsedFromEquipment.Count > 0)
                                 {
-                                    playerEquipment.WatchForModifications(firstTime: false);
+                                    playerEquipment.WatchForModifications(enabled: false);
                                     InventoriesHandler.Instance.SetInventorySize(playerEquipment.GetInventory(), -_tempSpaceInInventory, Vector3.zero, null);
                                     InventoriesHandler.Instance.SetInventorySize(playerInventory, -_tempSpaceInInventory, Vector3.zero, null);
                                 }
@@ -73,7 +73,7 @@ namespace SpaceCraft
                         {
                             if (groupsUsedFromEquipment.Count > 0)
                             {
-                                playerEquipment.WatchForModifications(firstTime: false);
+                                playerEquipment.WatchForModifications(enabled: false);
                                 InventoriesHandler.Instance.SetInventorySize(playerEquipment.GetInventory(), -_tempSpaceInInventory, Vector3.zero, null);
                                 InventoriesHandler.Instance.SetInventorySize(playerInventory, -_tempSpaceInInventory, Vector3.zero, null);
                             }
@@ -95,7 +95,7 @@ namespace SpaceCraft
             if (craftable && !_crafting)
             {
                 _crafting = true;
-                WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(groupItem, sourceCrafter.GetSpawnPosition(), sourceCrafter.GetSpawnRotation(), true, true, addToInventoryIfNoPlace: true, allowProgressiveCreation: false, delegate (GameObject newSpawnedObject)
+                WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(groupItem, sourceCrafter.GetSpawnPosition(), sourceCrafter.GetSpawnRotation(), true, true, true, false, delegate (GameObject newSpawnedObject)
                 {
                     if (newSpawnedObject != null)
                     {

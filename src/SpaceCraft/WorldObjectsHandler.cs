@@ -748,7 +748,7 @@ namespace SpaceCraft
             }
         }
 
-        public GameObject InstantiateWorldObject(WorldObject worldObject, bool fromDb, ulong owner = 0)
+        public GameObject InstantiateWorldObject(WorldObject worldObject, bool fromDb = false, ulong owner = 0)
         {
             if (worldObject.GetGroup() == null)
             {

@@ -70,7 +70,7 @@ namespace SpaceCraft
                         OnImageClicked, group);
 
                     var eventTrigger = imageGameObject.AddComponent<EventGamepadAction>();
-                    eventTrigger.SetEventGamepadAction(OnImageClickedViaGamepad, group, null, buttonPinCallback:OnImagePinnedViaGamepad);
+                    eventTrigger.SetEventGamepadAction(OnImageClickedViaGamepad, group, null, callBackPin:OnImagePinnedViaGamepad);
                     
                     imageGameObject.transform.SetParent(grid.transform);
                     image.GetComponent<RectTransform>().localScale = new Vector3(1, 1, 1);

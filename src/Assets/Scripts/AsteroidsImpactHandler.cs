@@ -140,7 +140,7 @@ namespace SpaceCraft
                         if (!createResources) continue;
 
                         // Spawn resources
-                        WorldObjectsHandler.Instance.CreateAndDropOnFloor(asteroid.GetAssociatedGroups()[UnityEngine.Random.Range(0, asteroid.GetAssociatedGroups().Count)], hit.point + Vector3.up * 0.2f, 0, false, true, asteroid.GetDebrisDestroyTime() * spawnedResourcesDestroyMultiplier * (Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().gameMode == GameMode.Creative ? 1.5f : 1f));
+                        WorldObjectsHandler.Instance.CreateAndDropOnFloor(asteroid.GetAssociatedGroups()[UnityEngine.Random.Range(0, asteroid.GetAssociatedGroups().Count)], hit.point + Vector3.up * 0.2f, 0, false, true, asteroid.GetDebrisDestroyTime() * spawnedResourcesDestroyMultiplier * (Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().gameMode == DataConfig.GameSettingMode.Creative ? 1.5f : 1f));
 
                     }
                     // Add debris

@@ -268,7 +268,7 @@ namespace SpaceCraft
             if (unstuck)
             {
                 _target.GetComponent<Rigidbody>().isKinematic = true;
-                _target.GetComponent<UpdateNetworkRigidBodyState>().SetVehicleControllerEnabled(false, acceptLocalPlayerControls: true);
+                _target.GetComponent<UpdateNetworkRigidBodyState>().SetVehicleControllerEnabled(false);
                 yield return new WaitForSeconds(0.1f);
                 // Unstuck of the player
                 PlayerMainController playerMainController = Managers.GetManager<PlayersManager>().GetActivePlayerController();
@@ -278,7 +278,7 @@ namespace SpaceCraft
             SetCharacterControllerOnTop(false);
             yield return new WaitForSeconds(0.5f);
             _target.GetComponent<Rigidbody>().isKinematic = false;
-            _target.GetComponent<UpdateNetworkRigidBodyState>().SetVehicleControllerEnabled(true, acceptLocalPlayerControls: false);
+            _target.GetComponent<UpdateNetworkRigidBodyState>().SetVehicleControllerEnabled(true);
         }
 
         private void Update()

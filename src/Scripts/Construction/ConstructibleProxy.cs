@@ -69,7 +69,7 @@ namespace SpaceCraft
                         {
                             WorldObject insideWorldObject = inventoryToRemoveFrom.GetInsideWorldObjects()[i];
                             InventoriesHandler.Instance.RemoveItemFromInventory(insideWorldObject, inventoryToRemoveFrom, false);
-                            WorldObjectsHandler.Instance.DropOnFloor(insideWorldObject, spawnBounds.center, 0, dispearsAfterTime: true, bePlacedAtPlayerHeight: true);
+                            WorldObjectsHandler.Instance.DropOnFloor(insideWorldObject, spawnBounds.center, 0);
                         }
                         WorldObjectsHandler.Instance.DestroyWorldObject(worldObjectToRecycle);
                     }
@@ -82,7 +82,7 @@ namespace SpaceCraft
                 {
                     InventoriesHandler.Instance.RemoveItemFromInventory(worldObjectToRecycle, inventory, false, (success) =>
                 {
-                    if (success) WorldObjectsHandler.Instance.DropOnFloor(worldObjectToRecycle, spawnBounds.center, 0, dispearsAfterTime: true, bePlacedAtPlayerHeight: true);
+                    if (success) WorldObjectsHandler.Instance.DropOnFloor(worldObjectToRecycle, spawnBounds.center, 0);
                 });
                 }
                 // Drop recipe ingredients
@@ -95,7 +95,7 @@ namespace SpaceCraft
                             foreach (Group groupInRecipe in groupsInRecipe)
                             {
                                 Vector3 randomizedPosition = new(Random.Range(spawnBounds.min.x, spawnBounds.max.x), Random.Range(spawnBounds.min.y, spawnBounds.max.y), Random.Range(spawnBounds.min.z, spawnBounds.max.z));
-                                WorldObjectsHandler.Instance.CreateAndDropOnFloor(groupInRecipe, randomizedPosition, 0.6f, dispearsAfterTime: true, bePlacedAtPlayerHeight: true);
+                                WorldObjectsHandler.Instance.CreateAndDropOnFloor(groupInRecipe, randomizedPosition, 0.6f);
                             }
                         }
                     });
@@ -325,7 +325,7 @@ namespace SpaceCraft
             // We are sure it is a GroupItem, because this method would never be used otherwise
             ActionCrafter actionCrafter = GetComponentInChildren<ActionCrafter>();
             Group group = GroupsHandler.GetGroupFromHash(groupHash);
-            if (actionCrafter != null && group != null) actionCrafter.CraftAnimation(group as GroupItem, useIntValue: false);
+            if (actionCrafter != null && group != null) actionCrafter.CraftAnimation(group as GroupItem, dispatchToServer: false);
         }
         #endregion
     }

@@ -192,11 +192,11 @@ namespace SpaceCraft
 
         public override void WriteField(FastBufferWriter writer)
         {
-            writer.WriteValueSafe(ref _currentTotalValue);
-            writer.WriteValueSafe(ref _currentValuePerSec);
-            writer.WriteValueSafe(ref _increaseValuePerSec);
-            writer.WriteValueSafe(ref _decreaseValuePerSec);
-            writer.WriteValueSafe(ref _unitLabelIndex);
+            writer.WriteValueSafe(_currentTotalValue);
+            writer.WriteValueSafe(_currentValuePerSec);
+            writer.WriteValueSafe(_increaseValuePerSec);
+            writer.WriteValueSafe(_decreaseValuePerSec);
+            writer.WriteValueSafe(_unitLabelIndex);
         }
 
         public override void ReadField(FastBufferReader reader)

@@ -21,7 +21,7 @@ namespace SpaceCraft
     }
     public static class EventsHelpers
     {
-        public static void AddTriggerEvent(GameObject _gameObject, EventTriggerType _triggerType, Action<EventTriggerCallbackData> _callBack, Group _group = null, WorldObject _worldObject = null, int _intValue = 0)
+        public static void AddTriggerEvent(this GameObject _gameObject, EventTriggerType _triggerType, Action<EventTriggerCallbackData> _callBack, Group _group = null, WorldObject _worldObject = null, int _intValue = 0)
         {
             EventTrigger.Entry entry = new EventTrigger.Entry();
             entry.eventID = _triggerType;

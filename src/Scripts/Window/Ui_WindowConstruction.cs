@@ -114,7 +114,7 @@ namespace SpaceCraft
                         imageGameObject.AddComponent<EventFixScrollRect>();
 
                         var eventTriggerGamepad = imageGameObject.AddComponent<EventGamepadAction>();
-                        eventTriggerGamepad.SetEventGamepadAction(OnImageClickedViaGamepad, group, null, buttonPinCallback: OnImagePinnedViaGamepad);
+                        eventTriggerGamepad.SetEventGamepadAction(OnImageClickedViaGamepad, group, null, callBackPin: OnImagePinnedViaGamepad);
 
                         EventsHelpers.AddTriggerEvent(imageGameObject, EventTriggerType.PointerClick,
                             OnImageClicked, group);

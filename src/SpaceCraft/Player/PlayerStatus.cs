@@ -185,7 +185,7 @@ namespace SpaceCraft
 					HandleDyingConsequencesServerRpc();
 				}
 				else {
-					if (!(status == DyingConsequencesHandler.Status.None || Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().GetDyingConsequences() == GameSettings.DyingConsequences.Off)) {
+					if (!(status == DyingConsequencesHandler.Status.None || Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().GetDyingConsequences() == DataConfig.GameSettingDyingConsequences.NoConsequences)) {
 						HandleDyingConsequencesNotification(status);
 					}
 					if(_playerGaugeHandler.GetPlayerHealthValue() < float.Epsilon) _playerGaugeHandler.AddHealth(30); //On revient à 30%

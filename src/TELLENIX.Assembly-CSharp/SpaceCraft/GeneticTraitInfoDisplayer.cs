@@ -20,7 +20,7 @@ namespace SpaceCraft
         public void SetGeneticsDisplayWorldObject(WorldObject worldObject)
         {
             DataConfig.GeneticTraitType traitType = worldObject.GetGeneticTraitType();
-            if (traitType == DataConfig.GeneticTraitType.None)
+            if (traitType == DataConfig.GeneticTraitType.Null)
                 return;
 
             geneticsTraitNameText.text = Readable.GetGeneticTraitName(traitType);
@@ -31,7 +31,7 @@ namespace SpaceCraft
         
         public void SetGeneticsDisplayTrait(GeneticTraitData geneticTrait)
         {
-            if (geneticTrait.GetGeneticTraitType() == DataConfig.GeneticTraitType.None)
+            if (geneticTrait.GetGeneticTraitType() == DataConfig.GeneticTraitType.Null)
                 return;
 
             geneticsTraitNameText.text = Readable.GetGeneticTraitName(geneticTrait.GetGeneticTraitType());

@@ -14,7 +14,7 @@ namespace SpaceCraft
         public GameObject ifLocked;
         bool _showBackLines = false;
 
-        public void SetGroupAndUpdateDisplay(Group group, bool greyed, bool showName, bool isLocked = false, bool showBackLines = false)
+        public void SetGroupAndUpdateDisplay(Group group, bool greyed, bool showName = false, bool isLocked = false, bool showBackLines = false)
         {
             _showBackLines = showBackLines;
             if (group != null)

@@ -154,7 +154,7 @@ namespace SpaceCraft
                 {
                     actionsText.text = Localization.GetLocalizedString("UI_consumeAndDrop_value");
                 }
-                else if (((GroupItem)group).GetUsableType() != DataConfig.UsableType.None && !GamepadConfig.Instance.GetIsUsingController())
+                else if (((GroupItem)group).GetUsableType() != DataConfig.UsableType.Null && !GamepadConfig.Instance.GetIsUsingController())
                 {
                     actionsText.text = Localization.GetLocalizedString("UI_ClickUsable");
                 }
@@ -318,7 +318,7 @@ namespace SpaceCraft
 
             if (worldObject != null)
             {
-                if (worldObject.GetGeneticTraitType() != DataConfig.GeneticTraitType.None)
+                if (worldObject.GetGeneticTraitType() != DataConfig.GeneticTraitType.Null)
                 {
                     GameObjects.DestroyAllChildren(geneticInfosContainer);
                     Instantiate(geneticTraitTypeInfoDisplayer, geneticInfosContainer.transform)
@@ -331,7 +331,7 @@ namespace SpaceCraft
                     var inv = InventoriesHandler.Instance.GetInventoryById(worldObject.GetLinkedInventoryId());
                     foreach (WorldObject insideWorldObject in inv.GetInsideWorldObjects())
                     {
-                        if (insideWorldObject.GetGeneticTraitType() != DataConfig.GeneticTraitType.None)
+                        if (insideWorldObject.GetGeneticTraitType() != DataConfig.GeneticTraitType.Null)
                         {
                             Instantiate(geneticTraitTypeInfoDisplayer, geneticInfosContainer.transform)
                                 .GetComponent<GeneticTraitInfoDisplayer>()

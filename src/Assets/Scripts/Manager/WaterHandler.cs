@@ -56,7 +56,7 @@ namespace SpaceCraft
                 {
                     if (manager.AreUnitsInited())
                     {
-                        WorldUnit terraformationUnit = manager.GetUnit(WorldUnitType.Terraformation);
+                        WorldUnit terraformationUnit = manager.GetUnit(DataConfig.WorldUnitType.Terraformation);
 
                         if (terraformationUnit != null)
                             hasWaterStartedToRise = terraformationUnit.GetValue() > waterTerraformStage.GetStageStartValue();

@@ -26,7 +26,7 @@ namespace SpaceCraft
             if (worldObjectAssociated == null)
                 return;
 
-            List<WorldObject> wos = inventory.GetInsideWorldObjects();
+            IReadOnlyList<WorldObject> wos = inventory.GetInsideWorldObjects();
             for (int i = 0; i < wos.Count; i++)
             {
                 UpdateGenerationMultiplier(wos[i]);

@@ -25,33 +25,33 @@ namespace SpaceCraft
                     {
                         var writer = serializer.GetFastBufferWriter();
                         int length = seeds.Length;
-                        writer.WriteValueSafe(ref length);
+                        writer.WriteValueSafe(length);
                         foreach (int i in seeds) 
                         {
                             int index = i;
                             writer = serializer.GetFastBufferWriter();
-                            writer.WriteValueSafe(ref index);
+                            writer.WriteValueSafe(index);
                         }
                     } else {
                         var writer = serializer.GetFastBufferWriter();
                         int length = 0;
-                        writer.WriteValueSafe(ref length);
+                        writer.WriteValueSafe(length);
                     }
                     if (timeLefts != null)
                     {
                         var writer = serializer.GetFastBufferWriter();
                         int length = timeLefts.Length;
-                        writer.WriteValueSafe(ref length);
+                        writer.WriteValueSafe(length);
                         foreach (int i in timeLefts) 
                         {
                             int index = i;
                             writer = serializer.GetFastBufferWriter();
-                            writer.WriteValueSafe(ref index);
+                            writer.WriteValueSafe(index);
                         }
                     } else {
                         var writer = serializer.GetFastBufferWriter();
                         int length = 0;
-                        writer.WriteValueSafe(ref length);
+                        writer.WriteValueSafe(length);
                     }
                 }
                 else

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.InputSystem;
-using Netcode = Unity.Netcode;
+using Unity.Netcode;
 using Steamworks;
 
 namespace SpaceCraft
@@ -41,7 +41,7 @@ namespace SpaceCraft
 
         public override void OnOpen()
         {
-            saveText.transform.parent.gameObject.SetActive(Netcode.NetworkManager.Singleton != null && Netcode.NetworkManager.Singleton.IsServer);
+            saveText.transform.parent.gameObject.SetActive(NetworkManager.Singleton != null && NetworkManager.Singleton.IsServer);
             if (_originalSaveText == null || _originalSaveText == "")
             {
                 _originalSaveText = saveText.text;
@@ -56,7 +56,7 @@ namespace SpaceCraft
             Managers.GetManager<WindowsGamepadHandler>().SelectForController(GetComponentInChildren<Selectable>().gameObject);
             base.OnOpen();
             StartCoroutine(CheckTimeScale(.1f));
-            if (Netcode.NetworkManager.Singleton == null || !Netcode.NetworkManager.Singleton.IsServer
+            if (NetworkManager.Singleton == null || !NetworkManager.Singleton.IsServer
                                        || !SteamManager.Initialized)
             {
                 multiMargin.SetActive(false);

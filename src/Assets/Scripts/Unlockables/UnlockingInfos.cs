@@ -37,7 +37,7 @@ namespace SpaceCraft
         public bool GetIsUnlocked()
         {
             SetWorldUnitHandler();
-            if (worldUnitType == WorldUnitType.None)
+            if (worldUnitType == WorldUnitType.Null)
             {
                 return false;
             }

@@ -25,7 +25,7 @@ namespace SpaceCraft
         private int _minTimeInMinutes = 15;
         private int _maxTimeInMinutes = 35;
         
-        public (int, int) GenerateRandomWorldSeedAndTime() {
+        public (int seed, int timeLeft) GenerateRandomWorldSeedAndTime() {
             return (UnityEngine.Random.Range(1, int.MaxValue), UnityEngine.Random.Range(_minTimeInMinutes * 60, _maxTimeInMinutes * 60));
         }
 

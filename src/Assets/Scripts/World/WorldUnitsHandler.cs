@@ -146,7 +146,7 @@ namespace SpaceCraft
             return _inited && _allWorldUnits.Count > 0;
         }
 
-        public bool IsWorldValuesAreBetweenStages(TerraformStage eventStageStart, TerraformStage eventStageStop) {
+        public bool IsWorldValuesAreBetweenStages(TerraformStage eventStageStart, TerraformStage eventStageStop = null) {
             if (!AreUnitsInited()) { return false; }
             
             var startValid = eventStageStart == null || GetUnit(eventStageStart.GetWorldUnitType()).GetValue() >= eventStageStart.GetStageStartValue();

@@ -24,7 +24,7 @@ namespace SpaceCraft
             DataConfig.GameSettingDyingConsequences currentDyingConsequences =
                 Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().GetDyingConsequences();
 
-            if (currentDyingConsequences == DataConfig.GameSettingDyingConsequences.None)
+            if (currentDyingConsequences == DataConfig.GameSettingDyingConsequences.NoConsequences)
             {
                 return Status.None;
             }

@@ -218,7 +218,7 @@ namespace SpaceCraft
 
             // remote players
             var lastLoadedStates = Managers.GetManager<SavedDataHandler>().GetLastLoadedPlayerData();
-            for (var i = 0; i < lastLoadedStates.Length; i++)
+            for (var i = 0; i < lastLoadedStates.Count; i++)
             {
                 var state = lastLoadedStates[i];
                 if (!handledOwners.Contains(state.id))
@@ -254,7 +254,7 @@ namespace SpaceCraft
 
         private void CheckAndRemoveInventoryForGeneratedObjects(Inventory inventory)
         {
-            if (Managers.GetManager<GameSettingsHandler>() != null && Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings() != null && Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().GetDyingConsequences() == DyingConsequencesHandler.DyingConsequences.Off)
+            if (Managers.GetManager<GameSettingsHandler>() != null && Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings() != null && Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().GetDyingConsequences() == DataConfig.GameSettingDyingConsequences.NoConsequences)
             {
                 return;
             }

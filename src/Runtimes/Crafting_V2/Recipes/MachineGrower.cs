@@ -74,7 +74,7 @@ namespace SpaceCraft
 
                 var investedWo = _inventory.GetInsideWorldObjects()[0];
                 var growableGroup = ((GroupItem)investedWo.GetGroup()).GetGrowableGroup();
-                WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(growableGroup, spawnPoint.transform.position, _instantiatedGameObject.transform.rotation, callback: go =>
+                WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(growableGroup, spawnPoint.transform.position, _instantiatedGameObject.transform.rotation, result: go =>
                 {
                     go.GetComponentInChildren<ActionGrabable>().grabedEvent += OnVegetableGrabed;
                     investedWo.SetLockInInventoryTime(Time.time + 0.01f);

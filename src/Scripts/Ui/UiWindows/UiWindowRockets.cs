@@ -65,7 +65,7 @@ namespace SpaceCraft
                 foreach(WorldUnit worldUnit in worldUnitList)
                 {
                     DataConfig.WorldUnitType worldUnitKey = worldUnit.GetUnitType();
-                    float multiplierIncreaseValue = _group.GetGroupUnitMultiplier(worldUnitKey);
+                    float multiplierIncreaseValue = ((GroupItem)_group).GetGroupUnitMultiplier(worldUnitKey);
                     if (multiplierIncreaseValue == 0)
                     {
                         continue;
@@ -89,7 +89,7 @@ namespace SpaceCraft
                 totalNumberObject += numberInWorldObjects;
 
                 Group _group = GroupsHandler.GetGroupViaId(rocketGroupsData.id);
-                GameObject.Instantiate(groupLineGameObject, gridOtherRockets.transform).GetComponent<UiGroupLine>().SetValues(_group, numberInWorldObjects);
+                GameObject.Instantiate(groupLineGameObject, gridOtherRockets.transform).GetComponent<UiGroupLine>().SetValues(_group, numberInWorldObjects, "");
             }
 
             Managers.GetManager<SpaceViewHandler>().SetVisibiltity(true, totalNumberObject, 75, true);

@@ -96,8 +96,8 @@ namespace SpaceCraft
 
             StartCoroutine(DisplayTimeBeforeComingBack(1f));
             GamepadConfig.Instance.AddCurrentStartOnInputChange(
-                actionOnEveryFrame: null,
-                actionOnFirstPress: Managers.GetManager<WindowsGamepadHandler>().CloseCurrentWindow
+                start: null,
+                backAction: Managers.GetManager<WindowsGamepadHandler>().CloseCurrentWindow
                 );
         }
 
@@ -181,7 +181,7 @@ namespace SpaceCraft
                 }
                 
                 if (_tradeCategoryFilter != group.GetTradeCategory()
-                    || group.GetUnlocksGroup() != null && group.GetUnlocksGroup().GetIsGloballyUnlocked())
+                    || group is GroupItem groupItem && groupItem.GetUnlocksGroup() != null && groupItem.GetUnlocksGroup().GetIsGloballyUnlocked())
                 {
                     continue;
                 }

@@ -23,10 +23,10 @@ namespace SpaceCraft
         newItem.SetActive(true);
         newItem.GetComponent<RectTransform>().localScale = new Vector3(1,1,1);
         newItem.GetComponentInChildren<TextMeshProUGUI>().text = stringValue;
-        EventsHelpers.AddTriggerEvent(newItem, EventTriggerType.PointerClick, OnItemClicked, intValue: stringsValues.IndexOf(stringValue));
-        newItem.AddComponent<EventGamepadAction>().SetEventGamepadAction(OnItemGamepadAction, intValue: stringsValues.IndexOf(stringValue));
+        EventsHelpers.AddTriggerEvent(newItem, EventTriggerType.PointerClick, OnItemClicked, _intValue: stringsValues.IndexOf(stringValue));
+        newItem.AddComponent<EventGamepadAction>().SetEventGamepadAction(OnItemGamepadAction, referenceInt: stringsValues.IndexOf(stringValue));
         newItem.AddComponent<EventFixScrollRect>();
-        if(selectWithGamepad) { Managers.GetManager<WindowsGamepadHandler>().SelectForController(newItem, delay: true); selectWithGamepad = false; }
+        if(selectWithGamepad) { Managers.GetManager<WindowsGamepadHandler>().SelectForController(newItem); selectWithGamepad = false; }
       }
     }
     public void ClearList() { itemTemplate.SetActive(false);  GameObjects.DestroyAllChildren(grid); }

@@ -74,7 +74,7 @@ namespace SpaceCraft
         gameObject.GetComponent<RectTransform>().localPosition = vector3;
         gameObject.AddComponent<EventHoverShowGroup>().SetHoverGroupEvent(key, blocksToDisplay);
         gameObject.AddComponent<EventGamepadAction>().SetEventGamepadAction((System.Action<WorldObject, Group, int>) null);
-        gameObject.AddComponent<EventGamepadHover>().SetEventGamepadHover(new System.Action<WorldObject, Group, int>(this.OnGroupHoverViaGamepad), (System.Action<WorldObject, Group, int>) null, (System.Action<WorldObject, Group, int>) null, this._unlockedCounter);
+        gameObject.AddComponent<EventGamepadHover>().SetEventGamepadHover(new System.Action<WorldObject, Group, int>(this.OnGroupHoverViaGamepad), (Group) null, (WorldObject) null, this._unlockedCounter);
         manager.SelectForController(gameObject, true, false);
         this._selectables.Add(gameObject.GetComponentInChildren<UnityEngine.UI.Selectable>());
         ++this._unlockedCounter;
@@ -90,7 +90,7 @@ namespace SpaceCraft
         gameObject.GetComponent<GroupDisplayer>().SetGroupAndUpdateDisplay(current, true, false, true);
         gameObject.AddComponent<EventHoverShowGroup>().SetHoverGroupEvent(current, blocksToDisplay1);
         gameObject.AddComponent<EventGamepadAction>().SetEventGamepadAction((System.Action<WorldObject, Group, int>) null);
-        gameObject.AddComponent<EventGamepadHover>().SetEventGamepadHover(new System.Action<WorldObject, Group, int>(this.OnGroupHoverViaGamepad), (System.Action<WorldObject, Group, int>) null, (System.Action<WorldObject, Group, int>) null, num + this._unlockedCounter);
+        gameObject.AddComponent<EventGamepadHover>().SetEventGamepadHover(new System.Action<WorldObject, Group, int>(this.OnGroupHoverViaGamepad), (Group) null, (WorldObject) null, num + this._unlockedCounter);
         this._allLockedGroupDisplayersByGroup[current] = gameObject.GetComponent<GroupDisplayer>();
         Vector3 vector3 = new Vector3((float) underUnit.Count * this._distanceBetweenGroups + this._distanceBetweenGroups * (float) num, 0.0f, 0.0f);
         gameObject.GetComponent<RectTransform>().localPosition = vector3;

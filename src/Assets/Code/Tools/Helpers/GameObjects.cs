@@ -5,7 +5,7 @@ namespace SpaceCraft
 {
     public static class GameObjects
     {
-        public static void DestroyAllChildren(GameObject _gameObject, bool _fromEditor = false)
+        public static void DestroyAllChildren(this GameObject _gameObject, bool _fromEditor = false)
         {
             for (int i = _gameObject.transform.childCount - 1; i > -1; i--)
             {
@@ -21,7 +21,7 @@ namespace SpaceCraft
             }
         }
 
-        public static void RemoveParticlesOnChildren(GameObject _gameObject)
+        public static void RemoveParticlesOnChildren(this GameObject _gameObject)
         {
             ParticleSystem[] _particles = _gameObject.GetComponentsInChildren<ParticleSystem>();
             foreach (ParticleSystem _particle in _particles)
@@ -30,7 +30,7 @@ namespace SpaceCraft
             }
         }
 
-        public static void RemoveCollidersOnChildren(GameObject _gameObject, bool _onlyNotTrigger = false)
+        public static void RemoveCollidersOnChildren(this GameObject _gameObject, bool _onlyNotTrigger = false)
         {
             Collider[] _colliders = _gameObject.GetComponentsInChildren<Collider>();
             foreach (Collider _collider in _colliders)
@@ -46,7 +46,7 @@ namespace SpaceCraft
             }
         }
 
-        public static void DestroyComponentsInChildren<T>(GameObject gameObject) where T : Component
+        public static void DestroyComponentsInChildren<T>(this GameObject gameObject) where T : Component
         {
             T[] _components = gameObject.GetComponentsInChildren<T>();
             foreach (T _component in _components)

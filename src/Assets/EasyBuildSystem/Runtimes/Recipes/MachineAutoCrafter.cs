@@ -119,7 +119,7 @@ namespace SpaceCraft
                     foreach (var proxy in _proxys)
                     {
                         var invData = proxy.GetRequestedInventoryData();
-                        var inventory = InventoriesHandler.Instance.GetInventoryById(invData.inventoryId);
+                        var inventory = InventoriesHandler.Instance.GetInventoryById(invData.inventoryid);
                         var wos = inventory.GetInsideWorldObjects();
                         
                         foreach (WorldObject worldObject in wos)

@@ -188,7 +188,7 @@ namespace SpaceCraft
 
                         foreach (DataConfig.GeneticTraitType trait in System.Enum.GetValues(typeof(DataConfig.GeneticTraitType)))
                         {
-                            if (trait != DataConfig.GeneticTraitType.None)
+                            if (trait != DataConfig.GeneticTraitType.Null)
                             {
                                 WorldObject sequenceValue = GeneticTraitHandler.Instance.GetTraitFromSequence(worldObject, trait);
                                 if (sequenceValue != null)

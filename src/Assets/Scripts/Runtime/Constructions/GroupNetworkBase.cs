@@ -89,7 +89,7 @@ namespace SpaceCraft
             if (_actionDeconstruct == null) return; // no action available for this object
 
             var status = _actionDeconstruct.CheckDeconstructOnServer();
-            if (status != DeconstructStatus.OK)
+            if (status != DeconstructStatus.Ok)
             {
                 DeconstructErrorClientRpc(status, NetworkUtils.GetSenderClientParams(serverRpcParams));
                 return;

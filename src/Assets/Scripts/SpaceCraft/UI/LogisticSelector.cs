@@ -125,7 +125,7 @@ namespace SpaceCraft
                             if (item.GetUnlockingInfos().GetIsUnlockedViaBlueprint() && !UnlockedGroupsHandler.Instance.IsGloballyUnlocked(item))
                                 continue;
 
-                            if (item.GetUnlockingInfos().GetWorldUnit() != DataConfig.WorldUnitType.None && !item.GetUnlockingInfos().GetIsUnlocked())
+                            if (item.GetUnlockingInfos().GetWorldUnit() != DataConfig.WorldUnitType.Null && !item.GetUnlockingInfos().GetIsUnlocked())
                                 continue;
                         }
                     }

@@ -119,7 +119,7 @@ namespace SpaceCraft
             {
                 idContent[index] = item.GetGroup().stableHashCode;
                 combinedContent[index++] = item.GetId();
-                if (item.GetGeneticTraitType() != GeneticTraitHandler.GeneticTraitTypeEnum.None)
+                if (item.GetGeneticTraitType() != DataConfig.GeneticTraitType.Null)
                 {
                     hasGeneticTraits = true;
                 }
@@ -1312,7 +1312,7 @@ namespace SpaceCraft
                     {
                         idContent[index] = item.GetGroup().stableHashCode;
                         combinedContent[index++] = item.GetId();
-                        if (item.GetGeneticTraitType() != GeneticTraitHandler.GeneticTraitTypeEnum.None)
+                        if (item.GetGeneticTraitType() != DataConfig.GeneticTraitType.Null)
                         {
                             hasGeneticTraits = true;
                         }

@@ -78,7 +78,7 @@ namespace SpaceCraft
 
             foreach(GroupDataItem groupDataItem in groupsSelected)
             {
-                associatedGroups.Add(GroupsHandler.GetGroupViaId(groupDataItem.id));
+                associatedGroups.Add((GroupItem)GroupsHandler.GetGroupViaId(groupDataItem.id));
             }
         }
 

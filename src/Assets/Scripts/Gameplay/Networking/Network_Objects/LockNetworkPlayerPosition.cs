@@ -7,8 +7,8 @@ namespace SpaceCraft
 {
     public class LockNetworkPlayerPosition : NetworkBehaviour
     {
-        private NetworkVariable<bool> _active = new NetworkVariable<bool>(false, NetworkVariableReadPermission.Everyone, NetworkVariableWritePermission.Everyone);
-        private NetworkVariable<ulong> _playerId = new NetworkVariable<ulong>(0, NetworkVariableReadPermission.Everyone, NetworkVariableWritePermission.Everyone);
+        private NetworkVariable<bool> _active = new NetworkVariable<bool>(false, NetworkVariableReadPermission.Everyone, NetworkVariableWritePermission.Server);
+        private NetworkVariable<ulong> _playerId = new NetworkVariable<ulong>(0, NetworkVariableReadPermission.Everyone, NetworkVariableWritePermission.Server);
 
         public override void OnNetworkSpawn()
         {

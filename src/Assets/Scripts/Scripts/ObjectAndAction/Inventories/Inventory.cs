@@ -322,7 +322,7 @@ namespace SpaceCraft
         {
             int itemValue = x.GetGroup().id.CompareTo(y.GetGroup().id);
             
-            if (itemValue == 0 && x.GetGeneticTraitType() != GeneticTraitType.None)
+            if (itemValue == 0 && x.GetGeneticTraitType() != DataConfig.GeneticTraitType.Null)
             {
                 int genTypeValue = x.GetGeneticTraitType().CompareTo(y.GetGeneticTraitType());
                 if (genTypeValue == 0)
@@ -414,7 +414,7 @@ namespace SpaceCraft
 
         public static bool HasSameEquipableTypeItemInEquipment(Inventory inventory, GroupItem groupItemClicked)
         {
-            if (groupItemClicked.GetEquipableType() == ItemEquipableType.None)
+            if (groupItemClicked.GetEquipableType() == DataConfig.EquipableType.Null)
                 return false;
 
             foreach (WorldObject wo in inventory.GetInsideWorldObjects())

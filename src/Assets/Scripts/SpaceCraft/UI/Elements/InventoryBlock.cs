@@ -23,7 +23,7 @@ namespace SpaceCraft
                 geneticTraitInfoDisplayer.gameObject.SetActive(false);
         }
 
-        public void SetDisplay(WorldObject _worldObject, GroupInfosDisplayerBlocksSwitches _infosDisplayerBlockSwitches, bool _showDropIcon)
+        public void SetDisplay(WorldObject _worldObject, GroupInfosDisplayerBlocksSwitches _infosDisplayerBlockSwitches, bool _showDropIcon = false)
         {
             Start();
             worldObject = _worldObject;
@@ -45,7 +45,7 @@ namespace SpaceCraft
             if (geneticTraitInfoDisplayer != null)
             {
                 DataConfig.GeneticTraitType geneticTraitType = worldObject.GetGeneticTraitType();
-                geneticTraitInfoDisplayer.gameObject.SetActive(geneticTraitType != DataConfig.GeneticTraitType.None);
+                geneticTraitInfoDisplayer.gameObject.SetActive(geneticTraitType != DataConfig.GeneticTraitType.Null);
                 geneticTraitInfoDisplayer.SetGeneticsDisplayWorldObject(worldObject);
             }
 

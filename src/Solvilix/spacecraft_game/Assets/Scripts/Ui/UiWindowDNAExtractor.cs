@@ -171,7 +171,7 @@ namespace SpaceCraft
 
         private void GenerateGroup(Group group)
         {
-            GameSettings gameSettings = Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings();
+            JsonableGameState gameSettings = Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings();
             if (gameSettings.GetFreeCraft())
             {
                 GeneticTraitHandler.Instance.CreateNewTraitWorldObject(GeneticTraitHandler.Instance.GetGeneticTraitExtractedFromGroup(group), _inventoryRight);

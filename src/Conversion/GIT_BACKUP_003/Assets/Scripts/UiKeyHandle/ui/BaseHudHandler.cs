@@ -161,7 +161,7 @@ namespace SpaceCraft
             
         }
 
-        public void DisplayCursorText(string localizationCode, float timeStayDisplayer, string postfix = "", string prefix = "")
+        public void DisplayCursorText(string localizationCode, float timeStayDisplayer = 0, string postfix = "", string prefix = "")
         {
             DisplayInfoText(localizationCode, timeStayDisplayer, postfix, prefix);
         }

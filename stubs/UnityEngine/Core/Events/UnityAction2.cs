@@ -1,0 +1,5 @@
+// Stand-in for UnityEngine.Events.UnityAction<T0, T1> (Unity engine): a callback with two arguments.
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+}

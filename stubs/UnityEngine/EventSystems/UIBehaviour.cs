@@ -1,0 +1,19 @@
+// Stand-in for UnityEngine.EventSystems.UIBehaviour (Unity uGUI): the base of the UI components.
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void OnEnable()
+        {
+        }
+
+        protected virtual void OnDisable()
+        {
+        }
+
+        public virtual bool IsActive()
+        {
+            return isActiveAndEnabled;
+        }
+    }
+}

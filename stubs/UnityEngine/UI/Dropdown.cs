@@ -1,0 +1,62 @@
+// Stand-in for UnityEngine.UI.Dropdown (Unity uGUI): a list of options and the chosen index; a change raises onValueChanged.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public class Dropdown : Selectable
+    {
+        [Serializable]
+        public class OptionData
+        {
+            [SerializeField] private string _text;
+
+            public OptionData(string text)
+            {
+                _text = text;
+            }
+
+            public string text
+            {
+                get { return _text; }
+                set { _text = value; }
+            }
+        }
+
+        [Serializable]
+        public class DropdownEvent : UnityEvent<int>
+        {
+        }
+
+        [SerializeField] private List<OptionData> _options = new List<OptionData>();
+        [SerializeField] private int _value;
+        [SerializeField] private DropdownEvent _onValueChanged = new DropdownEvent();
+
+        public List<OptionData> options
+        {
+            get { return _options; }
+            set { _options = value; }
+        }
+
+        public DropdownEvent onValueChanged
+        {
+            get { return _onValueChanged; }
+            set { _onValueChanged = value; }
+        }
+
+        public int value
+        {
+            get { return _value; }
+            set
+            {
+                if (value == _value || _options.Count == 0)
+                {
+                    return;
+                }
+                _value = Mathf.Clamp(value, 0, _options.Count - 1);
+                _onValueChanged.Invoke(_value);
+            }
+        }
+    }
+}
