@@ -1,4 +1,5 @@
 // Stand-in for TMPro.TMP_InputField (TextMeshPro): holds the typed text (cut to characterLimit) and whether it has focus.
+using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -9,7 +10,7 @@ namespace TMPro
     {
         [SerializeField] private string _text = string.Empty;
         [SerializeField] private int _characterLimit;
-        private bool _inputActivated;
+        [NonSerialized] private bool _inputActivated;
 
         public string text
         {

@@ -37,6 +37,11 @@ namespace Unity.Mathematics
             return x > y ? x : y;
         }
 
+        public static uint max(uint x, uint y)
+        {
+            return x > y ? x : y;
+        }
+
         public static float max(float x, float y)
         {
             return x > y ? x : y;

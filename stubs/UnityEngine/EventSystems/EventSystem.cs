@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.EventSystems.EventSystem (Unity uGUI): the current event system and the selected UI object.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -7,19 +8,15 @@ namespace UnityEngine.EventSystems
     {
         private static readonly List<EventSystem> _eventSystems = new List<EventSystem>();
 
-        private GameObject _currentSelected;
+        [NonSerialized] private GameObject _currentSelected;
 
         public static EventSystem current
         {
-            get { return _eventSystems.Count > 0 ? _eventSystems[0] : null; }
-            set
+            get
             {
-                int index = _eventSystems.IndexOf(value);
-                if (index > 0)
-                {
-                    _eventSystems.RemoveAt(index);
-                    _eventSystems.Insert(0, value);
-                }
+                // Destroyed ones (== null) drop out, should their OnDisable not have run.
+                _eventSystems.RemoveAll(eventSystem => eventSystem == null);
+                return _eventSystems.Count > 0 ? _eventSystems[0] : null;
             }
         }
 
@@ -33,19 +30,18 @@ namespace UnityEngine.EventSystems
             _currentSelected = selected;
         }
 
-        protected override void OnEnable()
+        // The first enabled event system is the current one, as in Unity.
+        private void OnEnable()
         {
-            base.OnEnable();
             if (!_eventSystems.Contains(this))
             {
                 _eventSystems.Add(this);
             }
         }
 
-        protected override void OnDisable()
+        private void OnDisable()
         {
             _eventSystems.Remove(this);
-            base.OnDisable();
         }
     }
 }
