@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
@@ -11,6 +12,8 @@ namespace UnityEngine
         private readonly IEnumerator _routine;
         private object _waitingOn;
         private float _resumeAt;
+        private int _yieldFrame;
+        private bool _yieldedAtEndOfFrame;
 
         internal Coroutine(IEnumerator routine)
         {
@@ -29,12 +32,20 @@ namespace UnityEngine
             _waitingOn = null;
         }
 
+        // What was yielded in a frame waits at least for the next one, WaitForEndOfFrame only for that frame's end.
         internal bool IsReady(bool endOfFrame)
         {
+            bool sameFrame = _yieldFrame == Time.frameCount;
+            if (_waitingOn is WaitForEndOfFrame)
+            {
+                return endOfFrame && !(sameFrame && _yieldedAtEndOfFrame);
+            }
+            if (sameFrame)
+            {
+                return false;
+            }
             switch (_waitingOn)
             {
-                case WaitForEndOfFrame _:
-                    return endOfFrame;
                 case WaitForSeconds _:
                     return !endOfFrame && Time.time >= _resumeAt;
                 case WaitForSecondsRealtime _:
@@ -76,6 +87,8 @@ namespace UnityEngine
                     continue;
                 }
                 _waitingOn = current;
+                _yieldFrame = Time.frameCount;
+                _yieldedAtEndOfFrame = Objects.InEndOfFrame;
                 if (current is WaitForSeconds wait)
                 {
                     _resumeAt = Time.time + wait._seconds;

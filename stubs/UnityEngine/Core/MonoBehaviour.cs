@@ -12,6 +12,13 @@ namespace UnityEngine
         [NonSerialized] private readonly List<Coroutine> _coroutines = new List<Coroutine>();
         [NonSerialized] private readonly List<(string method, float time)> _invokes = new List<(string method, float time)>();
 
+        // The frame loop's record of this script (StandIn.Lifecycle); never copied by Instantiate.
+        [NonSerialized] internal bool _inLoop;
+        [NonSerialized] internal long _loopSequence;
+        [NonSerialized] internal bool _awoken;
+        [NonSerialized] internal bool _enableSent;
+        [NonSerialized] internal bool _started;
+
         public static void print(object message)
         {
             Debug.Log(message);

@@ -129,7 +129,7 @@ namespace UnityEngine
             s_triggerPairs = current;
             foreach (KeyValuePair<long, Collider[]> pair in previous)
             {
-                if (!current.ContainsKey(pair.Key) && pair.Value[0].IsQueryable && pair.Value[1].IsQueryable)
+                if (!current.ContainsKey(pair.Key))
                 {
                     SendPair(pair.Value, "OnTriggerExit");
                 }
@@ -260,9 +260,11 @@ namespace UnityEngine
         }
 
         // The message goes to the collider's GameObject and, when elsewhere, to its Rigidbody's; disabled scripts get it too.
+        // A pair ends also when one collider is destroyed, disabled or deactivated: the sides still active hear the exit
+        // (with the destroyed collider, which reads as null); inactive or destroyed ones hear nothing.
         private static void SendTo(Collider self, Collider other, string message)
         {
-            if (self == null || other == null)
+            if (self == null || ReferenceEquals(other, null) || !self.gameObject.activeInHierarchy)
             {
                 return;
             }
@@ -297,7 +299,7 @@ namespace UnityEngine
                 }
                 catch (TargetInvocationException e)
                 {
-                    Debug.LogError(e.InnerException != null ? e.InnerException.ToString() : e.ToString());
+                    Debug.LogException(e.InnerException ?? e);
                 }
             }
         }

@@ -1,4 +1,4 @@
-// Host API of the stand-in engine (no Unity counterpart): clock, paths, log output, quitting, start-up initializers and a full reset.
+// Host API of the stand-in engine (no Unity counterpart): clock and frame loop, paths, log output, quitting, start-up initializers and a full reset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,9 +9,15 @@ namespace UnityEngine.StandIn
 {
     public static class Engine
     {
+        private const float DefaultFrameTime = 0.05f;
+        private const float DefaultFixedTime = 0.02f;
+        private const float TimeTolerance = 1e-4f;
+
         private static readonly List<string> _openedUrls = new List<string>();
         private static string _persistentDataPath;
         private static bool _shutDown;
+        private static double _time;
+        private static double _unscaledTime;
 
         /// <summary>Folder of Application.persistentDataPath (saves, PlayerPrefs). Default: "SpaceCraft" in the user's data folder.</summary>
         public static string PersistentDataPath
@@ -40,13 +46,64 @@ namespace UnityEngine.StandIn
         /// <summary>URLs the game asked Application.OpenURL to open (none was opened).</summary>
         public static IReadOnlyList<string> OpenedUrls => _openedUrls;
 
+        /// <summary>Game time of one frame (Engine.Step), in seconds. Default 0.05; no frame waits for the wall clock.</summary>
+        public static float FrameTime { get; set; } = DefaultFrameTime;
+
+        /// <summary>Game time of one fixed step (FixedUpdate and the physics trigger pass), in seconds. Default 0.02.</summary>
+        public static float FixedTime { get; set; } = DefaultFixedTime;
+
+        /// <summary>
+        /// Runs one frame: time moves on by <see cref="FrameTime"/>; FixedUpdate and the physics trigger pass for each
+        /// fixed step due; Start of new scripts; Update; coroutines; due Invokes; LateUpdate; the input frame ends;
+        /// end-of-frame coroutines; queued scene loads; queued destroys. What the game throws is logged; the frame goes on.
+        /// </summary>
+        public static void Step()
+        {
+            PlayerLoop.Step(FrameTime, FixedTime);
+        }
+
+        /// <summary>Runs frames until <paramref name="seconds"/> of game time went by (frames of paused time, timeScale 0, count their unscaled time), or Application.Quit was called.</summary>
+        public static void RunFor(float seconds)
+        {
+            float elapsed = 0f;
+            while (elapsed < seconds - TimeTolerance && !QuitRequested)
+            {
+                elapsed += StepCounted();
+            }
+        }
+
+        /// <summary>
+        /// Runs frames until <paramref name="condition"/> holds (checked before the first frame and after each one), at most
+        /// <paramref name="maxSeconds"/> of game time (counted as in <see cref="RunFor"/>) or until Application.Quit. Returns whether it held.
+        /// </summary>
+        public static bool RunUntil(Func<bool> condition, float maxSeconds)
+        {
+            if (condition())
+            {
+                return true;
+            }
+            float elapsed = 0f;
+            while (elapsed < maxSeconds - TimeTolerance && !QuitRequested)
+            {
+                elapsed += StepCounted();
+                if (condition())
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         /// <summary>Starts a new frame <paramref name="seconds"/> of unscaled time after the last one (Time.deltaTime = seconds × timeScale).</summary>
         public static void AdvanceTime(float seconds)
         {
+            // Kept in double, as Unity does, so that many small frames add up without drifting.
             Time.frameCount++;
-            Time.unscaledTime += seconds;
+            _unscaledTime += seconds;
+            Time.unscaledTime = (float)_unscaledTime;
             Time.deltaTime = seconds * Time.timeScale;
-            Time.time += Time.deltaTime;
+            _time += (double)seconds * Time.timeScale;
+            Time.time = (float)_time;
         }
 
         /// <summary>Runs the game's [RuntimeInitializeOnLoadMethod] static methods of one load type.</summary>
@@ -85,15 +142,21 @@ namespace UnityEngine.StandIn
 
         /// <summary>
         /// Back to a fresh start (for tests): unloads every scene (destroying its objects), empties the destroy queue,
-        /// forgets scene builders, registered resources and PlayerPrefs read from disk, and resets time, cursor and log filter.
+        /// forgets scene builders, registered resources and PlayerPrefs read from disk, and resets time, the frame loop
+        /// (frame and fixed times, pending fixed time), cursor and log filter.
         /// </summary>
         public static void Reset()
         {
             SceneManager.UnloadAll();
             SceneManager.ClearBuilders();
             Objects.Reset();
+            PlayerLoop.Reset();
+            FrameTime = DefaultFrameTime;
+            FixedTime = DefaultFixedTime;
             ResourceAssets.Clear();
             PlayerPrefs.Forget();
+            _time = 0d;
+            _unscaledTime = 0d;
             Time.time = 0f;
             Time.deltaTime = 0f;
             Time.unscaledTime = 0f;
@@ -105,6 +168,15 @@ namespace UnityEngine.StandIn
             QuitRequested = false;
             _shutDown = false;
             _openedUrls.Clear();
+        }
+
+        // One frame; the game time it took (its unscaled time when the game time stood still).
+        private static float StepCounted()
+        {
+            float before = Time.time;
+            Step();
+            float advanced = Time.time - before;
+            return advanced > 0f ? advanced : FrameTime;
         }
 
         internal static void RequestQuit()

@@ -21,6 +21,11 @@ namespace UnityEngine.StandIn
         private static bool _behavioursDirty;
         private static int _batchDepth;
 
+        static Objects()
+        {
+            Lifecycle.Hook();
+        }
+
         /// <summary>Components that came into being in scenes (not in prefabs), raised once they are fully set up.</summary>
         public static event Action<IReadOnlyList<Component>> ComponentsCreated;
 
@@ -46,6 +51,9 @@ namespace UnityEngine.StandIn
                 return _behaviours;
             }
         }
+
+        /// <summary>True while the end-of-frame coroutines run (what they yield waits for a later frame).</summary>
+        internal static bool InEndOfFrame { get; private set; }
 
         /// <summary>Number of objects waiting in the destroy queue.</summary>
         public static int PendingDestroyCount => _pending.Count;
@@ -110,12 +118,20 @@ namespace UnityEngine.StandIn
         /// <summary>Resumes the coroutines that are ready: after Update (<paramref name="endOfFrame"/> false) or at the end of the frame.</summary>
         public static void StepCoroutines(bool endOfFrame)
         {
-            foreach (MonoBehaviour behaviour in ScheduledBehaviours())
+            InEndOfFrame = endOfFrame;
+            try
             {
-                if (!behaviour._destroyed)
+                foreach (MonoBehaviour behaviour in ScheduledBehaviours())
                 {
-                    behaviour.StepCoroutines(endOfFrame);
+                    if (!behaviour._destroyed)
+                    {
+                        behaviour.StepCoroutines(endOfFrame);
+                    }
                 }
+            }
+            finally
+            {
+                InEndOfFrame = false;
             }
         }
 

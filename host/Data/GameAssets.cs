@@ -1,0 +1,256 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace SpaceCraft.Host
+{
+    // The game's assets, made in code (Unity keeps them as asset files): the groups with their prefabs, the planet
+    // with its terraform stages, the input actions and the prefabs the scenes point at. Made anew for each start.
+    public class GameAssets
+    {
+        public const string PlanetId = "Prime";
+
+        public PlayerControls Controls { get; private set; }
+
+        public Dictionary<string, GroupData> Groups { get; } = new Dictionary<string, GroupData>();
+
+        public StaticAvailableObjects StaticAvailableObjects { get; private set; }
+
+        public List<TerraformStage> TerraformStages { get; } = new List<TerraformStage>();
+
+        public TerraformStage StageBlueSky { get; private set; }
+
+        public TerraformStage StageRainStart { get; private set; }
+
+        public TerraformStage StageLiquidWater { get; private set; }
+
+        public TerraformStage StageMoss { get; private set; }
+
+        public TerraformStage StageFlowers { get; private set; }
+
+        public TerraformStage StageBreathMore { get; private set; }
+
+        public TerraformStage StageBreathable { get; private set; }
+
+        public PlanetData Planet { get; private set; }
+
+        // The planet's ground texture layer (terrain tiles use it; it is mossed as terraformation goes on).
+        public TerrainLayer Sand { get; private set; }
+
+        public PlanetList PlanetList { get; private set; }
+
+        public UnlockingData UnlockingData { get; private set; }
+
+        public JsonableGameState StandardSettings { get; private set; }
+
+        public GameObject PlayerPrefab { get; private set; }
+
+        public GameObject NetworkManagerPrefab { get; private set; }
+
+        public GameObject NetworkContainer { get; private set; }
+
+        public GameObject NetworkContainerStatic { get; private set; }
+
+        public GameObject NetworkContainerWithInventory { get; private set; }
+
+        public static GameAssets Create()
+        {
+            GameAssets assets = new GameAssets();
+            assets.Controls = new PlayerControls();
+            assets.CreateStages();
+            assets.CreateGroups();
+            assets.CreatePlanet();
+            assets.UnlockingData = ScriptableObject.CreateInstance<UnlockingData>();
+            assets.UnlockingData.name = "UnlockingData";
+            assets.StandardSettings = Settings("Standard", DataConfig.GameSettingMode.Standard, DataConfig.GameSettingDyingConsequences.DropSomeItems);
+            assets.NetworkContainer = WorldPrefabs.NetworkContainer("GroupNetworkContainer", true, false);
+            assets.NetworkContainerStatic = WorldPrefabs.NetworkContainer("GroupNetworkContainerStatic", false, false);
+            assets.NetworkContainerWithInventory = WorldPrefabs.NetworkContainer("GroupNetworkContainerWithInventory", false, true);
+            assets.PlayerPrefab = PlayerPrefabBuilder.Build(assets);
+            assets.NetworkManagerPrefab = NetworkManagerPrefabBuilder.Build(assets.PlayerPrefab);
+            return assets;
+        }
+
+        public GroupDataItem Item(string id)
+        {
+            return (GroupDataItem)Groups[id];
+        }
+
+        private void CreateStages()
+        {
+            Stage("TerraStart", 0);
+            StageBlueSky = Stage("BlueSky", 175000);
+            Stage("Clouds", 350000);
+            StageRainStart = Stage("Rain", 875000);
+            StageLiquidWater = Stage("LiquidWater", 3000000);
+            StageMoss = Stage("Moss", 50000000);
+            StageFlowers = Stage("Flowers", 300000000);
+            StageBreathMore = Stage("ThinAtmosphere", 1000000000);
+            StageBreathable = Stage("BreathableAtmosphere", 2600000000);
+        }
+
+        private TerraformStage Stage(string id, float startValue)
+        {
+            TerraformStage stage = ScriptableObject.CreateInstance<TerraformStage>();
+            stage.name = id;
+            Serialized.Set(stage, "id", id);
+            Serialized.Set(stage, "unitType", DataConfig.WorldUnitType.Terraformation);
+            Serialized.Set(stage, "startValue", startValue);
+            Serialized.Set(stage, "icon", GroupAssets.Icon(id));
+            TerraformStages.Add(stage);
+            return stage;
+        }
+
+        private void CreateGroups()
+        {
+            GroupDataItem iron = Add(GroupAssets.Item("Iron", WorldPrefabs.Item("Iron")));
+            GroupDataItem cobalt = Add(GroupAssets.Item("Cobalt", WorldPrefabs.Item("Cobalt")));
+            GroupDataItem silicon = Add(GroupAssets.Item("Silicon", WorldPrefabs.Item("Silicon")));
+
+            GroupDataItem water = Add(GroupAssets.Item("WaterBottle1", WorldPrefabs.Item("WaterBottle1")));
+            water.usableType = DataConfig.UsableType.Drinkable;
+            water.value = 30;
+            GroupAssets.WithRecipe(water, silicon);
+            GroupDataItem oxygen = Add(GroupAssets.Item("OxygenCapsule1", WorldPrefabs.Item("OxygenCapsule1")));
+            oxygen.usableType = DataConfig.UsableType.Breathable;
+            oxygen.value = 30;
+            GroupAssets.WithRecipe(oxygen, silicon);
+
+            GroupDataItem vegetable = Add(GroupAssets.Item("Vegetable0Growable", WorldPrefabs.Item("Vegetable0Growable")));
+            vegetable.usableType = DataConfig.UsableType.Eatable;
+            vegetable.itemCategory = DataConfig.ItemCategory.Food;
+            vegetable.value = 10;
+            GroupDataItem seed = Add(GroupAssets.Item("Vegetable0Seed", WorldPrefabs.Item("Vegetable0Seed"), DataConfig.ItemCategory.SeedVegetable));
+            seed.growableGroup = vegetable;
+
+            GroupDataItem backpack = Add(GroupAssets.Item("Backpack1", WorldPrefabs.Item("Backpack1"), DataConfig.ItemCategory.Equipment));
+            backpack.equipableType = DataConfig.EquipableType.BackpackIncrease;
+            backpack.value = 4;
+            GroupAssets.WithRecipe(backpack, iron, iron);
+            GroupDataItem oxygenTank = Add(GroupAssets.Item("OxygenTank1", WorldPrefabs.Item("OxygenTank1"), DataConfig.ItemCategory.Equipment));
+            oxygenTank.equipableType = DataConfig.EquipableType.OxygenTank;
+            oxygenTank.value = 25;
+            GroupAssets.WithRecipe(oxygenTank, iron, cobalt);
+
+            Add(GroupAssets.Constructible(GameConfig.groupIdForEscapePod, BuildingPrefabs.EscapePod(), DataConfig.GroupCategory.Misc));
+            GroupDataConstructible container = Add(GroupAssets.Constructible("Container1", BuildingPrefabs.Container(), DataConfig.GroupCategory.BaseBuilding, iron, iron));
+            container.inventorySize = 16;
+            Add(GroupAssets.Constructible("CraftStation1", BuildingPrefabs.CraftStation(), DataConfig.GroupCategory.BaseBuilding, iron, silicon));
+            GroupDataConstructible generator = Add(GroupAssets.Constructible("EnergyGenerator1", BuildingPrefabs.EnergyGenerator(), DataConfig.GroupCategory.Machines, iron));
+            generator.unitGenerationEnergy = 1.2f;
+            GroupDataConstructible extractor = Add(GroupAssets.Constructible("OreExtractor1", BuildingPrefabs.OreExtractor(iron, cobalt, silicon), DataConfig.GroupCategory.Machines, iron, cobalt, silicon));
+            extractor.inventorySize = 12;
+            extractor.unitGenerationEnergy = -0.5f;
+            GroupDataConstructible heater = Add(GroupAssets.Constructible("Heater1", BuildingPrefabs.Heater(), DataConfig.GroupCategory.Machines, iron, cobalt));
+            heater.unitGenerationHeat = 0.3f;
+            heater.unitGenerationEnergy = -1f;
+            GroupDataConstructible vegetube = Add(GroupAssets.Constructible("Vegetube1", BuildingPrefabs.Vegetube(), DataConfig.GroupCategory.Biomass, iron, silicon));
+            vegetube.inventorySize = 1;
+            vegetube.unitGenerationPlants = 0.2f;
+            vegetube.unitGenerationEnergy = -0.3f;
+
+            Add(GroupAssets.Constructible("PortalGenerator1", WorldPrefabs.Building("PortalGenerator1", new Vector3(3, 3, 3)), DataConfig.GroupCategory.Machines, iron, cobalt, silicon));
+
+            StaticAvailableObjects = ScriptableObject.CreateInstance<StaticAvailableObjects>();
+            StaticAvailableObjects.name = "StaticAvailableObjects";
+            StaticAvailableObjects.groupsData = new List<GroupData>(Groups.Values);
+        }
+
+        private T Add<T>(T group) where T : GroupData
+        {
+            Groups.Add(group.id, group);
+            return group;
+        }
+
+        private void CreatePlanet()
+        {
+            Sand = new TerrainLayer();
+            Sand.name = "Sand";
+            Planet = ScriptableObject.CreateInstance<PlanetData>();
+            Planet.name = PlanetId;
+            Planet.id = PlanetId;
+            Planet.sceneName = PlanetSceneBuilder.SceneName;
+            Planet.showInBuild = true;
+            Planet.spawnPositions = new[]
+            {
+                new PlanetData.SpawnPositions
+                {
+                    id = "Standard",
+                    positions = new List<PositionAndRotation>
+                    {
+                        new PositionAndRotation { position = PlanetSceneBuilder.SpawnPoint, rotation = Quaternion.Euler(0, 90, 0) }
+                    }
+                }
+            };
+            Planet.musicTracks = new List<MusicData> { Music("PrimeTheme", 120), Music("PrimeWind", 90) };
+            Planet.meteoEvents = new List<MeteoEventData>
+            {
+                Meteo("Sandstorm", 120, 0, 0, null, StageBlueSky),
+                Meteo("LightRain", 90, 200, 0.6f, StageRainStart, null)
+            };
+            Planet.envDataStart = Environment("EnvStart", new Color(0.6f, 0.4f, 0.3f));
+            Planet.envDataEnd = Environment("EnvEnd", new Color(0.4f, 0.6f, 0.9f));
+            Planet.envDataNight = Environment("EnvNight", new Color(0.05f, 0.05f, 0.1f));
+
+            Planet.layersToMoss = new List<TerrainLayer> { Sand };
+            Planet.mossPotentialColors = new List<Color> { new Color(0.3f, 0.5f, 0.2f), new Color(0.5f, 0.6f, 0.2f) };
+
+            PlanetList = ScriptableObject.CreateInstance<PlanetList>();
+            PlanetList.name = "PlanetList";
+            Serialized.Set(PlanetList, "_planets", new[] { Planet });
+        }
+
+        private static MusicData Music(string name, int seconds)
+        {
+            MusicData music = ScriptableObject.CreateInstance<MusicData>();
+            music.name = name;
+            music.musicTrack = AudioClip.Create(name, 44100 * seconds, 2, 44100, false);
+            return music;
+        }
+
+        // A weather event between two stages (null: no bound): its environment, rain and wetness.
+        private static MeteoEventData Meteo(string name, float duration, int rainEmission, float wetness, TerraformStage start, TerraformStage stop)
+        {
+            MeteoEventData meteo = ScriptableObject.CreateInstance<MeteoEventData>();
+            meteo.name = name;
+            meteo.duration = duration;
+            meteo.rainEmission = rainEmission;
+            meteo.wetness = wetness;
+            meteo.startTerraformStage = start;
+            meteo.stopTerraformStage = stop;
+            meteo.environmentVolume = Environment("Meteo" + name, new Color(0.5f, 0.4f, 0.3f));
+            meteo.environmentVolume.priority = 10;
+            meteo.environmentVolume.fogStart = 5;
+            meteo.environmentVolume.fogEnd = 80;
+            meteo.meteoAudioLoop = AudioClip.Create(name, 44100 * 10, 2, 44100, false);
+            return meteo;
+        }
+
+        // A game settings preset (GameSettingsPreset asset): the mode, what dying costs, the modifiers at 1.
+        private static JsonableGameState Settings(string name, DataConfig.GameSettingMode mode, DataConfig.GameSettingDyingConsequences dying)
+        {
+            JsonableGameState settings = ScriptableObject.CreateInstance<JsonableGameState>();
+            settings.name = name;
+            settings.gameMode = mode;
+            settings.gameDyingConsequences = dying;
+            settings.modifierMultiplayerTerraformationFactor = 1;
+            return settings;
+        }
+
+        private static EnvironmentVolumeVariables Environment(string id, Color skyColor)
+        {
+            EnvironmentVolumeVariables environment = ScriptableObject.CreateInstance<EnvironmentVolumeVariables>();
+            environment.name = id;
+            environment.id = id;
+            environment.mainLightColor = Color.white;
+            environment.mainLightIntensity = 1;
+            environment.fogColor = skyColor;
+            environment.fogStart = 50;
+            environment.fogEnd = 600;
+            environment.skyColor = skyColor;
+            environment.equatorColor = skyColor;
+            environment.groundColor = skyColor;
+            environment.intensityMultiplier = 1;
+            return environment;
+        }
+    }
+}

@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.InputSystem;
+
+namespace SpaceCraft.Host
+{
+    // The game's input actions asset: the "Player" map whose actions PlayerInput sends as OnXxx messages and that
+    // PlayerInputDispatcher reads, and the "UI" map of the menus (navigate, submit, click, back).
+    public class PlayerControls
+    {
+        private readonly Dictionary<string, InputActionReference> _references = new Dictionary<string, InputActionReference>();
+
+        public PlayerControls()
+        {
+            Asset = ScriptableObject.CreateInstance<InputActionAsset>();
+            Asset.name = "PlayerControls";
+            InputActionMap player = Asset.AddActionMap("Player");
+            Add(player, "Move", InputActionType.Value, "<Keyboard>/wasd");
+            Add(player, "Look", InputActionType.Value, "<Mouse>/delta");
+            Add(player, "Run", InputActionType.Button, "<Keyboard>/leftShift");
+            Add(player, "Jump", InputActionType.Button, "<Keyboard>/space");
+            Add(player, "Action", InputActionType.Button, "<Mouse>/leftButton");
+            Add(player, "CancelAction", InputActionType.Button, "<Mouse>/rightButton");
+            Add(player, "RotateObject", InputActionType.Value, "<Mouse>/scroll");
+            Add(player, "OpenInventory", InputActionType.Button, "<Keyboard>/tab");
+            Add(player, "OpenConstruction", InputActionType.Button, "<Keyboard>/q");
+            Add(player, "ToggleLight", InputActionType.Button, "<Keyboard>/f");
+            Add(player, "ShowMap", InputActionType.Button, "<Keyboard>/m");
+            Add(player, "Escape", InputActionType.Button, "<Keyboard>/escape");
+            Add(player, "CloseUi", InputActionType.Button, "<Keyboard>/e");
+            Add(player, "OpenChatWindow", InputActionType.Button, "<Keyboard>/t");
+            Add(player, "PressEnter", InputActionType.Button, "<Keyboard>/enter");
+            Add(player, "DevSecretKey", InputActionType.Button, "<Keyboard>/f12");
+            Add(player, "AccessibilityKey", InputActionType.Button, "<Keyboard>/leftCtrl");
+            InputActionMap ui = Asset.AddActionMap("UI");
+            Add(ui, "Navigate", InputActionType.Value, "<Gamepad>/leftStick");
+            Add(ui, "Submit", InputActionType.Button, "<Gamepad>/buttonSouth");
+            Add(ui, "Click", InputActionType.Button, "<Mouse>/leftButton");
+            Add(ui, "Back", InputActionType.Button, "<Gamepad>/buttonEast");
+        }
+
+        public InputActionAsset Asset { get; }
+
+        public InputActionReference Reference(string actionName)
+        {
+            return _references[actionName];
+        }
+
+        private void Add(InputActionMap map, string name, InputActionType type, string binding)
+        {
+            InputActionReference reference = InputActionReference.Create(map.AddAction(name, type, binding));
+            reference.name = map.name + "/" + name;
+            _references[name] = reference;
+        }
+    }
+}

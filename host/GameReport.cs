@@ -1,0 +1,54 @@
+using System.IO;
+using Unity.Netcode;
+using UnityEngine.SceneManagement;
+
+namespace SpaceCraft.Host
+{
+    // What the run came to, read from the game's objects (the game itself logs only exceptions once Intro has set its filter).
+    public static class GameReport
+    {
+        public static void Write(TextWriter output, string saveName)
+        {
+            string scenes = "";
+            for (int i = 0; i < SceneManager.sceneCount; i++)
+            {
+                scenes += (i > 0 ? ", " : "") + SceneManager.GetSceneAt(i).name;
+            }
+            output.WriteLine($"[Host] scenes: {scenes}");
+            NetworkManager network = NetworkManager.Singleton;
+            output.WriteLine($"[Host] session: {(network != null && network.IsHost ? "hosting" : "not hosting")}");
+            PlanetLoader planetLoader = Managers.GetManager<PlanetLoader>();
+            if (planetLoader != null)
+            {
+                output.WriteLine($"[Host] planet: {(planetLoader.GetIsLoaded() ? planetLoader.GetPlanetData().id + " loaded" : "not loaded")}");
+            }
+            if (WorldObjectsHandler.Instance != null)
+            {
+                output.WriteLine($"[Host] world objects: {WorldObjectsHandler.Instance.GetAllWorldObjects().Count}, constructed: {WorldObjectsHandler.Instance.GetConstructedWorldObjects().Count}");
+            }
+            WorldUnitsHandler units = Managers.GetManager<WorldUnitsHandler>();
+            if (units != null && units.AreUnitsInited())
+            {
+                output.WriteLine($"[Host] terraformation: {units.GetUnit(DataConfig.WorldUnitType.Terraformation).GetValue():0.##} Ti");
+            }
+            PlayerMainController player = GameBoot.LocalPlayer();
+            if (player != null)
+            {
+                Inventory backpack = player.GetPlayerBackpack().GetInventory();
+                Inventory equipment = player.GetPlayerEquipment().GetInventory();
+                output.WriteLine($"[Host] player {player.playerName} at {player.transform.position}, backpack #{backpack.GetId()} ({backpack.GetInsideWorldObjects().Count}/{backpack.GetSize()}), equipment #{equipment.GetId()} ({equipment.GetInsideWorldObjects().Count}/{equipment.GetSize()})");
+                PlayerGaugesHandler gauges = player.GetPlayerGaugesHandler();
+                output.WriteLine($"[Host] gauges: oxygen {gauges.GetPlayerOxygenValue():0.#}, water {gauges.GetPlayerThirstValue():0.#}, health {gauges.GetPlayerHealthValue():0.#}");
+            }
+            else
+            {
+                output.WriteLine("[Host] no local player in the world");
+            }
+            if (saveName != null)
+            {
+                string path = GameBoot.SaveFilePath(saveName);
+                output.WriteLine($"[Host] save file {path}: {(File.Exists(path) ? new FileInfo(path).Length + " bytes" : "none")}");
+            }
+        }
+    }
+}

@@ -1,0 +1,114 @@
+using System.Collections.Generic;
+using Unity.Netcode;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace SpaceCraft.Host
+{
+    // The buildings' prefabs with the game's machine components: the escape pod, a container, a craft station,
+    // an energy generator, an ore extractor, a heater and a vegetube.
+    public static class BuildingPrefabs
+    {
+        // The landing pod: a floor to stand on and a livable inside where the player breathes.
+        public static GameObject EscapePod()
+        {
+            return Objects.CreatePrefab("EscapePod", root =>
+            {
+                root.AddComponent<NetworkObject>();
+                root.AddComponent<ConstructibleProxy>();
+                root.AddComponent<WorldObjectAssociated>();
+                GameObject model = WorldPrefabs.AddModel(root, new Vector3(3, 3, 3));
+                BoxCollider floor = model.AddComponent<BoxCollider>();
+                floor.size = new Vector3(3, 0.2f, 3);
+                floor.center = new Vector3(0, -0.1f, 0);
+                GameObject inside = new GameObject("Inside");
+                inside.transform.SetParent(root.transform, false);
+                inside.layer = LayerMask.NameToLayer(GameConfig.layerIgnoreRaycast);
+                BoxCollider insideZone = inside.AddComponent<BoxCollider>();
+                insideZone.isTrigger = true;
+                insideZone.size = new Vector3(3, 3, 3);
+                insideZone.center = new Vector3(0, 1.5f, 0);
+                inside.AddComponent<HomemadeTag>().homemadeTag = DataConfig.HomemadeTag.IsInsideLivable;
+            });
+        }
+
+        public static GameObject Container()
+        {
+            return WorldPrefabs.Building("Container1", new Vector3(1, 1, 1), (root, model) =>
+            {
+                root.AddComponent<InventoryAssociated>();
+                root.AddComponent<InventoryAssociatedProxy>();
+                model.AddComponent<ActionOpenable>();
+                Deconstructible(root, model);
+            });
+        }
+
+        public static GameObject CraftStation()
+        {
+            return WorldPrefabs.Building("CraftStation1", new Vector3(1.5f, 1, 1), (root, model) =>
+            {
+                ActionCrafter crafter = model.AddComponent<ActionCrafter>();
+                crafter.craftableIdentifier = DataConfig.CraftableIn.CraftStationT1;
+                crafter.craftSpawn = WorldPrefabs.AddModel(model, new Vector3(0.3f, 0.3f, 0.3f));
+                crafter.craftSpawn.name = "CraftSpawn";
+                crafter.craftSpawn.transform.localPosition = new Vector3(0, 1, 0);
+                crafter.audioOnCraft = root.AddComponent<AudioSource>();
+                Deconstructible(root, model);
+            });
+        }
+
+        public static GameObject EnergyGenerator()
+        {
+            return WorldPrefabs.Building("EnergyGenerator1", new Vector3(1, 3, 1), Deconstructible);
+        }
+
+        public static GameObject OreExtractor(params GroupDataItem[] ores)
+        {
+            return WorldPrefabs.Building("OreExtractor1", new Vector3(2, 3, 2), (root, model) =>
+            {
+                MachineGenerator generator = root.AddComponent<MachineGenerator>();
+                generator.spawnEveryXSec = 40;
+                generator.groupDatas = new List<GroupData>(ores);
+                root.AddComponent<InventoryAssociated>();
+                root.AddComponent<InventoryAssociatedProxy>();
+                root.AddComponent<RequireEnergy>();
+                model.AddComponent<ActionOpenable>();
+                Deconstructible(root, model);
+            });
+        }
+
+        public static GameObject Heater()
+        {
+            return WorldPrefabs.Building("Heater1", new Vector3(1, 2, 1), (root, model) =>
+            {
+                root.AddComponent<RequireEnergy>();
+                Deconstructible(root, model);
+            });
+        }
+
+        public static GameObject Vegetube()
+        {
+            return WorldPrefabs.Building("Vegetube1", new Vector3(1, 1.5f, 1), (root, model) =>
+            {
+                MachineGrower grower = root.AddComponent<MachineGrower>();
+                grower.growSpeed = 1;
+                grower.spawnPoint = new GameObject("SpawnPoint");
+                grower.spawnPoint.transform.SetParent(root.transform, false);
+                grower.spawnPoint.transform.localPosition = new Vector3(0, 1, 0);
+                root.AddComponent<GrowthProxy>();
+                root.AddComponent<InventoryAssociated>();
+                root.AddComponent<InventoryAssociatedProxy>();
+                root.AddComponent<RequireEnergy>();
+                model.AddComponent<ActionOpenable>().uiType = DataConfig.UiType.Container;
+                Deconstructible(root, model);
+            });
+        }
+
+        private static void Deconstructible(GameObject root, GameObject model)
+        {
+            ActionDeconstructible deconstructible = model.AddComponent<ActionDeconstructible>();
+            deconstructible.gameObjectRoot = root;
+            deconstructible.deconstructTime = 1;
+        }
+    }
+}

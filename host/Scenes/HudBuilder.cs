@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace SpaceCraft.Host
+{
+    // The game scene's HUD ("BaseStack", the path PlayerStatus and PlayerEffects look up): the hover and position texts
+    // (BaseHudHandler), the oxygen, water and health gauges, the tutorial list, the dying overlay, the effects list,
+    // the windows' holder (WindowsHandler), the displayers and the loading screen.
+    public class HudBuilder
+    {
+        private readonly GameAssets _assets;
+
+        public HudBuilder(GameAssets assets)
+        {
+            _assets = assets;
+        }
+
+        public GameObject LoadingScreen { get; private set; }
+
+        public void Build()
+        {
+            GameObject baseStack = new GameObject("BaseStack");
+            GameObject ui = Ui.Node("UI", baseStack);
+            GameObject hud = Ui.Node("HUD", ui);
+            GameObject hudBase = Ui.Canvas("CanvasHudBase", hud);
+
+            BaseHudHandler hudHandler = hudBase.AddComponent<BaseHudHandler>();
+            hudHandler.hoverText = Ui.Text("HoverText", hudBase);
+            hudHandler.textPositionDecoration = Ui.Text("Position", hudBase);
+            hudHandler.textBottomRight = Ui.Text("BottomRight", hudBase);
+            hudHandler.driveInputHints = Ui.Node("DriveInputHints", hudBase, false);
+
+            GameObject gauges = Ui.Node("Gauges", hudBase);
+            Gauge<PlayerGaugeOxygen>("GaugeOxygen", gauges);
+            Gauge<PlayerGaugeThirst>("GaugeThirst", gauges);
+            Gauge<PlayerGaugeHealth>("GaugeHealth", gauges);
+
+            GameObject effects = Ui.Node("Effects", hudBase);
+            Ui.Node("EffectVisual", effects);
+
+            GameObject tutorialCanvas = Ui.Node("Tutorial", hudBase);
+            TutorialHandler tutorial = tutorialCanvas.AddComponent<TutorialHandler>();
+            tutorial.informationDisplayerGameObject = UiPrefabs.InformationDisplayer();
+            tutorial.grid = Ui.Node("Grid", tutorialCanvas);
+            tutorial.textFirstStep = Ui.Text("FirstStep", tutorialCanvas);
+            tutorial.blueSkyTerraStage = _assets.StageBlueSky;
+            tutorial.spriteForText = GroupAssets.Icon("TutorialText");
+
+            GameObject playerView = Ui.Canvas("CanvasPlayerView", ui);
+            Ui.Image("Dying", playerView).color = new Color(0, 0, 0, 0);
+
+            GameObject windows = Ui.Canvas("Windows", ui);
+            WindowsHandler windowsHandler = windows.AddComponent<WindowsHandler>();
+            windowsHandler.postProcessMenusVolume = Ui.Node("PostProcessMenus", windows, false);
+            windowsHandler.toHideWhenInWindow = new List<GameObject> { gauges };
+
+            VisualsToggler visualsToggler = ui.AddComponent<VisualsToggler>();
+            visualsToggler.uisToHide = new List<GameObject> { hud };
+
+            LoadingScreen = Ui.Canvas("LoadingScreen", ui);
+            Ui.Text("LoadingText", LoadingScreen, "Loading");
+            Ui.Image("Background", LoadingScreen).color = Color.black;
+        }
+
+        private static void Gauge<T>(string name, GameObject parent) where T : PlayerGauge<T>
+        {
+            GameObject gaugeObject = Ui.Node(name, parent);
+            T gauge = gaugeObject.AddComponent<T>();
+            gauge.gaugeSlider = Ui.Slider("Slider", gaugeObject);
+            gauge.valueText = Ui.Text("Value", gaugeObject);
+            GameObject decrease = Ui.Node("Decrease", gaugeObject);
+            gauge.decreaseText = Ui.Text("DecreaseText", decrease);
+            gauge.infitinityContainer = Ui.Node("Infinity", gaugeObject);
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+namespace SpaceCraft.Host
+{
+    // The main menu scene "Intro": the menu (Intro and the containers it shows and hides), the save choice
+    // (SaveFilesSelector) and the handlers the game keeps across scenes (SavedDataHandler, StaticDataHandler).
+    public class IntroSceneBuilder
+    {
+        public const string SceneName = "Intro";
+
+        private readonly GameAssets _assets;
+
+        public IntroSceneBuilder(GameAssets assets)
+        {
+            _assets = assets;
+        }
+
+        public void Build(Scene scene)
+        {
+            GameObject handlers = new GameObject("SavedDataHandler");
+            handlers.AddComponent<SavedDataHandler>();
+            GameObject staticData = new GameObject("StaticDataHandler");
+            staticData.AddComponent<StaticDataHandler>().staticAvailableObjects = _assets.StaticAvailableObjects;
+
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+
+            GameObject canvas = Ui.Canvas("Canvas");
+            GameObject loading = Ui.Node("LoadingContainer", canvas, false);
+            Ui.Text("Loading", loading, "Loading...");
+            SaveFilesSelector selector = Ui.Node("SaveFilesSelector", canvas).AddComponent<SaveFilesSelector>();
+            selector.loadingContainer = loading;
+
+            GameObject saveFiles = Ui.Node("SaveFilesContainer", canvas, false);
+            Ui.Node("SaveFilesList", saveFiles);
+
+            Intro intro = new GameObject("Intro").AddComponent<Intro>();
+            intro.saveFilesContainer = saveFiles;
+            intro.baseContainer = Ui.Node("BaseContainer", canvas);
+            intro.loadingContainer = loading;
+            intro.optionsMenu = Ui.Node("OptionsMenu", canvas, false);
+            intro.prologueSubtitle = Ui.Node("PrologueSubtitle", canvas, false);
+            intro.saveFileSelector = selector;
+            intro.multiplayerButton = Ui.Node("MultiplayerButton", intro.baseContainer);
+            intro.multiplayerMenu = Ui.Node("MultiplayerMenu", canvas, false);
+            intro.multiplayerJoindCodeMenu = Ui.Node("MultiplayerJoinCodeMenu", intro.multiplayerMenu, false);
+            intro.socialCorner = Ui.Node("SocialCorner", canvas);
+            intro.steamButton = Ui.Node("SteamButton", intro.socialCorner, false);
+            intro.DLCCanvas = Ui.Node("DLCCanvas", canvas, false);
+        }
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using SpaceCraft.Host;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace SpaceCraft.Tests
+{
+    // A game started as the host starts it (GameBoot: same assets and scene builders), in its own temporary data
+    // folder, with the chosen save hosted and the local player in the world. Collects the exceptions the game logs.
+    public sealed class GameSession : IDisposable
+    {
+        private readonly List<string> _exceptions = new List<string>();
+        private readonly bool _ownsFolder;
+        private bool _closed;
+
+        private GameSession(string dataPath, bool ownsFolder)
+        {
+            DataPath = dataPath;
+            _ownsFolder = ownsFolder;
+        }
+
+        public string DataPath { get; }
+
+        public GameBoot Boot { get; private set; }
+
+        public IReadOnlyList<string> Exceptions => _exceptions;
+
+        public PlayerMainController Player => GameBoot.LocalPlayer();
+
+        // Starts the game in a new temporary folder and plays the save (a new game when it has no file yet).
+        public static GameSession Start(string saveName = "test")
+        {
+            string dataPath = Path.Combine(Path.GetTempPath(), "SpaceCraftTests", Guid.NewGuid().ToString("N"));
+            GameSession session = new GameSession(dataPath, true);
+            session.Play(saveName);
+            return session;
+        }
+
+        // A new session (as a new run of the game) on the data folder of this one, playing the same save.
+        public GameSession Restart(string saveName = "test")
+        {
+            Close();
+            GameSession next = new GameSession(DataPath, _ownsFolder);
+            next.Play(saveName);
+            return next;
+        }
+
+        public void RunFor(float seconds)
+        {
+            Engine.RunFor(seconds);
+        }
+
+        public bool RunUntil(Func<bool> condition, float maxSeconds)
+        {
+            return Engine.RunUntil(condition, maxSeconds);
+        }
+
+        public void Dispose()
+        {
+            Close();
+            if (_ownsFolder && Directory.Exists(DataPath))
+            {
+                Directory.Delete(DataPath, true);
+            }
+        }
+
+        private void Play(string saveName)
+        {
+            Engine.Reset();
+            Engine.LogOutput = null;
+            Engine.LogMessage += OnLog;
+            Boot = GameBoot.Start(DataPath);
+            Engine.Step();
+            Boot.ChooseSave(saveName);
+            if (!Boot.RunUntilPlayerJoined(60f))
+            {
+                throw new InvalidOperationException("The local player did not join the world: " + string.Join("\n", _exceptions));
+            }
+        }
+
+        // Quits as the game does (Application.quitting) and leaves nothing running.
+        private void Close()
+        {
+            if (_closed)
+            {
+                return;
+            }
+            _closed = true;
+            Engine.LogMessage -= OnLog;
+            Application.Quit();
+            Engine.Shutdown();
+            Engine.Reset();
+        }
+
+        private void OnLog(LogType type, string message)
+        {
+            if (type == LogType.Exception)
+            {
+                _exceptions.Add(message);
+            }
+        }
+    }
+}
