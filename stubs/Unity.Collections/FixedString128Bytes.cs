@@ -11,31 +11,13 @@ namespace Unity.Collections
         private ushort _length;
         private fixed byte _bytes[Capacity];
 
-        // A string longer than the capacity is cut at the last whole character that fits.
         public FixedString128Bytes(string source)
         {
             this = default;
-            if (string.IsNullOrEmpty(source))
-            {
-                return;
-            }
-            byte[] utf8 = Encoding.UTF8.GetBytes(source);
-            int count = Math.Min(utf8.Length, Capacity);
-            if (count < utf8.Length)
-            {
-                while (count > 0 && (utf8[count] & 0xC0) == 0x80)
-                {
-                    count--;
-                }
-            }
             fixed (byte* destination = _bytes)
             {
-                for (int i = 0; i < count; i++)
-                {
-                    destination[i] = utf8[i];
-                }
+                _length = FixedStringBytes.Write(source, destination, Capacity);
             }
-            _length = (ushort)count;
         }
 
         // The length in UTF-8 bytes.
@@ -58,21 +40,10 @@ namespace Unity.Collections
 
         public bool Equals(FixedString128Bytes other)
         {
-            if (_length != other._length)
-            {
-                return false;
-            }
             fixed (byte* mine = _bytes)
             {
-                for (int i = 0; i < _length; i++)
-                {
-                    if (mine[i] != other._bytes[i])
-                    {
-                        return false;
-                    }
-                }
+                return _length == other._length && FixedStringBytes.Equal(mine, other._bytes, _length);
             }
-            return true;
         }
 
         public bool Equals(string other)
@@ -91,15 +62,10 @@ namespace Unity.Collections
 
         public override int GetHashCode()
         {
-            HashCode hash = new HashCode();
             fixed (byte* mine = _bytes)
             {
-                for (int i = 0; i < _length; i++)
-                {
-                    hash.Add(mine[i]);
-                }
+                return FixedStringBytes.Hash(mine, _length);
             }
-            return hash.ToHashCode();
         }
 
         public override string ToString()
