@@ -57,7 +57,6 @@ namespace SpaceCraft.Host
             Engine.RunFor(seconds);
             GameReport.Write(Console.Out, saveName);
             Application.Quit();
-            Engine.Step();
             Engine.Shutdown();
             Console.WriteLine($"[Host] ran {Time.time:0.##} s of game time, {exceptions} exception(s) logged");
             return exceptions == 0 ? 0 : 1;

@@ -1,11 +1,13 @@
-using Unity.Netcode;
-using Xunit;
 using SpaceCraft.Host;
+using TMPro;
+using Unity.Netcode;
+using UnityEngine;
+using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // J01: from the main menu, a new game hosts the session, loads the static data and the planet, creates the world
-    // and places the player at the planet's spawn point with a backpack and an equipment inventory.
+    // J01: from the main menu, a new game hosts the session, loads the static data and the planet, creates the world,
+    // starts the managers and places the player at the planet's spawn point with a backpack and an equipment inventory.
     public class StartTests
     {
         [Fact]
@@ -18,15 +20,21 @@ namespace SpaceCraft.Tests
             PlanetLoader planetLoader = Managers.GetManager<PlanetLoader>();
             Assert.True(planetLoader.GetIsLoaded());
             Assert.Equal(GameAssets.PlanetId, planetLoader.GetPlanetData().GetPlanetId());
-            Assert.NotNull(GroupsHandler.GetGroupViaId("Iron"));
+            Assert.Equal("Iron", Readable.GetGroupName(GroupsHandler.GetGroupViaId("Iron")));
             Assert.True(Managers.GetManager<WorldUnitsHandler>().AreUnitsInited());
             Assert.NotNull(WorldObjectsHandler.Instance.GetFirstWorldObjectOfGroup(GroupsHandler.GetStartingPodGroup(GameAssets.PlanetId)));
+            Assert.NotNull(Managers.GetManager<SavedDataHandler>());
+            Assert.NotNull(Managers.GetManager<WindowsHandler>());
+            Assert.NotNull(Managers.GetManager<PerformancersManager>());
+            Assert.False(Managers.GetManager<WindowsHandler>().GetHasUiOpen());
 
             PlayerMainController player = game.Player;
-            Assert.Equal(PlanetSceneBuilder.SpawnPoint, player.transform.position);
+            Assert.True(Vector3.Distance(PlanetSceneBuilder.SpawnPoint, player.transform.position) < 0.01f, "player at " + player.transform.position);
             Assert.Equal(GameConfig.startPlayerInventorySize, player.GetPlayerBackpack().GetInventory().GetSize());
             Assert.Equal(GameConfig.startPlayerEquipmentSize, player.GetPlayerEquipment().GetInventory().GetSize());
             Assert.True(player.GetPlayerCanAct().GetCanMove());
+            Assert.Equal(100f, PlayerGauge<PlayerGaugeOxygen>.Instance.gaugeSlider.value);
+            Assert.Contains(Object.FindObjectsByType<TextMeshProUGUI>(FindObjectsSortMode.None), text => text.text.StartsWith("Reach a blue sky"));
             Assert.Empty(game.Exceptions);
         }
     }

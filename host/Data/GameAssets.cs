@@ -131,6 +131,10 @@ namespace SpaceCraft.Host
             oxygenTank.value = 25;
             GroupAssets.WithRecipe(oxygenTank, iron, cobalt);
 
+            Add(GroupAssets.Item("GeneticTrait", WorldPrefabs.Item("GeneticTrait"), DataConfig.ItemCategory.GeneticTrait));
+            GroupDataItem dnaSequence = Add(GroupAssets.Item("DNASequence", WorldPrefabs.Item("DNASequence"), DataConfig.ItemCategory.DNASequence));
+            dnaSequence.inventorySize = 8;
+
             Add(GroupAssets.Constructible(GameConfig.groupIdForEscapePod, BuildingPrefabs.EscapePod(), DataConfig.GroupCategory.Misc));
             GroupDataConstructible container = Add(GroupAssets.Constructible("Container1", BuildingPrefabs.Container(), DataConfig.GroupCategory.BaseBuilding, iron, iron));
             container.inventorySize = 16;

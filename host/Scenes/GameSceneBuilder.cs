@@ -129,7 +129,9 @@ namespace SpaceCraft.Host
             handlers.AddComponent<UnlockedGroupsHandler>();
             ProceduralInstancesHandler instances = handlers.AddComponent<ProceduralInstancesHandler>();
             Serialized.Set(instances, "_proceduralInstanceGeneratorGroup", _assets.Groups["PortalGenerator1"]);
-            handlers.AddComponent<GeneticTraitHandler>();
+            GeneticTraitHandler geneticTraits = handlers.AddComponent<GeneticTraitHandler>();
+            geneticTraits.groupOfGeneticTrait = _assets.Groups["GeneticTrait"];
+            geneticTraits.groupOfDNASequence = _assets.Groups["DNASequence"];
             handlers.AddComponent<MessagesHandler>();
             handlers.AddComponent<ChatHandler>();
             handlers.AddComponent<PlayersDataManager>();
