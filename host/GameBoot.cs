@@ -6,7 +6,7 @@ using UnityEngine.StandIn;
 namespace SpaceCraft.Host
 {
     // Unity's part of starting the game: the persistent data folder, the assets, the scene builders, the start-up
-    // initializers and the first scene ("Intro"); then the menu's choice of a save. Used by Program and by the tests.
+    // initializers and the first scene ("Intro"); then the player's choice of a save in the menu. Used by Program and by the tests.
     public class GameBoot
     {
         private GameBoot(GameAssets assets)
@@ -41,25 +41,19 @@ namespace SpaceCraft.Host
             return Path.Combine(Engine.PersistentDataPath, saveName + ".json");
         }
 
-        // What choosing a save in the main menu does; a name without a save file is a new game first.
+        // What the player does in the main menu: an existing save is played; a name without a save file is a new game,
+        // whose settings window opens and is validated as it stands (the Standard preset on the planet).
         public void ChooseSave(string saveName)
         {
-            if (!File.Exists(SaveFilePath(saveName)))
+            SaveFilesSelector selector = Object.FindFirstObjectByType<SaveFilesSelector>();
+            if (File.Exists(SaveFilePath(saveName)))
             {
-                NewGame(saveName);
+                selector.SelectedSaveFile(saveName);
+                return;
             }
-            Object.FindFirstObjectByType<SaveFilesSelector>().SelectedSaveFile(saveName);
-        }
-
-        // The menu's new game: the Standard settings on the planet, written as a new save file (JSONExport makes
-        // its starting pod at the chosen spawn location, which needs the groups loaded).
-        public void NewGame(string saveName)
-        {
-            Managers.GetManager<StaticDataHandler>().LoadStaticData();
-            JsonableGameState settings = Object.Instantiate(Assets.StandardSettings);
-            settings.planetId = Assets.Planet.id;
-            settings.gameStartLocation = Assets.Planet.spawnPositions[0].id;
-            JSONExport.CreateNewSaveFile(saveName, settings, Assets.Planet);
+            selector.NewSaveFile(saveName);
+            Engine.Step();
+            Pointer.Click(selector.gameSettingsUi.buttonValidate);
         }
 
         // Runs frames until the local player has joined the world (placed, with its backpack and equipment).

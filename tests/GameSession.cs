@@ -3,12 +3,14 @@ using System.Collections.Generic;
 using System.IO;
 using SpaceCraft.Host;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.StandIn;
 
 namespace SpaceCraft.Tests
 {
     // A game started as the host starts it (GameBoot: same assets and scene builders), in its own temporary data
-    // folder, with the chosen save hosted and the local player in the world. Collects the exceptions the game logs.
+    // folder, with the save chosen in the menu and (but for StartWithSaveFile) the local player in the world.
+    // Collects the exceptions the game logs.
     public sealed class GameSession : IDisposable
     {
         private readonly List<string> _exceptions = new List<string>();
@@ -32,9 +34,19 @@ namespace SpaceCraft.Tests
         // Starts the game in a new temporary folder and plays the save (a new game when it has no file yet).
         public static GameSession Start(string saveName = "test")
         {
-            string dataPath = Path.Combine(Path.GetTempPath(), "SpaceCraftTests", Guid.NewGuid().ToString("N"));
-            GameSession session = new GameSession(dataPath, true);
+            GameSession session = new GameSession(NewDataPath(), true);
             session.Play(saveName);
+            return session;
+        }
+
+        // Starts the game in a new temporary folder that holds <save>.json with the given text, and chooses that save in
+        // the menu; returns once chosen, without waiting for the player to join the world.
+        public static GameSession StartWithSaveFile(string saveName, string saveFileText)
+        {
+            GameSession session = new GameSession(NewDataPath(), true);
+            Directory.CreateDirectory(session.DataPath);
+            File.WriteAllText(session.SaveFilePath(saveName), saveFileText);
+            session.Choose(saveName);
             return session;
         }
 
@@ -45,6 +57,20 @@ namespace SpaceCraft.Tests
             GameSession next = new GameSession(DataPath, _ownsFolder);
             next.Play(saveName);
             return next;
+        }
+
+        public string SaveFilePath(string saveName)
+        {
+            return Path.Combine(DataPath, saveName + ".json");
+        }
+
+        // A key or button of the game's input actions pressed for a frame, then let go.
+        public void Tap(string actionName)
+        {
+            InputAction action = Boot.Assets.Controls.Reference(actionName).action;
+            action.Press();
+            Engine.Step();
+            action.Release();
         }
 
         public void RunFor(float seconds)
@@ -66,7 +92,12 @@ namespace SpaceCraft.Tests
             }
         }
 
-        private void Play(string saveName)
+        private static string NewDataPath()
+        {
+            return Path.Combine(Path.GetTempPath(), "SpaceCraftTests", Guid.NewGuid().ToString("N"));
+        }
+
+        private void Choose(string saveName)
         {
             Engine.Reset();
             Engine.LogOutput = null;
@@ -74,6 +105,11 @@ namespace SpaceCraft.Tests
             Boot = GameBoot.Start(DataPath);
             Engine.Step();
             Boot.ChooseSave(saveName);
+        }
+
+        private void Play(string saveName)
+        {
+            Choose(saveName);
             if (!Boot.RunUntilPlayerJoined(60f))
             {
                 throw new InvalidOperationException("The local player did not join the world: " + string.Join("\n", _exceptions));

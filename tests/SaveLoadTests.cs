@@ -1,17 +1,19 @@
 using System.IO;
 using System.Linq;
 using SpaceCraft.Host;
+using Unity.Netcode;
 using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // J02: what a player changed in the world (an item put in the backpack, buildings that raise the heat) is written
-    // by the game's save into <persistentDataPath>/<save>.json and is back when a new session loads that save.
+    // J02: the pause menu's save and the autosave write <persistentDataPath>/<save>.json in its ten chunks, and a new
+    // session on that save has back what the player had; a corrupt save file chosen in the menu goes the game's own way.
     public class SaveLoadTests
     {
         [Fact]
-        public void BackpackItemAndRaisedHeatSurviveSaveAndLoad()
+        public void PauseMenuSaveKeepsTheBackpackTheHeatAndTheBuildings()
         {
             using GameSession first = GameSession.Start("j02");
             Inventory backpack = first.Player.GetPlayerBackpack().GetInventory();
@@ -25,12 +27,20 @@ namespace SpaceCraft.Tests
             Assert.True(first.RunUntil(() => heat.GetValue() > 1f, 30f), "heat stays at " + heat.GetValue());
             Assert.True(added);
 
-            SavedDataHandler savedData = Managers.GetManager<SavedDataHandler>();
-            savedData.SaveWorldData();
-            Assert.True(first.RunUntil(() => !savedData.IsSaving(), 5f));
+            first.Tap("Escape");
+            WindowsHandler windows = Managers.GetManager<WindowsHandler>();
+            UiWindowPause pause = (UiWindowPause)windows.GetWindowViaUiId(DataConfig.UiType.Pause);
+            Assert.True(pause.gameObject.activeInHierarchy);
+            first.RunFor(0.5f);
+            Assert.Equal(0f, Time.timeScale);
             float savedHeat = heat.GetValue();
-            string saveFile = Path.Combine(first.DataPath, "j02.json");
-            Assert.Equal(10, File.ReadAllText(saveFile).Split('@').Length - 1);
+            Pointer.Click(pause.saveButton.gameObject);
+            Assert.Equal(10, File.ReadAllText(first.SaveFilePath("j02")).Split('@').Length - 1);
+            Pointer.Click(pause.transform.Find("BackToGame").gameObject);
+            Assert.False(windows.GetHasUiOpen());
+            Assert.False(pause.gameObject.activeInHierarchy);
+            first.RunFor(0.5f);
+            Assert.Equal(1f, Time.timeScale);
             Assert.Empty(first.Exceptions);
 
             using GameSession second = first.Restart("j02");
@@ -39,6 +49,36 @@ namespace SpaceCraft.Tests
             Assert.True(Managers.GetManager<WorldUnitsHandler>().GetUnit(DataConfig.WorldUnitType.Heat).GetValue() >= savedHeat);
             Assert.Contains(WorldObjectsHandler.Instance.GetConstructedWorldObjects(), wo => wo.GetGroup().GetId() == "Heater1");
             Assert.Empty(second.Exceptions);
+        }
+
+        [Fact]
+        public void AutosaveAfterTenMinutesKeepsThePlayersGauges()
+        {
+            using GameSession first = GameSession.Start("autosave");
+            string saveFile = first.SaveFilePath("autosave");
+            long newGameLength = new FileInfo(saveFile).Length;
+            Assert.True(first.RunUntil(() => new FileInfo(saveFile).Length != newGameLength, 610f), "no autosave in ten minutes");
+            float thirst = first.Player.GetPlayerGaugesHandler().GetPlayerThirstValue();
+            Assert.True(thirst < 90f, "thirst at " + thirst);
+            Assert.Empty(first.Exceptions);
+
+            using GameSession second = first.Restart("autosave");
+            Assert.InRange(second.Player.GetPlayerGaugesHandler().GetPlayerThirstValue(), thirst - 0.5f, thirst + 0.5f);
+            Assert.Empty(second.Exceptions);
+        }
+
+        [Fact]
+        public void CorruptSaveFileHostsAnEmptyWorldThatThePlayerCannotJoin()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("corrupt", "not a save file");
+            game.RunFor(10f);
+
+            Assert.True(NetworkManager.Singleton.IsHost);
+            Assert.True(Managers.GetManager<PlanetLoader>().GetIsLoaded());
+            Assert.Empty(WorldObjectsHandler.Instance.GetAllWorldObjects());
+            Assert.Null(game.Player);
+            Assert.Equal("not a save file", File.ReadAllText(game.SaveFilePath("corrupt")));
+            Assert.Empty(game.Exceptions);
         }
     }
 }

@@ -40,7 +40,8 @@ namespace SpaceCraft.Host
 
         public UnlockingData UnlockingData { get; private set; }
 
-        public JsonableGameState StandardSettings { get; private set; }
+        // The new-game settings presets (GameSettingsPreset assets), in the order of DataConfig.GameSettingMode.
+        public List<JsonableGameState> GameSettingsPresets { get; } = new List<JsonableGameState>();
 
         public GameObject PlayerPrefab { get; private set; }
 
@@ -61,7 +62,8 @@ namespace SpaceCraft.Host
             assets.CreatePlanet();
             assets.UnlockingData = ScriptableObject.CreateInstance<UnlockingData>();
             assets.UnlockingData.name = "UnlockingData";
-            assets.StandardSettings = Settings("Standard", DataConfig.GameSettingMode.Standard, DataConfig.GameSettingDyingConsequences.DropSomeItems);
+            assets.GameSettingsPresets.Add(Settings("Chill", DataConfig.GameSettingMode.Chill, DataConfig.GameSettingDyingConsequences.NoConsequences, 0.8));
+            assets.GameSettingsPresets.Add(Settings("Standard", DataConfig.GameSettingMode.Standard, DataConfig.GameSettingDyingConsequences.DropSomeItems, 1));
             assets.NetworkContainer = WorldPrefabs.NetworkContainer("GroupNetworkContainer", true, false);
             assets.NetworkContainerStatic = WorldPrefabs.NetworkContainer("GroupNetworkContainerStatic", false, false);
             assets.NetworkContainerWithInventory = WorldPrefabs.NetworkContainer("GroupNetworkContainerWithInventory", false, true);
@@ -229,11 +231,13 @@ namespace SpaceCraft.Host
             return meteo;
         }
 
-        // A game settings preset (GameSettingsPreset asset): the mode, what dying costs, the modifiers at 1.
-        private static JsonableGameState Settings(string name, DataConfig.GameSettingMode mode, DataConfig.GameSettingDyingConsequences dying)
+        // A game settings preset (GameSettingsPreset asset) on the planet: the mode, what dying costs, the gauges' drain.
+        private static JsonableGameState Settings(string name, DataConfig.GameSettingMode mode, DataConfig.GameSettingDyingConsequences dying, double gaugeDrain)
         {
             JsonableGameState settings = ScriptableObject.CreateInstance<JsonableGameState>();
             settings.name = name;
+            settings.planetId = PlanetId;
+            settings.modifierGaugeDrain = gaugeDrain;
             settings.gameMode = mode;
             settings.gameDyingConsequences = dying;
             settings.modifierMultiplayerTerraformationFactor = 1;

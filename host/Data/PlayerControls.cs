@@ -5,7 +5,8 @@ using UnityEngine.InputSystem;
 namespace SpaceCraft.Host
 {
     // The game's input actions asset: the "Player" map whose actions PlayerInput sends as OnXxx messages and that
-    // PlayerInputDispatcher reads, and the "UI" map of the menus (navigate, submit, click, back).
+    // PlayerInputDispatcher reads, and the "UI" map of the menus (navigate, submit, click, back, and the gamepad's
+    // inventory actions that WindowsGamepadHandler listens to).
     public class PlayerControls
     {
         private readonly Dictionary<string, InputActionReference> _references = new Dictionary<string, InputActionReference>();
@@ -37,6 +38,12 @@ namespace SpaceCraft.Host
             Add(ui, "Submit", InputActionType.Button, "<Gamepad>/buttonSouth");
             Add(ui, "Click", InputActionType.Button, "<Mouse>/leftButton");
             Add(ui, "Back", InputActionType.Button, "<Gamepad>/buttonEast");
+            Add(ui, "Pin", InputActionType.Button, "<Gamepad>/buttonNorth");
+            Add(ui, "Drop", InputActionType.Button, "<Gamepad>/buttonWest");
+            Add(ui, "Consume", InputActionType.Button, "<Gamepad>/rightTrigger");
+            Add(ui, "Sort", InputActionType.Button, "<Gamepad>/leftShoulder");
+            Add(ui, "MoveAll", InputActionType.Button, "<Gamepad>/rightShoulder");
+            Add(ui, "Logistic", InputActionType.Button, "<Gamepad>/select");
         }
 
         public InputActionAsset Asset { get; }

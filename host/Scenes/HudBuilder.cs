@@ -5,7 +5,7 @@ namespace SpaceCraft.Host
 {
     // The game scene's HUD ("BaseStack", the path PlayerStatus and PlayerEffects look up): the hover and position texts
     // (BaseHudHandler), the oxygen, water and health gauges, the tutorial list, the dying overlay, the effects list,
-    // the windows' holder (WindowsHandler), the displayers and the loading screen.
+    // the windows (WindowsBuilder), the gamepad's GamepadConfig and the loading screen.
     public class HudBuilder
     {
         private readonly GameAssets _assets;
@@ -49,10 +49,8 @@ namespace SpaceCraft.Host
             GameObject playerView = Ui.Canvas("CanvasPlayerView", ui);
             Ui.Image("Dying", playerView).color = new Color(0, 0, 0, 0);
 
-            GameObject windows = Ui.Canvas("Windows", ui);
-            WindowsHandler windowsHandler = windows.AddComponent<WindowsHandler>();
-            windowsHandler.postProcessMenusVolume = Ui.Node("PostProcessMenus", windows, false);
-            windowsHandler.toHideWhenInWindow = new List<GameObject> { gauges };
+            new WindowsBuilder(_assets).Build(ui, new List<GameObject> { gauges });
+            GamepadConfigBuilder.Build(ui, _assets.Controls);
 
             VisualsToggler visualsToggler = ui.AddComponent<VisualsToggler>();
             visualsToggler.uisToHide = new List<GameObject> { hud };

@@ -1,11 +1,14 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace SpaceCraft.Host
 {
     // The main menu scene "Intro": the menu (Intro and the containers it shows and hides), the save choice
-    // (SaveFilesSelector) and the handlers the game keeps across scenes (SavedDataHandler, StaticDataHandler).
+    // (SaveFilesSelector) with its new-game settings window (GameSettingsUi), the gamepad's GamepadConfig and the
+    // handlers the game keeps across scenes (SavedDataHandler, StaticDataHandler).
     public class IntroSceneBuilder
     {
         public const string SceneName = "Intro";
@@ -31,6 +34,8 @@ namespace SpaceCraft.Host
             Ui.Text("Loading", loading, "Loading...");
             SaveFilesSelector selector = Ui.Node("SaveFilesSelector", canvas).AddComponent<SaveFilesSelector>();
             selector.loadingContainer = loading;
+            selector.gameSettingsUi = BuildGameSettings(canvas);
+            GamepadConfigBuilder.Build(canvas, _assets.Controls);
 
             GameObject saveFiles = Ui.Node("SaveFilesContainer", canvas, false);
             Ui.Node("SaveFilesList", saveFiles);
@@ -48,6 +53,28 @@ namespace SpaceCraft.Host
             intro.socialCorner = Ui.Node("SocialCorner", canvas);
             intro.steamButton = Ui.Node("SteamButton", intro.socialCorner, false);
             intro.DLCCanvas = Ui.Node("DLCCanvas", canvas, false);
+        }
+
+        // The new-game settings window (hidden until a new save is chosen): the presets, the planets, the prefabs of
+        // its settings, their two grids, the warning shown once a setting differs from the preset, and the validate button.
+        private GameSettingsUi BuildGameSettings(GameObject canvas)
+        {
+            GameObject window = Ui.Node("GameSettings", canvas, false);
+            GameSettingsUi settings = window.AddComponent<GameSettingsUi>();
+            settings.titleText = Ui.Text("Title", window);
+            settings.jsonableGameStatePresests = new List<JsonableGameState>(_assets.GameSettingsPresets);
+            settings.planets = _assets.PlanetList;
+            settings.dropDownAndHoverGameObject = GameSettingsPrefabs.DropDown();
+            settings.buttonBoolGameObject = GameSettingsPrefabs.ButtonBool();
+            settings.sliderFloatGameObject = GameSettingsPrefabs.SliderFloat();
+            settings.gridLeftContainer = Ui.Node("GridLeft", window);
+            settings.gridLeftContainer.AddComponent<GridLayoutGroup>();
+            settings.gridRightContainer = Ui.Node("GridRight", window);
+            settings.gridRightContainer.AddComponent<GridLayoutGroup>();
+            settings.warningContainer = Ui.Text("Warning", window).gameObject;
+            settings.warningContainer.AddComponent<LocalizedText>().textId = "Menu_GameSettings_warning";
+            settings.buttonValidate = Ui.Button("Validate", window, settings.OnClickValidateSettings, "Validate").gameObject;
+            return settings;
         }
     }
 }

@@ -1,10 +1,12 @@
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.StandIn;
 using UnityEngine.UI;
 
 namespace SpaceCraft.Host
 {
-    // Small makers of UI objects (a RectTransform under a parent, with a text, an image or a slider).
+    // Small makers of UI objects (a RectTransform under a parent, with a text, an image, a slider or a button).
     public static class Ui
     {
         public static GameObject Node(string name, GameObject parent, bool active = true)
@@ -41,6 +43,15 @@ namespace SpaceCraft.Host
         public static Slider Slider(string name, GameObject parent)
         {
             return Node(name, parent).AddComponent<Slider>();
+        }
+
+        // A button whose onClick calls onClick (a call set in the editor), with its label as a child text.
+        public static Button Button(string name, GameObject parent, UnityAction onClick, string label = "")
+        {
+            Button button = Node(name, parent).AddComponent<Button>();
+            PersistentCalls.Add(button.onClick, onClick);
+            Text("Label", button.gameObject, label);
+            return button;
         }
     }
 }

@@ -212,12 +212,13 @@ namespace UnityEngine.InputSystem
                 + " from a control of type " + value.GetType().Name);
         }
 
+        // As in the Input System, the global onActionChange goes first, then the action's listeners, then PlayerInput.
         private void Perform(int frame)
         {
             _performedFrame = frame;
+            InputSystem.NotifyActionChange(this, InputActionChange.ActionPerformed);
             Raise(performed, _value);
             PlayerInput.OnActionTriggered(this, _value, false);
-            InputSystem.NotifyActionChange(this, InputActionChange.ActionPerformed);
         }
 
         private void ResetState()

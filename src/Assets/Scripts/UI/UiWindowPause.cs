@@ -66,11 +66,11 @@ namespace SpaceCraft
 
             if (string.IsNullOrEmpty(_originalCodeText))
             {
-                _originalCodeText = inviteCodeButton.GetComponentInChildren<TextMeshProUGUI>().text;
+                _originalCodeText = inviteCodeButton.GetComponentInChildren<TextMeshProUGUI>(true).text;
             }
             else
             {
-                inviteCodeButton.GetComponentInChildren<TextMeshProUGUI>().text = _originalCodeText;
+                inviteCodeButton.GetComponentInChildren<TextMeshProUGUI>(true).text = _originalCodeText;
             }
         }
 
