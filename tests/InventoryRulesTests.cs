@@ -1,23 +1,15 @@
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine;
 using Xunit;
 
 namespace SpaceCraft.Tests
 {
     public class InventoryRulesTests
     {
-        private static GroupItem MakeItem(string id)
-        {
-            GroupDataItem data = ScriptableObject.CreateInstance<GroupDataItem>();
-            data.id = id;
-            return new GroupItem(data);
-        }
-
         [Fact]
         public void FullInventoryRefusesAnItemAndKeepsItsContent()
         {
-            GroupItem iron = MakeItem("Iron");
+            GroupItem iron = ItemGroups.Make("Iron");
             Inventory inventory = new Inventory(1, 2);
 
             Assert.True(inventory.AddItem(new WorldObject(10, iron)));
@@ -30,8 +22,8 @@ namespace SpaceCraft.Tests
         [Fact]
         public void AuthorizedGroupsRefuseOtherGroups()
         {
-            GroupItem iron = MakeItem("Iron");
-            GroupItem ice = MakeItem("Ice");
+            GroupItem iron = ItemGroups.Make("Iron");
+            GroupItem ice = ItemGroups.Make("Ice");
             Inventory inventory = new Inventory(1, 5);
             inventory.AddAuthorizedGroup(ice);
 
@@ -42,8 +34,8 @@ namespace SpaceCraft.Tests
         [Fact]
         public void RecipeIngredientsMustAllBePresentOncePerEntry()
         {
-            GroupItem iron = MakeItem("Iron");
-            GroupItem ice = MakeItem("Ice");
+            GroupItem iron = ItemGroups.Make("Iron");
+            GroupItem ice = ItemGroups.Make("Ice");
             GroupsHandler.SetAllGroups(new List<Group> { iron, ice });
             Recipe recipe = new Recipe(new List<GroupDataItem> { (GroupDataItem)iron.GetGroupData(), (GroupDataItem)iron.GetGroupData(), null, (GroupDataItem)ice.GetGroupData() });
             Inventory inventory = new Inventory(1, 5);

@@ -8,13 +8,6 @@ namespace SpaceCraft.Tests
 {
     public class SaveStringsTests
     {
-        private static GroupItem MakeItem(string id)
-        {
-            GroupDataItem data = ScriptableObject.CreateInstance<GroupDataItem>();
-            data.id = id;
-            return new GroupItem(data);
-        }
-
         [Fact]
         public void WorldObjectSurvivesItsSaveStringsInAnyCulture()
         {
@@ -22,8 +15,8 @@ namespace SpaceCraft.Tests
             Thread.CurrentThread.CurrentCulture = new CultureInfo("fr-FR");
             try
             {
-                GroupItem iron = MakeItem("Iron");
-                GroupItem ice = MakeItem("Ice");
+                GroupItem iron = ItemGroups.Make("Iron");
+                GroupItem ice = ItemGroups.Make("Ice");
                 GroupsHandler.SetAllGroups(new List<Group> { iron, ice });
                 Quaternion rotation = Quaternion.Euler(10.5f, -33.25f, 170f);
                 WorldObject original = new WorldObject(205, iron, new Vector3(1.5f, -20.125f, 3000.75f), rotation, new Color(0.1f, 0.2f, 0.3f, 0.4f), "sign",
@@ -51,8 +44,8 @@ namespace SpaceCraft.Tests
         [Fact]
         public void InventoryKeepsItsItemsSizeAndLogisticsThroughItsSaveString()
         {
-            GroupItem iron = MakeItem("Iron");
-            GroupItem ice = MakeItem("Ice");
+            GroupItem iron = ItemGroups.Make("Iron");
+            GroupItem ice = ItemGroups.Make("Ice");
             GroupsHandler.SetAllGroups(new List<Group> { iron, ice });
             WorldObject first = new WorldObject(10, iron);
             WorldObject second = new WorldObject(11, ice);
