@@ -21,7 +21,6 @@ namespace UnityEngine.InputSystem
         private bool _pressed;
         private InputControl _activeControl;
         private int _pressedFrame = -1;
-        private int _releasedFrame = -1;
         private int _performedFrame = -1;
 
         public InputAction(string name = null, InputActionType type = InputActionType.Value, string binding = null)
@@ -94,11 +93,6 @@ namespace UnityEngine.InputSystem
             return _pressedFrame == InputSystem.frame;
         }
 
-        public bool WasReleasedThisFrame()
-        {
-            return _releasedFrame == InputSystem.frame;
-        }
-
         public bool WasPerformedThisFrame()
         {
             return _performedFrame == InputSystem.frame;
@@ -142,10 +136,6 @@ namespace UnityEngine.InputSystem
             if (_pressed && !wasPressed)
             {
                 _pressedFrame = frame;
-            }
-            if (!_pressed && wasPressed)
-            {
-                _releasedFrame = frame;
             }
 
             if (_inProgress && !wasInProgress)

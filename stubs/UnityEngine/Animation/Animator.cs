@@ -23,21 +23,9 @@ namespace UnityEngine
             _bools[name] = value;
         }
 
-        public bool GetBool(string name)
-        {
-            bool value;
-            return _bools.TryGetValue(name, out value) && value;
-        }
-
         public void SetInteger(string name, int value)
         {
             _ints[name] = value;
-        }
-
-        public int GetInteger(string name)
-        {
-            int value;
-            return _ints.TryGetValue(name, out value) ? value : 0;
         }
 
         // The trigger stays set until a transition would use it; there is no state machine here to do so.

@@ -13,7 +13,6 @@ namespace UnityEngine.StandIn
         private const float DefaultFixedTime = 0.02f;
         private const float TimeTolerance = 1e-4f;
 
-        private static readonly List<string> _openedUrls = new List<string>();
         private static string _persistentDataPath;
         private static bool _shutDown;
         private static double _time;
@@ -42,9 +41,6 @@ namespace UnityEngine.StandIn
 
         /// <summary>Set by Application.Quit; the loop ends the run when it sees it.</summary>
         public static bool QuitRequested { get; private set; }
-
-        /// <summary>URLs the game asked Application.OpenURL to open (none was opened).</summary>
-        public static IReadOnlyList<string> OpenedUrls => _openedUrls;
 
         /// <summary>Game time of one frame (Engine.Step), in seconds. Default 0.05; no frame waits for the wall clock.</summary>
         public static float FrameTime { get; set; } = DefaultFrameTime;
@@ -167,7 +163,6 @@ namespace UnityEngine.StandIn
             Debug.unityLogger.filterLogType = LogType.Log;
             QuitRequested = false;
             _shutDown = false;
-            _openedUrls.Clear();
         }
 
         // One frame; the game time it took (its unscaled time when the game time stood still).
@@ -186,7 +181,6 @@ namespace UnityEngine.StandIn
 
         internal static void RecordOpenUrl(string url)
         {
-            _openedUrls.Add(url);
             WriteLog(LogType.Log, "Application.OpenURL(\"" + url + "\"): there is no browser here; nothing was opened.");
         }
 

@@ -55,9 +55,6 @@ namespace UnityEngine.StandIn
         /// <summary>True while the end-of-frame coroutines run (what they yield waits for a later frame).</summary>
         internal static bool InEndOfFrame { get; private set; }
 
-        /// <summary>Number of objects waiting in the destroy queue.</summary>
-        public static int PendingDestroyCount => _pending.Count;
-
         /// <summary>Every GameObject in the loaded scenes and the DontDestroyOnLoad scene, parents before children.</summary>
         public static IEnumerable<GameObject> AllGameObjects
         {

@@ -24,11 +24,6 @@ namespace UnityEngine.StandIn
             SceneManager.RegisterBuilder(sceneName, builder ?? throw new ArgumentNullException(nameof(builder)));
         }
 
-        public static bool IsRegistered(string sceneName)
-        {
-            return SceneManager.HasBuilder(sceneName);
-        }
-
         /// <summary>Number of loads and unloads waiting for <see cref="ProcessPending"/>.</summary>
         public static int PendingCount => SceneManager.PendingCount;
 
