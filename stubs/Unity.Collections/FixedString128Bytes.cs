@@ -20,9 +20,6 @@ namespace Unity.Collections
             }
         }
 
-        // The length in UTF-8 bytes.
-        public int Length => _length;
-
         public static implicit operator FixedString128Bytes(string b)
         {
             return new FixedString128Bytes(b);

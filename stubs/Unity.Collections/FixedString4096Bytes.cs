@@ -20,9 +20,6 @@ namespace Unity.Collections
             }
         }
 
-        // The length in UTF-8 bytes.
-        public int Length => _length;
-
         public static implicit operator FixedString4096Bytes(string b)
         {
             return new FixedString4096Bytes(b);

@@ -25,8 +25,6 @@ namespace Unity.Collections
             _length = length;
         }
 
-        public int Length => _length;
-
         public T this[int index]
         {
             get

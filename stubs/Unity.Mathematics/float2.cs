@@ -31,11 +31,6 @@ namespace Unity.Mathematics
             return new float2(v.x, v.y);
         }
 
-        public static implicit operator Vector2(float2 v)
-        {
-            return new Vector2(v.x, v.y);
-        }
-
         public bool Equals(float2 other)
         {
             return x == other.x && y == other.y;

@@ -18,12 +18,6 @@ namespace UnityEngine
             set => _normal = value;
         }
 
-        public float distance
-        {
-            get => _distance;
-            set => _distance = value;
-        }
-
         // Signed distance: positive on the side the normal points to.
         public float GetDistanceToPoint(Vector3 point)
         {

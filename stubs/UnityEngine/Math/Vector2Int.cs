@@ -8,12 +8,6 @@ namespace UnityEngine
         public int x;
         public int y;
 
-        public Vector2Int(int x, int y)
-        {
-            this.x = x;
-            this.y = y;
-        }
-
         public bool Equals(Vector2Int other)
         {
             return x == other.x && y == other.y;
