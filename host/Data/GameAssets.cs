@@ -153,6 +153,11 @@ namespace SpaceCraft.Host
             vegetube.inventorySize = 1;
             vegetube.unitGenerationPlants = 0.2f;
             vegetube.unitGenerationEnergy = -0.3f;
+            vegetube.unitGenerationOxygen = 0.15f;
+            GroupDataConstructible drill = Add(GroupAssets.Constructible("Drill1", TerraformPrefabs.Drill(), DataConfig.GroupCategory.Machines, iron, cobalt));
+            drill.unitGenerationPressure = 0.2f;
+            drill.unitGenerationEnergy = -0.5f;
+            Add(GroupAssets.Constructible("ScreenTerraStage", TerraformPrefabs.TerraformationScreen(), DataConfig.GroupCategory.Screens, iron));
 
             Add(GroupAssets.Constructible("PortalGenerator1", WorldPrefabs.Building("PortalGenerator1", new Vector3(3, 3, 3)), DataConfig.GroupCategory.Machines, iron, cobalt, silicon));
 

@@ -104,7 +104,7 @@ namespace SpaceCraft.Host
             });
         }
 
-        private static void Deconstructible(GameObject root, GameObject model)
+        public static void Deconstructible(GameObject root, GameObject model)
         {
             ActionDeconstructible deconstructible = model.AddComponent<ActionDeconstructible>();
             deconstructible.gameObjectRoot = root;

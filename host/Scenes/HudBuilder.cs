@@ -34,6 +34,7 @@ namespace SpaceCraft.Host
             Gauge<PlayerGaugeOxygen>("GaugeOxygen", gauges);
             Gauge<PlayerGaugeThirst>("GaugeThirst", gauges);
             Gauge<PlayerGaugeHealth>("GaugeHealth", gauges);
+            WorldUnitsHudBuilder.Build(hudBase);
 
             GameObject effects = Ui.Node("Effects", hudBase);
             Ui.Node("EffectVisual", effects);

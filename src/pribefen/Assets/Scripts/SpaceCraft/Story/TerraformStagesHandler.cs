@@ -51,6 +51,7 @@ namespace SpaceCraft
 
             var currentStageStartValue = 0f;
             var nextStageStartValue = float.MaxValue;
+            nextGlobalStage = null;
 
             foreach (var stage in allGlobalTerraStage)
             {

@@ -1,0 +1,125 @@
+using System.IO;
+using System.Linq;
+using SpaceCraft.Host;
+using TMPro;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace SpaceCraft.Tests
+{
+    // J12 and J13: the buildings' unit generation raises the world units while the base has energy, the stages follow the
+    // terraformation value, the HUD and the terraformation screen show them, the save keeps them; machines run on energy.
+    public class TerraformationTests
+    {
+        [Fact]
+        public void BuildingsRaiseTheUnitsPastAStageThatTheHudShowsAndTheSaveKeeps()
+        {
+            using GameSession game = Play("j12", "\"unitHeatLevel\":174995",
+                "EnergyGenerator1", "EnergyGenerator1", "Heater1", "Drill1", "ScreenTerraStage");
+            game.RunFor(30f);
+
+            WorldUnitsHandler units = Managers.GetManager<WorldUnitsHandler>();
+            Assert.Equal(0.5f, units.GetUnit(DataConfig.WorldUnitType.Terraformation).GetCurrentValuePersSec(), 3);
+            Assert.Equal("175.00 nK", Text("UnitHeat"));
+            Assert.Equal("175.01 kTi", Text("UnitTerraformation"));
+            Assert.Equal("Blue sky", Text("CurrentStage"));
+            Assert.Equal("Clouds", Text("NextStage"));
+
+            game.Tap("Escape");
+            Pointer.Click(GameObject.Find("Save"));
+            JsonableWorldState saved = JsonUtility.FromJson<JsonableWorldState>(File.ReadAllText(game.SaveFilePath("j12")).Split('@')[0]);
+            Assert.InRange(saved.unitHeatLevel, 175001f, 175005f);
+            Assert.InRange(saved.unitPressureLevel, 4f, 6f);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void HeatPressureAndOxygenGrowOnlyWhileTheBaseHasEnergyAndPlantsGrowAnyway()
+        {
+            using GameSession game = Play("gating", "", "Heater1", "Drill1", "Vegetube1");
+            game.RunFor(5f);
+            WorldUnitsHandler units = Managers.GetManager<WorldUnitsHandler>();
+            float[] Rates() => new[] { DataConfig.WorldUnitType.Heat, DataConfig.WorldUnitType.Pressure, DataConfig.WorldUnitType.Oxygen, DataConfig.WorldUnitType.Plants }
+                .Select(type => units.GetUnit(type).GetCurrentValuePersSec()).ToArray();
+            Assert.Equal(new[] { 0f, 0f, 0f, 0.2f }, Rates());
+            Assert.Equal(0f, units.GetUnit(DataConfig.WorldUnitType.Heat).GetValue());
+
+            Place("EnergyGenerator1", 0);
+            game.RunFor(1.5f);
+            Assert.Equal(new[] { 0f, 0f, 0f, 0.2f }, Rates());
+            Place("EnergyGenerator1", 3);
+            game.RunFor(1.5f);
+            Assert.Equal(new[] { 0.3f, 0.2f, 0.15f, 0.2f }, Rates());
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void StagesFollowTheTerraformationValueInOrderFromEachStartValue()
+        {
+            using GameSession game = Play("stages", "", "ScreenTerraStage");
+            WorldUnit terraformation = Managers.GetManager<WorldUnitsHandler>().GetUnit(DataConfig.WorldUnitType.Terraformation);
+            TerraformStagesHandler stages = Managers.GetManager<TerraformStagesHandler>();
+            string Stages(float value)
+            {
+                terraformation.SetCurrentTotalValue(value);
+                game.RunFor(1.1f);
+                TerraformStage next = stages.GetNextGlobalStage();
+                return stages.GetCurrentGlobalStage().GetTerraId() + ">" + (next != null ? next.GetTerraId() + " " + stages.GetNextGlobalStageCompletion() : "");
+            }
+
+            Assert.Equal("TerraStart>BlueSky 0", Stages(0));
+            Assert.Equal("TerraStart>BlueSky 80", Stages(140000));
+            Assert.Equal("BlueSky>Clouds 0", Stages(175000));
+            Assert.Equal("Clouds>Rain 50", Stages(612500));
+            Assert.Equal("BreathableAtmosphere>", Stages(2600000000));
+            Assert.True(Object.FindFirstObjectByType<ScreenTerraStage>().doneContainer.activeSelf);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void MachinesStopWithoutEnergyTheHudAlertsAndTheyRestartWithIt()
+        {
+            using GameSession game = Play("j13", "", "EnergyGenerator1", "Drill1", "OreExtractor1");
+            game.RunFor(3f);
+            RequireEnergy drill = Object.FindObjectsByType<RequireEnergy>(FindObjectsSortMode.None).Single(machine => machine.name.StartsWith("Drill1"));
+            Light lamp = drill.GetComponentInChildren<Light>();
+            AudioSource sound = drill.GetComponentInChildren<AudioSource>();
+            MachineGenerator extractor = Object.FindFirstObjectByType<MachineGenerator>();
+            Assert.True(lamp.enabled && !sound.mute && extractor.enabled);
+
+            Place("Heater1", 0);
+            game.RunFor(2.5f);
+            Assert.Equal("Not enough energy ", Text("HoverText"));
+            Assert.True(!lamp.enabled && sound.mute && !extractor.enabled);
+            Assert.True(game.RunUntil(() => Text("HoverText") == "", 5f));
+            Assert.True(game.RunUntil(() => Text("HoverText").StartsWith("Not"), 45f), "AlertNoEnergy does not nag");
+
+            Place("EnergyGenerator1", 3);
+            game.RunFor(2.5f);
+            Assert.Equal("Energy restored ", Text("HoverText"));
+            Assert.True(lamp.enabled && !sound.mute && extractor.enabled);
+            Assert.Empty(game.Exceptions);
+        }
+
+        // A game on a save file that holds these unit levels and buildings, once the player is in the world.
+        private static GameSession Play(string saveName, string unitLevels, params string[] buildings)
+        {
+            GameSession game = GameSession.StartWithSaveFile(saveName, SaveFiles.World(unitLevels, buildings));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            return game;
+        }
+
+        // A building placed as the player's construction places it, beside the spawn point.
+        private static void Place(string groupId, float x)
+        {
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId(groupId), PlanetSceneBuilder.SpawnPoint + new Vector3(x, 0, -8), Quaternion.identity);
+        }
+
+        private static string Text(string name)
+        {
+            TextMeshProUGUI shown = Object.FindObjectsByType<TextMeshProUGUI>(FindObjectsInactive.Include, FindObjectsSortMode.None).Single(text => text.name == name);
+            return shown.gameObject.activeInHierarchy ? shown.text : "";
+        }
+    }
+}
