@@ -50,6 +50,22 @@ namespace SpaceCraft.Tests
             return session;
         }
 
+        // Starts the game in a new temporary folder, on the main menu.
+        public static GameSession OpenMenu()
+        {
+            GameSession session = new GameSession(NewDataPath(), true);
+            session.Open();
+            Engine.Step();
+            return session;
+        }
+
+        // The save chosen in the menu (a new game, validated as it stands, when it has no file yet); returns once the player joined.
+        public void PlayFromMenu(string saveName)
+        {
+            Boot.ChooseSave(saveName);
+            WaitForPlayer();
+        }
+
         // A new session (as a new run of the game) on the data folder of this one, playing the same save.
         public GameSession Restart(string saveName = "test")
         {
@@ -97,12 +113,17 @@ namespace SpaceCraft.Tests
             return Path.Combine(Path.GetTempPath(), "SpaceCraftTests", Guid.NewGuid().ToString("N"));
         }
 
-        private void Choose(string saveName)
+        private void Open()
         {
             Engine.Reset();
             Engine.LogOutput = null;
             Engine.LogMessage += OnLog;
             Boot = GameBoot.Start(DataPath);
+        }
+
+        private void Choose(string saveName)
+        {
+            Open();
             Engine.Step();
             Boot.ChooseSave(saveName);
         }
@@ -110,6 +131,11 @@ namespace SpaceCraft.Tests
         private void Play(string saveName)
         {
             Choose(saveName);
+            WaitForPlayer();
+        }
+
+        private void WaitForPlayer()
+        {
             if (!Boot.RunUntilPlayerJoined(60f))
             {
                 throw new InvalidOperationException("The local player did not join the world: " + string.Join("\n", _exceptions));

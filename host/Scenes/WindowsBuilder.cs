@@ -24,6 +24,7 @@ namespace SpaceCraft.Host
             windows.AddComponent<DisplayersHandler>();
             BuildGamepadHandler(windows);
             BuildPause(windows);
+            MenuWindowsBuilder.Build(windows);
         }
 
         // While a window is open the gameplay actions are off but the pause action (it closes the window).
@@ -63,6 +64,8 @@ namespace SpaceCraft.Host
             pause.saveText = pause.saveButton.GetComponentInChildren<TextMeshProUGUI>(true);
             pause.saveText.gameObject.AddComponent<LocalizedText>().textId = "UI_SAVE";
             Ui.Button("BackToGame", window, pause.OnBackToGame, "Back to game");
+            Ui.Button("Options", window, pause.OnOptions, "Options");
+            Ui.Button("Quit", window, pause.OnQuit, "Quit");
             pause.multiMargin = Ui.Node("MultiMargin", window);
             pause.inviteButton = Ui.Button("Invite", window, pause.OnFriendInvite, "Invite").gameObject;
             pause.inviteCodeButton = Ui.Button("InviteCode", window, pause.OnDisplayCode, "Invite code").gameObject;

@@ -3,11 +3,12 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace TMPro
 {
-    public class TMP_Dropdown : Selectable
+    public class TMP_Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class OptionData
@@ -83,6 +84,11 @@ namespace TMPro
             {
                 _onValueChanged.Invoke(_value);
             }
+        }
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            DropdownList.Toggle(this, _options.ConvertAll(option => option.text), index => value = index);
         }
     }
 }

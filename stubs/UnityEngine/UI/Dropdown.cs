@@ -2,10 +2,11 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Dropdown : Selectable
+    public class Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class OptionData
@@ -57,6 +58,11 @@ namespace UnityEngine.UI
                 _value = Mathf.Clamp(value, 0, _options.Count - 1);
                 _onValueChanged.Invoke(_value);
             }
+        }
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            DropdownList.Toggle(this, _options.ConvertAll(option => option.text), index => value = index);
         }
     }
 }

@@ -20,7 +20,14 @@ namespace UnityEngine.Events
         {
             foreach (Delegate call in CallsSnapshot())
             {
-                ((UnityAction<T0>)call)(arg0);
+                if (call is UnityAction withoutArgument)
+                {
+                    withoutArgument();
+                }
+                else
+                {
+                    ((UnityAction<T0>)call)(arg0);
+                }
             }
         }
     }

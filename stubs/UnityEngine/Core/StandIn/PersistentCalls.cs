@@ -19,5 +19,11 @@ namespace UnityEngine.StandIn
         {
             unityEvent.AddPersistentCall(call ?? throw new ArgumentNullException(nameof(call)));
         }
+
+        // A call that takes no argument, as the editor can set on an event with one (the event's value is not passed on).
+        public static void Add<T0>(UnityEvent<T0> unityEvent, UnityAction call)
+        {
+            unityEvent.AddPersistentCall(call ?? throw new ArgumentNullException(nameof(call)));
+        }
     }
 }
