@@ -56,10 +56,11 @@ namespace SpaceCraft.Host
             Pointer.Click(selector.gameSettingsUi.buttonValidate);
         }
 
-        // Runs frames until the local player has joined the world (placed, with its backpack and equipment).
+        // Runs frames until the local player has joined the world (placed, with its backpack and equipment) and is free to
+        // move (the game holds it for a moment after loading).
         public bool RunUntilPlayerJoined(float maxSeconds)
         {
-            return Engine.RunUntil(() => LocalPlayer() != null, maxSeconds);
+            return Engine.RunUntil(() => LocalPlayer() != null && LocalPlayer().GetPlayerCanAct().GetCanMoveAfterStart(), maxSeconds);
         }
 
         public static PlayerMainController LocalPlayer()

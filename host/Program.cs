@@ -6,8 +6,9 @@ using UnityEngine.StandIn;
 
 namespace SpaceCraft.Host
 {
-    // dotnet run --project host -- [--save NAME] [--seconds N] [--data DIR]
-    // Starts the game as Unity would: the main menu, then (with --save) the chosen save, N seconds of game time, quit.
+    // dotnet run --project host -- [--save NAME] [--seconds N] [--data DIR] [--input FILE]
+    // Starts the game as Unity would: the main menu, then (with --save) the chosen save, the player's steps of the input
+    // file once the player is in the world (or the menu is up), the rest of N seconds of game time, quit.
     public static class Program
     {
         public static int Main(string[] args)
@@ -15,6 +16,7 @@ namespace SpaceCraft.Host
             string saveName = null;
             float seconds = 60f;
             string dataPath = Engine.PersistentDataPath;
+            string inputPath = null;
             for (int i = 0; i < args.Length; i++)
             {
                 string value = i + 1 < args.Length ? args[i + 1] : null;
@@ -32,8 +34,12 @@ namespace SpaceCraft.Host
                         dataPath = Path.GetFullPath(value ?? dataPath);
                         i++;
                         break;
+                    case "--input":
+                        inputPath = value;
+                        i++;
+                        break;
                     default:
-                        Console.Error.WriteLine("usage: host [--save NAME] [--seconds N] [--data DIR]");
+                        Console.Error.WriteLine("usage: host [--save NAME] [--seconds N] [--data DIR] [--input FILE]");
                         return 2;
                 }
             }
@@ -49,12 +55,24 @@ namespace SpaceCraft.Host
 
             Console.WriteLine($"[Host] persistent data: {dataPath}");
             GameBoot boot = GameBoot.Start(dataPath);
+            Engine.Step();
+            float elapsed = 0f;
             if (saveName != null)
             {
-                Engine.Step();
+                float before = Time.unscaledTime;
                 boot.ChooseSave(saveName);
+                if (inputPath != null && !boot.RunUntilPlayerJoined(60f))
+                {
+                    Console.WriteLine("[Input] the player did not join the world: no input played");
+                    inputPath = null;
+                }
+                elapsed = Time.unscaledTime - before;
             }
-            Engine.RunFor(seconds);
+            if (inputPath != null)
+            {
+                elapsed += InputScript.Run(File.ReadAllLines(inputPath), new PlayerDevices(boot.Assets.Controls), Console.Out);
+            }
+            Engine.RunFor(seconds - elapsed);
             GameReport.Write(Console.Out, saveName);
             Application.Quit();
             Engine.Shutdown();

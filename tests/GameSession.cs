@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using SpaceCraft.Host;
 using UnityEngine;
-using UnityEngine.InputSystem;
 using UnityEngine.StandIn;
+using Xunit;
 
 namespace SpaceCraft.Tests
 {
@@ -26,6 +26,9 @@ namespace SpaceCraft.Tests
         public string DataPath { get; }
 
         public GameBoot Boot { get; private set; }
+
+        // The player's keyboard, mouse and pad, as the host's --input file works them.
+        public PlayerDevices Devices { get; private set; }
 
         public IReadOnlyList<string> Exceptions => _exceptions;
 
@@ -67,10 +70,7 @@ namespace SpaceCraft.Tests
         // A key or button of the game's input actions pressed for a frame, then let go.
         public void Tap(string actionName)
         {
-            InputAction action = Boot.Assets.Controls.Reference(actionName).action;
-            action.Press();
-            Engine.Step();
-            action.Release();
+            Assert.True(Devices.Tap(actionName), "no action " + actionName);
         }
 
         public void RunFor(float seconds)
@@ -103,6 +103,7 @@ namespace SpaceCraft.Tests
             Engine.LogOutput = null;
             Engine.LogMessage += OnLog;
             Boot = GameBoot.Start(DataPath);
+            Devices = new PlayerDevices(Boot.Assets.Controls);
             Engine.Step();
             Boot.ChooseSave(saveName);
         }

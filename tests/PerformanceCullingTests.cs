@@ -12,8 +12,7 @@ namespace SpaceCraft.Tests
         public void FarPerformancerIsSwitchedOffAndBackOnWhenThePlayerComesNear()
         {
             using GameSession game = GameSession.Start("j43");
-            GameObject rock = GameObject.Find("FarRock");
-            Assert.NotNull(rock);
+            GameObject rock = System.Array.Find(Object.FindObjectsByType<PerformancerDisableIfFarAway>(FindObjectsInactive.Include, FindObjectsSortMode.None), p => p.name == "FarRock").gameObject;
             Assert.True(game.RunUntil(() => !rock.activeSelf, 5f), "the far rock stays on");
 
             Terrain near = GameObject.Find("TerrainSpawn").GetComponent<Terrain>();

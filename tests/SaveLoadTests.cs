@@ -34,9 +34,9 @@ namespace SpaceCraft.Tests
             first.RunFor(0.5f);
             Assert.Equal(0f, Time.timeScale);
             float savedHeat = heat.GetValue();
-            Pointer.Click(pause.saveButton.gameObject);
+            Assert.True(first.Devices.Click("UiWindowPause/Save"));
             Assert.Equal(10, File.ReadAllText(first.SaveFilePath("j02")).Split('@').Length - 1);
-            Pointer.Click(pause.transform.Find("BackToGame").gameObject);
+            Assert.True(first.Devices.Click("BackToGame"));
             Assert.False(windows.GetHasUiOpen());
             Assert.False(pause.gameObject.activeInHierarchy);
             first.RunFor(0.5f);

@@ -53,6 +53,12 @@ namespace SpaceCraft.Host
             return _references[actionName];
         }
 
+        // The action of that name, or null when the controls have none.
+        public InputAction Find(string actionName)
+        {
+            return _references.TryGetValue(actionName, out InputActionReference reference) ? reference.action : null;
+        }
+
         private void Add(InputActionMap map, string name, InputActionType type, string binding)
         {
             InputActionReference reference = InputActionReference.Create(map.AddAction(name, type, binding));

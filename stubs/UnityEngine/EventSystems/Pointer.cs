@@ -5,25 +5,41 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.StandIn
 {
-    // The mouse in the menus, as the EventSystem passes its clicks on: a left click on a UI object reaches the click
-    // handlers of that object, or of its nearest parent that has some (a Button's onClick, an EventTrigger's entry).
+    // The mouse in the menus, as the EventSystem passes its events on: a click on a UI object reaches the click
+    // handlers of that object, or of its nearest parent that has some (a Button's onClick, an EventTrigger's entry);
+    // entering and leaving an object reach its enter and exit handlers the same way.
     // What a handler throws is logged, and the others still run.
     public static class Pointer
     {
-        public static void Click(GameObject target)
+        public static void Click(GameObject target, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
         {
-            PointerEventData click = new PointerEventData(EventSystem.current);
-            click.button = PointerEventData.InputButton.Left;
+            Send<IPointerClickHandler>(target, button, handler => handler.OnPointerClick);
+        }
+
+        public static void Enter(GameObject target)
+        {
+            Send<IPointerEnterHandler>(target, PointerEventData.InputButton.Left, handler => handler.OnPointerEnter);
+        }
+
+        public static void Exit(GameObject target)
+        {
+            Send<IPointerExitHandler>(target, PointerEventData.InputButton.Left, handler => handler.OnPointerExit);
+        }
+
+        private static void Send<THandler>(GameObject target, PointerEventData.InputButton button, Func<THandler, Action<PointerEventData>> call)
+        {
+            PointerEventData eventData = new PointerEventData(EventSystem.current);
+            eventData.button = button;
             for (Transform current = target.transform; current != null; current = current.parent)
             {
-                IPointerClickHandler[] handlers = current.GetComponents<IPointerClickHandler>();
+                THandler[] handlers = current.GetComponents<THandler>();
                 if (handlers.Length > 0)
                 {
-                    foreach (IPointerClickHandler handler in handlers)
+                    foreach (THandler handler in handlers)
                     {
                         try
                         {
-                            handler.OnPointerClick(click);
+                            call(handler)(eventData);
                         }
                         catch (Exception e)
                         {
