@@ -17,15 +17,15 @@ namespace SpaceCraft.Tests
         public void OptionsAreKeptAppliedToThePlayerAndTranslateTheMenus()
         {
             using GameSession menu = GameSession.OpenMenu();
-            Click("BaseContainer/Options");
-            Ui("OptionsMenu/MouseSensitivity").GetComponent<Slider>().value = 1f;
-            Click("OptionsMenu/AutoRun");
-            Click("OptionsMenu/Language");
-            Click("Item 3: Français");
+            Assert.True(menu.Devices.Click("BaseContainer/Options"));
+            PlayerDevices.FindUi("OptionsMenu/MouseSensitivity").GetComponent<Slider>().value = 1f;
+            Assert.True(menu.Devices.Click("OptionsMenu/AutoRun"));
+            Assert.True(menu.Devices.Click("OptionsMenu/Language"));
+            Assert.True(menu.Devices.Click("Item3"));
             Engine.Step();
-            Assert.Equal("Retour", Ui("OptionsMenu/Back/Label").GetComponent<TMP_Text>().text);
-            Click("OptionsMenu/Back");
-            Assert.Equal("Jouer", Ui("BaseContainer/Play/Label").GetComponent<TMP_Text>().text);
+            Assert.Equal("Retour", PlayerDevices.FindUi("OptionsMenu/Back/Label").GetComponent<TMP_Text>().text);
+            Assert.True(menu.Devices.Click("OptionsMenu/Back"));
+            Assert.Equal("Jouer", PlayerDevices.FindUi("BaseContainer/Play/Label").GetComponent<TMP_Text>().text);
             string prefs = File.ReadAllText(Path.Combine(menu.DataPath, "PlayerPrefs.json"));
             Assert.Contains("GameOptions.Controls.AutoRun", prefs);
 
@@ -34,12 +34,12 @@ namespace SpaceCraft.Tests
             Assert.True((bool)Serialized.Get(menu.Player.GetPlayerMovable(), "autoRun"));
             menu.Tap("Escape");
             menu.RunFor(0.5f);
-            Click("UiWindowPause/Options");
+            Assert.True(menu.Devices.Click("UiWindowPause/Options"));
             menu.RunFor(0.5f);
-            Ui("UiWindowOptions/Fov").GetComponent<Slider>().value = 1f;
-            Click("UiWindowOptions/Apply");
+            PlayerDevices.FindUi("UiWindowOptions/Fov").GetComponent<Slider>().value = 1f;
+            Assert.True(menu.Devices.Click("UiWindowOptions/Apply"));
             Assert.Equal(100f, menu.Player.GetComponentInChildren<Camera>().fieldOfView);
-            Assert.Equal("Sauvegarder", Ui("UiWindowPause/Save/Label").GetComponent<TMP_Text>().text);
+            Assert.Equal("Sauvegarder", PlayerDevices.FindUi("UiWindowPause/Save/Label").GetComponent<TMP_Text>().text);
             Assert.Empty(menu.Exceptions);
 
             using GameSession next = menu.Restart("options");
@@ -60,33 +60,6 @@ namespace SpaceCraft.Tests
             Assert.Equal(60f, game.Player.GetComponentInChildren<Camera>().fieldOfView);
             Assert.False((bool)Serialized.Get(game.Player.GetPlayerMovable(), "autoRun"));
             Assert.Empty(game.Exceptions);
-        }
-
-        private static GameObject Ui(string path)
-        {
-            GameObject found = null;
-            foreach (RectTransform node in Object.FindObjectsByType<RectTransform>(FindObjectsSortMode.None))
-            {
-                string[] names = path.Split('/');
-                Transform current = node.transform;
-                int i = names.Length - 1;
-                while (i >= 0 && current != null && current.name == names[i])
-                {
-                    current = current.parent;
-                    i--;
-                }
-                if (i < 0 && node.gameObject.activeInHierarchy)
-                {
-                    found = node.gameObject;
-                }
-            }
-            Assert.NotNull(found);
-            return found;
-        }
-
-        private static void Click(string path)
-        {
-            Pointer.Click(Ui(path));
         }
     }
 }

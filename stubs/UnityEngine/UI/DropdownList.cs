@@ -1,5 +1,5 @@
 // Stand-in for the list that Unity's Dropdown and TMP_Dropdown show when clicked (made from their template): a
-// "Dropdown List" child holding an "Item N: text" object a choice; clicking an item chooses it and closes the list.
+// "Dropdown List" child holding an "ItemN" object showing each choice; clicking an item chooses it and closes the list.
 using System;
 using System.Collections.Generic;
 using TMPro;
@@ -28,9 +28,10 @@ namespace UnityEngine.UI
             list.transform.SetParent(dropdown.transform, false);
             for (int i = 0; i < labels.Count; i++)
             {
-                GameObject item = new GameObject("Item " + i + ": " + labels[i]);
+                GameObject item = new GameObject("Item" + i);
                 item.AddComponent<RectTransform>();
                 item.transform.SetParent(list.transform, false);
+                item.AddComponent<TextMeshProUGUI>().text = labels[i];
                 DropdownListItem choice = item.AddComponent<DropdownListItem>();
                 choice.Index = i;
                 choice.Choose = index =>
@@ -38,10 +39,6 @@ namespace UnityEngine.UI
                     choose(index);
                     Object.Destroy(list);
                 };
-                GameObject label = new GameObject("Item Label");
-                label.AddComponent<RectTransform>();
-                label.transform.SetParent(item.transform, false);
-                label.AddComponent<TextMeshProUGUI>().text = labels[i];
             }
         }
     }
