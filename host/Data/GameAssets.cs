@@ -133,6 +133,7 @@ namespace SpaceCraft.Host
             oxygenTank.value = 25;
             GroupAssets.WithRecipe(oxygenTank, iron, cobalt);
 
+            Add(GroupAssets.Item("BlueprintT1", WorldPrefabs.Item("BlueprintT1")));
             Add(GroupAssets.Item("GeneticTrait", WorldPrefabs.Item("GeneticTrait"), DataConfig.ItemCategory.GeneticTrait));
             GroupDataItem dnaSequence = Add(GroupAssets.Item("DNASequence", WorldPrefabs.Item("DNASequence"), DataConfig.ItemCategory.DNASequence));
             dnaSequence.inventorySize = 8;

@@ -104,9 +104,17 @@ namespace SpaceCraft.Host
             });
         }
 
+        // On a collider of its own beside the model's: ActionDeconstructible puts it on the deconstruction layer, which
+        // only the multitool's deconstruct mode aims at.
         private static void Deconstructible(GameObject root, GameObject model)
         {
-            ActionDeconstructible deconstructible = model.AddComponent<ActionDeconstructible>();
+            GameObject deconstruct = new GameObject("Deconstruct");
+            deconstruct.transform.SetParent(model.transform, false);
+            BoxCollider modelBox = model.GetComponent<BoxCollider>();
+            BoxCollider box = deconstruct.AddComponent<BoxCollider>();
+            box.size = modelBox.size;
+            box.center = modelBox.center;
+            ActionDeconstructible deconstructible = deconstruct.AddComponent<ActionDeconstructible>();
             deconstructible.gameObjectRoot = root;
             deconstructible.deconstructTime = 1;
         }

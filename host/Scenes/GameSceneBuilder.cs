@@ -110,9 +110,10 @@ namespace SpaceCraft.Host
             GlobalAudioHandler globalAudio = managers.AddComponent<GlobalAudioHandler>();
             Serialized.Set(globalAudio, "_audioSource", uiAudio.AddComponent<AudioSource>());
             managers.AddComponent<AudioResourcesHandler>();
-            managers.AddComponent<VisualsResourcesHandler>();
+            InventoryPrefabs.SetVisuals(managers.AddComponent<VisualsResourcesHandler>());
             UnlockingHandler unlocking = managers.AddComponent<UnlockingHandler>();
             unlocking.unlockingData = _assets.UnlockingData;
+            unlocking.bluePrintChipGroupData = _assets.Groups["BlueprintT1"];
             unlocking.audioOnDecode = uiAudio.GetComponent<AudioSource>();
         }
 

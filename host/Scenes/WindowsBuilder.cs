@@ -5,7 +5,8 @@ using UnityEngine;
 namespace SpaceCraft.Host
 {
     // The HUD's windows holder: WindowsHandler (it finds its windows among its children), WindowsGamepadHandler (gamepad
-    // selection and hints in the windows), DisplayersHandler, and the windows, hidden until opened: the pause menu.
+    // selection and hints in the windows), DisplayersHandler, and the windows, hidden until opened: the pause menu and
+    // the item windows (ItemWindowsBuilder).
     public class WindowsBuilder
     {
         private readonly GameAssets _assets;
@@ -21,9 +22,10 @@ namespace SpaceCraft.Host
             WindowsHandler windowsHandler = windows.AddComponent<WindowsHandler>();
             windowsHandler.postProcessMenusVolume = Ui.Node("PostProcessMenus", windows, false);
             windowsHandler.toHideWhenInWindow = toHideWhenInWindow;
-            windows.AddComponent<DisplayersHandler>();
+            DisplayersHandler displayers = windows.AddComponent<DisplayersHandler>();
             BuildGamepadHandler(windows);
             BuildPause(windows);
+            new ItemWindowsBuilder(_assets).Build(windows, displayers);
         }
 
         // While a window is open the gameplay actions are off but the pause action (it closes the window).

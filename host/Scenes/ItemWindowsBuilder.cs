@@ -1,0 +1,91 @@
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace SpaceCraft.Host
+{
+    // The item windows that WindowsHandler opens, hidden until opened: the container (backpack left, container right)
+    // and the equipment (backpack and equipment); and the item infos shown on hovering an item (DisplayersHandler's).
+    public class ItemWindowsBuilder
+    {
+        private readonly GameAssets _assets;
+
+        public ItemWindowsBuilder(GameAssets assets)
+        {
+            _assets = assets;
+        }
+
+        public void Build(GameObject windows, DisplayersHandler displayers)
+        {
+            BuildContainer(windows);
+            BuildEquipment(windows);
+            displayers.groupInfosDisplayer = BuildGroupInfos(windows);
+        }
+
+        private static void BuildContainer(GameObject windows)
+        {
+            UiWindowContainer container = Window<UiWindowContainer>("UiWindowContainer", windows, "Container");
+            GameObject window = container.gameObject;
+            container.playerInventoryContainer = Ui.Node("Backpack", window);
+            container.containerInventoryContainer = Ui.Node("Container", window);
+        }
+
+        private static void BuildEquipment(GameObject windows)
+        {
+            UiWindowEquipment equipment = Window<UiWindowEquipment>("UiWindowEquipment", windows, "Equipment");
+            GameObject window = equipment.gameObject;
+            equipment.playerInventoryContainer = Ui.Node("Backpack", window);
+            equipment.equipmentInventoryContainer = Ui.Node("Equipment", window);
+            equipment.terraTokensContainer = Ui.Node("TerraTokens", window);
+            equipment.currentTokens = Ui.Text("Tokens", equipment.terraTokensContainer);
+        }
+
+        // A window, hidden until WindowsHandler opens it, with its title.
+        private static T Window<T>(string name, GameObject windows, string title) where T : UiWindow
+        {
+            GameObject window = Ui.Node(name, windows, false);
+            T ui = window.AddComponent<T>();
+            ui.title = Ui.Text("Title", window, title);
+            return ui;
+        }
+
+        // The infos box: name, the recipe's ingredients (greyed when missing) and the blocks GroupInfosDisplayer fills.
+        private static GroupInfosDisplayer BuildGroupInfos(GameObject windows)
+        {
+            GameObject root = Ui.Node("GroupInfosDisplayer", windows, false);
+            GroupInfosDisplayer infos = root.AddComponent<GroupInfosDisplayer>();
+            GameObject container = Ui.Node("Container", root);
+            infos.containerRectTransform = container.GetComponent<RectTransform>();
+            infos.nameText = Ui.Text("Name", container);
+            infos.grid = Ui.Node("Recipe", container).AddComponent<GridLayoutGroup>();
+            for (int i = 0; i < 6; i++)
+            {
+                InventoryPrefabs.GroupDisplayer("Ingredient" + i, infos.grid.gameObject);
+            }
+            infos.descriptionBlock = Block("Description", container, out infos.descriptionText);
+            infos.actionsBlock = Block("Actions", container, out infos.actionsText);
+            infos.unitsBlock = Block("Units", container, out infos.unitsText);
+            infos.unlockablesBlock = Block("Unlockables", container, out infos.unlockableText);
+            infos.multipliersBlock = Block("Multipliers", container, out infos.multipliersText);
+            infos.infosBlock = Block("Infos", container, out infos.infosText);
+            infos.tradeBlock = Block("Trade", container, out infos.tradeText);
+            infos.effectBlock = Block("Effect", container, out infos.effectText);
+            infos.categoryBlock = Ui.Node("Category", container);
+            infos.categoryImage = Ui.Image("Image", infos.categoryBlock);
+            infos.imageBlock = Ui.Node("Unlocks", container);
+            infos.imageImage = Ui.Image("Image", infos.imageBlock);
+            infos.geneticsBlock = Ui.Node("Genetics", container);
+            infos.geneticInfosContainer = Ui.Node("Traits", infos.geneticsBlock);
+            infos.rectTransformToRefresh = new List<RectTransform> { infos.containerRectTransform };
+            return infos;
+        }
+
+        private static GameObject Block(string name, GameObject parent, out TextMeshProUGUI text)
+        {
+            GameObject block = Ui.Node(name, parent);
+            text = Ui.Text("Text", block);
+            return block;
+        }
+    }
+}
