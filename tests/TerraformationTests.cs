@@ -3,7 +3,6 @@ using System.Linq;
 using SpaceCraft.Host;
 using TMPro;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace SpaceCraft.Tests
@@ -27,7 +26,7 @@ namespace SpaceCraft.Tests
             Assert.Equal("Clouds", Text("NextStage"));
 
             game.Tap("Escape");
-            Pointer.Click(GameObject.Find("Save"));
+            Assert.True(game.Devices.Click("UiWindowPause/Save"));
             JsonableWorldState saved = JsonUtility.FromJson<JsonableWorldState>(File.ReadAllText(game.SaveFilePath("j12")).Split('@')[0]);
             Assert.InRange(saved.unitHeatLevel, 175001f, 175005f);
             Assert.InRange(saved.unitPressureLevel, 4f, 6f);
@@ -118,8 +117,8 @@ namespace SpaceCraft.Tests
 
         private static string Text(string name)
         {
-            TextMeshProUGUI shown = Object.FindObjectsByType<TextMeshProUGUI>(FindObjectsInactive.Include, FindObjectsSortMode.None).Single(text => text.name == name);
-            return shown.gameObject.activeInHierarchy ? shown.text : "";
+            GameObject shown = PlayerDevices.FindUi(name);
+            return shown != null ? shown.GetComponent<TextMeshProUGUI>().text : "";
         }
     }
 }
