@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using SpaceCraft.Host;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace SpaceCraft.Tests
@@ -13,35 +13,42 @@ namespace SpaceCraft.Tests
         public void ContainerWindowMovesItemsBothWaysAndTheInventoryKeyOpensTheEquipment()
         {
             using GameSession game = GameSession.Start("j06");
-            Inventory backpack = Backpack(game, "Iron", "Cobalt", "Iron");
+            Inventory backpack = Backpack(game, "Iron", "Cobalt", "Iron", "WaterBottle1");
+            game.Player.GetPlayerGaugesHandler().SetPlayerThirstValue(50);
             WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Container1"), InFront(game), Quaternion.identity);
             game.RunFor(3f);
 
             game.Tap("Action");
-            game.RunFor(0.1f);
             UiWindowContainer window = (UiWindowContainer)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.Container);
-            Assert.True(window.gameObject.activeSelf);
-            Pointer.Click(Blocks(window.playerInventoryContainer)[1].gameObject);
-            game.RunFor(0.1f);
             Inventory container = window.GetOtherInventory(backpack);
+            Assert.True(window.gameObject.activeSelf);
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/Cobalt"));
+            game.RunFor(0.1f);
             Assert.Equal(new[] { "Cobalt" }, Ids(container));
-            Assert.Equal("Cobalt", Blocks(window.containerInventoryContainer)[0].groupImage.sprite.name);
-
-            Pointer.Click(window.playerInventoryContainer.transform.Find("InventoryDisplayer(Clone)/Icons/MoveAll").gameObject);
+            Assert.Contains("InventoryBlock(Clone): item Cobalt", game.Devices.Screen());
+            Assert.True(game.Devices.RightClick("Grid/WaterBottle1"));
+            game.RunFor(0.1f);
+            Assert.True(game.Player.GetPlayerGaugesHandler().GetPlayerThirstValue() > 70);
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Icons/MoveAll"));
+            game.RunFor(0.1f);
+            Assert.True(game.Devices.Click("Container/InventoryDisplayer(Clone)/Icons/Sort"));
             game.RunFor(0.1f);
             Assert.Empty(backpack.GetInsideWorldObjects());
-            Pointer.Click(window.containerInventoryContainer.transform.Find("InventoryDisplayer(Clone)/Icons/Sort").gameObject);
-            game.RunFor(0.1f);
             Assert.Equal(new[] { "Cobalt", "Iron", "Iron" }, Ids(container));
+            Assert.True(game.Devices.Click("Container/InventoryDisplayer(Clone)/Grid/Iron"));
+            game.RunFor(0.1f);
 
             game.Tap("Escape");
             game.RunFor(0.5f);
             game.Tap("OpenInventory");
-            game.RunFor(0.1f);
-            UiWindowEquipment equipment = (UiWindowEquipment)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.Equipment);
-            Assert.True(equipment.gameObject.activeSelf);
-            Assert.Equal(game.Player.GetPlayerEquipment().GetInventory().GetSize(), Blocks(equipment.equipmentInventoryContainer).Count);
-            Assert.Empty(game.Exceptions);
+            Assert.Contains("window UiWindowEquipment", game.Devices.Screen());
+            Assert.Equal(game.Player.GetPlayerEquipment().GetInventory().GetSize(), PlayerDevices.FindUi("UiWindowEquipment/Equipment/InventoryDisplayer(Clone)/Grid").transform.childCount);
+            Assert.True(game.Devices.Hover("Backpack/InventoryDisplayer(Clone)/Grid/Iron"));
+            Assert.True(game.Devices.Click("Grid/InventoryBlock(Clone)/Drop"));
+            game.RunFor(0.5f);
+            Assert.Empty(backpack.GetInsideWorldObjects());
+            Assert.Contains(WorldObjectsHandler.Instance.GetAllWorldObjects().Values, wo => wo.GetGroup().GetId() == "Iron" && wo.GetGameObject() != null);
+            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
         }
 
         // Items given to the backpack as picked up, in this order.
@@ -59,11 +66,6 @@ namespace SpaceCraft.Tests
         private static Vector3 InFront(GameSession game)
         {
             return game.Player.transform.position + game.Player.transform.forward * 2 + Vector3.up;
-        }
-
-        private static List<InventoryBlock> Blocks(GameObject windowPart)
-        {
-            return windowPart.GetComponentInChildren<InventoryDisplayer>().GetInventoryBlocks();
         }
 
         private static IEnumerable<string> Ids(Inventory inventory)

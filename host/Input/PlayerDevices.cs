@@ -120,16 +120,17 @@ namespace SpaceCraft.Host
                 {
                     screen.AppendLine(node.name + ": " + text.text);
                 }
-                GroupDisplayer item = node.GetComponent<GroupDisplayer>();
-                if (item != null && item.image != null && item.image.sprite != null)
+                string item = ItemShown(node);
+                if (item != null)
                 {
-                    screen.AppendLine(node.name + ": item " + item.image.sprite.name);
+                    screen.AppendLine(node.name + ": item " + item);
                 }
             }
             return screen.ToString();
         }
 
-        // The first active UI object, in the canvases' order, of that name or whose last parents' names end that path.
+        // The first active UI object, in the canvases' order, of that name or whose last parents' names end that path;
+        // the last name may also be the item the object shows (Grid/Iron: the first slot of that grid holding iron).
         public static GameObject FindUi(string nameOrPath)
         {
             string[] names = nameOrPath.Split('/');
@@ -137,7 +138,7 @@ namespace SpaceCraft.Host
             {
                 Transform current = node.transform;
                 int i = names.Length - 1;
-                while (i >= 0 && current != null && current.name == names[i])
+                while (i >= 0 && current != null && (current.name == names[i] || (i == names.Length - 1 && ItemShown(current.gameObject) == names[i])))
                 {
                     current = current.parent;
                     i--;
@@ -148,6 +149,18 @@ namespace SpaceCraft.Host
                 }
             }
             return null;
+        }
+
+        // The group an item display shows (its icon is named after the group): a group displayer, an inventory slot, or an
+        // icon that shows the group's infos on hover (the craft and construction windows); null for anything else.
+        private static string ItemShown(GameObject node)
+        {
+            Image icon = node.GetComponent<GroupDisplayer>()?.image ?? node.GetComponent<InventoryBlock>()?.groupImage;
+            if (icon == null && node.GetComponent<EventHoverShowGroup>() != null)
+            {
+                icon = node.GetComponent<Image>();
+            }
+            return icon != null && icon.sprite != null ? icon.sprite.name : null;
         }
 
         // The active objects under the outermost active canvases, depth first.
