@@ -51,6 +51,34 @@ namespace SpaceCraft.Tests
             Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
         }
 
+        [Fact]
+        public void EquipmentRefusesOtherGroupsAndASecondOfAKindAndAShrunkBackpackDropsWhatNoLongerFits()
+        {
+            using GameSession game = GameSession.Start("j06rules");
+            Inventory backpack = Backpack(game, "Backpack1", "OxygenTank1", "OxygenTank1", "Iron");
+            Inventory equipment = game.Player.GetPlayerEquipment().GetInventory();
+            game.RunFor(3f);
+            game.Tap("OpenInventory");
+
+            foreach (string item in new[] { "Iron", "OxygenTank1", "OxygenTank1", "Backpack1" })
+            {
+                Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/" + item));
+                game.RunFor(0.1f);
+            }
+            Assert.Equal(new[] { "OxygenTank1", "Backpack1" }, Ids(equipment));
+            Assert.Equal(new[] { "OxygenTank1", "Iron" }, Ids(backpack));
+            Assert.Equal(16, backpack.GetSize());
+
+            Backpack(game, Enumerable.Repeat("Iron", 13).ToArray());
+            game.RunFor(0.1f);
+            Assert.True(game.Devices.Click("Equipment/InventoryDisplayer(Clone)/Grid/Backpack1"));
+            game.RunFor(0.5f);
+            Assert.Equal(12, backpack.GetSize());
+            Assert.Equal(12, backpack.GetInsideWorldObjects().Count);
+            Assert.Equal(4, WorldObjectsHandler.Instance.GetAllWorldObjects().Values.Count(wo => wo.GetGameObject() != null && wo.GetGroup().GetId() != "EscapePod"));
+            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+        }
+
         // Items given to the backpack as picked up, in this order.
         private static Inventory Backpack(GameSession game, params string[] groupIds)
         {
