@@ -46,7 +46,8 @@ namespace SpaceCraft.Host
             {
                 output.WriteLine("[Host] no local player in the world");
             }
-            if (saveName != null)
+            saveName = saveName ?? Managers.GetManager<SavedDataHandler>()?.saveFileName;
+            if (!string.IsNullOrEmpty(saveName))
             {
                 string path = GameBoot.SaveFilePath(saveName);
                 output.WriteLine($"[Host] save file {path}: {(File.Exists(path) ? new FileInfo(path).Length + " bytes" : "none")}");

@@ -2,6 +2,7 @@ using System.IO;
 using SpaceCraft.Host;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
@@ -46,6 +47,52 @@ namespace SpaceCraft.Tests
             Assert.Equal(100f, next.Player.GetComponentInChildren<Camera>().fieldOfView);
             Assert.Equal(0.1f, next.Player.GetPlayerLookable().GetMouseSensitivity(), 4);
             Assert.Empty(next.Exceptions);
+        }
+
+        // J39: the new-game screen's settings come from the presets; choosing Creative, then another start location,
+        // makes the settings Custom; validating writes them in the new save and the game plays by them.
+        [Fact]
+        public void NewGameSettingsEditedToCustomArePlayedAndSaved()
+        {
+            using GameSession game = GameSession.OpenMenu();
+            Assert.True(game.Devices.Click("Play"));
+            Assert.True(game.Devices.Click("NewGame"));
+            Assert.True(game.Devices.Click("UiDropDownAndHover(Clone)/Dropdown"));
+            Assert.True(game.Devices.Click("Item4"));
+            game.RunFor(0.1f);
+            UiButtonBool freeCraft = PlayerDevices.FindUi("GridRight/UiButtonBool(Clone)").GetComponent<UiButtonBool>();
+            Assert.True(freeCraft.GetStatus());
+            Assert.Null(PlayerDevices.FindUi("Warning"));
+            Transform grid = PlayerDevices.FindUi("GridLeft").transform;
+            Pointer.Click(grid.GetChild(1).Find("Dropdown").gameObject);
+            Assert.True(game.Devices.Click("Item1"));
+            Assert.NotNull(PlayerDevices.FindUi("Warning"));
+            Assert.Equal(5, grid.GetChild(0).GetComponent<UiDropDownAndHover>().GetIndexOfSelectedItem());
+            Assert.True(game.Devices.Click("Validate"));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(1f);
+
+            JsonableGameState settings = Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings();
+            Assert.Equal(0f, settings.GetModifierGaugeDrain());
+            Assert.EndsWith("- Creative Mode", PlayerDevices.FindUi("BottomRight").GetComponent<TMP_Text>().text);
+            string save = File.ReadAllText(game.SaveFilePath("Survival-1"));
+            Assert.Contains("\"mode\":\"Custom\"", save);
+            Assert.Contains("\"gameStartLocation\":\"Easy\"", save);
+            Assert.True(Vector3.Distance(PlanetSceneBuilder.SpawnPoint + new Vector3(40, 0, 0), game.Player.transform.position) < 1f, "player at " + game.Player.transform.position);
+            Assert.Empty(game.Exceptions);
+        }
+
+        // The DLC planet is not owned (Steam not running, GOG not signed in): the menu shows it as a DLC, and its save
+        // does not play: the session goes back to the menu.
+        [Fact]
+        public void SaveOnAPlanetWhoseDlcIsNotOwnedGoesBackToTheMenu()
+        {
+            string save = "{}@@@{\"id\":1,\"woIds\":\"\",\"size\":12}|{\"id\":2,\"woIds\":\"\",\"size\":4}@{}@@@{\"planetId\":\"" + GameAssets.DlcPlanetId + "\",\"mode\":\"Standard\",\"gameStartLocation\":\"Standard\"}@@@";
+            using GameSession game = GameSession.StartWithSaveFile("dlc", save);
+            game.RunFor(3f);
+            Assert.Equal("Intro", SceneManager.GetActiveScene().name);
+            Assert.NotNull(PlayerDevices.FindUi("DlcPlanet"));
+            Assert.Empty(game.Exceptions);
         }
 
         // Without PlayerPrefs the player starts with the options' defaults.

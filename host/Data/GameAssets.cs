@@ -8,6 +8,7 @@ namespace SpaceCraft.Host
     public class GameAssets
     {
         public const string PlanetId = "Prime";
+        public const string DlcPlanetId = "Humble";
 
         public PlayerControls Controls { get; private set; }
 
@@ -32,6 +33,8 @@ namespace SpaceCraft.Host
         public TerraformStage StageBreathable { get; private set; }
 
         public PlanetData Planet { get; private set; }
+
+        public PlanetData DlcPlanet { get; private set; }
 
         // The planet's ground texture layer (terrain tiles use it; it is mossed as terraformation goes on).
         public TerrainLayer Sand { get; private set; }
@@ -64,6 +67,12 @@ namespace SpaceCraft.Host
             assets.UnlockingData.name = "UnlockingData";
             assets.GameSettingsPresets.Add(Settings("Chill", DataConfig.GameSettingMode.Chill, DataConfig.GameSettingDyingConsequences.NoConsequences, 0.8));
             assets.GameSettingsPresets.Add(Settings("Standard", DataConfig.GameSettingMode.Standard, DataConfig.GameSettingDyingConsequences.DropSomeItems, 1));
+            assets.GameSettingsPresets.Add(Settings("Intense", DataConfig.GameSettingMode.Intense, DataConfig.GameSettingDyingConsequences.DropAllItems, 1.5));
+            assets.GameSettingsPresets.Add(Settings("Hardcore", DataConfig.GameSettingMode.Hardcore, DataConfig.GameSettingDyingConsequences.DeleteSaveFile, 2));
+            JsonableGameState creative = Settings("Creative", DataConfig.GameSettingMode.Creative, DataConfig.GameSettingDyingConsequences.NoConsequences, 0);
+            creative.freeCraft = true;
+            creative.unlockedEverything = true;
+            assets.GameSettingsPresets.Add(creative);
             assets.NetworkContainer = WorldPrefabs.NetworkContainer("GroupNetworkContainer", true, false);
             assets.NetworkContainerStatic = WorldPrefabs.NetworkContainer("GroupNetworkContainerStatic", false, false);
             assets.NetworkContainerWithInventory = WorldPrefabs.NetworkContainer("GroupNetworkContainerWithInventory", false, true);
@@ -186,6 +195,14 @@ namespace SpaceCraft.Host
                     {
                         new PositionAndRotation { position = PlanetSceneBuilder.SpawnPoint, rotation = Quaternion.Euler(0, 90, 0) }
                     }
+                },
+                new PlanetData.SpawnPositions
+                {
+                    id = "Easy",
+                    positions = new List<PositionAndRotation>
+                    {
+                        new PositionAndRotation { position = PlanetSceneBuilder.SpawnPoint + new Vector3(40, 0, 0), rotation = Quaternion.identity }
+                    }
                 }
             };
             Planet.musicTracks = new List<MusicData> { Music("PrimeTheme", 120), Music("PrimeWind", 90) };
@@ -201,9 +218,18 @@ namespace SpaceCraft.Host
             Planet.layersToMoss = new List<TerrainLayer> { Sand };
             Planet.mossPotentialColors = new List<Color> { new Color(0.3f, 0.5f, 0.2f), new Color(0.5f, 0.6f, 0.2f) };
 
+            // A planet of a DLC (Steam and GOG): in the build, playable only once owned.
+            DlcPlanet = ScriptableObject.CreateInstance<PlanetData>();
+            DlcPlanet.name = DlcPlanetId;
+            DlcPlanet.id = DlcPlanetId;
+            DlcPlanet.showInBuild = true;
+            DlcPlanet.steamAppId = 2000001;
+            DlcPlanet.gogProductId = 1200000001;
+            DlcPlanet.spawnPositions = new PlanetData.SpawnPositions[0];
+
             PlanetList = ScriptableObject.CreateInstance<PlanetList>();
             PlanetList.name = "PlanetList";
-            Serialized.Set(PlanetList, "_planets", new[] { Planet });
+            Serialized.Set(PlanetList, "_planets", new[] { Planet, DlcPlanet });
         }
 
         private static MusicData Music(string name, int seconds)

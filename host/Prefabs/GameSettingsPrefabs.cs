@@ -5,8 +5,8 @@ using UnityEngine.UI;
 
 namespace SpaceCraft.Host
 {
-    // The prefabs that the new-game settings window (GameSettingsUi) instantiates for each setting: a drop-down, an
-    // on/off button and a slider, each with its label and its tooltip.
+    // The prefabs that the new-game settings window (GameSettingsUi) instantiates for each setting: a drop-down (its
+    // label, arrow and list template), an on/off button and a slider, each with its label and its tooltip.
     public static class GameSettingsPrefabs
     {
         public static GameObject DropDown()
@@ -16,7 +16,11 @@ namespace SpaceCraft.Host
                 root.AddComponent<RectTransform>();
                 UiDropDownAndHover dropDown = root.AddComponent<UiDropDownAndHover>();
                 dropDown.label = Ui.Text("Label", root);
-                Ui.Node("Dropdown", root).AddComponent<TMP_Dropdown>();
+                TMP_Dropdown list = Ui.Node("Dropdown", root).AddComponent<TMP_Dropdown>();
+                PersistentCalls.Add(list.onValueChanged, dropDown.OnSelectionChanged);
+                Ui.Text("Label", list.gameObject);
+                Ui.Node("Arrow", list.gameObject);
+                Ui.Node("Template", list.gameObject, false);
                 dropDown.uiTooltip = Tooltip(root);
             });
         }
@@ -42,6 +46,7 @@ namespace SpaceCraft.Host
                 UiSliderFloat sliderFloat = root.AddComponent<UiSliderFloat>();
                 sliderFloat.textLabel = Ui.Text("Label", root);
                 sliderFloat.slider = Ui.Slider("Slider", root);
+                PersistentCalls.Add(sliderFloat.slider.onValueChanged, sliderFloat.OnSlide);
                 sliderFloat.textValue = Ui.Text("Value", root);
                 sliderFloat.uiTooltip = Tooltip(root);
             });

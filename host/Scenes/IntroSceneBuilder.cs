@@ -53,7 +53,7 @@ namespace SpaceCraft.Host
             intro.socialCorner = Ui.Node("SocialCorner", canvas);
             intro.steamButton = Ui.Node("SteamButton", intro.socialCorner, false);
             intro.DLCCanvas = Ui.Node("DLCCanvas", canvas, false);
-            MainMenuBuilder.Build(intro);
+            MainMenuBuilder.Build(intro, _assets);
         }
 
         // The new-game settings window (hidden until a new save is chosen): the presets, the planets, the prefabs of

@@ -5,10 +5,11 @@ using UnityEngine.StandIn;
 namespace SpaceCraft.Host
 {
     // The main menu's pages and their buttons, as the Intro scene wires them to Intro: the base page (play, options,
-    // multiplayer, quit), the social corner's links, the saves list, the options page and the multiplayer page, each with its back button.
+    // multiplayer, quit, the DLC planet shown until owned), the social corner's links, the saves list (a new game),
+    // the options page and the multiplayer page, each with its back button.
     public static class MainMenuBuilder
     {
-        public static void Build(Intro intro)
+        public static void Build(Intro intro, GameAssets assets)
         {
             Localized(Ui.Button("Play", intro.baseContainer, intro.ShowSaveFilesList), "Menu_Play");
             Localized(Ui.Button("Options", intro.baseContainer, intro.ShowOptionsMenu), "Menu_Options");
@@ -20,11 +21,26 @@ namespace SpaceCraft.Host
             Ui.Button("Youtube", intro.socialCorner, intro.OnClickYoutube);
             Ui.Button("Update", intro.socialCorner, intro.OnClickUpdate);
             Ui.Button("DLC", intro.DLCCanvas, intro.OnClickDLC);
+            GameObject dlcPlanet = Ui.Text("DlcPlanet", intro.baseContainer, assets.DlcPlanet.id + ": a DLC planet").gameObject;
+            Serialized.Set(dlcPlanet.AddComponent<HideIfOwnPlanet>(), "_planets", assets.PlanetList);
+            Serialized.Set(dlcPlanet.GetComponent<HideIfOwnPlanet>(), "_planet", assets.DlcPlanet);
 
+            Ui.Button("NewGame", intro.saveFilesContainer, () => intro.saveFileSelector.NewSaveFile(NewSaveName()), "New game");
             Localized(Ui.Button("Back", intro.saveFilesContainer, intro.ShowMainMenu), "Menu_Back");
             OptionsBuilder.Build(intro.optionsMenu);
             Localized(Ui.Button("Back", intro.optionsMenu, intro.ShowMainMenu), "Menu_Back");
             Localized(Ui.Button("Back", intro.multiplayerMenu, intro.ShowMainMenu), "Menu_Back");
+        }
+
+        // The first free "Survival-N" (the name the saves list gives a new game).
+        private static string NewSaveName()
+        {
+            int number = 1;
+            while (System.IO.File.Exists(GameBoot.SaveFilePath("Survival-" + number)))
+            {
+                number++;
+            }
+            return "Survival-" + number;
         }
 
         // The button's label shows the translation of the key.

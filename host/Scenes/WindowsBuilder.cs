@@ -23,6 +23,9 @@ namespace SpaceCraft.Host
             windowsHandler.postProcessMenusVolume = Ui.Node("PostProcessMenus", windows, false);
             windowsHandler.toHideWhenInWindow = toHideWhenInWindow;
             DisplayersHandler displayers = windows.AddComponent<DisplayersHandler>();
+            displayers.informationsDisplayer = Ui.Node("Informations", windows).AddComponent<InformationsDisplayer>();
+            displayers.informationsDisplayer.informationDisplayerGameObject = UiPrefabs.InformationDisplayer();
+            displayers.informationsDisplayer.grid = Ui.Node("Grid", displayers.informationsDisplayer.gameObject);
             BuildGamepadHandler(windows);
             BuildPause(windows);
             MenuWindowsBuilder.Build(windows);
