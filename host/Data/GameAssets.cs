@@ -154,6 +154,10 @@ namespace SpaceCraft.Host
             vegetube.unitGenerationPlants = 0.2f;
             vegetube.unitGenerationEnergy = -0.3f;
 
+            Add(GroupAssets.Constructible("Sign", SignalPrefabs.Sign(), DataConfig.GroupCategory.BaseBuilding, iron));
+            Add(GroupAssets.Constructible("Lamp1", SignalPrefabs.Lamp(), DataConfig.GroupCategory.BaseBuilding, iron, silicon));
+            Add(GroupAssets.Constructible("Teleporter1", SignalPrefabs.Teleporter(), DataConfig.GroupCategory.Machines, iron, cobalt, silicon));
+            Add(GroupAssets.Constructible("Beacon1", SignalPrefabs.Beacon(), DataConfig.GroupCategory.BaseBuilding, iron, silicon));
             Add(GroupAssets.Constructible("PortalGenerator1", WorldPrefabs.Building("PortalGenerator1", new Vector3(3, 3, 3)), DataConfig.GroupCategory.Machines, iron, cobalt, silicon));
 
             StaticAvailableObjects = ScriptableObject.CreateInstance<StaticAvailableObjects>();

@@ -24,14 +24,15 @@ namespace SpaceCraft.Host
             windows.AddComponent<DisplayersHandler>();
             BuildGamepadHandler(windows);
             BuildPause(windows);
+            new SignalWindowsBuilder(_assets).Build(windows);
         }
 
-        // While a window is open the gameplay actions are off but the pause action (it closes the window).
+        // While a window is open the gameplay actions are off but the pause action (it closes the window) and Enter.
         private void BuildGamepadHandler(GameObject windows)
         {
             PlayerControls controls = _assets.Controls;
             WindowsGamepadHandler gamepad = windows.AddComponent<WindowsGamepadHandler>();
-            Serialized.Set(gamepad, "_gameplayInputsActiveInUI", new[] { controls.Reference("Escape") });
+            Serialized.Set(gamepad, "_gameplayInputsActiveInUI", new[] { controls.Reference("Escape"), controls.Reference("PressEnter") });
             Serialized.Set(gamepad, "_inputMap", controls.Asset);
             Serialized.Set(gamepad, "_inputUISubmit", controls.Reference("Submit"));
             Serialized.Set(gamepad, "_inputUIPin", controls.Reference("Pin"));

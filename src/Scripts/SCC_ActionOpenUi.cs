@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace SpaceCraft
@@ -35,6 +37,12 @@ namespace SpaceCraft
             if (uiOpened is UiWindowDeparturePlatform uiWindowDeparturePlatform)
             {
                 uiWindowDeparturePlatform.SetInventoryDeparturePlatform(GetComponentInParent<InventoryAssociated>(), GetComponentInParent<MachineDeparturePlatform>());
+            }
+
+            if (uiOpened is UiWindowTeleporter uiWindowTeleporter)
+            {
+                uiWindowTeleporter.SetTeleporter(GetComponent<ActionnableInteractive>(), new HashSet<GameObject>(WorldObjectsHandler.Instance.GetConstructedWorldObjects()
+                    .Where(wo => wo.GetGroup().GetId() == uiWindowTeleporter.teleporterGroup.id && wo.GetGameObject() != null).Select(wo => wo.GetGameObject())));
             }
 
 

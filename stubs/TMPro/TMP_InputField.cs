@@ -1,6 +1,8 @@
-// Stand-in for TMPro.TMP_InputField (TextMeshPro): holds the typed text (cut to characterLimit) and whether it has focus.
+// Stand-in for TMPro.TMP_InputField (TextMeshPro): holds the typed text (cut to characterLimit), tells its changes and
+// whether it has focus.
 using System;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -8,6 +10,13 @@ namespace TMPro
 {
     public class TMP_InputField : Selectable
     {
+        [Serializable]
+        public class OnChangeEvent : UnityEvent<string>
+        {
+        }
+
+        public OnChangeEvent onValueChanged = new OnChangeEvent();
+
         [SerializeField] private string _text = string.Empty;
         [SerializeField] private int _characterLimit;
         [NonSerialized] private bool _inputActivated;
@@ -22,7 +31,12 @@ namespace TMPro
                 {
                     newText = newText.Substring(0, _characterLimit);
                 }
+                if (_text == newText)
+                {
+                    return;
+                }
                 _text = newText;
+                onValueChanged.Invoke(_text);
             }
         }
 
