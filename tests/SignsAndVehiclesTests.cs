@@ -1,8 +1,7 @@
-using System.IO;
 using System.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.StandIn;
+using SpaceCraft.Host;
 using Xunit;
 
 namespace SpaceCraft.Tests
@@ -22,32 +21,28 @@ namespace SpaceCraft.Tests
             GameObject sign = Place(game, "Sign", start + player.forward * 3f);
             GameObject beaconMark = beacon.transform.Find("BeaconCanvas").gameObject;
             Assert.True(beaconMark.activeSelf);
-            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
 
             game.Tap("Action");
             game.RunFor(0.1f);
             Assert.Equal(DataConfig.UiType.TextInput, windows.GetOpenedUi());
-            Assert.NotNull(Camera.main);
             Assert.False(beaconMark.activeSelf);
-            Type("InputField", "North base");
-            game.Tap("PressEnter");
-            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+            Assert.True(game.Devices.Type("InputField", "North base"));
             Assert.False(windows.GetHasUiOpen());
             Assert.Equal("North base", sign.GetComponentInChildren<TextMeshProUGUI>().text);
 
             GameObject lamp = Place(game, "Lamp1", start + player.forward * 2.3f);
             game.Tap("Action");
             Assert.Equal(DataConfig.UiType.ColorPicker, windows.GetOpenedUi());
-            game.Boot.Assets.Controls.Reference("Hue").action.Press();
+            game.Devices.Press("Hue");
             game.RunFor(2f);
-            game.Boot.Assets.Controls.Reference("Hue").action.Release();
+            game.Devices.Release("Hue");
             Color chosen = lamp.GetComponentInChildren<Light>().color;
             Assert.NotEqual(Color.white, chosen);
-            Pointer.Click(PlayerDevicesFind("CopyColor"));
+            Assert.True(game.Devices.Click("CopyColor"));
             game.Tap("Escape");
             GameObject secondLamp = Place(game, "Lamp1", start + player.forward * 1.7f);
             game.Tap("Action");
-            Pointer.Click(PlayerDevicesFind("PasteColor"));
+            Assert.True(game.Devices.Click("PasteColor"));
             game.Tap("Escape");
             Assert.Equal(chosen, secondLamp.GetComponentInChildren<Light>().color);
 
@@ -56,12 +51,26 @@ namespace SpaceCraft.Tests
             Assert.True(beaconMark.activeSelf);
             game.Tap("Action");
             Assert.Equal(DataConfig.UiType.Teleporter, windows.GetOpenedUi());
-            GameObject line = PlayerDevicesFind("Line(Clone)");
+            GameObject line = PlayerDevices.FindUi("Line(Clone)");
             Assert.Equal("500 : 20 : 540", line.GetComponentInChildren<TextMeshProUGUI>().text);
-            Assert.Single(line.transform.parent.GetComponentsInChildren<UiClickList>(true).Single().grid.transform.Cast<Transform>());
-            Pointer.Click(line);
+            Assert.Equal(1, line.transform.parent.childCount);
+            Assert.True(game.Devices.Click("Line(Clone)"));
             game.RunFor(2f);
             Assert.True(Vector3.Distance(far.transform.position, player.position) < 0.1f, "player at " + player.position);
+
+            GameObject nearMark = Place(game, "Beacon1", player.position + player.forward * 1.5f).transform.Find("BeaconCanvas").gameObject;
+            Assert.True(nearMark.activeSelf);
+            Vector3 onScreen = Camera.main.WorldToScreenPoint(nearMark.transform.parent.Find("BeaconTop").position);
+            Assert.True(Vector3.Distance(new Vector3(onScreen.x, onScreen.y, 0), nearMark.transform.position) < 0.01f);
+            Assert.False(beaconMark.activeSelf);
+            game.Tap("Action");
+            game.RunFor(0.1f);
+            Assert.False(nearMark.activeSelf);
+            game.Tap("Action");
+            game.RunFor(0.1f);
+            Assert.True(nearMark.activeSelf);
+            game.Tap("Escape");
+            Assert.True(game.Devices.Click("UiWindowPause/Save"));
 
             Assert.Empty(game.Exceptions);
             using GameSession second = game.Restart("j37");
@@ -76,16 +85,6 @@ namespace SpaceCraft.Tests
             WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId(groupId), position, Quaternion.LookRotation(-game.Player.transform.forward), result: go => placed = go);
             game.RunFor(1f);
             return placed;
-        }
-
-        private static GameObject PlayerDevicesFind(string name)
-        {
-            return Object.FindObjectsByType<RectTransform>(FindObjectsSortMode.None).First(node => node.name == name && node.gameObject.activeInHierarchy).gameObject;
-        }
-
-        private static void Type(string field, string text)
-        {
-            PlayerDevicesFind(field).GetComponent<TMP_InputField>().text = text;
         }
     }
 }
