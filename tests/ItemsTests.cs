@@ -79,6 +79,41 @@ namespace SpaceCraft.Tests
             Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
         }
 
+        [Fact]
+        public void CraftStationCraftsInTheBackpackOrInTheWorldChainsAndPinsRecipes()
+        {
+            using GameSession game = GameSession.Start("j09");
+            Inventory backpack = Backpack(game, "Silicon", "Silicon", "Iron", "PinChip1");
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("CraftStation1"), InFront(game), Quaternion.identity);
+            game.RunFor(3f);
+            game.Tap("OpenInventory");
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/PinChip1"));
+            game.Tap("Escape");
+            game.RunFor(0.5f);
+            int crafted = CraftManager.GetTotalCraftedObjects();
+
+            game.Tap("Action");
+            Assert.True(game.Devices.Hover("UiWindowCraft/Grid/WaterBottle1"));
+            Assert.Contains("Ingredient0: item Silicon", game.Devices.Screen());
+            game.Devices.Press("AccessibilityKey");
+            Assert.True(game.Devices.Click("UiWindowCraft/Grid/WaterBottle1"));
+            game.Devices.Release("AccessibilityKey");
+            Assert.True(game.Devices.Click("UiWindowCraft/Grid/OxygenTank1"));
+            Assert.True(game.Devices.RightClick("UiWindowCraft/Grid/OxygenCapsule1"));
+            game.RunFor(0.1f);
+            Assert.Equal(new[] { "Silicon", "Iron", "WaterBottle1" }, Ids(backpack));
+            Assert.Contains("window UiWindowCraft", game.Devices.Screen());
+            Assert.Equal(1, PlayerDevices.FindUi("PinedRecipes/Grid").transform.childCount);
+
+            Assert.True(game.Devices.Click("UiWindowCraft/Grid/FlowerPot1"));
+            game.RunFor(0.5f);
+            Assert.Equal(new[] { "WaterBottle1" }, Ids(backpack));
+            Assert.DoesNotContain("window UiWindowCraft", game.Devices.Screen());
+            Assert.Contains(WorldObjectsHandler.Instance.GetAllWorldObjects().Values, wo => wo.GetGroup().GetId() == "FlowerPot1" && wo.GetGameObject() != null);
+            Assert.Equal(crafted + 2, CraftManager.GetTotalCraftedObjects());
+            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+        }
+
         // Items given to the backpack as picked up, in this order.
         private static Inventory Backpack(GameSession game, params string[] groupIds)
         {

@@ -14,6 +14,7 @@ namespace SpaceCraft.Host
             item.associatedGameObject = prefab;
             item.icon = Icon(id);
             item.itemCategory = category;
+            item.craftableInList = new List<DataConfig.CraftableIn>();
             item.unlockingWorldUnit = DataConfig.WorldUnitType.Terraformation;
             item.unlockingValue = 0;
             item.displayInLogisticType = DataConfig.LogisticDisplayType.Display;

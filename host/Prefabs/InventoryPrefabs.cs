@@ -61,10 +61,23 @@ namespace SpaceCraft.Host
             });
         }
 
-        // An icon with its background, fill and name (ingredients in the item infos, the group selector's choice).
+        // An icon with its background, fill and name (a group list's entry, as prefab; ingredients in the item infos).
+        public static GameObject GroupDisplayer()
+        {
+            return Objects.CreatePrefab("GroupDisplayer", root =>
+            {
+                root.AddComponent<RectTransform>();
+                GroupDisplayer(root);
+            });
+        }
+
         public static GroupDisplayer GroupDisplayer(string name, GameObject parent)
         {
-            GameObject node = Ui.Node(name, parent);
+            return GroupDisplayer(Ui.Node(name, parent));
+        }
+
+        private static GroupDisplayer GroupDisplayer(GameObject node)
+        {
             GroupDisplayer displayer = node.AddComponent<GroupDisplayer>();
             displayer.background = node.AddComponent<Image>();
             displayer.image = Ui.Image("Icon", node);

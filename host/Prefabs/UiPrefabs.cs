@@ -33,6 +33,7 @@ namespace SpaceCraft.Host
             mask.AddComponent<RectMask2D>();
             list.grid = Ui.Node("Grid", mask);
             list.grid.AddComponent<GridLayoutGroup>();
+            list.groupDisplayerGameObject = InventoryPrefabs.GroupDisplayer();
             list.imageMore = Ui.Node("More", node);
             list.showMoreAt = 8;
             return list;

@@ -5,8 +5,9 @@ using UnityEngine.UI;
 
 namespace SpaceCraft.Host
 {
-    // The item windows that WindowsHandler opens, hidden until opened: the container (backpack left, container right)
-    // and the equipment (backpack and equipment); and the item infos shown on hovering an item (DisplayersHandler's).
+    // The item windows that WindowsHandler opens, hidden until opened: the container (backpack left, container right),
+    // the equipment (backpack and equipment) and the craft window; the pinned recipes; and DisplayersHandler's item infos
+    // (shown on hovering an item) and informations (the items that leave or enter the backpack).
     public class ItemWindowsBuilder
     {
         private readonly GameAssets _assets;
@@ -20,7 +21,12 @@ namespace SpaceCraft.Host
         {
             BuildContainer(windows);
             BuildEquipment(windows);
+            BuildCraft(windows);
             displayers.groupInfosDisplayer = BuildGroupInfos(windows);
+            GameObject informations = Ui.Node("Informations", windows);
+            displayers.informationsDisplayer = informations.AddComponent<InformationsDisplayer>();
+            displayers.informationsDisplayer.grid = Ui.Node("Grid", informations);
+            displayers.informationsDisplayer.informationDisplayerGameObject = UiPrefabs.InformationDisplayer();
         }
 
         private static void BuildContainer(GameObject windows)
@@ -41,6 +47,17 @@ namespace SpaceCraft.Host
             equipment.currentTokens = Ui.Text("Tokens", equipment.terraTokensContainer);
         }
 
+        // The craft window lists the station's recipes in its grid; the pinned recipes stay on screen beside the windows.
+        private static void BuildCraft(GameObject windows)
+        {
+            UiWindowCraft craft = Window<UiWindowCraft>("UiWindowCraft", windows, "Craft");
+            craft.grid = Ui.Node("Grid", craft.gameObject).AddComponent<GridLayoutGroup>();
+            GameObject pined = Ui.Node("PinedRecipes", windows);
+            CanvasPinedRecipes pinedRecipes = pined.AddComponent<CanvasPinedRecipes>();
+            pinedRecipes.grid = Ui.Node("Grid", pined);
+            pinedRecipes.informationDisplayerGameObject = UiPrefabs.InformationDisplayer();
+        }
+
         // A window, hidden until WindowsHandler opens it, with its title.
         private static T Window<T>(string name, GameObject windows, string title) where T : UiWindow
         {
@@ -53,7 +70,7 @@ namespace SpaceCraft.Host
         // The infos box: name, the recipe's ingredients (greyed when missing) and the blocks GroupInfosDisplayer fills.
         private static GroupInfosDisplayer BuildGroupInfos(GameObject windows)
         {
-            GameObject root = Ui.Node("GroupInfosDisplayer", windows, false);
+            GameObject root = Ui.Node("GroupInfosDisplayer", windows);
             GroupInfosDisplayer infos = root.AddComponent<GroupInfosDisplayer>();
             GameObject container = Ui.Node("Container", root);
             infos.containerRectTransform = container.GetComponent<RectTransform>();

@@ -29,12 +29,13 @@ namespace SpaceCraft.Host
             new ItemWindowsBuilder(_assets).Build(windows, displayers);
         }
 
-        // While a window is open the gameplay actions are off but the pause action (it closes the window).
+        // While a window is open the gameplay actions are off but the pause action (it closes the window) and the
+        // accessibility key (held, a click in a window chains crafts or moves all items of a group).
         private void BuildGamepadHandler(GameObject windows)
         {
             PlayerControls controls = _assets.Controls;
             WindowsGamepadHandler gamepad = windows.AddComponent<WindowsGamepadHandler>();
-            Serialized.Set(gamepad, "_gameplayInputsActiveInUI", new[] { controls.Reference("Escape") });
+            Serialized.Set(gamepad, "_gameplayInputsActiveInUI", new[] { controls.Reference("Escape"), controls.Reference("AccessibilityKey") });
             Serialized.Set(gamepad, "_inputMap", controls.Asset);
             Serialized.Set(gamepad, "_inputUISubmit", controls.Reference("Submit"));
             Serialized.Set(gamepad, "_inputUIPin", controls.Reference("Pin"));

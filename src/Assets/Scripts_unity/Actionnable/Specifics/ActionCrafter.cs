@@ -24,6 +24,7 @@ public class ActionCrafter : Actionnable {
     private string hoverFinalId;
 
     public override void Start() {
+        base.Start();
         hoverFinalId = (hoverLocalizationId == "" || hoverLocalizationId == null) ? "UI_Craft" : hoverLocalizationId;
     }
     
