@@ -154,6 +154,8 @@ namespace SpaceCraft.Host
             vegetube.unitGenerationPlants = 0.2f;
             vegetube.unitGenerationEnergy = -0.3f;
 
+            PlayerItems.Create(Groups, iron, silicon);
+
             Add(GroupAssets.Constructible("PortalGenerator1", WorldPrefabs.Building("PortalGenerator1", new Vector3(3, 3, 3)), DataConfig.GroupCategory.Machines, iron, cobalt, silicon));
 
             StaticAvailableObjects = ScriptableObject.CreateInstance<StaticAvailableObjects>();

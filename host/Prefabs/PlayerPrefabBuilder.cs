@@ -72,8 +72,9 @@ namespace SpaceCraft.Host
                 audio.soundContainerConstruction = root.AddComponent<AudioSource>();
                 audio.soundContainerPlayer = root.AddComponent<AudioSource>();
                 audio.soundJetPack = root.AddComponent<AudioSource>();
+                audio.recoltMixer = new UnityEngine.Audio.AudioMixer { name = "RecoltMixer" };
                 PlayerStatus status = root.AddComponent<PlayerStatus>();
-                status.canisterGroup = assets.Groups["OxygenCapsule1"];
+                status.canisterGroup = assets.Groups["Canister"];
                 status.dyingSound = root.AddComponent<AudioSource>();
                 PlayerLookable lookable = root.AddComponent<PlayerLookable>();
                 lookable.m_Camera = cameraObject.transform;

@@ -110,7 +110,8 @@ namespace SpaceCraft.Host
             GlobalAudioHandler globalAudio = managers.AddComponent<GlobalAudioHandler>();
             Serialized.Set(globalAudio, "_audioSource", uiAudio.AddComponent<AudioSource>());
             managers.AddComponent<AudioResourcesHandler>();
-            managers.AddComponent<VisualsResourcesHandler>();
+            VisualsResourcesHandler visuals = managers.AddComponent<VisualsResourcesHandler>();
+            visuals.hoverMinableMaterial = new Material(Shader.Find("Standard")) { name = "HoverMinable" };
             UnlockingHandler unlocking = managers.AddComponent<UnlockingHandler>();
             unlocking.unlockingData = _assets.UnlockingData;
             unlocking.audioOnDecode = uiAudio.GetComponent<AudioSource>();

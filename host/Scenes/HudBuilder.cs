@@ -36,7 +36,7 @@ namespace SpaceCraft.Host
             Gauge<PlayerGaugeHealth>("GaugeHealth", gauges);
 
             GameObject effects = Ui.Node("Effects", hudBase);
-            Ui.Node("EffectVisual", effects);
+            PlayerHudBuilder.Build(hudBase, effects);
 
             GameObject tutorialCanvas = Ui.Node("Tutorial", hudBase);
             TutorialHandler tutorial = tutorialCanvas.AddComponent<TutorialHandler>();

@@ -21,7 +21,7 @@ namespace SpaceCraft.Host
             WindowsHandler windowsHandler = windows.AddComponent<WindowsHandler>();
             windowsHandler.postProcessMenusVolume = Ui.Node("PostProcessMenus", windows, false);
             windowsHandler.toHideWhenInWindow = toHideWhenInWindow;
-            windows.AddComponent<DisplayersHandler>();
+            WorldDisplayersBuilder.Build(windows.AddComponent<DisplayersHandler>());
             BuildGamepadHandler(windows);
             BuildPause(windows);
         }

@@ -25,6 +25,9 @@ namespace Unity.Collections
             _length = length;
         }
 
+        // Stand-in: how many items it holds (read by the stand-in's client RPC delivery).
+        internal int Count => _items == null ? 0 : _length;
+
         public T this[int index]
         {
             get

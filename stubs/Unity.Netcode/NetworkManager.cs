@@ -92,6 +92,7 @@ namespace Unity.Netcode
             IsServer = true;
             IsClient = true;
             IsListening = true;
+            ClientRpcDelivery.Install();
             SceneManager.sceneLoaded += OnSceneLoaded;
             SpawnSceneObjects(FindObjectsByType<NetworkObject>(FindObjectsSortMode.None));
 

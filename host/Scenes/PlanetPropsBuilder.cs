@@ -1,0 +1,69 @@
+using UnityEngine;
+
+namespace SpaceCraft.Host
+{
+    // What the planet scene holds for the player around the yard (40 m from the spawn point, the player facing +x from
+    // YardPoint): a rock of iron to mine in front, a pond to drink at (with a water filter) and swim in behind, a
+    // breathable area on the left and a damage zone on the right.
+    public class PlanetPropsBuilder
+    {
+        public static readonly Vector3 YardPoint = PlanetSceneBuilder.SpawnPoint + new Vector3(0, 0, 40);
+
+        public static readonly Vector3 RockPosition = YardPoint + new Vector3(3.2f, 0, 0);
+
+        public static readonly Vector3 PondPosition = YardPoint + new Vector3(-8, 0, 0);
+
+        public static readonly Vector3 BreathableAreaPosition = YardPoint + new Vector3(0, 0, 10);
+
+        public static readonly Vector3 DamageZonePosition = YardPoint + new Vector3(0, 0, -10);
+
+        private readonly GameAssets _assets;
+
+        public PlanetPropsBuilder(GameAssets assets)
+        {
+            _assets = assets;
+        }
+
+        public void Build()
+        {
+            GameObject rock = new GameObject("RockIron");
+            rock.transform.position = RockPosition;
+            WorldPrefabs.AddModel(rock, new Vector3(1, 2.4f, 1));
+            BoxCollider rockCollider = rock.AddComponent<BoxCollider>();
+            rockCollider.size = new Vector3(1, 2.4f, 1);
+            rockCollider.center = new Vector3(0, 1.2f, 0);
+            Serialized.Set(rock.AddComponent<WorldUniqueId>(), "worldUniqueId", 101000001);
+            rock.AddComponent<WorldObjectFromScene>().SetGroupData(_assets.Groups["Iron"]);
+            rock.AddComponent<ActionMinable>();
+
+            GameObject pond = Zone("Pond", PondPosition, new Vector3(6, 1.2f, 6), GameConfig.layerWaterName, DataConfig.HomemadeTag.IsUnderWater);
+            ActionDrink drink = pond.AddComponent<ActionDrink>();
+            drink.drinkValue = 20;
+            drink.groupDataWaterFilter = _assets.Groups["WaterFilter"];
+
+            Zone("BreathableArea", BreathableAreaPosition, new Vector3(4, 3, 4), GameConfig.layerIgnoreRaycast, DataConfig.HomemadeTag.IsInsideBreathableArea);
+
+            GameObject damage = Zone("DamageZone", DamageZonePosition, new Vector3(4, 3, 4), GameConfig.layerIgnoreRaycast, null);
+            DamageZone damageZone = damage.AddComponent<DamageZone>();
+            damageZone.damagePerHit = 10;
+            damageZone.damageHitInterval = 1;
+        }
+
+        // A trigger box standing on the ground, tagged for PlayerDirectEnvironment when a tag is given.
+        private static GameObject Zone(string name, Vector3 position, Vector3 size, string layer, DataConfig.HomemadeTag? tag)
+        {
+            GameObject zone = new GameObject(name);
+            zone.transform.position = position;
+            zone.layer = LayerMask.NameToLayer(layer);
+            BoxCollider box = zone.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = size;
+            box.center = new Vector3(0, size.y / 2, 0);
+            if (tag.HasValue)
+            {
+                zone.AddComponent<HomemadeTag>().homemadeTag = tag.Value;
+            }
+            return zone;
+        }
+    }
+}
