@@ -1,0 +1,69 @@
+using System.Linq;
+using SpaceCraft.Host;
+using UnityEngine;
+using Xunit;
+
+namespace SpaceCraft.Tests
+{
+    // J05: what the player aims at (PlayerAimController's ray from the camera) shows its name; the action input mines
+    // the rock after the multitool's mining time and grabs an item from the ground, unless the backpack is full.
+    public class AimAndActTests
+    {
+        [Fact]
+        public void AimingShowsTheRocksNameTheActionMinesItThenGrabsTheItemLookedDownAt()
+        {
+            using GameSession game = StartAtTheRockWithCobaltOnTheGround();
+            game.Devices.Tap("Action");
+            game.RunFor(0.5f);
+            Assert.Empty(Backpack(game));
+            game.RunFor(1f);
+            Assert.Equal(new[] { "Iron" }, Backpack(game));
+
+            game.Devices.Look(0, -400);
+            game.RunFor(0.5f);
+            Assert.Contains("ItemName: Cobalt", game.Devices.Screen());
+            game.Devices.Tap("Action");
+            game.RunFor(0.5f);
+            Assert.Equal(new[] { "Iron", "Cobalt" }, Backpack(game));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void AFullBackpackRefusesTheRockAndTheItemWithItsMessage()
+        {
+            using GameSession game = StartAtTheRockWithCobaltOnTheGround();
+            Inventory backpack = game.Player.GetPlayerBackpack().GetInventory();
+            for (int i = 0; i < backpack.GetSize(); i++)
+            {
+                InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId("Silicon"), backpack);
+            }
+            game.Devices.Tap("Action");
+            Assert.Contains("HoverText: Inventory full", game.Devices.Screen());
+            game.Devices.Look(0, -400);
+            game.RunFor(2f);
+            game.Devices.Tap("Action");
+            game.RunFor(0.5f);
+
+            Assert.DoesNotContain("Iron", Backpack(game));
+            Assert.DoesNotContain("Cobalt", Backpack(game));
+            Assert.NotNull(GameObject.Find("RockIron"));
+            Assert.Empty(game.Exceptions);
+        }
+
+        // The player at the yard, facing the rock, with a piece of cobalt on the ground between them; its name shows.
+        private static GameSession StartAtTheRockWithCobaltOnTheGround()
+        {
+            GameSession game = GameSession.Start("aim");
+            game.Player.SetPlayerPlacement(PlanetPropsBuilder.YardPoint, Quaternion.Euler(0, 90, 0), true);
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Cobalt"), PlanetPropsBuilder.YardPoint + new Vector3(1.5f, 0, 0), Quaternion.identity);
+            game.RunFor(1f);
+            Assert.Contains("ItemName: Iron", game.Devices.Screen());
+            return game;
+        }
+
+        private static string[] Backpack(GameSession game)
+        {
+            return game.Player.GetPlayerBackpack().GetInventory().GetInsideWorldObjects().Select(wo => wo.GetGroup().GetId()).ToArray();
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using SpaceCraft.Host;
+using UnityEngine;
+using Xunit;
+
+namespace SpaceCraft.Tests
+{
+    // J03: oxygen, water and health drain by GaugesConsumptionHandler's rates times the settings' modifier, the HUD
+    // gauges and their alerts follow; a breathable area refills oxygen, the pond quenches thirst through a water filter.
+    public class VitalsTests
+    {
+        [Fact]
+        public void OutsideOxygenDrainsTheLowAlertShowsAndTheBreathableAreaRefillsIt()
+        {
+            using GameSession game = Join(PlayerSave.Text(PlanetPropsBuilder.YardPoint, 40, 100, 100, new string[0], new string[0]));
+            PlayerGaugesHandler gauges = game.Player.GetGaugesHandler();
+            float oxygen = gauges.GetPlayerOxygenValue();
+            game.RunFor(5f);
+            Assert.InRange(oxygen - gauges.GetPlayerOxygenValue(), 9.5f - 0.4f, 9.5f + 0.4f);
+            Assert.Equal(gauges.GetPlayerOxygenValue(), PlayerGauge<PlayerGaugeOxygen>.Instance.gaugeSlider.value);
+            Assert.Contains("HoverText: Oxygen low", game.Devices.Screen());
+
+            game.Devices.Look(-750, 0);
+            game.Devices.Move(0, 1);
+            game.RunFor(2f);
+            game.Devices.Move(0, 0);
+            game.RunFor(1f);
+            Assert.Equal(100f, PlayerGauge<PlayerGaugeOxygen>.Instance.gaugeSlider.value);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void TheDrainFollowsTheSettingsModifierAndThePondFillsWaterUpToItsMaximum()
+        {
+            using GameSession game = Join(PlayerSave.Text(PlanetPropsBuilder.PondPosition + new Vector3(-4, 0, 0), 100, 65, 100, new string[0], new[] { "WaterFilter" }, 0.5));
+            PlayerGaugesHandler gauges = game.Player.GetGaugesHandler();
+            float water = gauges.GetPlayerThirstValue();
+            float health = gauges.GetPlayerHealthValue();
+            game.RunFor(10f);
+            Assert.InRange(water - gauges.GetPlayerThirstValue(), 0.65f - 0.05f, 0.65f + 0.05f);
+            Assert.InRange(health - gauges.GetPlayerHealthValue(), 0.3f - 0.05f, 0.3f + 0.05f);
+
+            game.Devices.Look(0, -167);
+            game.RunFor(0.5f);
+            game.Devices.Tap("Action");
+            game.RunFor(0.5f);
+            Assert.InRange(gauges.GetPlayerThirstValue(), 84f, 85f);
+            game.Devices.Tap("Action");
+            game.RunFor(0.5f);
+            Assert.True(gauges.GetPlayerThirstValue() > 99.9f);
+            game.Devices.Tap("Action");
+            Assert.Contains("HoverText: Already full", game.Devices.Screen());
+            Assert.Empty(game.Exceptions);
+        }
+
+        private static GameSession Join(string saveText)
+        {
+            GameSession game = GameSession.StartWithSaveFile("vitals", saveText);
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(1.5f);
+            return game;
+        }
+    }
+}
