@@ -110,10 +110,10 @@ namespace SpaceCraft.Host
             GlobalAudioHandler globalAudio = managers.AddComponent<GlobalAudioHandler>();
             Serialized.Set(globalAudio, "_audioSource", uiAudio.AddComponent<AudioSource>());
             managers.AddComponent<AudioResourcesHandler>();
-            VisualsResourcesHandler visuals = managers.AddComponent<VisualsResourcesHandler>();
-            visuals.hoverMinableMaterial = new Material(Shader.Find("Standard")) { name = "HoverMinable" };
+            InventoryPrefabs.SetVisuals(managers.AddComponent<VisualsResourcesHandler>());
             UnlockingHandler unlocking = managers.AddComponent<UnlockingHandler>();
             unlocking.unlockingData = _assets.UnlockingData;
+            unlocking.bluePrintChipGroupData = _assets.Groups["BlueprintT1"];
             unlocking.audioOnDecode = uiAudio.GetComponent<AudioSource>();
         }
 
