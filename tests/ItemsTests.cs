@@ -75,7 +75,7 @@ namespace SpaceCraft.Tests
             game.RunFor(0.5f);
             Assert.Equal(12, backpack.GetSize());
             Assert.Equal(12, backpack.GetInsideWorldObjects().Count);
-            Assert.Equal(4, WorldObjectsHandler.Instance.GetAllWorldObjects().Values.Count(wo => wo.GetGameObject() != null && wo.GetGroup().GetId() != "EscapePod"));
+            Assert.Equal(4, WorldObjectsHandler.Instance.GetAllWorldObjects().Values.Count(wo => wo.GetGameObject() != null && wo.GetGroup().GetId() != "EscapePod" && !WorldObjectsIdHandler.IsWorldObjectFromScene(wo.GetId())));
             Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
         }
 
