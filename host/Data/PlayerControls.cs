@@ -32,6 +32,7 @@ namespace SpaceCraft.Host
             Add(player, "OpenChatWindow", InputActionType.Button, "<Keyboard>/t");
             Add(player, "PressEnter", InputActionType.Button, "<Keyboard>/enter");
             Add(player, "DevSecretKey", InputActionType.Button, "<Keyboard>/f12");
+            Add(player, "TogglePlayMode", InputActionType.Button, "<Keyboard>/f9");
             Add(player, "AccessibilityKey", InputActionType.Button, "<Keyboard>/leftCtrl");
             InputActionMap ui = Asset.AddActionMap("UI");
             Add(ui, "Navigate", InputActionType.Value, "<Gamepad>/leftStick");
@@ -44,6 +45,9 @@ namespace SpaceCraft.Host
             Add(ui, "Sort", InputActionType.Button, "<Gamepad>/leftShoulder");
             Add(ui, "MoveAll", InputActionType.Button, "<Gamepad>/rightShoulder");
             Add(ui, "Logistic", InputActionType.Button, "<Gamepad>/select");
+            Add(ui, "Hue", InputActionType.Value, "<Gamepad>/rightStick/x");
+            Add(ui, "CopyColor", InputActionType.Button, "<Gamepad>/leftTrigger");
+            Add(ui, "PasteColor", InputActionType.Button, "<Gamepad>/rightStickPress");
         }
 
         public InputActionAsset Asset { get; }
