@@ -7,7 +7,7 @@ namespace SpaceCraft.Host
 {
     // The item windows that WindowsHandler opens, hidden until opened: the container (backpack left, container right),
     // the equipment (backpack and equipment) and the craft window; the pinned recipes; and DisplayersHandler's item infos
-    // (shown on hovering an item) and informations (the items that leave or enter the backpack).
+    // (shown on hovering an item).
     public class ItemWindowsBuilder
     {
         private readonly GameAssets _assets;
@@ -23,10 +23,6 @@ namespace SpaceCraft.Host
             BuildEquipment(windows);
             BuildCraft(windows);
             displayers.groupInfosDisplayer = BuildGroupInfos(windows);
-            GameObject informations = Ui.Node("Informations", windows);
-            displayers.informationsDisplayer = informations.AddComponent<InformationsDisplayer>();
-            displayers.informationsDisplayer.grid = Ui.Node("Grid", informations);
-            displayers.informationsDisplayer.informationDisplayerGameObject = UiPrefabs.InformationDisplayer();
         }
 
         private static void BuildContainer(GameObject windows)
