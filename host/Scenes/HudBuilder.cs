@@ -37,7 +37,7 @@ namespace SpaceCraft.Host
             WorldUnitsHudBuilder.Build(hudBase);
 
             GameObject effects = Ui.Node("Effects", hudBase);
-            Ui.Node("EffectVisual", effects);
+            PlayerHudBuilder.Build(hudBase, effects);
 
             GameObject tutorialCanvas = Ui.Node("Tutorial", hudBase);
             TutorialHandler tutorial = tutorialCanvas.AddComponent<TutorialHandler>();
