@@ -30,7 +30,7 @@ namespace SpaceCraft.Host
             if (units != null && units.AreUnitsInited())
             {
                 output.WriteLine($"[Host] terraformation: {units.GetUnit(DataConfig.WorldUnitType.Terraformation).GetValue():0.##} Ti");
-                WorldUnitsReport.Write(output, units);
+                TerraformReport.Write(output, units);
             }
             PlayerMainController player = GameBoot.LocalPlayer();
             if (player != null)

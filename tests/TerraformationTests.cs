@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using SpaceCraft.Host;
@@ -98,6 +99,28 @@ namespace SpaceCraft.Tests
             game.RunFor(2.5f);
             Assert.Equal("Energy restored ", Text("HoverText"));
             Assert.True(lamp.enabled && !sound.mute && extractor.enabled);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void MusicStartsAfterItsDelayWithATrackOfTheStageAndChangesAsCoded()
+        {
+            using GameSession game = Play("j32", "\"unitHeatLevel\":175000");
+            AudioSource music = Managers.GetManager<MusicsHandler>().GetComponent<AudioSource>();
+            string first = music.clip.name;
+            Assert.Equal(0f, music.time);
+            game.RunFor(3f);
+            Assert.InRange(music.time, 0.5f, 2.5f);
+            Assert.True(game.RunUntil(() => music.clip.name != first, 200f));
+            HashSet<string> played = new HashSet<string> { first, music.clip.name };
+            for (int i = 0; i < 8; i++)
+            {
+                string playing = music.clip.name;
+                game.Tap("TogglePlayerNames");
+                Assert.NotEqual(playing, music.clip.name);
+                played.Add(music.clip.name);
+            }
+            Assert.Equal(new[] { "PrimeTheme", "PrimeWind" }, played.OrderBy(name => name));
             Assert.Empty(game.Exceptions);
         }
 

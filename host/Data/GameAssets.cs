@@ -217,7 +217,12 @@ namespace SpaceCraft.Host
                     }
                 }
             };
-            Planet.musicTracks = new List<MusicData> { Music("PrimeTheme", 120), Music("PrimeWind", 90) };
+            Planet.musicTracks = new List<MusicData>
+            {
+                Music("PrimeTheme", 120), Music("PrimeWind", 90), Music("PrimeDust", 100, null, StageBlueSky), Music("PrimeRain", 80, StageRainStart, null),
+                Music("PrimeCave", 60)
+            };
+            Planet.musicTracks[4].sectorToPlayItNames.Add("Cave");
             Planet.meteoEvents = new List<MeteoEventData>
             {
                 Meteo("Sandstorm", 120, 0, 0, null, StageBlueSky),
@@ -244,9 +249,12 @@ namespace SpaceCraft.Host
             Serialized.Set(PlanetList, "_planets", new[] { Planet, DlcPlanet });
         }
 
-        private static MusicData Music(string name, int seconds)
+        // A music track, played only from the start stage and before the stop stage (null: no bound).
+        private static MusicData Music(string name, int seconds, TerraformStage start = null, TerraformStage stop = null)
         {
             MusicData music = ScriptableObject.CreateInstance<MusicData>();
+            music.startTerraformStage = start;
+            music.stopTerraformStage = stop;
             music.name = name;
             music.musicTrack = AudioClip.Create(name, 44100 * seconds, 2, 44100, false);
             return music;

@@ -94,7 +94,7 @@ namespace SpaceCraft
                 limitGuard++;
                 MusicData musicData = _availableTracks[Random.Range(0, _availableTracks.Count)];
 
-                bool terraformationEnabled = musicData.GetMusicStartTerraformStage() != null || musicData.GetMusicStartTerraformStage() != null;
+                bool terraformationEnabled = musicData.GetMusicStartTerraformStage() != null || musicData.GetMusicStopTerraformStage() != null;
                 bool terraformationRequirementsMatch = _worldUnitsHandler != null && _worldUnitsHandler.AreUnitsInited() && _worldUnitsHandler.IsWorldValuesAreBetweenStages(musicData.GetMusicStartTerraformStage(), musicData.GetMusicStopTerraformStage());
 
                 bool ignorePreviousMusicBecauseOfSectorConstraints = false;

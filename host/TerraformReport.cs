@@ -5,7 +5,7 @@ namespace SpaceCraft.Host
 {
     // The report's lines on terraformation: each world unit's value and gain per second, the stage reached and the next,
     // the machines that run on energy (their lights and looping sounds), and the music track the planet plays.
-    public static class WorldUnitsReport
+    public static class TerraformReport
     {
         public static void Write(TextWriter output, WorldUnitsHandler units)
         {
@@ -31,6 +31,11 @@ namespace SpaceCraft.Host
                     + (sound != null && sound.loop ? $" sound {(sound.mute ? "muted" : "on")}" : "");
             }
             output.WriteLine($"[Host] energy: {line}");
+            AudioSource music = Managers.GetManager<MusicsHandler>().GetComponent<AudioSource>();
+            if (music.clip != null)
+            {
+                output.WriteLine($"[Host] music: {music.clip.name}, {(music.isPlaying ? "playing" : "stopped")} at {music.time:0.#} s of {music.clip.length:0} s");
+            }
         }
     }
 }
