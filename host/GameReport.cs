@@ -31,6 +31,7 @@ namespace SpaceCraft.Host
             {
                 output.WriteLine($"[Host] terraformation: {units.GetUnit(DataConfig.WorldUnitType.Terraformation).GetValue():0.##} Ti");
             }
+            WeatherReport.Write(output);
             PlayerMainController player = GameBoot.LocalPlayer();
             if (player != null)
             {

@@ -213,8 +213,10 @@ namespace SpaceCraft.Host
             Planet.meteoEvents = new List<MeteoEventData>
             {
                 Meteo("Sandstorm", 120, 0, 0, null, StageBlueSky),
-                Meteo("LightRain", 90, 200, 0.6f, StageRainStart, null)
+                Meteo("LightRain", 90, 200, 0.6f, StageRainStart, null),
+                Meteo("MeteorShower", 60, 0, 0, null, null)
             };
+            Planet.meteoEvents[2].asteroidEventData = AsteroidPrefabs.MeteorShower(Item("Iron"), Item("Cobalt"));
             Planet.envDataStart = Environment("EnvStart", new Color(0.6f, 0.4f, 0.3f));
             Planet.envDataEnd = Environment("EnvEnd", new Color(0.4f, 0.6f, 0.9f));
             Planet.envDataNight = Environment("EnvNight", new Color(0.05f, 0.05f, 0.1f));

@@ -97,7 +97,9 @@ namespace SpaceCraft.Host
             meteoAudio.transform.SetParent(managers.transform, false);
             meteo.meteoSound = meteoAudio.AddComponent<MeteoSound>();
             meteo.meteoSound.meteoAudioSource = meteoAudio.AddComponent<AudioSource>();
+            meteo.meteoSound.meteoAudioSource.loop = true;
             managers.AddComponent<AsteroidsHandler>();
+            managers.AddComponent<AsteroidsImpactHandler>();
             managers.AddComponent<WorldInstanceGenerator>();
             managers.AddComponent<WorldInstanceHandler>();
             managers.AddComponent<LogisticManager>();
