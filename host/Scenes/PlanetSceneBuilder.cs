@@ -37,6 +37,8 @@ namespace SpaceCraft.Host
             rock.AddComponent<BoxCollider>().size = new Vector3(4, 3, 4);
             rock.AddComponent<PerformancerDisableIfFarAway>().disableIfPlayerIsFarerThan = 60;
             AsteroidZonesBuilder.Build(SpawnPoint);
+
+            new PlanetPropsBuilder(_assets).Build();
         }
 
         private static void Terrain(TerrainLayer layer, string name, Vector3 position)
