@@ -24,9 +24,8 @@ namespace SpaceCraft.Tests
             AudioSource sound = meteo.meteoSound.meteoAudioSource;
             Assert.True(game.RunUntil(() => sound.isPlaying, 70f), "no weather event");
             Assert.Equal("MeteorShower", sound.clip.name);
-            game.RunFor(30f);
-            Assert.True(false, "resources: " + Resources(outside) + " craters " + Managers.GetManager<AsteroidsImpactHandler>().GetComponentsInChildren<Transform>().Count(t => t.name.StartsWith("AsteroidCrater")) + " health " + game.Player.GetPlayerGaugesHandler().GetPlayerHealthValue() + string.Join(",", WorldObjectsHandler.Instance.GetAllWorldObjects().Values.Select(wo => wo.GetGroup().GetId() + wo.GetPosition())));
-            Assert.InRange(game.Player.GetPlayerGaugesHandler().GetPlayerHealthValue(), 30f, 41f);
+            Assert.True(game.RunUntil(() => Resources(outside) == 6 && Object.FindObjectsByType<Asteroid>(FindObjectsSortMode.None).Length == 0, 30f), "resources: " + Resources(outside));
+            Assert.InRange(game.Player.GetPlayerGaugesHandler().GetPlayerHealthValue(), 30f, 40f);
             Assert.Contains(Managers.GetManager<AsteroidsImpactHandler>().GetComponentsInChildren<Transform>(), t => t.name.StartsWith("AsteroidCrater"));
             game.RunFor(60f);
             Assert.False(sound.isPlaying);
@@ -62,7 +61,7 @@ namespace SpaceCraft.Tests
             Assert.Equal(0f, Crash(game, new Vector3(0, 0, 25)), 0);
             Assert.Equal(30f, Crash(game, new Vector3(0, 0, 10)), 0);
             Assert.Equal(65f, Crash(game, new Vector3(0, 0, 3)), 0);
-            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+            Assert.Empty(game.Exceptions);
         }
 
         // A game whose settings launch a weather try every second (once the first minute has passed).
@@ -76,7 +75,7 @@ namespace SpaceCraft.Tests
 
         private static int Resources(Vector3 around)
         {
-            return WorldObjectsHandler.Instance.GetAllWorldObjects().Values.Count(wo => wo.GetGroup().GetId() != "EscapePod" && Vector3.Distance(wo.GetPosition(), around) < 40);
+            return WorldObjectsHandler.Instance.GetAllWorldObjects().Values.Count(wo => wo.GetGroup().GetId() is "Iron" or "Cobalt" && Vector3.Distance(wo.GetPosition(), around) < 25);
         }
 
         // An asteroid of the shower falling straight down beside the player; the health it took.

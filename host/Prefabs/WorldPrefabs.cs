@@ -33,6 +33,7 @@ namespace SpaceCraft.Host
                     root.AddComponent<Rigidbody>();
                 }
                 root.AddComponent<GroupNetworkContainer>();
+                root.AddComponent<WorldObjectAssociatedProxy>();
                 if (withInventory)
                 {
                     root.AddComponent<InventoryAssociatedProxy>();
