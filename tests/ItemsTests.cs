@@ -85,11 +85,7 @@ namespace SpaceCraft.Tests
             using GameSession game = GameSession.Start("j09");
             Inventory backpack = Backpack(game, "Silicon", "Silicon", "Iron", "PinChip1");
             WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("CraftStation1"), InFront(game), Quaternion.identity);
-            game.RunFor(3f);
-            game.Tap("OpenInventory");
-            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/PinChip1"));
-            game.Tap("Escape");
-            game.RunFor(0.5f);
+            Equip(game, "PinChip1");
             int crafted = CraftManager.GetTotalCraftedObjects();
 
             game.Tap("Action");
@@ -114,6 +110,64 @@ namespace SpaceCraft.Tests
             Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
         }
 
+        [Fact]
+        public void ConstructionWindowBuildsAGhostWhereAimedAndPanelsChangeTheirSubtype()
+        {
+            using GameSession game = GameSession.Start("j10");
+            Inventory backpack = Backpack(game, "MultiBuild", "Iron", "Iron", "Silicon");
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Room1"), game.Player.transform.position + game.Player.transform.forward * 4, Quaternion.identity);
+            Equip(game, "MultiBuild");
+
+            Build(game, "WallGlass1");
+            Panel wall = Object.FindObjectsByType<Panel>(FindObjectsSortMode.None).Single(panel => panel.GetPanelType() == DataConfig.BuildPanelType.Wall);
+            Assert.Equal(DataConfig.BuildPanelSubType.WallGlass, wall.GetSubPanelType());
+            Assert.Equal(new[] { (int)DataConfig.BuildPanelSubType.FloorPlain, (int)DataConfig.BuildPanelSubType.WallGlass }, wall.GetWorldObjectAssociated().GetWorldObject().GetPanelsId());
+
+            game.Devices.Look(0, -200);
+            Build(game, "Container1");
+            Assert.Empty(backpack.GetInsideWorldObjects());
+            WorldObject container = WorldObjectsHandler.Instance.GetConstructedWorldObjects().Single(wo => wo.GetGroup().GetId() == "Container1");
+            Assert.NotNull(container.GetGameObject());
+            Assert.True(container.GetPosition().y > game.Player.transform.position.y, "on the room's floor");
+            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+        }
+
+        [Fact]
+        public void GhostIsNotPlacedOnAnotherBuildingNorOffSurfacesNorAPanelGhostAwayFromAPanel()
+        {
+            using GameSession game = GameSession.Start("j10rules");
+            Inventory backpack = Backpack(game, "MultiBuild", "Iron", "Iron", "Iron", "Iron", "Silicon");
+            Equip(game, "MultiBuild");
+            game.Devices.Look(0, -200);
+            Build(game, "Container1");
+            Build(game, "Container1");
+            Assert.Contains("window UiWindowContainer", game.Devices.Screen());
+            game.Tap("Escape");
+            game.Devices.Look(0, 400);
+            Build(game, "Container1");
+            Assert.True(game.Player.GetPlayerBuilder().GetIsGhostExisting());
+            game.Tap("CancelAction");
+            game.RunFor(0.5f);
+            Assert.False(game.Player.GetPlayerBuilder().GetIsGhostExisting());
+            Build(game, "WallGlass1");
+
+            Assert.True(game.Player.GetPlayerBuilder().GetIsGhostExisting());
+            Assert.Single(WorldObjectsHandler.Instance.GetConstructedWorldObjects(), wo => wo.GetGroup().GetId() == "Container1");
+            Assert.Equal(new[] { "Iron", "Iron", "Silicon" }, Ids(backpack));
+            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+        }
+
+        // The building chosen in the construction window, then the action where the player aims.
+        private static void Build(GameSession game, string groupId)
+        {
+            game.RunFor(0.5f);
+            game.Tap("OpenConstruction");
+            Assert.True(game.Devices.Click("BaseBuilding/Grid/" + groupId));
+            game.RunFor(0.5f);
+            game.Tap("Action");
+            game.RunFor(0.5f);
+        }
+
         // Items given to the backpack as picked up, in this order.
         private static Inventory Backpack(GameSession game, params string[] groupIds)
         {
@@ -123,6 +177,16 @@ namespace SpaceCraft.Tests
                 InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId(id), backpack);
             }
             return backpack;
+        }
+
+        // The item equipped through the equipment window, which is closed again.
+        private static void Equip(GameSession game, string groupId)
+        {
+            game.RunFor(3f);
+            game.Tap("OpenInventory");
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/" + groupId));
+            game.Tap("Escape");
+            game.RunFor(0.5f);
         }
 
         // A building's place where the player, as he stands after joining, aims at it.

@@ -40,6 +40,7 @@ namespace SpaceCraft.Host
                 root.AddComponent<InventoryAssociatedProxy>();
                 model.AddComponent<ActionOpenable>();
                 Deconstructible(root, model);
+                ConstructionPrefabs.Placeable(root, new Vector3(1, 1, 1));
             });
         }
 
@@ -54,6 +55,7 @@ namespace SpaceCraft.Host
                 crafter.craftSpawn.transform.localPosition = new Vector3(0, 1, 0);
                 crafter.audioOnCraft = root.AddComponent<AudioSource>();
                 Deconstructible(root, model);
+                ConstructionPrefabs.Placeable(root, new Vector3(1.5f, 1, 1));
             });
         }
 
@@ -106,7 +108,7 @@ namespace SpaceCraft.Host
 
         // On a collider of its own beside the model's: ActionDeconstructible puts it on the deconstruction layer, which
         // only the multitool's deconstruct mode aims at.
-        private static void Deconstructible(GameObject root, GameObject model)
+        public static void Deconstructible(GameObject root, GameObject model)
         {
             GameObject deconstruct = new GameObject("Deconstruct");
             deconstruct.transform.SetParent(model.transform, false);

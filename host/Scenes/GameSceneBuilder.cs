@@ -112,6 +112,7 @@ namespace SpaceCraft.Host
             Serialized.Set(globalAudio, "_audioSource", uiAudio.AddComponent<AudioSource>());
             managers.AddComponent<AudioResourcesHandler>();
             InventoryPrefabs.SetVisuals(managers.AddComponent<VisualsResourcesHandler>());
+            ConstructionPrefabs.SetPanels(managers.AddComponent<PanelsResources>(), _assets);
             UnlockingHandler unlocking = managers.AddComponent<UnlockingHandler>();
             unlocking.unlockingData = _assets.UnlockingData;
             unlocking.bluePrintChipGroupData = _assets.Groups["BlueprintT1"];

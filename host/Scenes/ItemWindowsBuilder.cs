@@ -6,8 +6,8 @@ using UnityEngine.UI;
 namespace SpaceCraft.Host
 {
     // The item windows that WindowsHandler opens, hidden until opened: the container (backpack left, container right),
-    // the equipment (backpack and equipment) and the craft window; the pinned recipes; and DisplayersHandler's item infos
-    // (shown on hovering an item).
+    // the equipment (backpack and equipment), the craft and the construction windows; the pinned recipes; and
+    // DisplayersHandler's item infos (shown on hovering an item) and snap icon (a ghost snapped in place).
     public class ItemWindowsBuilder
     {
         private readonly GameAssets _assets;
@@ -22,7 +22,11 @@ namespace SpaceCraft.Host
             BuildContainer(windows);
             BuildEquipment(windows);
             BuildCraft(windows);
+            BuildConstruction(windows);
             displayers.groupInfosDisplayer = BuildGroupInfos(windows);
+            GameObject builder = Ui.Node("BuilderDisplayer", windows);
+            displayers.builderDisplayer = builder.AddComponent<BuilderDisplayer>();
+            displayers.builderDisplayer.snapsIcon = Ui.Image("Snapped", builder);
         }
 
         private static void BuildContainer(GameObject windows)
@@ -52,6 +56,22 @@ namespace SpaceCraft.Host
             CanvasPinedRecipes pinedRecipes = pined.AddComponent<CanvasPinedRecipes>();
             pinedRecipes.grid = Ui.Node("Grid", pined);
             pinedRecipes.informationDisplayerGameObject = UiPrefabs.InformationDisplayer();
+        }
+
+        // The construction window: a grid by building category (titled apart: the window empties the grids) and the
+        // toggle that hides lower tiers (shown with the clean construction chip).
+        private static void BuildConstruction(GameObject windows)
+        {
+            UiWindowConstruction construction = Window<UiWindowConstruction>("UiWindowConstruction", windows, "Construction");
+            construction.uiButtonToggleTiers = Object.Instantiate(GameSettingsPrefabs.ButtonBool(), construction.transform).GetComponent<UiButtonBool>();
+            construction.uiButtonToggleTiers.name = "ToggleTiers";
+            foreach (DataConfig.GroupCategory category in new[] { DataConfig.GroupCategory.BaseBuilding, DataConfig.GroupCategory.Machines, DataConfig.GroupCategory.Biomass, DataConfig.GroupCategory.Misc })
+            {
+                GameObject part = Ui.Node(category.ToString(), construction.gameObject);
+                GroupListGridDisplayer grid = Ui.Node("Grid", part).AddComponent<GroupListGridDisplayer>();
+                grid.groupCategory = category;
+                grid.titleLabel = Ui.Text("Title", part);
+            }
         }
 
         // A window, hidden until WindowsHandler opens it, with its title.

@@ -1,0 +1,22 @@
+namespace SpaceCraft.Host
+{
+    // The buildings of the construction window beside GameAssets' own: a room with a wall and a floor panel, the window
+    // and glass floor panels built on those, and the recycler.
+    public static class BuildAssets
+    {
+        public static void Add(GameAssets assets)
+        {
+            GroupDataItem iron = assets.Item("Iron");
+            GroupDataItem silicon = assets.Item("Silicon");
+            Add(assets, GroupAssets.Constructible("Room1", ConstructionPrefabs.Room(), DataConfig.GroupCategory.BaseBuilding, iron, iron));
+            Add(assets, GroupAssets.Constructible("WallGlass1", ConstructionPrefabs.PanelGhost("WallGlass1", DataConfig.BuildPanelType.Wall, DataConfig.BuildPanelSubType.WallGlass), DataConfig.GroupCategory.BaseBuilding, silicon));
+            Add(assets, GroupAssets.Constructible("FloorGlass1", ConstructionPrefabs.PanelGhost("FloorGlass1", DataConfig.BuildPanelType.Floor, DataConfig.BuildPanelSubType.FloorGlass), DataConfig.GroupCategory.BaseBuilding, silicon));
+            Add(assets, GroupAssets.Constructible("Recycler1", ConstructionPrefabs.Recycler(), DataConfig.GroupCategory.Machines, iron, silicon));
+        }
+
+        private static void Add(GameAssets assets, GroupDataConstructible group)
+        {
+            assets.Groups.Add(group.id, group);
+        }
+    }
+}

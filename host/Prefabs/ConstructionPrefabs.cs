@@ -1,0 +1,112 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace SpaceCraft.Host
+{
+    // What building a base needs: the placing rules a ghost checks (on a surface, not colliding), a room whose wall and
+    // floor are panels, the panels' looks by subtype (PanelsResources), the window and glass floor panels built on them,
+    // and the recycler.
+    public static class ConstructionPrefabs
+    {
+        public const float RoomSize = 4;
+
+        // A building's ghost stands where the player aims on a surface and touches nothing but the ground.
+        public static void Placeable(GameObject root, Vector3 size)
+        {
+            root.AddComponent<ConstraintOnSurfaces>();
+            root.AddComponent<ConstraintNotColliding>();
+            GameObject detector = new GameObject("CollisionDetector");
+            detector.transform.SetParent(root.transform, false);
+            detector.AddComponent<HomemadeTag>().homemadeTag = DataConfig.HomemadeTag.ConstructibleCollisionDetector;
+            BoxCollider box = detector.AddComponent<BoxCollider>();
+            box.size = size * 0.95f;
+            box.center = new Vector3(0, size.y / 2 + 0.05f, 0);
+        }
+
+        // A room on a grid: a floor and a wall, each a panel of its plain subtype (Panel shows the look PanelsResources gives).
+        public static GameObject Room()
+        {
+            Vector3 size = new Vector3(RoomSize, 0.2f, RoomSize);
+            return WorldPrefabs.Building("Room1", size, (root, model) =>
+            {
+                Placeable(root, new Vector3(RoomSize, 3, RoomSize));
+                root.AddComponent<ConstraintOnGrid>().gridSize = 1;
+                AddPanel(root, "Floor", DataConfig.BuildPanelType.Floor, DataConfig.BuildPanelSubType.FloorPlain, new Vector3(0, 0.1f, 0), size);
+                AddPanel(root, "Wall", DataConfig.BuildPanelType.Wall, DataConfig.BuildPanelSubType.WallPlain, new Vector3(RoomSize / 2, 1.5f, 0), new Vector3(0.2f, 3, RoomSize));
+                BuildingPrefabs.Deconstructible(root, model);
+            });
+        }
+
+        // A panel group's ghost: it takes the place of the aimed panel of that type, whose subtype it becomes once placed.
+        public static GameObject PanelGhost(string name, DataConfig.BuildPanelType type, DataConfig.BuildPanelSubType subType)
+        {
+            return Objects.CreatePrefab(name, root =>
+            {
+                WorldPrefabs.AddModel(root, new Vector3(0.2f, 3, RoomSize));
+                ConstraintSamePanel samePanel = root.AddComponent<ConstraintSamePanel>();
+                samePanel.panelType = type;
+                samePanel.panelSubType = subType;
+            });
+        }
+
+        // The looks of the panels by subtype, and the groups whose recipe a panel of that subtype was built from.
+        public static void SetPanels(PanelsResources panels, GameAssets assets)
+        {
+            panels.panelsSubtypes = new List<DataConfig.BuildPanelSubType>();
+            panels.panelsGameObjects = new List<GameObject>();
+            panels.panelsGroupItems = new List<GroupDataConstructible>();
+            AddPanelLook(panels, DataConfig.BuildPanelSubType.WallNull, null);
+            AddPanelLook(panels, DataConfig.BuildPanelSubType.WallPlain, null);
+            AddPanelLook(panels, DataConfig.BuildPanelSubType.WallCorridor, null);
+            AddPanelLook(panels, DataConfig.BuildPanelSubType.WallGlass, (GroupDataConstructible)assets.Groups["WallGlass1"]);
+            AddPanelLook(panels, DataConfig.BuildPanelSubType.FloorPlain, null);
+            AddPanelLook(panels, DataConfig.BuildPanelSubType.FloorGlass, (GroupDataConstructible)assets.Groups["FloorGlass1"]);
+        }
+
+        // The recycler: an item put on its plate turns into its recipe's ingredients.
+        public static GameObject Recycler()
+        {
+            return WorldPrefabs.Building("Recycler1", new Vector3(1.5f, 1.2f, 1.5f), (root, model) =>
+            {
+                Placeable(root, new Vector3(1.5f, 1.2f, 1.5f));
+                GameObject plate = new GameObject("Plate");
+                plate.transform.SetParent(root.transform, false);
+                plate.transform.localPosition = new Vector3(0, 1.5f, 0);
+                BoxCollider plateZone = plate.AddComponent<BoxCollider>();
+                plateZone.isTrigger = true;
+                plateZone.size = new Vector3(1.5f, 0.6f, 1.5f);
+                plate.layer = LayerMask.NameToLayer(GameConfig.layerIgnoreRaycast);
+                ActionRecycle recycle = model.AddComponent<ActionRecycle>();
+                recycle.craftSpawn = plateZone;
+                recycle.tempCage = WorldPrefabs.AddModel(plate, new Vector3(1.5f, 0.6f, 1.5f));
+                recycle.tempCage.name = "Cage";
+                BuildingPrefabs.Deconstructible(root, model);
+            });
+        }
+
+        private static void AddPanel(GameObject root, string name, DataConfig.BuildPanelType type, DataConfig.BuildPanelSubType subType, Vector3 position, Vector3 size)
+        {
+            GameObject node = new GameObject(name);
+            node.transform.SetParent(root.transform, false);
+            node.transform.localPosition = position;
+            node.AddComponent<BoxCollider>().size = size;
+            Panel panel = node.AddComponent<Panel>();
+            panel.panelType = type;
+            panel.subPanelType = subType;
+        }
+
+        private static void AddPanelLook(PanelsResources panels, DataConfig.BuildPanelSubType subType, GroupDataConstructible group)
+        {
+            panels.panelsSubtypes.Add(subType);
+            panels.panelsGameObjects.Add(Objects.CreatePrefab("Panel" + subType, root =>
+            {
+                if (subType != DataConfig.BuildPanelSubType.WallNull)
+                {
+                    WorldPrefabs.AddModel(root, new Vector3(0.2f, 3, RoomSize));
+                }
+            }));
+            panels.panelsGroupItems.Add(group);
+        }
+    }
+}
