@@ -40,6 +40,8 @@ namespace SpaceCraft.Host
 
         public UnlockingData UnlockingData { get; private set; }
 
+        public LogisticsAssets Logistics { get; private set; }
+
         // The new-game settings presets (GameSettingsPreset assets), in the order of DataConfig.GameSettingMode.
         public List<JsonableGameState> GameSettingsPresets { get; } = new List<JsonableGameState>();
 
@@ -154,6 +156,8 @@ namespace SpaceCraft.Host
             vegetube.unitGenerationPlants = 0.2f;
             vegetube.unitGenerationEnergy = -0.3f;
 
+            Logistics = LogisticsAssets.Create(this);
+
             Add(GroupAssets.Constructible("PortalGenerator1", WorldPrefabs.Building("PortalGenerator1", new Vector3(3, 3, 3)), DataConfig.GroupCategory.Machines, iron, cobalt, silicon));
 
             StaticAvailableObjects = ScriptableObject.CreateInstance<StaticAvailableObjects>();
@@ -161,7 +165,7 @@ namespace SpaceCraft.Host
             StaticAvailableObjects.groupsData = new List<GroupData>(Groups.Values);
         }
 
-        private T Add<T>(T group) where T : GroupData
+        public T Add<T>(T group) where T : GroupData
         {
             Groups.Add(group.id, group);
             return group;

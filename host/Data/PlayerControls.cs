@@ -44,6 +44,7 @@ namespace SpaceCraft.Host
             Add(ui, "Sort", InputActionType.Button, "<Gamepad>/leftShoulder");
             Add(ui, "MoveAll", InputActionType.Button, "<Gamepad>/rightShoulder");
             Add(ui, "Logistic", InputActionType.Button, "<Gamepad>/select");
+            Add(ui, "Launch", InputActionType.Button, "<Gamepad>/start");
         }
 
         public InputActionAsset Asset { get; }

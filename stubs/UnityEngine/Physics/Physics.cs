@@ -93,6 +93,7 @@ namespace UnityEngine
         // Like Unity, a pair counts only when one side has a Rigidbody or is a CharacterController.
         public static void Simulate(float step)
         {
+            Rigidbody.Move(step);
             List<Collider> live = Collider.Live();
             List<Collider> active = new List<Collider>(live.Count);
             List<Bounds> bounds = new List<Bounds>(live.Count);

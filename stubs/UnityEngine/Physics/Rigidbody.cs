@@ -1,10 +1,15 @@
-// Stand-in for UnityEngine.Rigidbody (Unity engine): holds its body values; forces change the velocity, nothing is simulated.
+// Stand-in for UnityEngine.Rigidbody (Unity engine): holds its body values; forces change the velocity, and each physics
+// step moves a body that has a velocity by it (no gravity, no collisions).
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public class Rigidbody : Component
     {
         private float _mass = 1f;
+        private static readonly List<Rigidbody> s_moving = new List<Rigidbody>();
         private Vector3 _angularVelocity;
+        private Vector3 _linearVelocity;
 
         public float mass
         {
@@ -16,7 +21,18 @@ namespace UnityEngine
 
         public float linearDamping { get; set; }
 
-        public Vector3 linearVelocity { get; set; }
+        public Vector3 linearVelocity
+        {
+            get { return _linearVelocity; }
+            set
+            {
+                _linearVelocity = value;
+                if (value != Vector3.zero && !s_moving.Contains(this))
+                {
+                    s_moving.Add(this);
+                }
+            }
+        }
 
         // Force: the velocity change of one physics step; Impulse: at once.
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -36,6 +52,23 @@ namespace UnityEngine
                 return;
             }
             _angularVelocity = _angularVelocity + torque * (Time.deltaTime / _mass);
+        }
+
+        // One physics step: the moving bodies go on by their velocity.
+        internal static void Move(float step)
+        {
+            for (int i = s_moving.Count - 1; i >= 0; i--)
+            {
+                Rigidbody body = s_moving[i];
+                if (body == null || body._linearVelocity == Vector3.zero)
+                {
+                    s_moving.RemoveAt(i);
+                }
+                else if (!body.isKinematic && body.gameObject.activeInHierarchy)
+                {
+                    body.transform.position = body.transform.position + body._linearVelocity * step;
+                }
+            }
         }
     }
 }

@@ -249,6 +249,10 @@ namespace UnityEngine
                         ? Delegate.CreateDelegate(part.GetType(), cloneTarget, part.Method)
                         : part);
                 }
+                else if (target is StandIn.PersistentCalls.IArgumentCall withArgument)
+                {
+                    kept.Add(withArgument.With(Rebind(withArgument.Call, map)));
+                }
             }
             return Delegate.Combine(kept.ToArray());
         }
