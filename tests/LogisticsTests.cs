@@ -42,6 +42,84 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
+        // J28: the Departure Platform window offers the Wardens ending when the platform holds the warden key; starting
+        // it seats the player in the rising rocket, shows the logos on the black screen and returns to "Intro".
+        [Fact]
+        public void WardensEndingRunsToTheIntro()
+        {
+            using GameSession game = GameSession.Start("j28");
+            WorldObject platform = Place("DeparturePlatform", new Vector3(504, 20, 499.4f));
+            game.RunFor(5f);
+            Add("WardenKey", platform);
+
+            game.Tap("Action");
+            game.RunFor(0.5f);
+            UiWindowDeparturePlatform window = Object.FindFirstObjectByType<UiWindowDeparturePlatform>(FindObjectsInactive.Include);
+            Assert.True(window.gameObject.activeSelf);
+            Assert.True(window.buttonWardens.activeSelf);
+            Assert.False(window.buttonSentinel.activeSelf || window.buttonRiley.activeSelf || window.buttonHumbleSolo.activeSelf);
+            Pointer.Click(window.buttonWardens);
+            game.RunFor(20f);
+            Assert.False(window.gameObject.activeSelf);
+            Assert.True(game.Player.transform.position.y > 40f, "player at " + game.Player.transform.position);
+            game.RunFor(15f);
+            Assert.True(BlackScreen.Instance.transform.Find("LogoStudio").gameObject.activeSelf);
+            game.RunFor(5f);
+            Assert.Equal("Intro", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Empty(game.Exceptions);
+        }
+
+        // J26: in the Trade window the player (5 tokens) adds two iron to buy and launches; the rocket flies while its
+        // counter runs, sells the cobalt in the platform for tokens, buys the iron with them and lands back.
+        [Fact]
+        public void TradeRocketSellsForTokensBuysTheChosenGroupsAndLands()
+        {
+            using GameSession game = GameSession.Start("j26");
+            WorldObject platform = Place("TradePlatform1", new Vector3(504, 20, 499.4f));
+            game.RunFor(5f);
+            Add("Cobalt", platform, 3);
+            TokensHandler.Instance.SetTotalTokens(5);
+
+            game.Tap("Action");
+            game.RunFor(0.5f);
+            UiWindowTrade window = Object.FindFirstObjectByType<UiWindowTrade>();
+            UiGroupLine iron = window.GetComponentsInChildren<UiGroupLine>().Single();
+            Assert.Equal("2", iron.labelText.text);
+            Pointer.Click(iron.plusMinusContainer.transform.Find("Plus").gameObject);
+            Pointer.Click(iron.plusMinusContainer.transform.Find("Plus").gameObject);
+            Assert.Equal("4", window.costTokens.text);
+            Pointer.Click(window.buttonLaunch.gameObject);
+            GameObject rocket = platform.GetGameObject().GetComponent<MachineTradePlatform>().rocket;
+            game.RunFor(10f);
+            Assert.True(rocket.transform.position.y > 100f, "rocket at " + rocket.transform.position);
+            Assert.Equal(5, TokensHandler.Instance.GetTokensNumber());
+
+            System.Console.WriteLine("linked " + platform.GetGameObject().GetComponent<LinkedGroupsProxy>().GetLinkedGroups().Count);
+            game.RunFor(130f);
+            System.Console.WriteLine(string.Join(",", Contents(platform)) + string.Join("\n", game.Exceptions));
+            Assert.Equal(31, TokensHandler.Instance.GetTokensNumber());
+            Assert.Equal(30, TokensHandler.Instance.GetAllTimeTokensNumber());
+            Assert.Equal(new[] { "Iron", "Iron" }, Contents(platform));
+            Assert.Equal(platform.GetGameObject().transform.position + new Vector3(0, 0.5f, 0), rocket.transform.position);
+            Assert.True(platform.GetGameObject().GetComponent<MachineTradePlatform>().IsRocketOnSite());
+            Assert.Empty(game.Exceptions);
+        }
+
+        private static string[] Contents(WorldObject container)
+        {
+            Inventory inventory = InventoriesHandler.Instance.GetInventoryById(container.GetLinkedInventoryId());
+            return inventory.GetInsideWorldObjects().Select(wo => wo.GetGroup().GetId()).ToArray();
+        }
+
+        private static void Add(string groupId, WorldObject container, int count = 1)
+        {
+            Inventory inventory = InventoriesHandler.Instance.GetInventoryById(container.GetLinkedInventoryId());
+            for (int i = 0; i < count; i++)
+            {
+                InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId(groupId), inventory);
+            }
+        }
+
         private static WorldObject Place(string groupId, Vector3 position)
         {
             WorldObject worldObject = WorldObjectsHandler.Instance.CreateNewWorldObject(GroupsHandler.GetGroupViaId(groupId));

@@ -64,6 +64,7 @@ namespace SpaceCraft.Host
             assets.CreatePlanet();
             assets.UnlockingData = ScriptableObject.CreateInstance<UnlockingData>();
             assets.UnlockingData.name = "UnlockingData";
+            assets.Logistics = LogisticsAssets.Create(assets);
             assets.GameSettingsPresets.Add(Settings("Chill", DataConfig.GameSettingMode.Chill, DataConfig.GameSettingDyingConsequences.NoConsequences, 0.8));
             assets.GameSettingsPresets.Add(Settings("Standard", DataConfig.GameSettingMode.Standard, DataConfig.GameSettingDyingConsequences.DropSomeItems, 1));
             assets.NetworkContainer = WorldPrefabs.NetworkContainer("GroupNetworkContainer", true, false);
@@ -156,8 +157,6 @@ namespace SpaceCraft.Host
             vegetube.unitGenerationPlants = 0.2f;
             vegetube.unitGenerationEnergy = -0.3f;
 
-            Logistics = LogisticsAssets.Create(this);
-
             Add(GroupAssets.Constructible("PortalGenerator1", WorldPrefabs.Building("PortalGenerator1", new Vector3(3, 3, 3)), DataConfig.GroupCategory.Machines, iron, cobalt, silicon));
 
             StaticAvailableObjects = ScriptableObject.CreateInstance<StaticAvailableObjects>();
@@ -165,7 +164,7 @@ namespace SpaceCraft.Host
             StaticAvailableObjects.groupsData = new List<GroupData>(Groups.Values);
         }
 
-        public T Add<T>(T group) where T : GroupData
+        private T Add<T>(T group) where T : GroupData
         {
             Groups.Add(group.id, group);
             return group;

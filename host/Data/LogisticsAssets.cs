@@ -1,11 +1,13 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.StandIn;
 
 namespace SpaceCraft.Host
 {
     // The groups and data of the space and trade machines: a rocket that raises the oxygen multiplier from space, its
-    // launch platform and the space multiplier that keeps the launched rockets, the trade platform with the trade
-    // values of the ores, and the departure platform with the items and the story event its endings ask for.
+    // launch platform and the space multiplier that keeps the launched rockets, the planet's model in the space view,
+    // the trade platform with the trade values of the ores, and the departure platform with the items and the story
+    // event its endings ask for.
     public class LogisticsAssets
     {
         public const int TokensForRiley = 1000;
@@ -27,21 +29,34 @@ namespace SpaceCraft.Host
             logistics.CreateSpaceGroups(assets);
             logistics.CreateTradeGroups(assets);
             logistics.CreateDepartureGroups(assets);
+            assets.Planet.planetSpaceViewPrefab = Objects.CreatePrefab("PrimeSpaceView", planet =>
+            {
+                WorldPrefabs.AddModel(planet, Vector3.one);
+                planet.AddComponent<PlanetChanger>();
+                planet.AddComponent<Turn_Move>();
+            });
             return logistics;
+        }
+
+        private static T Add<T>(GameAssets assets, T group) where T : GroupData
+        {
+            assets.Groups.Add(group.id, group);
+            assets.StaticAvailableObjects.groupsData.Add(group);
+            return group;
         }
 
         private void CreateSpaceGroups(GameAssets assets)
         {
             GroupDataItem iron = assets.Item("Iron");
-            Rocket = assets.Add(GroupAssets.Item("RocketOxygen1", SpacePrefabs.Rocket("RocketOxygen1")));
+            Rocket = Add(assets, GroupAssets.Item("RocketOxygen1", SpacePrefabs.Rocket("RocketOxygen1")));
             Rocket.unitMultiplierOxygen = 100;
             GroupAssets.WithRecipe(Rocket, iron, iron, iron);
-            GroupDataConstructible multiplier = assets.Add(GroupAssets.Constructible(GameConfig.spaceGlobalMultipliersGroupIds[DataConfig.WorldUnitType.Oxygen],
+            GroupDataConstructible multiplier = Add(assets, GroupAssets.Constructible(GameConfig.spaceGlobalMultipliersGroupIds[DataConfig.WorldUnitType.Oxygen],
                 SpacePrefabs.SpaceMultiplier(DataConfig.WorldUnitType.Oxygen), DataConfig.GroupCategory.Misc));
             multiplier.inventorySize = 1000;
             multiplier.worlUnitMultiplied = DataConfig.WorldUnitType.Oxygen;
             multiplier.hideInCrafter = true;
-            assets.Add(GroupAssets.Constructible("Launchpad1", SpacePrefabs.LaunchPlatform(), DataConfig.GroupCategory.Machines, iron, iron));
+            Add(assets, GroupAssets.Constructible("Launchpad1", SpacePrefabs.LaunchPlatform(), DataConfig.GroupCategory.Machines, iron, iron));
         }
 
         // Iron is bought and sold; cobalt is only sold (a valuable).
@@ -53,15 +68,15 @@ namespace SpaceCraft.Host
             GroupDataItem cobalt = assets.Item("Cobalt");
             cobalt.tradeCategory = DataConfig.TradeCategory.hidden;
             cobalt.tradeValue = 10;
-            GroupDataConstructible platform = assets.Add(GroupAssets.Constructible("TradePlatform1", SpacePrefabs.TradePlatform(), DataConfig.GroupCategory.Machines, iron, iron, cobalt));
+            GroupDataConstructible platform = Add(assets, GroupAssets.Constructible("TradePlatform1", SpacePrefabs.TradePlatform(), DataConfig.GroupCategory.Machines, iron, iron, cobalt));
             platform.inventorySize = 4;
         }
 
         private void CreateDepartureGroups(GameAssets assets)
         {
-            WardenKey = assets.Add(GroupAssets.Item("WardenKey", WorldPrefabs.Item("WardenKey")));
-            GoldenEffigy = assets.Add(GroupAssets.Item("GoldenEffigy", WorldPrefabs.Item("GoldenEffigy")));
-            GroupDataConstructible platform = assets.Add(GroupAssets.Constructible("DeparturePlatform", SpacePrefabs.DeparturePlatform(assets), DataConfig.GroupCategory.Machines, assets.Item("Iron")));
+            WardenKey = Add(assets, GroupAssets.Item("WardenKey", WorldPrefabs.Item("WardenKey")));
+            GoldenEffigy = Add(assets, GroupAssets.Item("GoldenEffigy", WorldPrefabs.Item("GoldenEffigy")));
+            GroupDataConstructible platform = Add(assets, GroupAssets.Constructible("DeparturePlatform", SpacePrefabs.DeparturePlatform(assets), DataConfig.GroupCategory.Machines, assets.Item("Iron")));
             platform.inventorySize = 4;
 
             WardenDeviceExplosion = ScriptableObject.CreateInstance<StoryEventData>();
@@ -70,6 +85,8 @@ namespace SpaceCraft.Host
             Humble = ScriptableObject.CreateInstance<PlanetData>();
             Humble.name = "Humble";
             Humble.id = "Humble";
+            assets.Planet.manualStoryEvents ??= new List<StoryEventData>();
+            assets.Planet.manualStoryEvents.Add(WardenDeviceExplosion);
         }
     }
 }

@@ -145,12 +145,6 @@ namespace SpaceCraft.Host
             SpacePlanetView planetView = handler.mainContainer.AddComponent<SpacePlanetView>();
             planetView.planetContainer = Ui.Node("Planet", handler.mainContainer);
             planetView.availablePlanets = new List<PlanetData> { _assets.Planet };
-            _assets.Planet.planetSpaceViewPrefab = Objects.CreatePrefab("PrimeSpaceView", planet =>
-            {
-                WorldPrefabs.AddModel(planet, Vector3.one);
-                planet.AddComponent<PlanetChanger>();
-                planet.AddComponent<Turn_Move>();
-            });
             handler.spacePlanetView = planetView;
         }
 
