@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using SpaceCraft.Host;
 using UnityEngine;
-using UnityEngine.InputSystem;
 using UnityEngine.StandIn;
+using Xunit;
 
 namespace SpaceCraft.Tests
 {
@@ -26,6 +26,9 @@ namespace SpaceCraft.Tests
         public string DataPath { get; }
 
         public GameBoot Boot { get; private set; }
+
+        // The player's keyboard, mouse and pad, as the host's --input file works them.
+        public PlayerDevices Devices { get; private set; }
 
         public IReadOnlyList<string> Exceptions => _exceptions;
 
@@ -50,6 +53,22 @@ namespace SpaceCraft.Tests
             return session;
         }
 
+        // Starts the game in a new temporary folder, on the main menu.
+        public static GameSession OpenMenu()
+        {
+            GameSession session = new GameSession(NewDataPath(), true);
+            session.Open();
+            Engine.Step();
+            return session;
+        }
+
+        // The save chosen in the menu (a new game, validated as it stands, when it has no file yet); returns once the player joined.
+        public void PlayFromMenu(string saveName)
+        {
+            Boot.ChooseSave(saveName);
+            WaitForPlayer();
+        }
+
         // A new session (as a new run of the game) on the data folder of this one, playing the same save.
         public GameSession Restart(string saveName = "test")
         {
@@ -67,10 +86,7 @@ namespace SpaceCraft.Tests
         // A key or button of the game's input actions pressed for a frame, then let go.
         public void Tap(string actionName)
         {
-            InputAction action = Boot.Assets.Controls.Reference(actionName).action;
-            action.Press();
-            Engine.Step();
-            action.Release();
+            Assert.True(Devices.Tap(actionName), "no action " + actionName);
         }
 
         public void RunFor(float seconds)
@@ -97,12 +113,18 @@ namespace SpaceCraft.Tests
             return Path.Combine(Path.GetTempPath(), "SpaceCraftTests", Guid.NewGuid().ToString("N"));
         }
 
-        private void Choose(string saveName)
+        private void Open()
         {
             Engine.Reset();
             Engine.LogOutput = null;
             Engine.LogMessage += OnLog;
             Boot = GameBoot.Start(DataPath);
+            Devices = new PlayerDevices(Boot.Assets.Controls);
+        }
+
+        private void Choose(string saveName)
+        {
+            Open();
             Engine.Step();
             Boot.ChooseSave(saveName);
         }
@@ -110,6 +132,11 @@ namespace SpaceCraft.Tests
         private void Play(string saveName)
         {
             Choose(saveName);
+            WaitForPlayer();
+        }
+
+        private void WaitForPlayer()
+        {
             if (!Boot.RunUntilPlayerJoined(60f))
             {
                 throw new InvalidOperationException("The local player did not join the world: " + string.Join("\n", _exceptions));

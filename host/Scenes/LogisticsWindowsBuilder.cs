@@ -155,18 +155,13 @@ namespace SpaceCraft.Host
             return logo;
         }
 
+        // The displayer a group list instantiates for each group.
         private static GameObject GroupDisplayer()
         {
             return Objects.CreatePrefab("GroupDisplayer", root =>
             {
                 root.AddComponent<RectTransform>();
-                GroupDisplayer displayer = root.AddComponent<GroupDisplayer>();
-                displayer.background = root.AddComponent<Image>();
-                displayer.image = Ui.Image("Icon", root);
-                displayer.backgroundLines = Ui.Image("Lines", root);
-                displayer.fill = Ui.Image("Fill", root);
-                displayer.nameText = Ui.Text("Name", root);
-                displayer.ifLocked = Ui.Node("Locked", root, false);
+                InventoryPrefabs.AddGroupDisplayer(root);
             });
         }
     }

@@ -5,7 +5,8 @@ using UnityEngine;
 namespace SpaceCraft.Host
 {
     // The HUD's windows holder: WindowsHandler (it finds its windows among its children), WindowsGamepadHandler (gamepad
-    // selection and hints in the windows), DisplayersHandler, and the windows, hidden until opened: the pause menu.
+    // selection and hints in the windows), DisplayersHandler, and the windows, hidden until opened: the pause menu and
+    // the item windows (ItemWindowsBuilder).
     public class WindowsBuilder
     {
         private readonly GameAssets _assets;
@@ -21,9 +22,11 @@ namespace SpaceCraft.Host
             WindowsHandler windowsHandler = windows.AddComponent<WindowsHandler>();
             windowsHandler.postProcessMenusVolume = Ui.Node("PostProcessMenus", windows, false);
             windowsHandler.toHideWhenInWindow = toHideWhenInWindow;
-            windows.AddComponent<DisplayersHandler>();
+            DisplayersHandler displayers = windows.AddComponent<DisplayersHandler>();
             BuildGamepadHandler(windows);
             BuildPause(windows);
+            MenuWindowsBuilder.Build(windows);
+            new ItemWindowsBuilder(_assets).Build(windows, displayers);
             new LogisticsWindowsBuilder(_assets).Build(windows, ui);
         }
 
@@ -64,6 +67,8 @@ namespace SpaceCraft.Host
             pause.saveText = pause.saveButton.GetComponentInChildren<TextMeshProUGUI>(true);
             pause.saveText.gameObject.AddComponent<LocalizedText>().textId = "UI_SAVE";
             Ui.Button("BackToGame", window, pause.OnBackToGame, "Back to game");
+            Ui.Button("Options", window, pause.OnOptions, "Options");
+            Ui.Button("Quit", window, pause.OnQuit, "Quit");
             pause.multiMargin = Ui.Node("MultiMargin", window);
             pause.inviteButton = Ui.Button("Invite", window, pause.OnFriendInvite, "Invite").gameObject;
             pause.inviteCodeButton = Ui.Button("InviteCode", window, pause.OnDisplayCode, "Invite code").gameObject;
