@@ -1,7 +1,8 @@
 using System.Linq;
 using SpaceCraft.Host;
+using TMPro;
 using UnityEngine;
-using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 
 namespace SpaceCraft.Tests
@@ -33,12 +34,13 @@ namespace SpaceCraft.Tests
             game.Tap("Action");
             game.RunFor(0.5f);
             Assert.StartsWith("UI_nothing_to_launch_in_space", Managers.GetManager<BaseHudHandler>().hoverText.text);
-            game.Player.transform.rotation = Quaternion.Euler(0, 56.3f, 0);
+            game.Devices.Look(-280, 0);
             game.RunFor(0.5f);
             game.Tap("Action");
             game.RunFor(0.5f);
-            UiGroupLine line = Object.FindObjectsByType<UiGroupLine>(FindObjectsSortMode.None).Single();
-            System.Console.WriteLine(line.nameText.text + " " + line.quantityText.text + " " + line.labelText.text);
+            UiGroupLine line = Object.FindFirstObjectByType<UiWindowRockets>().GetComponentsInChildren<UiGroupLine>().Single();
+            Assert.Equal("1", line.quantityText.text);
+            Assert.EndsWith("+100%", line.labelText.text);
             Assert.Empty(game.Exceptions);
         }
 
@@ -58,7 +60,7 @@ namespace SpaceCraft.Tests
             Assert.True(window.gameObject.activeSelf);
             Assert.True(window.buttonWardens.activeSelf);
             Assert.False(window.buttonSentinel.activeSelf || window.buttonRiley.activeSelf || window.buttonHumbleSolo.activeSelf);
-            Pointer.Click(window.buttonWardens);
+            Assert.True(game.Devices.Click("EndingWardens"));
             game.RunFor(20f);
             Assert.False(window.gameObject.activeSelf);
             Assert.True(game.Player.transform.position.y > 40f, "player at " + game.Player.transform.position);
@@ -67,6 +69,40 @@ namespace SpaceCraft.Tests
             game.RunFor(5f);
             Assert.Equal("Intro", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Empty(game.Exceptions);
+        }
+
+        // The endings on Prime: Wardens asks for the warden key in the platform, Sentinel for the warden device's
+        // explosion, Riley for the explosion, the golden effigy in the platform and 1000 tokens.
+        [Fact]
+        public void DepartureWindowOffersTheEndingsTheirConditionsAllow()
+        {
+            using GameSession game = GameSession.Start("endings");
+            WorldObject platform = Place("DeparturePlatform", new Vector3(504, 20, 499.4f));
+            game.RunFor(5f);
+            Assert.Equal("", Endings(game));
+            Add("GoldenEffigy", platform);
+            TokensHandler.Instance.SetTotalTokens(1000);
+            Assert.Equal("", Endings(game));
+
+            StoryEventsHandler storyEvents = Managers.GetManager<StoryEventsHandler>();
+            storyEvents.LaunchSpecificStoryEventEvent(storyEvents.GetStoryEventDataViaId("WardenDeviceExplosion"));
+            Assert.Equal("Sentinel Riley", Endings(game));
+            TokensHandler.Instance.SetTotalTokens(999);
+            Add("WardenKey", platform);
+            Assert.Equal("Sentinel Wardens", Endings(game));
+            Assert.Empty(game.Exceptions);
+        }
+
+        // The endings the Departure Platform window shows, opened at the platform's screen.
+        private static string Endings(GameSession game)
+        {
+            game.Tap("Action");
+            game.RunFor(0.5f);
+            UiWindowDeparturePlatform window = Object.FindFirstObjectByType<UiWindowDeparturePlatform>();
+            string shown = string.Join(" ", window.GetComponentsInChildren<Button>().Select(button => button.GetComponentInChildren<TMP_Text>().text));
+            game.Tap("Escape");
+            game.RunFor(0.5f);
+            return shown;
         }
 
         // J26: in the Trade window the player (5 tokens) adds two iron to buy and launches; the rocket flies while its
@@ -85,18 +121,16 @@ namespace SpaceCraft.Tests
             UiWindowTrade window = Object.FindFirstObjectByType<UiWindowTrade>();
             UiGroupLine iron = window.GetComponentsInChildren<UiGroupLine>().Single();
             Assert.Equal("2", iron.labelText.text);
-            Pointer.Click(iron.plusMinusContainer.transform.Find("Plus").gameObject);
-            Pointer.Click(iron.plusMinusContainer.transform.Find("Plus").gameObject);
+            game.Devices.Click("PlusMinus/Plus");
+            game.Devices.Click("PlusMinus/Plus");
             Assert.Equal("4", window.costTokens.text);
-            Pointer.Click(window.buttonLaunch.gameObject);
+            game.Devices.Click("UiWindowTrade/RocketOnSite/Launch");
             GameObject rocket = platform.GetGameObject().GetComponent<MachineTradePlatform>().rocket;
             game.RunFor(10f);
             Assert.True(rocket.transform.position.y > 100f, "rocket at " + rocket.transform.position);
             Assert.Equal(5, TokensHandler.Instance.GetTokensNumber());
 
-            System.Console.WriteLine("linked " + platform.GetGameObject().GetComponent<LinkedGroupsProxy>().GetLinkedGroups().Count);
             game.RunFor(130f);
-            System.Console.WriteLine(string.Join(",", Contents(platform)) + string.Join("\n", game.Exceptions));
             Assert.Equal(31, TokensHandler.Instance.GetTokensNumber());
             Assert.Equal(30, TokensHandler.Instance.GetAllTimeTokensNumber());
             Assert.Equal(new[] { "Iron", "Iron" }, Contents(platform));
