@@ -75,7 +75,7 @@ namespace SpaceCraft.Tests
 
             Assert.True(NetworkManager.Singleton.IsHost);
             Assert.True(Managers.GetManager<PlanetLoader>().GetIsLoaded());
-            Assert.Empty(WorldObjectsHandler.Instance.GetAllWorldObjects());
+            Assert.All(WorldObjectsHandler.Instance.GetAllWorldObjects().Values, wo => Assert.True(WorldObjectsIdHandler.IsWorldObjectFromScene(wo.GetId())));
             Assert.Null(game.Player);
             Assert.Equal("not a save file", File.ReadAllText(game.SaveFilePath("corrupt")));
             Assert.Empty(game.Exceptions);

@@ -23,19 +23,24 @@ namespace SpaceCraft.Host
             windowsHandler.postProcessMenusVolume = Ui.Node("PostProcessMenus", windows, false);
             windowsHandler.toHideWhenInWindow = toHideWhenInWindow;
             DisplayersHandler displayers = windows.AddComponent<DisplayersHandler>();
+            WorldDisplayersBuilder.Build(displayers);
+            displayers.informationsDisplayer = Ui.Node("Informations", windows).AddComponent<InformationsDisplayer>();
+            displayers.informationsDisplayer.informationDisplayerGameObject = UiPrefabs.InformationDisplayer();
+            displayers.informationsDisplayer.grid = Ui.Node("Grid", displayers.informationsDisplayer.gameObject);
             BuildGamepadHandler(windows);
             BuildPause(windows);
             MenuWindowsBuilder.Build(windows);
             new ItemWindowsBuilder(_assets).Build(windows, displayers);
+            new SignalWindowsBuilder(_assets).Build(windows);
             new LogisticsWindowsBuilder(_assets).Build(windows, ui);
         }
 
-        // While a window is open the gameplay actions are off but the pause action (it closes the window).
+        // While a window is open the gameplay actions are off but the pause action (it closes the window) and Enter.
         private void BuildGamepadHandler(GameObject windows)
         {
             PlayerControls controls = _assets.Controls;
             WindowsGamepadHandler gamepad = windows.AddComponent<WindowsGamepadHandler>();
-            Serialized.Set(gamepad, "_gameplayInputsActiveInUI", new[] { controls.Reference("Escape") });
+            Serialized.Set(gamepad, "_gameplayInputsActiveInUI", new[] { controls.Reference("Escape"), controls.Reference("PressEnter") });
             Serialized.Set(gamepad, "_inputMap", controls.Asset);
             Serialized.Set(gamepad, "_inputUISubmit", controls.Reference("Submit"));
             Serialized.Set(gamepad, "_inputUIPin", controls.Reference("Pin"));
