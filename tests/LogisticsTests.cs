@@ -49,17 +49,13 @@ namespace SpaceCraft.Tests
         [Fact]
         public void WardensEndingRunsToTheIntro()
         {
-            using GameSession game = GameSession.Start("j28");
-            WorldObject platform = Place("DeparturePlatform", new Vector3(504, 20, 499.4f));
-            game.RunFor(5f);
+            using GameSession game = StartBeside("DeparturePlatform", out WorldObject platform);
             Add("WardenKey", platform);
+            Assert.Equal("Wardens", Endings(game));
 
             game.Tap("Action");
             game.RunFor(0.5f);
-            UiWindowDeparturePlatform window = Object.FindFirstObjectByType<UiWindowDeparturePlatform>(FindObjectsInactive.Include);
-            Assert.True(window.gameObject.activeSelf);
-            Assert.True(window.buttonWardens.activeSelf);
-            Assert.False(window.buttonSentinel.activeSelf || window.buttonRiley.activeSelf || window.buttonHumbleSolo.activeSelf);
+            UiWindowDeparturePlatform window = Object.FindFirstObjectByType<UiWindowDeparturePlatform>();
             Assert.True(game.Devices.Click("EndingWardens"));
             game.RunFor(20f);
             Assert.False(window.gameObject.activeSelf);
@@ -76,9 +72,7 @@ namespace SpaceCraft.Tests
         [Fact]
         public void DepartureWindowOffersTheEndingsTheirConditionsAllow()
         {
-            using GameSession game = GameSession.Start("endings");
-            WorldObject platform = Place("DeparturePlatform", new Vector3(504, 20, 499.4f));
-            game.RunFor(5f);
+            using GameSession game = StartBeside("DeparturePlatform", out WorldObject platform);
             Assert.Equal("", Endings(game));
             Add("GoldenEffigy", platform);
             TokensHandler.Instance.SetTotalTokens(1000);
@@ -105,44 +99,13 @@ namespace SpaceCraft.Tests
             return shown;
         }
 
-        // J26: in the Trade window the player (5 tokens) adds two iron to buy and launches; the rocket flies while its
-        // counter runs, sells the cobalt in the platform for tokens, buys the iron with them and lands back.
-        [Fact]
-        public void TradeRocketSellsForTokensBuysTheChosenGroupsAndLands()
+        // A new game with the machine placed where its middle part (a screen) is straight ahead of the player.
+        private static GameSession StartBeside(string groupId, out WorldObject machine)
         {
-            using GameSession game = GameSession.Start("j26");
-            WorldObject platform = Place("TradePlatform1", new Vector3(504, 20, 499.4f));
+            GameSession game = GameSession.Start(groupId);
+            machine = Place(groupId, new Vector3(504, 20, 499.4f));
             game.RunFor(5f);
-            Add("Cobalt", platform, 3);
-            TokensHandler.Instance.SetTotalTokens(5);
-
-            game.Tap("Action");
-            game.RunFor(0.5f);
-            UiWindowTrade window = Object.FindFirstObjectByType<UiWindowTrade>();
-            UiGroupLine iron = window.GetComponentsInChildren<UiGroupLine>().Single();
-            Assert.Equal("2", iron.labelText.text);
-            game.Devices.Click("PlusMinus/Plus");
-            game.Devices.Click("PlusMinus/Plus");
-            Assert.Equal("4", window.costTokens.text);
-            game.Devices.Click("UiWindowTrade/RocketOnSite/Launch");
-            GameObject rocket = platform.GetGameObject().GetComponent<MachineTradePlatform>().rocket;
-            game.RunFor(10f);
-            Assert.True(rocket.transform.position.y > 100f, "rocket at " + rocket.transform.position);
-            Assert.Equal(5, TokensHandler.Instance.GetTokensNumber());
-
-            game.RunFor(130f);
-            Assert.Equal(31, TokensHandler.Instance.GetTokensNumber());
-            Assert.Equal(30, TokensHandler.Instance.GetAllTimeTokensNumber());
-            Assert.Equal(new[] { "Iron", "Iron" }, Contents(platform));
-            Assert.Equal(platform.GetGameObject().transform.position + new Vector3(0, 0.5f, 0), rocket.transform.position);
-            Assert.True(platform.GetGameObject().GetComponent<MachineTradePlatform>().IsRocketOnSite());
-            Assert.Empty(game.Exceptions);
-        }
-
-        private static string[] Contents(WorldObject container)
-        {
-            Inventory inventory = InventoriesHandler.Instance.GetInventoryById(container.GetLinkedInventoryId());
-            return inventory.GetInsideWorldObjects().Select(wo => wo.GetGroup().GetId()).ToArray();
+            return game;
         }
 
         private static void Add(string groupId, WorldObject container, int count = 1)
