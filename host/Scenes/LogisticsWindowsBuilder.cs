@@ -133,13 +133,14 @@ namespace SpaceCraft.Host
             Serialized.Set(blackScreen, "_endingText", endingText);
         }
 
-        // The space view the Rockets window shows: the planet turning with the launched rockets around it.
+        // The space view the Rockets window shows: the planet turning with the launched rockets around it (its camera
+        // is on only while shown).
         private void BuildSpaceView(GameObject ui)
         {
             GameObject spaceView = Ui.Node("SpaceView", ui);
             SpaceViewHandler handler = spaceView.AddComponent<SpaceViewHandler>();
-            new GameObject("SpaceCamera").AddComponent<Camera>().transform.SetParent(spaceView.transform, false);
             handler.mainContainer = Ui.Node("Main", spaceView);
+            new GameObject("SpaceCamera").AddComponent<Camera>().transform.SetParent(handler.mainContainer.transform, false);
             handler.rocketIconsContainer = Ui.Node("RocketIcons", handler.mainContainer);
             handler.rocketIconTemplate = Ui.Image("RocketIcon", handler.mainContainer).gameObject;
             SpacePlanetView planetView = handler.mainContainer.AddComponent<SpacePlanetView>();
