@@ -106,7 +106,7 @@ namespace SpaceCraft.Host
 
         // On a collider of its own beside the model's: ActionDeconstructible puts it on the deconstruction layer, which
         // only the multitool's deconstruct mode aims at.
-        private static void Deconstructible(GameObject root, GameObject model)
+        public static void Deconstructible(GameObject root, GameObject model)
         {
             GameObject deconstruct = new GameObject("Deconstruct");
             deconstruct.transform.SetParent(model.transform, false);

@@ -83,7 +83,7 @@ namespace SpaceCraft.Host
             trade.lifeTimeValue = Ui.Text("LifeTimeTokens", trade.uiRocketOnSite);
             trade.buttonLaunch = Ui.Button("Launch", trade.uiRocketOnSite, trade.OnClickSendTradeRocket, "Launch");
             trade.groupListForValuables = UiPrefabs.GroupList(trade.uiRocketOnSite);
-            trade.groupListForValuables.groupDisplayerGameObject = GroupDisplayer();
+            trade.groupListForValuables.groupDisplayerGameObject = InventoryPrefabs.GroupDisplayer();
             trade.planetsButtons = Ui.Node("Planets", trade.uiRocketOnSite, false);
             Ui.Button("BaseTrading", trade.planetsButtons, trade.OnClickBaseTrading, "Base");
             Ui.Button("InterplanetaryTrading", trade.planetsButtons, trade.OnClickInterplanetaryTrading, "Interplanetary");
@@ -154,16 +154,6 @@ namespace SpaceCraft.Host
             GameObject logo = Ui.Node(name, parent, false);
             Ui.Image("Image", logo);
             return logo;
-        }
-
-        // The displayer a group list instantiates for each group.
-        private static GameObject GroupDisplayer()
-        {
-            return Objects.CreatePrefab("GroupDisplayer", root =>
-            {
-                root.AddComponent<RectTransform>();
-                InventoryPrefabs.AddGroupDisplayer(root);
-            });
         }
     }
 }
