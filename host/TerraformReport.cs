@@ -31,6 +31,7 @@ namespace SpaceCraft.Host
                     + (sound != null && sound.loop ? $" sound {(sound.mute ? "muted" : "on")}" : "");
             }
             output.WriteLine($"[Host] energy: {line}");
+            PlanetVisualsReport.Write(output);
             AudioSource music = Managers.GetManager<MusicsHandler>().GetComponent<AudioSource>();
             if (music.clip != null)
             {

@@ -4,6 +4,8 @@ using System.Linq;
 using SpaceCraft.Host;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Rendering.Universal;
+using UnityEngine.UI;
 using Xunit;
 
 namespace SpaceCraft.Tests
@@ -121,6 +123,48 @@ namespace SpaceCraft.Tests
                 played.Add(music.clip.name);
             }
             Assert.Equal(new[] { "PrimeTheme", "PrimeWind" }, played.OrderBy(name => name));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void PlanetLooksFollowTheStageTheNightAndTheBrightnessAndWaterCutsTheDrillsEnergy()
+        {
+            using GameSession game = Play("j31", "\"unitHeatLevel\":45000000", "EnergyGenerator1", "EnergyGenerator1");
+            Place("Drill1", PlanetVisualsBuilder.LakeCenter.x - PlanetSceneBuilder.SpawnPoint.x);
+            game.RunFor(5f);
+            EnvironmentUpdater environment = Managers.GetManager<EnvironmentUpdater>();
+            Assert.Equal(game.Boot.Assets.Planet.envDataEnd.fogColor, RenderSettings.fogColor);
+            Assert.Equal(1.2f, environment.mainLight.intensity);
+            Assert.Equal(13.04f, GameObject.Find("LakeWater").transform.position.y, 2);
+            Assert.Null(GameObject.Find("LakeIce"));
+            Assert.Equal(5f, GameObject.Find("Clouds").GetComponent<ParticleSystem>().emission.rateOverTime.constant);
+            Assert.Equal(0.14f, game.Boot.Assets.Visuals.Water.GetFloat("_Clearness"), 2);
+            Assert.Equal(0, Managers.GetManager<TerrainVisualsHandler>().GetTerrainLayerData(0).GetColorBaseLerp());
+            Assert.Equal(0f, Managers.GetManager<WorldUnitsHandler>().GetUnit(DataConfig.WorldUnitType.Pressure).GetCurrentValuePersSec());
+            Assert.True(game.RunUntil(() => environment.mainLight.intensity < 0.5f, 120f), "no night falls");
+
+            game.Tap("Escape");
+            game.RunFor(0.5f);
+            Assert.True(game.Devices.Click("UiWindowPause/Options"));
+            PlayerDevices.FindUi("UiWindowOptions/Brightness").GetComponent<Slider>().value = 1f;
+            Assert.True(game.Devices.Click("UiWindowOptions/Apply"));
+            environment.globalVolume.profile.TryGet(out ColorAdjustments adjustments);
+            Assert.Equal(1f, adjustments.postExposure.value);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void TerrainMossesFromTheMossStageAndTheSaveKeepsItsLayers()
+        {
+            using GameSession game = Play("moss", "\"unitHeatLevel\":150000000");
+            TerrainVisualsHandler terrain = Managers.GetManager<TerrainVisualsHandler>();
+            Assert.True(game.RunUntil(() => terrain.GetTerrainLayerData(0).GetColorBaseLerp() == 41, 15f));
+
+            game.Tap("Escape");
+            Assert.True(game.Devices.Click("UiWindowPause/Save"));
+            JsonableTerrainLayer saved = JsonUtility.FromJson<JsonableTerrainLayer>(File.ReadAllText(game.SaveFilePath("moss")).Split('@')[8]);
+            Assert.Equal("Sand", saved.layerId);
+            Assert.Equal(41, saved.colorBaseLerp);
             Assert.Empty(game.Exceptions);
         }
 

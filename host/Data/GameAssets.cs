@@ -45,6 +45,8 @@ namespace SpaceCraft.Host
 
         public LogisticsAssets Logistics { get; private set; }
 
+        public PlanetVisualsAssets Visuals { get; private set; }
+
         // The new-game settings presets (GameSettingsPreset assets), in the order of DataConfig.GameSettingMode.
         public List<JsonableGameState> GameSettingsPresets { get; } = new List<JsonableGameState>();
 
@@ -68,6 +70,7 @@ namespace SpaceCraft.Host
             assets.UnlockingData = ScriptableObject.CreateInstance<UnlockingData>();
             assets.UnlockingData.name = "UnlockingData";
             assets.Logistics = LogisticsAssets.Create(assets);
+            assets.Visuals = PlanetVisualsAssets.Create(assets);
             assets.GameSettingsPresets.Add(Settings("Chill", DataConfig.GameSettingMode.Chill, DataConfig.GameSettingDyingConsequences.NoConsequences, 0.8));
             assets.GameSettingsPresets.Add(Settings("Standard", DataConfig.GameSettingMode.Standard, DataConfig.GameSettingDyingConsequences.DropSomeItems, 1));
             assets.GameSettingsPresets.Add(Settings("Intense", DataConfig.GameSettingMode.Intense, DataConfig.GameSettingDyingConsequences.DropAllItems, 1.5));

@@ -104,6 +104,7 @@ namespace SpaceCraft.Host
             managers.AddComponent<WorldInstanceHandler>();
             managers.AddComponent<LogisticManager>();
             managers.AddComponent<RequireEnergyHandler>();
+            PlanetVisualsBuilder.AddToManagers(managers, _assets);
             managers.AddComponent<AchievementsHandler>();
 
             managers.AddComponent<AudioSource>();

@@ -36,6 +36,7 @@ namespace SpaceCraft.Host
             WorldPrefabs.AddModel(rock, new Vector3(4, 3, 4));
             rock.AddComponent<BoxCollider>().size = new Vector3(4, 3, 4);
             rock.AddComponent<PerformancerDisableIfFarAway>().disableIfPlayerIsFarerThan = 60;
+            PlanetVisualsBuilder.BuildPlanetObjects(_assets);
             AsteroidZonesBuilder.Build(SpawnPoint);
 
             new PlanetPropsBuilder(_assets).Build();

@@ -30,10 +30,6 @@ namespace Unity.Netcode
             set
             {
                 T previousValue = _list[index];
-                if (previousValue.Equals(value))
-                {
-                    return;
-                }
                 CheckLocalWrite();
                 _list[index] = value;
                 Raise(NetworkListEvent<T>.EventType.Value, value, previousValue, index);

@@ -83,8 +83,7 @@ namespace SpaceCraft
 
         public bool Equals(TerrainLayerData other)
         {
-            return name.Equals(other.name) && smoothness == other.smoothness && metallic == other.metallic && colorBase == other.colorBase
-                && colorCustom == other.colorCustom && colorBaseLerp == other.colorBaseLerp && colorCustomLerp == other.colorCustomLerp;
+            return name.Equals(other.name);
         }
 
         public bool EqualsName(string nameToCompare)
