@@ -47,7 +47,7 @@ namespace SpaceCraft.Tests
             Assert.True(game.Devices.Click("Grid/InventoryBlock(Clone)/Drop"));
             game.RunFor(0.5f);
             Assert.Empty(backpack.GetInsideWorldObjects());
-            Assert.Contains(WorldObjectsHandler.Instance.GetAllWorldObjects().Values, wo => wo.GetGroup().GetId() == "Iron" && wo.GetGameObject() != null);
+            Assert.Equal(new[] { "Iron" }, InTheWorld());
             Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
         }
 
@@ -75,7 +75,7 @@ namespace SpaceCraft.Tests
             game.RunFor(0.5f);
             Assert.Equal(12, backpack.GetSize());
             Assert.Equal(12, backpack.GetInsideWorldObjects().Count);
-            Assert.Equal(4, WorldObjectsHandler.Instance.GetAllWorldObjects().Values.Count(wo => wo.GetGameObject() != null && wo.GetGroup().GetId() != "EscapePod" && !WorldObjectsIdHandler.IsWorldObjectFromScene(wo.GetId())));
+            Assert.Equal(4, InTheWorld().Count());
             Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
         }
 
@@ -105,7 +105,7 @@ namespace SpaceCraft.Tests
             game.RunFor(0.5f);
             Assert.Equal(new[] { "WaterBottle1" }, Ids(backpack));
             Assert.DoesNotContain("window UiWindowCraft", game.Devices.Screen());
-            Assert.Contains(WorldObjectsHandler.Instance.GetAllWorldObjects().Values, wo => wo.GetGroup().GetId() == "FlowerPot1" && wo.GetGameObject() != null);
+            Assert.Equal(new[] { "FlowerPot1" }, InTheWorld());
             Assert.Equal(crafted + 2, CraftManager.GetTotalCraftedObjects());
             Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
         }
@@ -168,6 +168,85 @@ namespace SpaceCraft.Tests
             game.RunFor(0.5f);
         }
 
+        [Fact]
+        public void DeconstructModeGivesBackTheRecipeOfABuildingAndOfAGlassPanel()
+        {
+            using GameSession game = GameSession.Start("j11");
+            Inventory backpack = Backpack(game, "MultiDeconstruct");
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Container1"), InFront(game), Quaternion.identity);
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Room1"), game.Player.transform.position - game.Player.transform.forward * 3, Quaternion.identity);
+            Equip(game, "MultiDeconstruct");
+            Panel wall = Object.FindObjectsByType<Panel>(FindObjectsSortMode.None).Single(panel => panel.GetPanelType() == DataConfig.BuildPanelType.Wall);
+            wall.ChangePanel(DataConfig.BuildPanelSubType.WallGlass, true);
+
+            game.Devices.Scroll(1);
+            game.RunFor(0.5f);
+            Assert.Contains("HoverText: Deconstruct Container", game.Devices.Screen());
+            game.Tap("Action");
+            game.RunFor(2f);
+            game.Devices.Look(1500, 0);
+            game.RunFor(0.5f);
+            game.Tap("Action");
+            game.RunFor(1f);
+
+            Assert.Equal(new[] { "Iron", "Iron", "Silicon" }, Ids(backpack));
+            Assert.DoesNotContain(WorldObjectsHandler.Instance.GetConstructedWorldObjects(), wo => wo.GetGroup().GetId() == "Container1");
+            Assert.Equal(DataConfig.BuildPanelSubType.WallPlain, wall.GetSubPanelType());
+            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+        }
+
+        [Fact]
+        public void DeconstructionRefusesAFilledContainerAndDropsWhatAFullBackpackCannotHold()
+        {
+            using GameSession game = GameSession.Start("j11rules");
+            Inventory backpack = Backpack(game, Enumerable.Repeat("Cobalt", 11).Append("MultiDeconstruct").ToArray());
+            Vector3 behind = game.Player.transform.position - game.Player.transform.forward * 2 + Vector3.up;
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Container1"), InFront(game), Quaternion.identity, true, false, true, false,
+                built => InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId("Silicon"), InventoriesHandler.Instance.GetInventoryById(built.GetComponent<WorldObjectAssociated>().GetWorldObject().GetLinkedInventoryId())));
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Container1"), behind, Quaternion.identity);
+            Equip(game, "MultiDeconstruct");
+            Backpack(game, "Cobalt");
+
+            game.Devices.Scroll(1);
+            game.RunFor(0.5f);
+            game.Tap("Action");
+            game.RunFor(2f);
+            Assert.Contains("HoverText: Empty it before deconstructing", game.Devices.Screen());
+            game.Devices.Look(1500, 0);
+            game.RunFor(0.5f);
+            game.Tap("Action");
+            game.RunFor(2f);
+
+            Assert.Single(WorldObjectsHandler.Instance.GetConstructedWorldObjects(), wo => wo.GetGroup().GetId() == "Container1");
+            Assert.Equal(12, backpack.GetInsideWorldObjects().Count);
+            Assert.Equal(new[] { "Iron", "Iron" }, InTheWorld());
+            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+        }
+
+        [Fact]
+        public void RecyclerTurnsTheItemPutInItIntoItsIngredients()
+        {
+            using GameSession game = GameSession.Start("j11recycler");
+            Backpack(game, "OxygenTank1");
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Recycler1"), game.Player.transform.position + game.Player.transform.forward * 2 + new Vector3(0, 1.3f, 0), Quaternion.identity);
+            game.RunFor(3f);
+
+            game.Devices.Look(0, 200);
+            game.RunFor(0.5f);
+            game.Tap("Action");
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/OxygenTank1"));
+            game.Tap("Escape");
+            game.Devices.Look(0, -200);
+            game.RunFor(0.5f);
+            Assert.Contains("HoverText: Recycle", game.Devices.Screen());
+            game.Tap("Action");
+            game.RunFor(1f);
+
+            Assert.DoesNotContain(WorldObjectsHandler.Instance.GetAllWorldObjects().Values, wo => wo.GetGroup().GetId() == "OxygenTank1");
+            Assert.Equal(new[] { "Cobalt", "Iron" }, InTheWorld().OrderBy(id => id));
+            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+        }
+
         // Items given to the backpack as picked up, in this order.
         private static Inventory Backpack(GameSession game, params string[] groupIds)
         {
@@ -193,6 +272,14 @@ namespace SpaceCraft.Tests
         private static Vector3 InFront(GameSession game)
         {
             return game.Player.transform.position + game.Player.transform.forward * 2 + Vector3.up;
+        }
+
+        // The items lying in the world but the planet scene's own.
+        private static IEnumerable<string> InTheWorld()
+        {
+            return WorldObjectsHandler.Instance.GetAllWorldObjects().Values
+                .Where(wo => wo.GetGameObject() != null && wo.GetGroup() is GroupItem && !WorldObjectsIdHandler.IsWorldObjectFromScene(wo.GetId()))
+                .Select(wo => wo.GetGroup().GetId());
         }
 
         private static IEnumerable<string> Ids(Inventory inventory)

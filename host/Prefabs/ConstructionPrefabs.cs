@@ -64,23 +64,31 @@ namespace SpaceCraft.Host
             AddPanelLook(panels, DataConfig.BuildPanelSubType.FloorGlass, (GroupDataConstructible)assets.Groups["FloorGlass1"]);
         }
 
-        // The recycler: an item put on its plate turns into its recipe's ingredients.
+        // The recycler: opened as a container to put an item in; its button (in front, low) turns the item into its
+        // recipe's ingredients, dropped on its plate.
         public static GameObject Recycler()
         {
-            return WorldPrefabs.Building("Recycler1", new Vector3(1.5f, 1.2f, 1.5f), (root, model) =>
+            Vector3 size = new Vector3(1.5f, 1.2f, 1.5f);
+            return WorldPrefabs.Building("Recycler1", size, (root, model) =>
             {
-                Placeable(root, new Vector3(1.5f, 1.2f, 1.5f));
+                Placeable(root, size);
+                root.AddComponent<InventoryAssociated>();
+                root.AddComponent<InventoryAssociatedProxy>();
+                model.AddComponent<ActionOpenable>();
                 GameObject plate = new GameObject("Plate");
                 plate.transform.SetParent(root.transform, false);
                 plate.transform.localPosition = new Vector3(0, 1.5f, 0);
+                plate.layer = LayerMask.NameToLayer(GameConfig.layerIgnoreRaycast);
                 BoxCollider plateZone = plate.AddComponent<BoxCollider>();
                 plateZone.isTrigger = true;
                 plateZone.size = new Vector3(1.5f, 0.6f, 1.5f);
-                plate.layer = LayerMask.NameToLayer(GameConfig.layerIgnoreRaycast);
-                ActionRecycle recycle = model.AddComponent<ActionRecycle>();
+                GameObject button = new GameObject("Button");
+                button.transform.SetParent(root.transform, false);
+                button.transform.localPosition = new Vector3(-0.8f, 0.3f, 0);
+                button.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.6f, 1.5f);
+                ActionRecycle recycle = button.AddComponent<ActionRecycle>();
                 recycle.craftSpawn = plateZone;
                 recycle.tempCage = WorldPrefabs.AddModel(plate, new Vector3(1.5f, 0.6f, 1.5f));
-                recycle.tempCage.name = "Cage";
                 BuildingPrefabs.Deconstructible(root, model);
             });
         }
