@@ -43,6 +43,8 @@ namespace SpaceCraft.Host
 
         public UnlockingData UnlockingData { get; private set; }
 
+        public LogisticsAssets Logistics { get; private set; }
+
         // The new-game settings presets (GameSettingsPreset assets), in the order of DataConfig.GameSettingMode.
         public List<JsonableGameState> GameSettingsPresets { get; } = new List<JsonableGameState>();
 
@@ -65,6 +67,7 @@ namespace SpaceCraft.Host
             assets.CreatePlanet();
             assets.UnlockingData = ScriptableObject.CreateInstance<UnlockingData>();
             assets.UnlockingData.name = "UnlockingData";
+            assets.Logistics = LogisticsAssets.Create(assets);
             assets.GameSettingsPresets.Add(Settings("Chill", DataConfig.GameSettingMode.Chill, DataConfig.GameSettingDyingConsequences.NoConsequences, 0.8));
             assets.GameSettingsPresets.Add(Settings("Standard", DataConfig.GameSettingMode.Standard, DataConfig.GameSettingDyingConsequences.DropSomeItems, 1));
             assets.GameSettingsPresets.Add(Settings("Intense", DataConfig.GameSettingMode.Intense, DataConfig.GameSettingDyingConsequences.DropAllItems, 1.5));
@@ -222,8 +225,10 @@ namespace SpaceCraft.Host
             Planet.meteoEvents = new List<MeteoEventData>
             {
                 Meteo("Sandstorm", 120, 0, 0, null, StageBlueSky),
-                Meteo("LightRain", 90, 200, 0.6f, StageRainStart, null)
+                Meteo("LightRain", 90, 200, 0.6f, StageRainStart, null),
+                Meteo("MeteorShower", 60, 0, 0, null, null)
             };
+            Planet.meteoEvents[2].asteroidEventData = AsteroidPrefabs.MeteorShower(Item("Iron"), Item("Cobalt"));
             Planet.envDataStart = Environment("EnvStart", new Color(0.6f, 0.4f, 0.3f));
             Planet.envDataEnd = Environment("EnvEnd", new Color(0.4f, 0.6f, 0.9f));
             Planet.envDataNight = Environment("EnvNight", new Color(0.05f, 0.05f, 0.1f));
