@@ -44,6 +44,7 @@ namespace SpaceCraft.Host
             {
                 output.WriteLine("[Host] no local player in the world");
             }
+            ProgressReport.Write(output);
             if (saveName != null)
             {
                 string path = GameBoot.SaveFilePath(saveName);

@@ -40,6 +40,8 @@ namespace SpaceCraft.Host
 
         public UnlockingData UnlockingData { get; private set; }
 
+        public ProgressAssets Progress { get; private set; }
+
         // The new-game settings presets (GameSettingsPreset assets), in the order of DataConfig.GameSettingMode.
         public List<JsonableGameState> GameSettingsPresets { get; } = new List<JsonableGameState>();
 
@@ -62,6 +64,7 @@ namespace SpaceCraft.Host
             assets.CreatePlanet();
             assets.UnlockingData = ScriptableObject.CreateInstance<UnlockingData>();
             assets.UnlockingData.name = "UnlockingData";
+            assets.Progress = ProgressAssets.Create(assets);
             assets.GameSettingsPresets.Add(Settings("Chill", DataConfig.GameSettingMode.Chill, DataConfig.GameSettingDyingConsequences.NoConsequences, 0.8));
             assets.GameSettingsPresets.Add(Settings("Standard", DataConfig.GameSettingMode.Standard, DataConfig.GameSettingDyingConsequences.DropSomeItems, 1));
             assets.NetworkContainer = WorldPrefabs.NetworkContainer("GroupNetworkContainer", true, false);

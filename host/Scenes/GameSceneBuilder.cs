@@ -114,6 +114,8 @@ namespace SpaceCraft.Host
             UnlockingHandler unlocking = managers.AddComponent<UnlockingHandler>();
             unlocking.unlockingData = _assets.UnlockingData;
             unlocking.audioOnDecode = uiAudio.GetComponent<AudioSource>();
+            unlocking.bluePrintChipGroupData = _assets.Progress.BlueprintChip;
+            new ProgressHudBuilder(_assets).AddManagers(managers);
         }
 
         private void BuildNetworkSingletons()
@@ -132,7 +134,7 @@ namespace SpaceCraft.Host
             GeneticTraitHandler geneticTraits = handlers.AddComponent<GeneticTraitHandler>();
             geneticTraits.groupOfGeneticTrait = _assets.Groups["GeneticTrait"];
             geneticTraits.groupOfDNASequence = _assets.Groups["DNASequence"];
-            handlers.AddComponent<MessagesHandler>();
+            handlers.AddComponent<MessagesHandler>().defaultReceivedMessages = new List<MessageData> { _assets.Progress.MessageWelcome };
             handlers.AddComponent<ChatHandler>();
             handlers.AddComponent<PlayersDataManager>();
         }

@@ -51,6 +51,7 @@ namespace SpaceCraft.Host
 
             new WindowsBuilder(_assets).Build(ui, new List<GameObject> { gauges });
             GamepadConfigBuilder.Build(ui, _assets.Controls);
+            new ProgressHudBuilder(_assets).Build(ui);
 
             VisualsToggler visualsToggler = ui.AddComponent<VisualsToggler>();
             visualsToggler.uisToHide = new List<GameObject> { hud };

@@ -36,6 +36,7 @@ namespace SpaceCraft.Host
             WorldPrefabs.AddModel(rock, new Vector3(4, 3, 4));
             rock.AddComponent<BoxCollider>().size = new Vector3(4, 3, 4);
             rock.AddComponent<PerformancerDisableIfFarAway>().disableIfPlayerIsFarerThan = 60;
+            new StoryPlacesBuilder(_assets).Build();
         }
 
         private static void Terrain(TerrainLayer layer, string name, Vector3 position)

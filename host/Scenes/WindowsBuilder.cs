@@ -24,6 +24,7 @@ namespace SpaceCraft.Host
             windows.AddComponent<DisplayersHandler>();
             BuildGamepadHandler(windows);
             BuildPause(windows);
+            new ProgressWindowsBuilder(_assets).Build(windows);
         }
 
         // While a window is open the gameplay actions are off but the pause action (it closes the window).

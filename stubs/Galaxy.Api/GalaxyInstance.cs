@@ -1,4 +1,5 @@
-// Stand-in for Galaxy.Api.GalaxyInstance (GOG Galaxy SDK): entry to the Galaxy interfaces; no one is signed in here.
+// Stand-in for Galaxy.Api.GalaxyInstance (GOG Galaxy SDK): entry to the Galaxy interfaces and the errors they throw;
+// no one is signed in here.
 namespace Galaxy.Api
 {
     public static class GalaxyInstance
@@ -14,6 +15,21 @@ namespace Galaxy.Api
         public static IApps Apps()
         {
             return _apps;
+        }
+
+        public class Error : System.Exception
+        {
+            public Error(string message) : base(message)
+            {
+            }
+        }
+
+        // What Galaxy throws when a call needs a signed-in user.
+        public class UnauthorizedAccessError : Error
+        {
+            public UnauthorizedAccessError(string message) : base(message)
+            {
+            }
         }
     }
 }

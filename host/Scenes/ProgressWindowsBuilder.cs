@@ -1,0 +1,87 @@
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+namespace SpaceCraft.Host
+{
+    // The progression's windows, hidden until opened: Blueprints (the chips in the backpack and their decoding),
+    // Messages (the received messages by type, near an antenna) and Reader (a readable's text).
+    public class ProgressWindowsBuilder
+    {
+        private readonly GameAssets _assets;
+
+        public ProgressWindowsBuilder(GameAssets assets)
+        {
+            _assets = assets;
+        }
+
+        public void Build(GameObject windows)
+        {
+            BuildBlueprints(windows);
+            BuildMessages(windows);
+            BuildReader(windows);
+        }
+
+        private void BuildBlueprints(GameObject windows)
+        {
+            GameObject window = Ui.Node("UiWindowBlueprints", windows, false);
+            UiWindowBlueprints blueprints = window.AddComponent<UiWindowBlueprints>();
+            blueprints.title = Ui.Text("Title", window, "Blueprints");
+            blueprints.groupBlueprint = _assets.Progress.BlueprintChip;
+            blueprints.containerNeverUnlocked = Ui.Node("NoChip", window);
+            Ui.Text("NoChipText", blueprints.containerNeverUnlocked, "No blueprint chip in your backpack");
+            blueprints.containerList = Ui.Node("Chips", window);
+            blueprints.containerChipsGrid = Ui.Node("ChipsGrid", blueprints.containerList).AddComponent<GridLayoutGroup>();
+            Ui.Button("Decode", blueprints.containerList, blueprints.DecodeBlueprint, "Decode");
+            blueprints.buttonsSwitch = Ui.Node("ButtonsSwitch", window, false);
+            blueprints.gamepadButtonDecode = Ui.Node("GamepadDecode", window, false);
+            blueprints.inputDecode = _assets.Controls.Reference("Submit");
+        }
+
+        private void BuildMessages(GameObject windows)
+        {
+            GameObject window = Ui.Node("UiWindowMessages", windows, false);
+            UiWindowMessages messages = window.AddComponent<UiWindowMessages>();
+            messages.title = Ui.Text("Title", window, "Messages");
+            messages.groupAntenna = _assets.Progress.Antenna;
+            messages.notCloseEnoughContainer = Ui.Node("NoAntenna", window, false);
+            Ui.Text("NoAntennaText", messages.notCloseEnoughContainer, "Build an antenna to receive messages");
+            GameObject list = Ui.Node("MessagesList", window, false);
+            messages.closeEnoughContainer = list;
+            Ui.Button("FromSpace", list, messages.OnClickTypeFilterSpace, "From space");
+            Ui.Button("FromWorld", list, messages.OnClickTypeFilterWorld, "From the world");
+            GameObject titles = Ui.Node("Titles", list);
+            titles.AddComponent<ScrollRect>();
+            messages.messagesTitleBlockGrid = titles.AddComponent<GridLayoutGroup>();
+            messages.autoScroll = titles.AddComponent<ScrollRectAutoScroll>();
+            messages.messageTitleBlock = MessageTitleBlock();
+            messages.textContent = Ui.Text("MessageText", list);
+            messages.yearContent = Ui.Text("MessageYear", list);
+        }
+
+        private static void BuildReader(GameObject windows)
+        {
+            GameObject window = Ui.Node("UiWindowReader", windows, false);
+            UiWindowReader reader = window.AddComponent<UiWindowReader>();
+            reader.title = Ui.Text("Title", window, "Reader");
+            reader.textPlaceholder = Ui.Text("ReaderText", window);
+            reader.datePlaceholder = Ui.Text("ReaderDate", window);
+            reader.fromPlaceholder = Ui.Text("ReaderFrom", window);
+        }
+
+        // A line of the messages list: its sender and whether it was read; a click shows its text.
+        private static GameObject MessageTitleBlock()
+        {
+            return Objects.CreatePrefab("MessageTitleBlock", root =>
+            {
+                root.AddComponent<RectTransform>();
+                root.AddComponent<Image>();
+                root.AddComponent<Button>();
+                MessageTitleBlock block = root.AddComponent<MessageTitleBlock>();
+                block.title = Ui.Text("MessageTitle", root);
+                block.notReadIcon = Ui.Node("NotRead", root);
+                block.readIcon = Ui.Node("Read", root, false);
+            });
+        }
+    }
+}
