@@ -40,7 +40,7 @@ namespace SpaceCraft.Host
         {
             GroupDataItem iron = assets.Item("Iron");
             GroupDataItem silicon = assets.Item("Silicon");
-            BlueprintChip = Add(assets, GroupAssets.Item("BlueprintT1", WorldPrefabs.Item("BlueprintT1")));
+            BlueprintChip = assets.Item("BlueprintT1");
             Antenna = Add(assets, GroupAssets.Constructible("Antenna1", WorldPrefabs.Building("Antenna1", new Vector3(1, 4, 1)), DataConfig.GroupCategory.BaseBuilding, iron, iron));
             Add(assets, GroupAssets.Constructible("ScreenUnlockables", Screen("ScreenUnlockables", DataConfig.UiType.Blueprints), DataConfig.GroupCategory.BaseBuilding, iron, silicon));
             Add(assets, GroupAssets.Constructible("ScreenMessage", Screen("ScreenMessage", DataConfig.UiType.Messages), DataConfig.GroupCategory.BaseBuilding, iron, silicon));

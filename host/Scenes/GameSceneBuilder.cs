@@ -115,7 +115,6 @@ namespace SpaceCraft.Host
             unlocking.unlockingData = _assets.UnlockingData;
             unlocking.bluePrintChipGroupData = _assets.Groups["BlueprintT1"];
             unlocking.audioOnDecode = uiAudio.GetComponent<AudioSource>();
-            unlocking.bluePrintChipGroupData = _assets.Progress.BlueprintChip;
             new ProgressHudBuilder(_assets).AddManagers(managers);
         }
 
