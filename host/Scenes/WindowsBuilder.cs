@@ -25,6 +25,7 @@ namespace SpaceCraft.Host
             DisplayersHandler displayers = windows.AddComponent<DisplayersHandler>();
             BuildGamepadHandler(windows);
             BuildPause(windows);
+            MenuWindowsBuilder.Build(windows);
             new ItemWindowsBuilder(_assets).Build(windows, displayers);
             new ProgressWindowsBuilder(_assets).Build(windows);
         }
@@ -66,6 +67,8 @@ namespace SpaceCraft.Host
             pause.saveText = pause.saveButton.GetComponentInChildren<TextMeshProUGUI>(true);
             pause.saveText.gameObject.AddComponent<LocalizedText>().textId = "UI_SAVE";
             Ui.Button("BackToGame", window, pause.OnBackToGame, "Back to game");
+            Ui.Button("Options", window, pause.OnOptions, "Options");
+            Ui.Button("Quit", window, pause.OnQuit, "Quit");
             pause.multiMargin = Ui.Node("MultiMargin", window);
             pause.inviteButton = Ui.Button("Invite", window, pause.OnFriendInvite, "Invite").gameObject;
             pause.inviteCodeButton = Ui.Button("InviteCode", window, pause.OnDisplayCode, "Invite code").gameObject;
