@@ -48,7 +48,7 @@ namespace SpaceCraft.Tests
 
             game.Tap("OpenInventory");
             game.RunFor(0.1f);
-            UnityEngine.StandIn.Pointer.Click(PlayerDevices.FindUi("UiWindowEquipment/Backpack/InventoryDisplayer(Clone)/Grid").transform.GetChild(0).gameObject);
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/OxygenTank1"));
             game.RunFor(0.6f);
             Assert.Equal(new[] { "Craft: Container", "Reach a blue sky: 175.00 kTi" }, TutorialLines());
             Assert.True(uiAudio.isPlaying);
