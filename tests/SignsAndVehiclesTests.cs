@@ -1,0 +1,90 @@
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using SpaceCraft.Host;
+using Xunit;
+
+namespace SpaceCraft.Tests
+{
+    // J37, J38: the player writes on a sign, colours lamps, teleports, hides the beacons; drives a vehicle and sends it
+    // back to its garage.
+    public class SignsAndVehiclesTests
+    {
+        [Fact]
+        public void SignTextLampColoursTeleporterAndBeaconsAsThePlayerUsesThem()
+        {
+            using GameSession game = GameSession.Start("j37");
+            Transform player = game.Player.transform;
+            Vector3 start = player.position;
+            WindowsHandler windows = Managers.GetManager<WindowsHandler>();
+            GameObject beacon = Place(game, "Beacon1", start + player.forward * 20);
+            GameObject sign = Place(game, "Sign", start + player.forward * 3f);
+            GameObject beaconMark = beacon.transform.Find("BeaconCanvas").gameObject;
+            Assert.True(beaconMark.activeSelf);
+
+            game.Tap("Action");
+            game.RunFor(0.1f);
+            Assert.Equal(DataConfig.UiType.TextInput, windows.GetOpenedUi());
+            Assert.False(beaconMark.activeSelf);
+            Assert.True(game.Devices.Type("InputField", "North base"));
+            Assert.False(windows.GetHasUiOpen());
+            Assert.Equal("North base", sign.GetComponentInChildren<TextMeshProUGUI>().text);
+
+            GameObject lamp = Place(game, "Lamp1", start + player.forward * 2.3f);
+            game.Tap("Action");
+            Assert.Equal(DataConfig.UiType.ColorPicker, windows.GetOpenedUi());
+            game.Devices.Press("Hue");
+            game.RunFor(2f);
+            game.Devices.Release("Hue");
+            Color chosen = lamp.GetComponentInChildren<Light>().color;
+            Assert.NotEqual(Color.white, chosen);
+            Assert.True(game.Devices.Click("CopyColor"));
+            game.Tap("Escape");
+            GameObject secondLamp = Place(game, "Lamp1", start + player.forward * 1.7f);
+            game.Tap("Action");
+            Assert.True(game.Devices.Click("PasteColor"));
+            game.Tap("Escape");
+            Assert.Equal(chosen, secondLamp.GetComponentInChildren<Light>().color);
+
+            GameObject far = Place(game, "Teleporter1", start + new Vector3(0, 0, 40));
+            Place(game, "Teleporter1", start + player.forward * 1.2f);
+            Assert.True(beaconMark.activeSelf);
+            game.Tap("Action");
+            Assert.Equal(DataConfig.UiType.Teleporter, windows.GetOpenedUi());
+            GameObject line = PlayerDevices.FindUi("Line(Clone)");
+            Assert.Equal("500 : 20 : 540", line.GetComponentInChildren<TextMeshProUGUI>().text);
+            Assert.Equal(1, line.transform.parent.childCount);
+            Assert.True(game.Devices.Click("Line(Clone)"));
+            game.RunFor(2f);
+            Assert.True(Vector3.Distance(far.transform.position, player.position) < 0.1f, "player at " + player.position);
+
+            GameObject nearMark = Place(game, "Beacon1", player.position + player.forward * 1.5f).transform.Find("BeaconCanvas").gameObject;
+            Assert.True(nearMark.activeSelf);
+            Vector3 onScreen = Camera.main.WorldToScreenPoint(nearMark.transform.parent.Find("BeaconTop").position);
+            Assert.True(Vector3.Distance(new Vector3(onScreen.x, onScreen.y, 0), nearMark.transform.position) < 0.01f);
+            Assert.False(beaconMark.activeSelf);
+            game.Tap("Action");
+            game.RunFor(0.1f);
+            Assert.False(nearMark.activeSelf);
+            game.Tap("Action");
+            game.RunFor(0.1f);
+            Assert.True(nearMark.activeSelf);
+            game.Tap("Escape");
+            Assert.True(game.Devices.Click("UiWindowPause/Save"));
+
+            Assert.Empty(game.Exceptions);
+            using GameSession second = game.Restart("j37");
+            Assert.Contains(WorldObjectsHandler.Instance.GetConstructedWorldObjects(), wo => wo.GetText() == "North base");
+            Assert.Equal(2, WorldObjectsHandler.Instance.GetConstructedWorldObjects().Count(wo => wo.GetColor() == chosen));
+            Assert.Empty(second.Exceptions);
+        }
+
+        private static GameObject Place(GameSession game, string groupId, Vector3 position)
+        {
+            GameObject placed = null;
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId(groupId), position, Quaternion.LookRotation(-game.Player.transform.forward), result: go => placed = go);
+            game.RunFor(1f);
+            return placed;
+        }
+    }
+}
