@@ -36,6 +36,8 @@ namespace SpaceCraft.Host
             WorldPrefabs.AddModel(rock, new Vector3(4, 3, 4));
             rock.AddComponent<BoxCollider>().size = new Vector3(4, 3, 4);
             rock.AddComponent<PerformancerDisableIfFarAway>().disableIfPlayerIsFarerThan = 60;
+
+            new PlanetPropsBuilder(_assets).Build();
             new StoryPlacesBuilder(_assets).Build();
         }
 
