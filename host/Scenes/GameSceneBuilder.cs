@@ -102,7 +102,6 @@ namespace SpaceCraft.Host
             managers.AddComponent<WorldInstanceHandler>();
             managers.AddComponent<LogisticManager>();
             managers.AddComponent<RequireEnergyHandler>();
-            managers.AddComponent<AchievementsHandler>();
 
             managers.AddComponent<AudioSource>();
             managers.AddComponent<MusicsHandler>();
