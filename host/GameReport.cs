@@ -32,6 +32,7 @@ namespace SpaceCraft.Host
                 output.WriteLine($"[Host] terraformation: {units.GetUnit(DataConfig.WorldUnitType.Terraformation).GetValue():0.##} Ti");
                 WorldUnitsReport.Write(output, units);
             }
+            WeatherReport.Write(output);
             PlayerMainController player = GameBoot.LocalPlayer();
             if (player != null)
             {
