@@ -33,6 +33,7 @@ namespace SpaceCraft.Host
             new ItemWindowsBuilder(_assets).Build(windows, displayers);
             new ProgressWindowsBuilder(_assets).Build(windows);
             new SignalWindowsBuilder(_assets).Build(windows);
+            new LogisticsWindowsBuilder(_assets).Build(windows, ui);
         }
 
         // While a window is open the gameplay actions are off but the pause action (it closes the window), Enter and the
