@@ -43,6 +43,8 @@ namespace SpaceCraft.Host
 
         public UnlockingData UnlockingData { get; private set; }
 
+        public ProgressAssets Progress { get; private set; }
+
         public LogisticsAssets Logistics { get; private set; }
 
         public PlanetVisualsAssets Visuals { get; private set; }
@@ -69,6 +71,7 @@ namespace SpaceCraft.Host
             assets.CreatePlanet();
             assets.UnlockingData = ScriptableObject.CreateInstance<UnlockingData>();
             assets.UnlockingData.name = "UnlockingData";
+            assets.Progress = ProgressAssets.Create(assets);
             assets.Logistics = LogisticsAssets.Create(assets);
             assets.Visuals = PlanetVisualsAssets.Create(assets);
             assets.GameSettingsPresets.Add(Settings("Chill", DataConfig.GameSettingMode.Chill, DataConfig.GameSettingDyingConsequences.NoConsequences, 0.8));

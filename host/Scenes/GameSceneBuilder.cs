@@ -105,7 +105,6 @@ namespace SpaceCraft.Host
             managers.AddComponent<LogisticManager>();
             managers.AddComponent<RequireEnergyHandler>();
             PlanetVisualsBuilder.AddToManagers(managers, _assets);
-            managers.AddComponent<AchievementsHandler>();
 
             managers.AddComponent<AudioSource>();
             managers.AddComponent<MusicsHandler>();
@@ -120,6 +119,7 @@ namespace SpaceCraft.Host
             unlocking.unlockingData = _assets.UnlockingData;
             unlocking.bluePrintChipGroupData = _assets.Groups["BlueprintT1"];
             unlocking.audioOnDecode = uiAudio.GetComponent<AudioSource>();
+            new ProgressHudBuilder(_assets).AddManagers(managers);
         }
 
         private void BuildNetworkSingletons()
@@ -138,7 +138,7 @@ namespace SpaceCraft.Host
             GeneticTraitHandler geneticTraits = handlers.AddComponent<GeneticTraitHandler>();
             geneticTraits.groupOfGeneticTrait = _assets.Groups["GeneticTrait"];
             geneticTraits.groupOfDNASequence = _assets.Groups["DNASequence"];
-            handlers.AddComponent<MessagesHandler>();
+            handlers.AddComponent<MessagesHandler>().defaultReceivedMessages = new List<MessageData> { _assets.Progress.MessageWelcome };
             handlers.AddComponent<ChatHandler>();
             handlers.AddComponent<PlayersDataManager>();
         }

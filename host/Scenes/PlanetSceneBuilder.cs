@@ -40,6 +40,7 @@ namespace SpaceCraft.Host
             AsteroidZonesBuilder.Build(SpawnPoint);
 
             new PlanetPropsBuilder(_assets).Build();
+            new StoryPlacesBuilder(_assets).Build();
         }
 
         private static void Terrain(TerrainLayer layer, string name, Vector3 position)
