@@ -247,6 +247,31 @@ namespace SpaceCraft.Tests
             Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
         }
 
+        [Fact]
+        public void HoveringAnItemShowsItsInfosAndARecipeGreysWhatTheBackpackLacks()
+        {
+            using GameSession game = GameSession.Start("j41");
+            Backpack(game, "Vegetable0Growable", "Silicon");
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("CraftStation1"), InFront(game), Quaternion.identity);
+            game.RunFor(3f);
+
+            game.Tap("OpenInventory");
+            Assert.True(game.Devices.Hover("Backpack/InventoryDisplayer(Clone)/Grid/Vegetable0Growable"));
+            string screen = game.Devices.Screen();
+            Assert.Contains("Name: Vegetable", screen);
+            Assert.Contains("ActionsText: Right click to use", screen);
+            Assert.Contains("InfosText: Food value : 10", screen);
+            game.Tap("Escape");
+            game.RunFor(0.5f);
+
+            game.Tap("Action");
+            Assert.True(game.Devices.Hover("UiWindowCraft/Grid/OxygenCapsule1"));
+            Assert.Contains("Ingredient0: item Silicon\n", game.Devices.Screen().Replace("\r", ""));
+            Assert.True(game.Devices.Hover("UiWindowCraft/Grid/OxygenTank1"));
+            Assert.Contains("Ingredient1: item Cobalt (greyed)", game.Devices.Screen());
+            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+        }
+
         // Items given to the backpack as picked up, in this order.
         private static Inventory Backpack(GameSession game, params string[] groupIds)
         {

@@ -105,7 +105,8 @@ namespace SpaceCraft.Host
             return Tap("PressEnter");
         }
 
-        // What the screen shows: the open windows, the active texts (object name and text) and item displays (group id).
+        // What the screen shows: the open windows, the active texts (object name and text) and item displays (group id;
+        // greyed: a recipe's ingredient the backpack lacks).
         public string Screen()
         {
             StringBuilder screen = new StringBuilder();
@@ -123,7 +124,8 @@ namespace SpaceCraft.Host
                 string item = ItemShown(node);
                 if (item != null)
                 {
-                    screen.AppendLine(node.name + ": item " + item);
+                    GroupDisplayer shown = node.GetComponent<GroupDisplayer>();
+                    screen.AppendLine(node.name + ": item " + item + (shown != null && shown.image.color.a < 1 ? " (greyed)" : ""));
                 }
             }
             return screen.ToString();

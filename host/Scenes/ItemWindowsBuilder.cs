@@ -117,7 +117,7 @@ namespace SpaceCraft.Host
         private static GameObject Block(string name, GameObject parent, out TextMeshProUGUI text)
         {
             GameObject block = Ui.Node(name, parent);
-            text = Ui.Text("Text", block);
+            text = Ui.Text(name + "Text", block);
             return block;
         }
     }
