@@ -11,6 +11,116 @@ namespace SpaceCraft.Tests
     // machines placed in front of the spawn point (the player faces +x; a machine's parts stand on its -x side).
     public class LogisticsTests
     {
+        // J25: the player sets one container to supply iron and another to demand it; the drone leaves its station,
+        // carries the iron across and comes back; the Logistics window counts them; the settings are saved and loaded.
+        [Fact]
+        public void DronesCarrySupplyToDemandAndTheSettingsAreSaved()
+        {
+            using GameSession game = GameSession.Start("j25");
+            WorldObject station = DroneStation(game, 502.6f, 498);
+            WorldObject supply = Place("Container2", new Vector3(502, 20, 500));
+            WorldObject demand = Place("Container2", new Vector3(502, 20, 502));
+            game.RunFor(5f);
+            Add("Iron", supply, 2);
+
+            SetLogistics(game, "SupplySelector");
+            game.Devices.Look(-375, 0);
+            game.RunFor(0.5f);
+            SetLogistics(game, "DemandSelector");
+            Assert.True(game.RunUntil(() => Contents(station).Length == 0, 5f), "the drone stays docked");
+            Assert.True(game.RunUntil(() => Contents(demand).Length == 2 && Contents(station).Length == 1, 60f), "demand holds " + string.Join(",", Contents(demand)));
+            Assert.Empty(Contents(supply));
+
+            game.Devices.Look(750, 0);
+            game.RunFor(0.5f);
+            game.Tap("Action");
+            game.RunFor(1.5f);
+            string[] lines = Object.FindFirstObjectByType<UiWindowLogistics>().GetComponentsInChildren<UiGroupLine>().Select(line => line.labelText.text + " " + line.quantityText.text).ToArray();
+            Assert.Equal(new[] { " 1", "Logistic_menu_supply 0", "Logistic_menu_demand 0", "Logistic_menu_supply 1", "Logistic_menu_demand 1" }, lines);
+            game.Tap("Escape");
+            game.Tap("Escape");
+            game.RunFor(0.5f);
+            Assert.True(game.Devices.Click("UiWindowPause/Save"));
+            Assert.Empty(game.Exceptions);
+
+            using GameSession loaded = game.Restart("j25");
+            Assert.Contains(GroupsHandler.GetGroupViaId("Iron"), InventoriesHandler.Instance.GetInventoryById(supply.GetLinkedInventoryId()).GetLogisticEntity().GetSupplyGroups());
+            Assert.Contains(GroupsHandler.GetGroupViaId("Iron"), InventoriesHandler.Instance.GetInventoryById(demand.GetLinkedInventoryId()).GetLogisticEntity().GetDemandGroups());
+            Assert.Empty(loaded.Exceptions);
+        }
+
+        // Task priority: the one iron supplied goes to the demand of the highest priority that has room, whichever
+        // demand was set first.
+        [Fact]
+        public void SuppliedItemGoesToTheDemandOfHighestPriorityWithRoom()
+        {
+            using GameSession game = GameSession.Start("priority");
+            DroneStation(game, 502, 496);
+            WorldObject[] containers = new[] { 500, 504, 506, 508 }.Select(x => Place("Container2", new Vector3(x, 20, 502))).ToArray();
+            WorldObject supply = containers[0], low = containers[1], high = containers[2], full = containers[3];
+            game.RunFor(5f);
+            Add("Iron", supply);
+            Add("Cobalt", full, 10);
+            SetLogistics(supply, true, 0);
+            SetLogistics(low, false, 0);
+            SetLogistics(full, false, 5);
+            SetLogistics(high, false, 2);
+
+            Assert.True(game.RunUntil(() => Contents(high).Length == 1, 60f), "nothing reached the high priority demand");
+            Assert.Empty(Contents(low));
+            Assert.Empty(Contents(supply));
+            Assert.Empty(game.Exceptions);
+        }
+
+        // A drone station with its drone docked, powered by an energy generator.
+        private static WorldObject DroneStation(GameSession game, float x, float z)
+        {
+            Place("EnergyGenerator1", new Vector3(495, 20, 505));
+            WorldObject station = Place("DroneStation1", new Vector3(x, 20, z));
+            game.RunFor(1f);
+            Add("Drone1", station);
+            return station;
+        }
+
+        // What the logistic selector does: the container supplies or demands iron at that priority.
+        private static void SetLogistics(WorldObject container, bool supply, int priority)
+        {
+            Inventory inventory = InventoriesHandler.Instance.GetInventoryById(container.GetLinkedInventoryId());
+            LogisticEntity entity = inventory.GetLogisticEntity();
+            if (supply)
+            {
+                entity.AddSupplyGroup(GroupsHandler.GetGroupViaId("Iron"));
+            }
+            else
+            {
+                entity.AddDemandGroup(GroupsHandler.GetGroupViaId("Iron"));
+            }
+            entity.SetPriority(priority);
+            InventoriesHandler.Instance.UpdateLogisticEntity(inventory);
+        }
+
+        // Opens the aimed container, its logistics, and adds iron with the selector.
+        private static void SetLogistics(GameSession game, string selector)
+        {
+            game.Tap("Action");
+            game.RunFor(0.5f);
+            Assert.True(game.Devices.Click("Logistics/Open"));
+            game.RunFor(0.1f);
+            Assert.True(game.Devices.Click(selector + "/Add"));
+            game.RunFor(0.1f);
+            Assert.True(game.Devices.Click(selector + "/GroupList/Mask/Grid/Iron"));
+            game.RunFor(0.1f);
+            game.Tap("Escape");
+            game.RunFor(0.5f);
+        }
+
+
+        private static string[] Contents(WorldObject container)
+        {
+            Inventory inventory = InventoriesHandler.Instance.GetInventoryById(container.GetLinkedInventoryId());
+            return inventory.GetInsideWorldObjects().Select(wo => wo.GetGroup().GetId()).ToArray();
+        }
+
         // J27: the launch button sends the rocket standing on the platform: it flies off and despawns, its item goes to the
         // space multiplier, whose oxygen multiplier rises; the Rockets window counts it; with nothing left it says so.
         [Fact]

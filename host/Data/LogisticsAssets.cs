@@ -4,15 +4,17 @@ using UnityEngine.StandIn;
 
 namespace SpaceCraft.Host
 {
-    // The groups and data of the space and trade machines: a rocket that raises the oxygen multiplier from space, its
-    // launch platform and the space multiplier that keeps the launched rockets, the planet's model in the space view,
-    // the trade platform with the trade values of the ores, and the departure platform with the items and the story
-    // event its endings ask for.
+    // The groups and data of the logistics, space and trade machines: the drone, its station and a container; a rocket
+    // that raises the oxygen multiplier from space, its launch platform and the space multiplier that keeps the launched
+    // rockets, the planet's model in the space view, the trade platform with the trade values of the ores, and the
+    // departure platform with the items and the story event its endings ask for.
     public class LogisticsAssets
     {
         public const int TokensForRiley = 1000;
 
         public GroupDataItem Rocket { get; private set; }
+
+        public GroupDataItem Drone { get; private set; }
 
         public GroupDataItem WardenKey { get; private set; }
 
@@ -28,6 +30,7 @@ namespace SpaceCraft.Host
             LogisticsAssets logistics = new LogisticsAssets();
             logistics.CreateSpaceGroups(assets);
             logistics.CreateTradeGroups(assets);
+            logistics.CreateLogisticGroups(assets);
             logistics.CreateDepartureGroups(assets);
             assets.Planet.planetSpaceViewPrefab = Objects.CreatePrefab("PrimeSpaceView", planet =>
             {
@@ -70,6 +73,18 @@ namespace SpaceCraft.Host
             cobalt.tradeValue = 10;
             GroupDataConstructible platform = Add(assets, GroupAssets.Constructible("TradePlatform1", SpacePrefabs.TradePlatform(), DataConfig.GroupCategory.Machines, iron, iron, cobalt));
             platform.inventorySize = 4;
+        }
+
+        private void CreateLogisticGroups(GameAssets assets)
+        {
+            GroupDataItem iron = assets.Item("Iron");
+            Drone = Add(assets, GroupAssets.Item("Drone1", LogisticPrefabs.Drone()));
+            Drone.inventorySize = 1;
+            GroupAssets.WithRecipe(Drone, iron, iron);
+            GroupDataConstructible station = Add(assets, GroupAssets.Constructible("DroneStation1", LogisticPrefabs.DroneStation(Drone), DataConfig.GroupCategory.Machines, iron, iron));
+            station.inventorySize = 2;
+            GroupDataConstructible container = Add(assets, GroupAssets.Constructible("Container2", LogisticPrefabs.Container(), DataConfig.GroupCategory.BaseBuilding, iron, iron));
+            container.inventorySize = 10;
         }
 
         private void CreateDepartureGroups(GameAssets assets)

@@ -49,6 +49,8 @@ namespace SpaceCraft.Host
             Add(ui, "CopyColor", InputActionType.Button, "<Gamepad>/leftTrigger");
             Add(ui, "PasteColor", InputActionType.Button, "<Gamepad>/rightStickPress");
             Add(ui, "Launch", InputActionType.Button, "<Gamepad>/start");
+            Add(ui, "PriorityPlus", InputActionType.Button, "<Gamepad>/dpad/right");
+            Add(ui, "PriorityMinus", InputActionType.Button, "<Gamepad>/dpad/left");
         }
 
         public InputActionAsset Asset { get; }

@@ -102,7 +102,7 @@ namespace SpaceCraft.Host
             managers.AddComponent<AsteroidsImpactHandler>();
             managers.AddComponent<WorldInstanceGenerator>();
             managers.AddComponent<WorldInstanceHandler>();
-            managers.AddComponent<LogisticManager>();
+            managers.AddComponent<LogisticManager>().droneStationGroup = _assets.Groups["DroneStation1"];
             managers.AddComponent<RequireEnergyHandler>();
             managers.AddComponent<AchievementsHandler>();
 
@@ -113,7 +113,9 @@ namespace SpaceCraft.Host
             GlobalAudioHandler globalAudio = managers.AddComponent<GlobalAudioHandler>();
             Serialized.Set(globalAudio, "_audioSource", uiAudio.AddComponent<AudioSource>());
             managers.AddComponent<AudioResourcesHandler>();
-            InventoryPrefabs.SetVisuals(managers.AddComponent<VisualsResourcesHandler>());
+            VisualsResourcesHandler visuals = managers.AddComponent<VisualsResourcesHandler>();
+            InventoryPrefabs.SetVisuals(visuals);
+            LogisticPrefabs.AddLogisticSelector(visuals.inventoryDisplayer, _assets.Controls);
             ConstructionPrefabs.SetPanels(managers.AddComponent<PanelsResources>(), _assets);
             UnlockingHandler unlocking = managers.AddComponent<UnlockingHandler>();
             unlocking.unlockingData = _assets.UnlockingData;

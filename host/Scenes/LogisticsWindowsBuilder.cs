@@ -6,8 +6,9 @@ using UnityEngine.UI;
 
 namespace SpaceCraft.Host
 {
-    // The windows of the space and trade machines, hidden until opened: Rockets (launched rockets and the space view),
-    // Trade (the catalog bought with tokens) and the Departure Platform (its endings); the black screen of the ending.
+    // The windows of the logistics, space and trade machines, hidden until opened: Logistics (supply, demand, drones),
+    // Rockets (launched rockets and the space view), Trade (the catalog bought with tokens) and the Departure Platform
+    // (its endings); the black screen of the ending.
     public class LogisticsWindowsBuilder
     {
         private readonly GameAssets _assets;
@@ -21,6 +22,7 @@ namespace SpaceCraft.Host
         public void Build(GameObject windows, GameObject ui)
         {
             _groupLine = GroupLine();
+            BuildLogistics(windows);
             BuildRockets(windows);
             BuildTrade(windows);
             BuildDeparture(windows);
@@ -50,6 +52,19 @@ namespace SpaceCraft.Host
             Button button = Ui.Node(name, line.plusMinusContainer).AddComponent<Button>();
             PersistentCalls.Add(button.onClick, line.OnClickPlusMinus, offset);
             Ui.Text("Label", button.gameObject, offset > 0 ? "+" : "-");
+        }
+
+        // Every inventory's supply and demand groups, and the drones: all, those going to a supply, those going to a demand.
+        private void BuildLogistics(GameObject windows)
+        {
+            GameObject window = Ui.Node("UiWindowLogistics", windows, false);
+            UiWindowLogistics logistics = window.AddComponent<UiWindowLogistics>();
+            logistics.title = Ui.Text("Title", window, "Logistics");
+            logistics.dronesGroups = new List<GroupData> { _assets.Logistics.Drone };
+            logistics.gridDrones = Ui.Node("Drones", window).AddComponent<GridLayoutGroup>();
+            logistics.gridSupply = Ui.Node("Supply", window).AddComponent<GridLayoutGroup>();
+            logistics.gridDemand = Ui.Node("Demand", window).AddComponent<GridLayoutGroup>();
+            logistics.groupLineGameObject = _groupLine;
         }
 
         private void BuildRockets(GameObject windows)

@@ -357,6 +357,7 @@ namespace SpaceCraft
             if (specialInventoryDisplayer != null)
                 displayerPrefab = specialInventoryDisplayer.gameObject;
 
+            GameObjects.DestroyAllChildren(parent);
             GameObject displayerObject = GameObject.Instantiate(displayerPrefab);
             _inventoryDisplayer = displayerObject.GetComponent<InventoryDisplayer>();
             _inventoryDisplayer.SetInventory(this, !isRightInventory);
