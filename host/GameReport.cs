@@ -30,7 +30,7 @@ namespace SpaceCraft.Host
             if (units != null && units.AreUnitsInited())
             {
                 output.WriteLine($"[Host] terraformation: {units.GetUnit(DataConfig.WorldUnitType.Terraformation).GetValue():0.##} Ti");
-                WorldUnitsReport.Write(output, units);
+                TerraformReport.Write(output, units);
             }
             WeatherReport.Write(output);
             PlayerMainController player = GameBoot.LocalPlayer();
@@ -48,6 +48,7 @@ namespace SpaceCraft.Host
             {
                 output.WriteLine("[Host] no local player in the world");
             }
+            ProgressReport.Write(output);
             saveName = saveName ?? Managers.GetManager<SavedDataHandler>()?.saveFileName;
             if (!string.IsNullOrEmpty(saveName))
             {

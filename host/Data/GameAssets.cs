@@ -43,6 +43,8 @@ namespace SpaceCraft.Host
 
         public UnlockingData UnlockingData { get; private set; }
 
+        public ProgressAssets Progress { get; private set; }
+
         public LogisticsAssets Logistics { get; private set; }
 
         // The new-game settings presets (GameSettingsPreset assets), in the order of DataConfig.GameSettingMode.
@@ -67,6 +69,7 @@ namespace SpaceCraft.Host
             assets.CreatePlanet();
             assets.UnlockingData = ScriptableObject.CreateInstance<UnlockingData>();
             assets.UnlockingData.name = "UnlockingData";
+            assets.Progress = ProgressAssets.Create(assets);
             assets.Logistics = LogisticsAssets.Create(assets);
             assets.GameSettingsPresets.Add(Settings("Chill", DataConfig.GameSettingMode.Chill, DataConfig.GameSettingDyingConsequences.NoConsequences, 0.8));
             assets.GameSettingsPresets.Add(Settings("Standard", DataConfig.GameSettingMode.Standard, DataConfig.GameSettingDyingConsequences.DropSomeItems, 1));
@@ -221,7 +224,12 @@ namespace SpaceCraft.Host
                     }
                 }
             };
-            Planet.musicTracks = new List<MusicData> { Music("PrimeTheme", 120), Music("PrimeWind", 90) };
+            Planet.musicTracks = new List<MusicData>
+            {
+                Music("PrimeTheme", 120), Music("PrimeWind", 90), Music("PrimeDust", 100, null, StageBlueSky), Music("PrimeRain", 80, StageRainStart, null),
+                Music("PrimeCave", 60)
+            };
+            Planet.musicTracks[4].sectorToPlayItNames.Add("Cave");
             Planet.meteoEvents = new List<MeteoEventData>
             {
                 Meteo("Sandstorm", 120, 0, 0, null, StageBlueSky),
@@ -250,9 +258,12 @@ namespace SpaceCraft.Host
             Serialized.Set(PlanetList, "_planets", new[] { Planet, DlcPlanet });
         }
 
-        private static MusicData Music(string name, int seconds)
+        // A music track, played only from the start stage and before the stop stage (null: no bound).
+        private static MusicData Music(string name, int seconds, TerraformStage start = null, TerraformStage stop = null)
         {
             MusicData music = ScriptableObject.CreateInstance<MusicData>();
+            music.startTerraformStage = start;
+            music.stopTerraformStage = stop;
             music.name = name;
             music.musicTrack = AudioClip.Create(name, 44100 * seconds, 2, 44100, false);
             return music;
