@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using SpaceCraft.Host;
 using TMPro;
@@ -69,6 +70,60 @@ namespace SpaceCraft.Tests
             Assert.True(game.RunUntil(() => Contents(high).Length == 1, 60f), "nothing reached the high priority demand");
             Assert.Empty(Contents(low));
             Assert.Empty(Contents(supply));
+            Assert.Empty(game.Exceptions);
+        }
+
+        // J26: in the Trade window the player (5 tokens) adds two iron to buy and launches; the rocket flies while its
+        // counter runs, sells the cobalt in the platform for tokens, buys the iron with them and lands back.
+        [Fact]
+        public void TradeRocketSellsForTokensBuysTheChosenGroupsAndLands()
+        {
+            using GameSession game = StartBeside("TradePlatform1", out WorldObject platform);
+            Add("Cobalt", platform, 3);
+            TokensHandler.Instance.SetTotalTokens(5);
+
+            game.Tap("Action");
+            game.RunFor(0.5f);
+            UiWindowTrade window = Object.FindFirstObjectByType<UiWindowTrade>();
+            UiGroupLine iron = window.GetComponentsInChildren<UiGroupLine>().Single();
+            Assert.Equal("2", iron.labelText.text);
+            game.Devices.Click("PlusMinus/Plus");
+            game.Devices.Click("PlusMinus/Plus");
+            Assert.Equal("4", window.costTokens.text);
+            game.Devices.Click("UiWindowTrade/RocketOnSite/Launch");
+            GameObject rocket = platform.GetGameObject().GetComponent<MachineTradePlatform>().rocket;
+            game.RunFor(10f);
+            Assert.True(rocket.transform.position.y > 100f, "rocket at " + rocket.transform.position);
+            Assert.Equal(5, TokensHandler.Instance.GetTokensNumber());
+
+            game.RunFor(130f);
+            Assert.Equal(31, TokensHandler.Instance.GetTokensNumber());
+            Assert.Equal(30, TokensHandler.Instance.GetAllTimeTokensNumber());
+            Assert.Equal(new[] { "Iron", "Iron" }, Contents(platform));
+            Assert.Equal(platform.GetGameObject().transform.position + new Vector3(0, 0.5f, 0), rocket.transform.position);
+            Assert.True(platform.GetGameObject().GetComponent<MachineTradePlatform>().IsRocketOnSite());
+            Assert.Empty(game.Exceptions);
+        }
+
+        // Token arithmetic and auto-launch: set to launch when full, the platform sends its rocket as the fourth item
+        // comes in; the rocket buys the chosen groups in order until one costs more than the tokens left.
+        [Fact]
+        public void FullPlatformLaunchesByItselfAndBuysWhatTheTokensAllow()
+        {
+            using GameSession game = StartBeside("TradePlatform1", out WorldObject platform);
+            platform.GetGameObject().GetComponent<SettingProxy>().SetSetting(1);
+            Group iron = GroupsHandler.GetGroupViaId("Iron");
+            platform.GetGameObject().GetComponent<MachineTradePlatform>().SetMachineTradeLinkedGroups(new List<Group> { iron, iron });
+            TokensHandler.Instance.SetTotalTokens(3);
+            Add("WardenKey", platform, 3);
+            game.RunFor(2f);
+            Assert.True(platform.GetGameObject().GetComponent<MachineTradePlatform>().IsRocketOnSite());
+
+            Add("WardenKey", platform);
+            game.RunFor(130f);
+            Assert.Equal(1, TokensHandler.Instance.GetTokensNumber());
+            Assert.Equal(new[] { "Iron" }, Contents(platform));
+            Assert.Equal(0, platform.GetGameObject().GetComponent<SettingProxy>().GetSetting());
             Assert.Empty(game.Exceptions);
         }
 
