@@ -57,6 +57,29 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
+        public void MultipliersOfAUnitAddUpAndMultiplyTheGenerationOfItsBuildings()
+        {
+            using GameSession game = Play("multipliers", "", "EnergyGenerator1", "EnergyGenerator1", "Vegetube1");
+            Place("SpaceMultiplierOxygen", 0);
+            Place("SpaceMultiplierOxygen", 3);
+            game.RunFor(3f);
+            WorldUnit oxygen = Managers.GetManager<WorldUnitsHandler>().GetUnit(DataConfig.WorldUnitType.Oxygen);
+            WorldObject[] multipliers = WorldObjectsHandler.Instance.GetConstructedWorldObjects().Where(wo => wo.GetGroup().GetId() == "SpaceMultiplierOxygen").ToArray();
+            float RateWithARocketIn(WorldObject multiplier)
+            {
+                InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId("RocketOxygen1"), InventoriesHandler.Instance.GetInventoryById(multiplier.GetLinkedInventoryId()), (success, id) => { });
+                game.RunFor(1.5f);
+                return oxygen.GetCurrentValuePersSec();
+            }
+
+            Assert.Equal(0.15f, oxygen.GetCurrentValuePersSec(), 3);
+            Assert.Equal(0.15f, RateWithARocketIn(multipliers[0]), 3);
+            Assert.Equal(0.3f, RateWithARocketIn(multipliers[1]), 3);
+            Assert.Equal(0.45f, RateWithARocketIn(multipliers[0]), 3);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
         public void StagesFollowTheTerraformationValueInOrderFromEachStartValue()
         {
             using GameSession game = Play("stages", "", "ScreenTerraStage");
