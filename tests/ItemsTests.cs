@@ -111,10 +111,10 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void ConstructionWindowBuildsAGhostWhereAimedAndPanelsChangeTheirSubtype()
+        public void ConstructionWindowBuildsWhereAimedSnapsARoomToARoomAndPanelsChangeTheirSubtype()
         {
             using GameSession game = GameSession.Start("j10");
-            Inventory backpack = Backpack(game, "MultiBuild", "Iron", "Iron", "Silicon");
+            Inventory backpack = Backpack(game, "MultiBuild", "Iron", "Iron", "Silicon", "Iron", "Iron");
             WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Room1"), game.Player.transform.position + game.Player.transform.forward * 4, Quaternion.identity);
             Equip(game, "MultiBuild");
 
@@ -125,10 +125,16 @@ namespace SpaceCraft.Tests
 
             game.Devices.Look(0, -200);
             Build(game, "Container1");
-            Assert.Empty(backpack.GetInsideWorldObjects());
+            Assert.Equal(new[] { "Iron", "Iron" }, Ids(backpack));
             WorldObject container = WorldObjectsHandler.Instance.GetConstructedWorldObjects().Single(wo => wo.GetGroup().GetId() == "Container1");
             Assert.NotNull(container.GetGameObject());
             Assert.True(container.GetPosition().y > game.Player.transform.position.y, "on the room's floor");
+
+            game.Devices.Look(340, 60);
+            Build(game, "Room1");
+            Vector3 first = wall.GetWorldObjectAssociated().GetWorldObject().GetPosition();
+            WorldObject second = WorldObjectsHandler.Instance.GetConstructedWorldObjects().Last(wo => wo.GetGroup().GetId() == "Room1");
+            Assert.Equal(first - new Vector3(0, 0, ConstructionPrefabs.RoomSize), second.GetPosition());
             Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
         }
 
@@ -163,7 +169,7 @@ namespace SpaceCraft.Tests
             game.RunFor(0.5f);
             game.Tap("OpenConstruction");
             Assert.True(game.Devices.Click("BaseBuilding/Grid/" + groupId));
-            game.RunFor(0.5f);
+            game.RunFor(1f);
             game.Tap("Action");
             game.RunFor(0.5f);
         }
@@ -224,10 +230,10 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void RecyclerTurnsTheItemPutInItIntoItsIngredients()
+        public void RecyclerTurnsTheItemPutInItIntoItsIngredientsAndTakesOneAtATime()
         {
             using GameSession game = GameSession.Start("j11recycler");
-            Backpack(game, "OxygenTank1");
+            Inventory backpack = Backpack(game, "OxygenTank1", "Silicon");
             WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Recycler1"), game.Player.transform.position + game.Player.transform.forward * 2 + new Vector3(0, 1.3f, 0), Quaternion.identity);
             game.RunFor(3f);
 
@@ -235,6 +241,10 @@ namespace SpaceCraft.Tests
             game.RunFor(0.5f);
             game.Tap("Action");
             Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/OxygenTank1"));
+            game.RunFor(0.1f);
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/Silicon"));
+            game.RunFor(0.1f);
+            Assert.Equal(new[] { "Silicon" }, Ids(backpack));
             game.Tap("Escape");
             game.Devices.Look(0, -200);
             game.RunFor(0.5f);

@@ -24,7 +24,8 @@ namespace SpaceCraft.Host
             box.center = new Vector3(0, size.y / 2 + 0.05f, 0);
         }
 
-        // A room on a grid: a floor and a wall, each a panel of its plain subtype (Panel shows the look PanelsResources gives).
+        // A room on a grid: a floor and a wall, each a panel of its plain subtype (Panel shows the look PanelsResources gives);
+        // a room's ghost snaps its left edge (SnapPoint) to the right edge (SnapReceiver) of a room it comes near.
         public static GameObject Room()
         {
             Vector3 size = new Vector3(RoomSize, 0.2f, RoomSize);
@@ -34,6 +35,10 @@ namespace SpaceCraft.Host
                 root.AddComponent<ConstraintOnGrid>().gridSize = 1;
                 AddPanel(root, "Floor", DataConfig.BuildPanelType.Floor, DataConfig.BuildPanelSubType.FloorPlain, new Vector3(0, 0.1f, 0), size);
                 AddPanel(root, "Wall", DataConfig.BuildPanelType.Wall, DataConfig.BuildPanelSubType.WallPlain, new Vector3(RoomSize / 2, 1.5f, 0), new Vector3(0.2f, 3, RoomSize));
+                AddSnap(root, "SnapPoint", new Vector3(0, 0.1f, RoomSize / 2 - 0.2f), 0.2f).AddComponent<SnapPoint>().identifiersToSnap = new List<DataConfig.SnapsIdentifier> { DataConfig.SnapsIdentifier.Foundation };
+                GameObject receiver = AddSnap(root, "SnapReceiver", new Vector3(0, 0.1f, -RoomSize / 2 - 0.2f), 1);
+                receiver.AddComponent<SnapReceiver>().snapReceiverIdentifiers = new List<DataConfig.SnapsIdentifier> { DataConfig.SnapsIdentifier.Foundation };
+                new GameObject("Anchor").transform.SetParent(receiver.transform, false);
                 BuildingPrefabs.Deconstructible(root, model);
             });
         }
@@ -102,6 +107,19 @@ namespace SpaceCraft.Host
             Panel panel = node.AddComponent<Panel>();
             panel.panelType = type;
             panel.subPanelType = subType;
+        }
+
+        // A small trigger out of the aim's and the collision checks' way (a snap point inside its room's edge).
+        private static GameObject AddSnap(GameObject root, string name, Vector3 position, float size)
+        {
+            GameObject node = new GameObject(name);
+            node.transform.SetParent(root.transform, false);
+            node.transform.localPosition = position;
+            node.layer = LayerMask.NameToLayer(GameConfig.layerIgnoreRaycast);
+            BoxCollider box = node.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(size, size, size);
+            return node;
         }
 
         private static void AddPanelLook(PanelsResources panels, DataConfig.BuildPanelSubType subType, GroupDataConstructible group)
