@@ -104,6 +104,7 @@ namespace SpaceCraft.Host
             managers.AddComponent<WorldInstanceHandler>();
             managers.AddComponent<LogisticManager>().droneStationGroup = _assets.Groups["DroneStation1"];
             managers.AddComponent<RequireEnergyHandler>();
+            PlanetVisualsBuilder.AddToManagers(managers, _assets);
 
             managers.AddComponent<AudioSource>();
             managers.AddComponent<MusicsHandler>();
