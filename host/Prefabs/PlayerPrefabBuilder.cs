@@ -87,7 +87,7 @@ namespace SpaceCraft.Host
                 movable.PlayerWeight = 1;
                 movable.MoveSpeed = 5;
                 movable.RunSpeed = 9;
-                movable.MaximumFallVelocity = 30;
+                movable.MaximumFallVelocity = 20; // reached after 20 m of fall: PlayerFallDamage hurts from 25 m on
                 movable.JumpImpulse = 5;
                 PlayerParticles particles = root.AddComponent<PlayerParticles>();
                 particles.rainParticles = AddChild<ParticleSystem>(root, "RainParticles");

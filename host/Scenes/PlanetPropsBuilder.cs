@@ -4,7 +4,7 @@ namespace SpaceCraft.Host
 {
     // What the planet scene holds for the player around the yard (40 m from the spawn point, the player facing +x from
     // YardPoint): a rock of iron to mine in front, a pond to drink at (with a water filter) and swim in behind, a
-    // breathable area on the left and a damage zone on the right.
+    // breathable area on the left, a damage zone on the right, and a 30 m high spire beyond the breathable area.
     public class PlanetPropsBuilder
     {
         public static readonly Vector3 YardPoint = PlanetSceneBuilder.SpawnPoint + new Vector3(0, 0, 40);
@@ -16,6 +16,8 @@ namespace SpaceCraft.Host
         public static readonly Vector3 BreathableAreaPosition = YardPoint + new Vector3(0, 0, 10);
 
         public static readonly Vector3 DamageZonePosition = YardPoint + new Vector3(0, 0, -10);
+
+        public static readonly Vector3 SpireTop = YardPoint + new Vector3(0, 30, 20);
 
         private readonly GameAssets _assets;
 
@@ -35,6 +37,13 @@ namespace SpaceCraft.Host
             Serialized.Set(rock.AddComponent<WorldUniqueId>(), "worldUniqueId", 101000001);
             rock.AddComponent<WorldObjectFromScene>().SetGroupData(_assets.Groups["Iron"]);
             rock.AddComponent<ActionMinable>();
+
+            GameObject spire = new GameObject("Spire");
+            spire.transform.position = SpireTop - new Vector3(0, 30, 0);
+            WorldPrefabs.AddModel(spire, new Vector3(3, 30, 3));
+            BoxCollider spireCollider = spire.AddComponent<BoxCollider>();
+            spireCollider.size = new Vector3(3, 30, 3);
+            spireCollider.center = new Vector3(0, 15, 0);
 
             GameObject pond = Zone("Pond", PondPosition, new Vector3(6, 1.2f, 6), GameConfig.layerWaterName, DataConfig.HomemadeTag.IsUnderWater);
             ActionDrink drink = pond.AddComponent<ActionDrink>();
