@@ -52,6 +52,27 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
+        [Fact]
+        public void RightClickedConsumablesRefillTheirGaugeAndTheFoodsEffectHalvesTheOxygenDrain()
+        {
+            using GameSession game = Join(PlayerSave.Text(PlanetPropsBuilder.YardPoint, 50, 50, 50, new[] { "WaterBottle1", "OxygenCapsule1", "Astrofood" }, new string[0]));
+            PlayerGaugesHandler gauges = game.Player.GetGaugesHandler();
+            game.Devices.Tap("OpenInventory");
+            foreach (string item in new[] { "WaterBottle1", "OxygenCapsule1", "Astrofood" })
+            {
+                Assert.True(game.Devices.RightClick("Backpack/InventoryDisplayer(Clone)/Grid/" + item));
+                game.RunFor(0.2f);
+            }
+            Assert.Empty(game.Player.GetPlayerBackpack().GetInventory().GetInsideWorldObjects());
+            Assert.InRange(gauges.GetPlayerThirstValue(), 79f, 80f);
+            Assert.InRange(gauges.GetPlayerHealthValue(), 64f, 65f);
+            Assert.NotNull(PlayerDevices.FindUi("EffectVisual(Clone)"));
+            float oxygen = gauges.GetPlayerOxygenValue();
+            game.RunFor(10f);
+            Assert.InRange(oxygen - gauges.GetPlayerOxygenValue(), 9.5f - 0.4f, 9.5f + 0.4f);
+            Assert.Empty(game.Exceptions);
+        }
+
         private static GameSession Join(string saveText)
         {
             GameSession game = GameSession.StartWithSaveFile("vitals", saveText);

@@ -10,7 +10,7 @@ namespace SpaceCraft.Host
     // A step that names an unknown action or no active object says so, and the run goes on.
     public static class InputScript
     {
-        public const string Help = "wait S | press/release/tap ACTION | move X Y | look DX DY | scroll N | click/rightclick/hover NAME | type NAME TEXT | drag NAME VALUE | screen";
+        public const string Help = "wait S | press/release/tap ACTION | move X Y | look DX DY | scroll N | click/rightclick/hover NAME | type NAME TEXT | drag NAME VALUE | gamepad attach/detach | screen";
 
         // Runs the lines; returns the game time they took (unscaled: a paused game still counts).
         public static float Run(string[] lines, PlayerDevices devices, TextWriter output)
@@ -84,6 +84,10 @@ namespace SpaceCraft.Host
                     break;
                 case "drag":
                     done = Drag(argument, Number(words[2]));
+                    break;
+                case "gamepad":
+                    devices.Gamepad(argument == "attach");
+                    done = argument == "attach" || argument == "detach";
                     break;
                 case "screen":
                     output.WriteLine($"[Screen] at {Time.unscaledTime:0.##} s");

@@ -16,6 +16,7 @@ namespace SpaceCraft.Host
     {
         private readonly PlayerControls _controls;
         private GameObject _hovered;
+        private Gamepad _gamepad;
 
         public PlayerDevices(PlayerControls controls)
         {
@@ -26,7 +27,7 @@ namespace SpaceCraft.Host
         public bool Press(string actionName)
         {
             InputAction action = _controls.Find(actionName);
-            action?.Press();
+            action?.Press(_gamepad);
             return action != null;
         }
 
@@ -51,7 +52,21 @@ namespace SpaceCraft.Host
         // The move keys or stick, kept until the next move (0 0 lets go).
         public void Move(float x, float y)
         {
-            _controls.Find("Move").SetValue(new Vector2(x, y));
+            _controls.Find("Move").SetValue(new Vector2(x, y), _gamepad);
+        }
+
+        // A pad plugged in (then the presses, moves and looks come from it) or unplugged (back to keyboard and mouse).
+        public void Gamepad(bool attached)
+        {
+            if (attached && _gamepad == null)
+            {
+                _gamepad = InputSystem.AddDevice<Gamepad>();
+            }
+            else if (!attached && _gamepad != null)
+            {
+                InputSystem.RemoveDevice(_gamepad);
+                _gamepad = null;
+            }
         }
 
         // One mouse movement: the delta for one frame.
@@ -204,9 +219,9 @@ namespace SpaceCraft.Host
         private void OneFrame(string actionName, Vector2 value)
         {
             InputAction action = _controls.Find(actionName);
-            action.SetValue(value, Mouse.current);
+            action.SetValue(value, _gamepad != null ? _gamepad : Mouse.current);
             Engine.Step();
-            action.SetValue(null, Mouse.current);
+            action.SetValue(null, _gamepad != null ? _gamepad : Mouse.current);
         }
     }
 }

@@ -36,6 +36,11 @@ namespace UnityEngine.InputSystem
             return device;
         }
 
+        public static void RemoveDevice(InputDevice device)
+        {
+            _devices.Remove(device);
+        }
+
         public static void EnableDevice(InputDevice device)
         {
             device.enabled = true;

@@ -1,0 +1,97 @@
+using System.Linq;
+using SpaceCraft.Host;
+using UnityEngine;
+using Xunit;
+
+namespace SpaceCraft.Tests
+{
+    // J07: an item put into the equipment changes what it changes (PlayerEquipment), and taking it out reverts it;
+    // the multitool's mode cycles with the scroll input, its light toggles with its input while a light chip allows.
+    public class EquipmentTests
+    {
+        [Fact]
+        public void EquippingGrowsTheBackpackAndOxygenAddsTheDeconstructModeAndTheLightThatGoesWithItsChip()
+        {
+            using GameSession game = Join("Backpack1", "OxygenTank1", "MultiDeconstruct", "MultiToolLight2");
+            PlayerMainController player = game.Player;
+            game.Devices.Tap("OpenInventory");
+            foreach (string item in new[] { "Backpack1", "OxygenTank1", "MultiDeconstruct", "MultiToolLight2" })
+            {
+                Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/" + item));
+                game.RunFor(0.2f);
+            }
+            Assert.Equal(16, player.GetPlayerBackpack().GetInventory().GetSize());
+            Assert.Equal(125f, PlayerGauge<PlayerGaugeOxygen>.Instance.gaugeSlider.maxValue);
+            game.Devices.Tap("Escape");
+            game.RunFor(0.5f);
+
+            MultiToolScreen screen = player.GetComponentInChildren<MultiToolScreen>();
+            game.Devices.Scroll(-1);
+            Assert.Equal("MultiToolDeconstruct", screen.imageContainer.sprite.name);
+            game.RunFor(0.5f);
+            game.Devices.Scroll(-1);
+            Assert.Equal("MultiToolDefault", screen.imageContainer.sprite.name);
+            game.Devices.Tap("ToggleLight");
+            Assert.True(player.GetMultitool().GetMultiToolLight().toolLightT2.activeSelf);
+
+            game.Devices.Tap("OpenInventory");
+            Assert.True(game.Devices.Click("Equipment/InventoryDisplayer(Clone)/Grid/MultiToolLight2"));
+            Assert.True(game.Devices.Click("Equipment/InventoryDisplayer(Clone)/Grid/Backpack1"));
+            game.RunFor(0.2f);
+            game.Devices.Tap("Escape");
+            Assert.False(player.GetMultitool().GetMultiToolLight().toolLightT2.activeSelf);
+            Assert.Equal(12, player.GetPlayerBackpack().GetInventory().GetSize());
+            game.Devices.Tap("ToggleLight");
+            Assert.Contains("HoverText: No light chip", game.Devices.Screen());
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void TheJetpackLiftsAndTheCompassShowsUntilTheyAreTakenOff()
+        {
+            using GameSession game = Join("Jetpack1", "HudCompass");
+            game.Devices.Tap("OpenInventory");
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/Jetpack1"));
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/HudCompass"));
+            game.Devices.Tap("Escape");
+            Assert.NotNull(PlayerDevices.FindUi("CompassBand"));
+            Assert.True(JumpAndJetpack(game) > 3f);
+
+            game.Devices.Tap("OpenInventory");
+            Assert.True(game.Devices.Click("Equipment/InventoryDisplayer(Clone)/Grid/Jetpack1"));
+            Assert.True(game.Devices.Click("Equipment/InventoryDisplayer(Clone)/Grid/HudCompass"));
+            game.Devices.Tap("Escape");
+            Assert.Null(PlayerDevices.FindUi("CompassBand"));
+            Assert.True(JumpAndJetpack(game) < 1.5f);
+            Assert.Empty(game.Exceptions);
+        }
+
+        // Jumps, presses jump again in the air and holds it for two seconds; how high the player got above the ground.
+        private static float JumpAndJetpack(GameSession game)
+        {
+            game.RunFor(2f);
+            float ground = game.Player.transform.position.y;
+            float highest = ground;
+            game.Devices.Tap("Jump");
+            game.RunFor(0.1f);
+            game.Devices.Tap("Jump");
+            game.RunFor(0.05f);
+            game.Devices.Press("Jump");
+            for (int i = 0; i < 20; i++)
+            {
+                game.RunFor(0.1f);
+                highest = Mathf.Max(highest, game.Player.transform.position.y);
+            }
+            game.Devices.Release("Jump");
+            return highest - ground;
+        }
+
+        private static GameSession Join(params string[] backpack)
+        {
+            GameSession game = GameSession.StartWithSaveFile("equipment", PlayerSave.Text(PlanetPropsBuilder.YardPoint, 100, 100, 100, backpack, new string[0]));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(1.5f);
+            return game;
+        }
+    }
+}
