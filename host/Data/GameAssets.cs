@@ -43,6 +43,8 @@ namespace SpaceCraft.Host
 
         public UnlockingData UnlockingData { get; private set; }
 
+        public ProgressAssets Progress { get; private set; }
+
         public LogisticsAssets Logistics { get; private set; }
 
         // The new-game settings presets (GameSettingsPreset assets), in the order of DataConfig.GameSettingMode.
@@ -67,6 +69,7 @@ namespace SpaceCraft.Host
             assets.CreatePlanet();
             assets.UnlockingData = ScriptableObject.CreateInstance<UnlockingData>();
             assets.UnlockingData.name = "UnlockingData";
+            assets.Progress = ProgressAssets.Create(assets);
             assets.Logistics = LogisticsAssets.Create(assets);
             assets.GameSettingsPresets.Add(Settings("Chill", DataConfig.GameSettingMode.Chill, DataConfig.GameSettingDyingConsequences.NoConsequences, 0.8));
             assets.GameSettingsPresets.Add(Settings("Standard", DataConfig.GameSettingMode.Standard, DataConfig.GameSettingDyingConsequences.DropSomeItems, 1));
