@@ -4,8 +4,9 @@ using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // J08: the look input turns the player and tilts the camera by the options' mouse sensitivity; the
-    // move and run inputs carry the player's CharacterController at PlayerMovable's speeds; in the pond the player swims.
+    // J08: the look input turns the player and tilts the camera by the options' mouse sensitivity and axis inversion; the
+    // move and run inputs carry the player's CharacterController at PlayerMovable's speeds; in the pond the player swims;
+    // the emote input shows the player in third person (PlayerThirdPersonView) until the back input.
     public class MovingTests
     {
         [Fact]
@@ -33,6 +34,25 @@ namespace SpaceCraft.Tests
             game.Devices.Move(0, 0);
             game.RunFor(0.5f);
             Assert.True(player.GetPlayerMovable().isSwimming);
+
+            game.Devices.Tap("Escape");
+            game.RunFor(0.3f);
+            Assert.True(game.Devices.Click("UiWindowPause/Options"));
+            game.RunFor(0.3f);
+            Assert.True(game.Devices.Click("InvertMouseY"));
+            Assert.True(game.Devices.Click("Apply"));
+            game.RunFor(0.3f);
+            Assert.True(game.Devices.Click("UiWindowPause/BackToGame"));
+            game.RunFor(0.3f);
+            game.Devices.Look(0, -100);
+            Assert.InRange(camera.localEulerAngles.x, -0.1f, 0.1f);
+
+            game.Devices.Tap("Emote");
+            Assert.True(player.GetPlayerThirdPersonView().GetIsActive());
+            Assert.True(player.transform.Find("Model").gameObject.activeSelf);
+            game.Devices.Tap("Escape");
+            game.RunFor(0.2f);
+            Assert.False(player.GetPlayerThirdPersonView().GetIsActive());
             Assert.Empty(game.Exceptions);
         }
     }

@@ -35,6 +35,7 @@ namespace SpaceCraft.Host
             Add(player, "TogglePlayMode", InputActionType.Button, "<Keyboard>/f9");
             Add(player, "TogglePlayerNames", InputActionType.Button, "<Keyboard>/f2");
             Add(player, "AccessibilityKey", InputActionType.Button, "<Keyboard>/leftCtrl");
+            Add(player, "Emote", InputActionType.Value, "<Keyboard>/1");
             InputActionMap ui = Asset.AddActionMap("UI");
             Add(ui, "Navigate", InputActionType.Value, "<Gamepad>/leftStick");
             Add(ui, "Submit", InputActionType.Button, "<Gamepad>/buttonSouth");

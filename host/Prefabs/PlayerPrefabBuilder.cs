@@ -117,6 +117,7 @@ namespace SpaceCraft.Host
                 Serialized.Set(thirdPerson, "_backAction", assets.Controls.Reference("Escape"));
                 Serialized.Set(thirdPerson, "_fullModel", model);
                 Serialized.Set(thirdPerson, "_localAnimator", animator);
+                PlayerEmotesBuilder.Build(root, cameraObject, thirdPerson, assets.Controls);
                 root.AddComponent<PlayerFallDamage>().fallDamage = 20;
                 root.AddComponent<PlayerActionController>();
                 root.AddComponent<PlayerGroundRelation>();
