@@ -5,7 +5,8 @@ using Xunit;
 namespace SpaceCraft.Tests
 {
     // J42: with a pad plugged in and used, GamepadConfig switches to controller mode, selects the open window's first
-    // button and shows the back hint; the pad's back action closes the window; unplugging the pad pauses the game.
+    // button and shows the back hint; the pad's back action closes the window; unplugging the pad pauses the game and a
+    // key press goes back to keyboard and mouse.
     public class GamepadTests
     {
         [Fact]
@@ -27,6 +28,8 @@ namespace SpaceCraft.Tests
             game.Devices.Gamepad(false);
             game.RunFor(0.2f);
             Assert.NotNull(PlayerDevices.FindUi("UiWindowPause"));
+            game.Devices.Tap("Escape");
+            Assert.False(GamepadConfig.Instance.GetIsUsingController());
             Assert.Empty(game.Exceptions);
         }
     }
