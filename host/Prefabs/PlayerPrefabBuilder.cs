@@ -87,7 +87,7 @@ namespace SpaceCraft.Host
                 movable.PlayerWeight = 1;
                 movable.MoveSpeed = 5;
                 movable.RunSpeed = 9;
-                movable.MaximumFallVelocity = 30;
+                movable.MaximumFallVelocity = 20; // reached after 20 m of fall: PlayerFallDamage hurts from 25 m on
                 movable.JumpImpulse = 5;
                 PlayerParticles particles = root.AddComponent<PlayerParticles>();
                 particles.rainParticles = AddChild<ParticleSystem>(root, "RainParticles");
@@ -117,6 +117,7 @@ namespace SpaceCraft.Host
                 Serialized.Set(thirdPerson, "_backAction", assets.Controls.Reference("Escape"));
                 Serialized.Set(thirdPerson, "_fullModel", model);
                 Serialized.Set(thirdPerson, "_localAnimator", animator);
+                PlayerEmotesBuilder.Build(root, cameraObject, thirdPerson, assets.Controls);
                 root.AddComponent<PlayerFallDamage>().fallDamage = 20;
                 root.AddComponent<PlayerActionController>();
                 root.AddComponent<PlayerGroundRelation>();
