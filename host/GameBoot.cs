@@ -57,10 +57,11 @@ namespace SpaceCraft.Host
         }
 
         // Runs frames until the local player has joined the world (placed, with its backpack and equipment) and is free to
-        // move (the game holds it for a moment after loading).
+        // move (the game holds it for a moment after loading) with the controls (the landing video of a new save takes them).
         public bool RunUntilPlayerJoined(float maxSeconds)
         {
-            return Engine.RunUntil(() => LocalPlayer() != null && LocalPlayer().GetPlayerCanAct().GetCanMoveAfterStart(), maxSeconds);
+            return Engine.RunUntil(() => LocalPlayer() != null && LocalPlayer().GetPlayerCanAct().GetCanMoveAfterStart()
+                && Assets.Controls.Find("Move").enabled, maxSeconds);
         }
 
         public static PlayerMainController LocalPlayer()

@@ -1,4 +1,9 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using SpaceCraft.WebServices;
 using SpaceCraft.Host;
 using TMPro;
 using UnityEngine;
@@ -95,6 +100,85 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
+        // J40: the main menu's pages and links, the newsletter, the landing video of a new save (skipped), the feedback
+        // form sent from the pause menu, then save and quit to the menu; the next session on the save has no video.
+        [Fact]
+        public void MenuPagesNewsletterIntroVideoFeedbackAndPauseQuit()
+        {
+            string data = NewDataFolder();
+            using WebServicesServer services = WebServicesServer.Start(FreePort(out string webHost), data);
+            using GameSession game = GameSession.OpenMenu();
+            Engine.WebHost = webHost;
+            List<string> log = new List<string>();
+            Engine.LogMessage += (type, message) => log.Add(message);
+            Assert.True(game.Devices.Click("Play"));
+            Assert.Null(PlayerDevices.FindUi("BaseContainer"));
+            Assert.True(game.Devices.Click("SaveFilesContainer/Back"));
+            Assert.True(game.Devices.Click("MultiplayerButton"));
+            Assert.True(game.Devices.Click("MultiplayerMenu/Back"));
+            Assert.True(game.Devices.Click("Youtube"));
+            Assert.Contains(log, line => line.Contains("OpenURL(\"https://www.youtube.com/"));
+            Assert.True(game.Devices.Type("NewsletterMail", "player@example.org"));
+            Assert.True(game.Devices.Click("Submit"));
+            Assert.Contains("\"mail\":\"player@example.org\"", File.ReadAllText(Path.Combine(data, WebServicesServer.SubscriptionsFile)));
+            Assert.NotNull(PlayerDevices.FindUi("NewsletterThanks"));
+
+            Assert.True(game.Devices.Click("Play"));
+            Assert.True(game.Devices.Click("NewGame"));
+            Assert.True(game.Devices.Click("Validate"));
+            Assert.True(game.RunUntil(() => Time.timeScale == 0f && PlayerDevices.FindUi("VideoTexture") != null, 30f));
+            game.Tap("SkipIntro");
+            Assert.True(game.Boot.RunUntilPlayerJoined(10f));
+            game.Tap("Escape");
+            game.RunFor(0.5f);
+            Assert.True(game.Devices.Click("UiWindowPause/Feedback"));
+            game.RunFor(0.5f);
+            Assert.True(game.Devices.Type("FeedbackTitle", "Lost my rover"));
+            Assert.True(game.Devices.Type("FeedbackText", "In a crater"));
+            Assert.True(game.Devices.Click("Send"));
+            game.RunFor(0.5f);
+            Assert.Contains("Lost my rover\\nIn a crater\\nv1.0 - players: 1", File.ReadAllText(Path.Combine(data, WebServicesServer.FeedbackFile)));
+            Assert.True(game.Devices.Click("UiWindowPause/Save"));
+            Assert.True(game.Devices.Click("UiWindowPause/Quit"));
+            game.RunFor(1f);
+            Assert.Equal("Intro", SceneManager.GetActiveScene().name);
+            Assert.Contains("\"hasPlayedIntro\":true", File.ReadAllText(game.SaveFilePath("Survival-1")));
+            Assert.Empty(game.Exceptions);
+
+            using GameSession next = game.Restart("Survival-1");
+            Assert.Null(PlayerDevices.FindUi("VideoTexture"));
+            Directory.Delete(data, true);
+        }
+
+        // A subscription with no mail is refused by the service, and with the service stopped the request fails: the
+        // menu goes on either way.
+        [Fact]
+        public void RefusedAndUnansweredNewsletterRequestsLetTheMenuGoOn()
+        {
+            string data = NewDataFolder();
+            WebServicesServer services = WebServicesServer.Start(FreePort(out string webHost), data);
+            List<string> log = new List<string>();
+            using (GameSession menu = GameSession.OpenMenu())
+            {
+                Engine.WebHost = webHost;
+                Engine.LogMessage += (type, message) => log.Add(message);
+                Assert.True(menu.Devices.Click("Submit"));
+                Assert.Contains(log, line => line.EndsWith("HTTP/1.1 400 Bad Request"));
+                Assert.False(File.Exists(Path.Combine(data, WebServicesServer.SubscriptionsFile)));
+                Assert.Empty(menu.Exceptions);
+            }
+            services.Dispose();
+            using GameSession again = GameSession.OpenMenu();
+            Engine.WebHost = webHost;
+            Engine.LogMessage += (type, message) => log.Add(message);
+            Assert.True(again.Devices.Type("NewsletterMail", "player@example.org"));
+            Assert.True(again.Devices.Click("Submit"));
+            Assert.Contains(log, line => line.Contains("Cannot connect to destination host"));
+            Assert.NotNull(PlayerDevices.FindUi("NewsletterThanks"));
+            Assert.Empty(again.Exceptions);
+            Directory.Delete(data, true);
+        }
+
         // Without PlayerPrefs the player starts with the options' defaults.
         [Fact]
         public void WithoutKeptOptionsThePlayerHasTheDefaults()
@@ -107,6 +191,22 @@ namespace SpaceCraft.Tests
             Assert.Equal(60f, game.Player.GetComponentInChildren<Camera>().fieldOfView);
             Assert.False((bool)Serialized.Get(game.Player.GetPlayerMovable(), "autoRun"));
             Assert.Empty(game.Exceptions);
+        }
+
+        private static string NewDataFolder()
+        {
+            return Path.Combine(Path.GetTempPath(), "SpaceCraftTests", Guid.NewGuid().ToString("N"));
+        }
+
+        // A port of this machine that nothing listens on, and the web host setting that sends requests there.
+        private static int FreePort(out string webHost)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            webHost = "127.0.0.1:" + port;
+            return port;
         }
     }
 }

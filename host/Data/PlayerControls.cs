@@ -33,6 +33,7 @@ namespace SpaceCraft.Host
             Add(player, "PressEnter", InputActionType.Button, "<Keyboard>/enter");
             Add(player, "DevSecretKey", InputActionType.Button, "<Keyboard>/f12");
             Add(player, "TogglePlayMode", InputActionType.Button, "<Keyboard>/f9");
+            Add(player, "SkipIntro", InputActionType.Button, "<Keyboard>/space");
             Add(player, "AccessibilityKey", InputActionType.Button, "<Keyboard>/leftCtrl");
             InputActionMap ui = Asset.AddActionMap("UI");
             Add(ui, "Navigate", InputActionType.Value, "<Gamepad>/leftStick");

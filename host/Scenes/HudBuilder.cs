@@ -51,6 +51,7 @@ namespace SpaceCraft.Host
 
             new WindowsBuilder(_assets).Build(ui, new List<GameObject> { gauges });
             GamepadConfigBuilder.Build(ui, _assets.Controls);
+            IntroVideoBuilder.Build(ui, hud, _assets);
 
             VisualsToggler visualsToggler = ui.AddComponent<VisualsToggler>();
             visualsToggler.uisToHide = new List<GameObject> { hud };

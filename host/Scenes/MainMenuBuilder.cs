@@ -5,7 +5,7 @@ using UnityEngine.StandIn;
 namespace SpaceCraft.Host
 {
     // The main menu's pages and their buttons, as the Intro scene wires them to Intro: the base page (play, options,
-    // multiplayer, quit, the DLC planet shown until owned), the social corner's links, the saves list (a new game),
+    // multiplayer, quit, the newsletter, the DLC planet shown until owned), the social corner's links, the saves list (a new game),
     // the options page and the multiplayer page, each with its back button.
     public static class MainMenuBuilder
     {
@@ -25,11 +25,24 @@ namespace SpaceCraft.Host
             Serialized.Set(dlcPlanet.AddComponent<HideIfOwnPlanet>(), "_planets", assets.PlanetList);
             Serialized.Set(dlcPlanet.GetComponent<HideIfOwnPlanet>(), "_planet", assets.DlcPlanet);
 
+            BuildNewsletter(intro.baseContainer);
+
             Ui.Button("NewGame", intro.saveFilesContainer, () => intro.saveFileSelector.NewSaveFile(NewSaveName()), "New game");
             Localized(Ui.Button("Back", intro.saveFilesContainer, intro.ShowMainMenu), "Menu_Back");
             OptionsBuilder.Build(intro.optionsMenu);
             Localized(Ui.Button("Back", intro.optionsMenu, intro.ShowMainMenu), "Menu_Back");
             Localized(Ui.Button("Back", intro.multiplayerMenu, intro.ShowMainMenu), "Menu_Back");
+        }
+
+        // The newsletter's form (a mail field and a submit button), and the thanks shown once it is sent.
+        private static void BuildNewsletter(GameObject parent)
+        {
+            GameObject newsletter = Ui.Node("Newsletter", parent);
+            NewsletterModule module = newsletter.AddComponent<NewsletterModule>();
+            module.toHideAfterSubmit = Ui.Node("NewsletterForm", newsletter);
+            module.emailInput = Ui.Node("NewsletterMail", module.toHideAfterSubmit).AddComponent<TMPro.TMP_InputField>();
+            Ui.Button("Submit", module.toHideAfterSubmit, module.OnSubmitNewsletter, "Subscribe");
+            module.toShowAfterSubmit = Ui.Text("NewsletterThanks", newsletter, "Thank you for subscribing!").gameObject;
         }
 
         // The first free "Survival-N" (the name the saves list gives a new game).

@@ -70,6 +70,7 @@ namespace SpaceCraft.Host
             pause.saveText.gameObject.AddComponent<LocalizedText>().textId = "UI_SAVE";
             Ui.Button("BackToGame", window, pause.OnBackToGame, "Back to game");
             Ui.Button("Options", window, pause.OnOptions, "Options");
+            Ui.Button("Feedback", window, pause.OnFeedback, "Feedback");
             Ui.Button("Quit", window, pause.OnQuit, "Quit");
             pause.multiMargin = Ui.Node("MultiMargin", window);
             pause.inviteButton = Ui.Button("Invite", window, pause.OnFriendInvite, "Invite").gameObject;

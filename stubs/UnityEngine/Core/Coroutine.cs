@@ -75,6 +75,11 @@ namespace UnityEngine
                     Stop();
                     return;
                 }
+                if (IsFinished)
+                {
+                    // Stopped by what it ran (its object deactivated, StopAllCoroutines).
+                    return;
+                }
                 if (!moved)
                 {
                     _stack.Pop();

@@ -1,6 +1,6 @@
-// Stand-in for UnityEngine.Video.VideoPlayer (Unity engine): holds its clip and play state. A clip has no frames here, so a
-// started video reaches its end on the next frame and raises loopPointReached. Unity's VideoPlayer is a Behaviour; this one
-// is a MonoBehaviour so that the frame loop's coroutines carry it to that end.
+// Stand-in for UnityEngine.Video.VideoPlayer (Unity engine): holds its clip and play state. A clip has no frames here: a
+// started video plays for the clip's length in unscaled time (at least to the next frame), then raises loopPointReached.
+// Unity's VideoPlayer is a Behaviour; this one is a MonoBehaviour so that the frame loop's coroutines carry it to that end.
 using System.Collections;
 
 namespace UnityEngine.Video
@@ -50,6 +50,7 @@ namespace UnityEngine.Video
         private IEnumerator PlayToEnd()
         {
             yield return null;
+            yield return new WaitForSecondsRealtime((float)clip.length);
             _playing = null;
             EventHandler handler = loopPointReached;
             if (handler != null)

@@ -28,6 +28,12 @@ namespace UnityEngine.StandIn
         /// <summary>Application.version.</summary>
         public static string Version { get; set; } = "1.0";
 
+        /// <summary>
+        /// Where every web request goes (UnityWebRequest), "host" or "host:port", in place of the host its address names:
+        /// this machine. Default: the environment variable SPACECRAFT_WEB_HOST, else 127.0.0.1 (the address's own port).
+        /// </summary>
+        public static string WebHost { get; set; } = DefaultWebHost();
+
         /// <summary>Screen.width and Screen.height (there is no screen).</summary>
         public static int ScreenWidth { get; set; } = 1920;
 
@@ -163,6 +169,13 @@ namespace UnityEngine.StandIn
             Debug.unityLogger.filterLogType = LogType.Log;
             QuitRequested = false;
             _shutDown = false;
+            WebHost = DefaultWebHost();
+        }
+
+        private static string DefaultWebHost()
+        {
+            string setting = Environment.GetEnvironmentVariable("SPACECRAFT_WEB_HOST");
+            return string.IsNullOrEmpty(setting) ? "127.0.0.1" : setting;
         }
 
         // One frame; the game time it took (its unscaled time when the game time stood still).
