@@ -34,9 +34,10 @@ namespace SpaceCraft.Host
             Gauge<PlayerGaugeOxygen>("GaugeOxygen", gauges);
             Gauge<PlayerGaugeThirst>("GaugeThirst", gauges);
             Gauge<PlayerGaugeHealth>("GaugeHealth", gauges);
+            WorldUnitsHudBuilder.Build(hudBase);
 
             GameObject effects = Ui.Node("Effects", hudBase);
-            Ui.Node("EffectVisual", effects);
+            PlayerHudBuilder.Build(hudBase, effects);
 
             GameObject tutorialCanvas = Ui.Node("Tutorial", hudBase);
             TutorialHandler tutorial = tutorialCanvas.AddComponent<TutorialHandler>();

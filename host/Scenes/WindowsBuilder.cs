@@ -23,6 +23,7 @@ namespace SpaceCraft.Host
             windowsHandler.postProcessMenusVolume = Ui.Node("PostProcessMenus", windows, false);
             windowsHandler.toHideWhenInWindow = toHideWhenInWindow;
             DisplayersHandler displayers = windows.AddComponent<DisplayersHandler>();
+            WorldDisplayersBuilder.Build(displayers);
             displayers.informationsDisplayer = Ui.Node("Informations", windows).AddComponent<InformationsDisplayer>();
             displayers.informationsDisplayer.informationDisplayerGameObject = UiPrefabs.InformationDisplayer();
             displayers.informationsDisplayer.grid = Ui.Node("Grid", displayers.informationsDisplayer.gameObject);
@@ -30,14 +31,16 @@ namespace SpaceCraft.Host
             BuildPause(windows);
             MenuWindowsBuilder.Build(windows);
             new ItemWindowsBuilder(_assets).Build(windows, displayers);
+            new SignalWindowsBuilder(_assets).Build(windows);
         }
 
-        // While a window is open the gameplay actions are off but the pause action (it closes the window).
+        // While a window is open the gameplay actions are off but the pause action (it closes the window), Enter and the
+        // accessibility key (held, a click in a window chains crafts or moves all items of a group).
         private void BuildGamepadHandler(GameObject windows)
         {
             PlayerControls controls = _assets.Controls;
             WindowsGamepadHandler gamepad = windows.AddComponent<WindowsGamepadHandler>();
-            Serialized.Set(gamepad, "_gameplayInputsActiveInUI", new[] { controls.Reference("Escape") });
+            Serialized.Set(gamepad, "_gameplayInputsActiveInUI", new[] { controls.Reference("Escape"), controls.Reference("PressEnter"), controls.Reference("AccessibilityKey") });
             Serialized.Set(gamepad, "_inputMap", controls.Asset);
             Serialized.Set(gamepad, "_inputUISubmit", controls.Reference("Submit"));
             Serialized.Set(gamepad, "_inputUIPin", controls.Reference("Pin"));
