@@ -42,12 +42,12 @@ namespace SpaceCraft.Host
             ui.AddComponent<CanvasEarlyAccess>().feedbackPopup = animated;
         }
 
-        // A clip of the landing video: a minute long.
+        // A clip of the landing video: two seconds long.
         private static VideoClip Clip(string name)
         {
             VideoClip clip = new VideoClip();
             clip.name = name;
-            clip.length = 60;
+            clip.length = 2;
             return clip;
         }
     }
