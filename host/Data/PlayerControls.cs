@@ -49,6 +49,7 @@ namespace SpaceCraft.Host
             Add(ui, "Hue", InputActionType.Value, "<Gamepad>/rightStick/x");
             Add(ui, "CopyColor", InputActionType.Button, "<Gamepad>/leftTrigger");
             Add(ui, "PasteColor", InputActionType.Button, "<Gamepad>/rightStickPress");
+            Add(ui, "Launch", InputActionType.Button, "<Gamepad>/start");
         }
 
         public InputActionAsset Asset { get; }
