@@ -104,7 +104,6 @@ namespace SpaceCraft.Host
             managers.AddComponent<WorldInstanceHandler>();
             managers.AddComponent<LogisticManager>();
             managers.AddComponent<RequireEnergyHandler>();
-            managers.AddComponent<AchievementsHandler>();
 
             managers.AddComponent<AudioSource>();
             managers.AddComponent<MusicsHandler>();
@@ -119,6 +118,7 @@ namespace SpaceCraft.Host
             unlocking.unlockingData = _assets.UnlockingData;
             unlocking.bluePrintChipGroupData = _assets.Groups["BlueprintT1"];
             unlocking.audioOnDecode = uiAudio.GetComponent<AudioSource>();
+            new ProgressHudBuilder(_assets).AddManagers(managers);
         }
 
         private void BuildNetworkSingletons()
@@ -137,7 +137,7 @@ namespace SpaceCraft.Host
             GeneticTraitHandler geneticTraits = handlers.AddComponent<GeneticTraitHandler>();
             geneticTraits.groupOfGeneticTrait = _assets.Groups["GeneticTrait"];
             geneticTraits.groupOfDNASequence = _assets.Groups["DNASequence"];
-            handlers.AddComponent<MessagesHandler>();
+            handlers.AddComponent<MessagesHandler>().defaultReceivedMessages = new List<MessageData> { _assets.Progress.MessageWelcome };
             handlers.AddComponent<ChatHandler>();
             handlers.AddComponent<PlayersDataManager>();
         }
