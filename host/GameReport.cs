@@ -49,12 +49,39 @@ namespace SpaceCraft.Host
                 output.WriteLine("[Host] no local player in the world");
             }
             ProgressReport.Write(output);
+            WriteRemotePlayers(output);
             saveName = saveName ?? Managers.GetManager<SavedDataHandler>()?.saveFileName;
             if (!string.IsNullOrEmpty(saveName))
             {
                 string path = GameBoot.SaveFilePath(saveName);
                 output.WriteLine($"[Host] save file {path}: {(File.Exists(path) ? new FileInfo(path).Length + " bytes" : "none")}");
             }
+        }
+
+        // The other machines' players in the game: where, whether they see the host's player (far ones don't), their map marker.
+        private static void WriteRemotePlayers(TextWriter output)
+        {
+            PlayersManager players = Managers.GetManager<PlayersManager>();
+            PlayerMainController local = GameBoot.LocalPlayer();
+            if (players == null || local == null || PlayersDataManager.Instance == null)
+            {
+                return;
+            }
+            foreach (PlayerMainController player in players.playersControllers)
+            {
+                if (player == local)
+                {
+                    continue;
+                }
+                bool seen = local.NetworkObject.IsNetworkVisibleTo(player.OwnerClientId);
+                bool marker = false;
+                foreach (TMPro.TMP_Text text in PlayersDataManager.Instance.GetComponentsInChildren<TMPro.TMP_Text>(true))
+                {
+                    marker |= text.text == player.playerName;
+                }
+                output.WriteLine($"[Host] remote player {player.playerName} (client {player.OwnerClientId}) at {player.transform.position}, sees the host's player: {(seen ? "yes" : "no")}, map marker: {(marker ? "yes" : "no")}");
+            }
+            output.WriteLine($"[Host] players data: {PlayersDataManager.Instance.GetPlayerDataCount()}");
         }
     }
 }

@@ -13,7 +13,7 @@ namespace SpaceCraft
         
         private void Start()
         {
-            if(_text != null && !string.IsNullOrEmpty(NetworkManager.Singleton.DisconnectReason)) 
+            if(_text != null && NetworkManager.Singleton != null && !string.IsNullOrEmpty(NetworkManager.Singleton.DisconnectReason)) 
             {
                 _text.text = Localization.GetLocalizedString("MENU_Network_Error") + ": " + Localization.GetLocalizedString(NetworkManager.Singleton.DisconnectReason);
                 Invoke("HideText",10f);

@@ -10,7 +10,7 @@ namespace SpaceCraft.Host
     // A step that names an unknown action or no active object says so, and the run goes on.
     public static class InputScript
     {
-        public const string Help = "wait S | press/release/tap ACTION | move X Y | look DX DY | scroll N | click/rightclick/hover NAME | type NAME TEXT | drag NAME VALUE | screen";
+        public const string Help = "wait S | press/release/tap ACTION | move X Y | look DX DY | scroll N | click/rightclick/hover NAME | type NAME TEXT | drag NAME VALUE | join NAME [VERSION] | leave NAME | screen";
 
         // Runs the lines; returns the game time they took (unscaled: a paused game still counts).
         public static float Run(string[] lines, PlayerDevices devices, TextWriter output)
@@ -85,6 +85,13 @@ namespace SpaceCraft.Host
                 case "drag":
                     done = Drag(argument, Number(words[2]));
                     break;
+                case "join":
+                    string refused = RemoteClients.Join(argument, words.Length > 2 ? words[2] : null);
+                    Engine.Step();
+                    return refused == null ? null : argument + " " + refused;
+                case "leave":
+                    done = RemoteClients.Leave(argument);
+                    break;
                 case "screen":
                     output.WriteLine($"[Screen] at {Time.unscaledTime:0.##} s");
                     foreach (string shown in devices.Screen().Split('\n', StringSplitOptions.RemoveEmptyEntries))
@@ -100,6 +107,7 @@ namespace SpaceCraft.Host
             {
                 return words[0] == "type" ? "no active input field " + argument
                     : words[0] == "drag" ? "no active slider " + argument
+                    : words[0] == "leave" ? "no remote player " + argument
                     : words[0].EndsWith("click") || words[0] == "hover" ? "no active UI object " + argument
                     : "no action " + argument;
             }

@@ -120,6 +120,8 @@ namespace SpaceCraft.Host
                 root.AddComponent<PlayerFallDamage>().fallDamage = 20;
                 root.AddComponent<PlayerActionController>();
                 root.AddComponent<PlayerGroundRelation>();
+                // Another machine's player: its own game reads its input and works its multitool and camera.
+                main._ComponentsToRemoveOnProxy = new List<Behaviour> { input, dispatcher, root.GetComponent<PlayerMultitool>(), root.GetComponent<PlayerAimController>(), lookable };
             });
         }
 

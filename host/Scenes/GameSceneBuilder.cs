@@ -139,7 +139,7 @@ namespace SpaceCraft.Host
             geneticTraits.groupOfDNASequence = _assets.Groups["DNASequence"];
             handlers.AddComponent<MessagesHandler>().defaultReceivedMessages = new List<MessageData> { _assets.Progress.MessageWelcome };
             handlers.AddComponent<ChatHandler>();
-            handlers.AddComponent<PlayersDataManager>();
+            Serialized.Set(handlers.AddComponent<PlayersDataManager>(), "_playerMapMarker", MapPrefabs.PlayerMarker());
         }
 
         private static Volume Volume(GameObject parent, string name)

@@ -6,7 +6,8 @@ namespace SpaceCraft.Host
 {
     // The main menu's pages and their buttons, as the Intro scene wires them to Intro: the base page (play, options,
     // multiplayer, quit, the newsletter, the DLC planet shown until owned), the social corner's links, the saves list (a new game),
-    // the options page and the multiplayer page, each with its back button.
+    // the options page and the multiplayer page (join by address; a failed join's reason shows back on the base page),
+    // each with its back button.
     public static class MainMenuBuilder
     {
         public static void Build(Intro intro, GameAssets assets)
@@ -32,6 +33,11 @@ namespace SpaceCraft.Host
             OptionsBuilder.Build(intro.optionsMenu);
             Localized(Ui.Button("Back", intro.optionsMenu, intro.ShowMainMenu), "Menu_Back");
             Localized(Ui.Button("Back", intro.multiplayerMenu, intro.ShowMainMenu), "Menu_Back");
+            MultiplayerJoinByAddress join = intro.multiplayerMenu.AddComponent<MultiplayerJoinByAddress>();
+            join.addressInput = Ui.Node("JoinAddress", intro.multiplayerMenu).AddComponent<TMPro.TMP_InputField>();
+            join.saveFilesSelector = intro.saveFileSelector;
+            Ui.Button("Join", intro.multiplayerMenu, join.OnClickJoin, "Join");
+            Serialized.Set(Ui.Text("ConnectionError", intro.baseContainer).gameObject.AddComponent<ConnectionErrorDisplayer>(), "_text", intro.baseContainer.transform.Find("ConnectionError").GetComponent<TMPro.TMP_Text>());
         }
 
         // The newsletter's form (a mail field and a submit button), and the thanks shown once it is sent.

@@ -30,6 +30,7 @@ namespace SpaceCraft.Host
             BuildGamepadHandler(windows);
             BuildPause(windows);
             MenuWindowsBuilder.Build(windows);
+            ChatWindowBuilder.Build(windows, _assets.Controls);
             new ItemWindowsBuilder(_assets).Build(windows, displayers);
             new ProgressWindowsBuilder(_assets).Build(windows);
             new SignalWindowsBuilder(_assets).Build(windows);

@@ -1,10 +1,12 @@
 // Stand-in for the part of Netcode for GameObjects' IL post-processing that sends a client RPC only to its target
-// clients: the game's client RPCs run as direct calls, so a call whose ClientRpcParams name no client at all (say,
-// the other players in range when there are none) is dropped instead of running on the host. Done with Harmony.
+// clients: the game's client RPCs run as direct calls, so a call whose ClientRpcParams do not name this process's own
+// client (say, the other players in range when there are none, or only a joined player, whose game runs elsewhere) is
+// dropped instead of running here. Done with Harmony.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using HarmonyLib;
+using Unity.Collections;
 
 namespace Unity.Netcode
 {
@@ -52,14 +54,23 @@ namespace Unity.Netcode
             }
         }
 
-        // False (the call is dropped) when the RPC's parameters target an empty list of clients.
+        // False (the call is dropped) when the RPC's parameters target a list of clients without the local one.
         private static bool Prefix(object[] __args)
         {
             foreach (object argument in __args)
             {
                 if (argument is ClientRpcParams rpcParams && rpcParams.Send.TargetClientIdsNativeArray.HasValue)
                 {
-                    return rpcParams.Send.TargetClientIdsNativeArray.Value.Count > 0;
+                    NativeArray<ulong> targets = rpcParams.Send.TargetClientIdsNativeArray.Value;
+                    ulong local = NetworkManager.Singleton != null ? NetworkManager.Singleton.LocalClientId : NetworkManager.ServerClientId;
+                    for (int i = 0; i < targets.Count; i++)
+                    {
+                        if (targets[i] == local)
+                        {
+                            return true;
+                        }
+                    }
+                    return false;
                 }
             }
             return true;

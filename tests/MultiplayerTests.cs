@@ -1,0 +1,94 @@
+using System.IO;
+using System.Linq;
+using SpaceCraft.Host;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace SpaceCraft.Tests
+{
+    // Issue 15: other machines' players joining and leaving the host, and the chat.
+    public class MultiplayerTests
+    {
+        // J35: a second player joins with the game's version and the session id: it gets a player object, is listed with
+        // a map marker, and does not see the host's player while far; leaving keeps its state for the save.
+        [Fact]
+        public void ASecondPlayerJoinsIsListedAndCulledAndLeavingKeepsItsState()
+        {
+            using GameSession game = GameSession.Start("multi");
+            Assert.Null(RemoteClients.Join("Bob"));
+            game.RunFor(0.5f);
+            PlayerMainController bob = Bob();
+            Assert.NotNull(bob.GetPlayerBackpack().GetInventory());
+            Assert.Equal(2, PlayersDataManager.Instance.GetPlayerDataCount());
+            Assert.Contains(PlayersDataManager.Instance.GetComponentsInChildren<TMP_Text>(true), text => text.text == "Bob");
+            Assert.False(game.Player.NetworkObject.IsNetworkVisibleTo(bob.OwnerClientId), "Bob at " + bob.transform.position);
+
+            Assert.True(RemoteClients.Leave("Bob"));
+            game.RunFor(0.5f);
+            Assert.Equal(1, PlayersDataManager.Instance.GetPlayerDataCount());
+            game.Tap("Escape");
+            game.RunFor(0.5f);
+            Assert.True(game.Devices.Click("UiWindowPause/Save"));
+            Assert.Contains("\"name\":\"Bob\"", File.ReadAllText(game.SaveFilePath("multi")));
+            Assert.Empty(game.Exceptions);
+        }
+
+        // J34: the chat input opens the chat; typed messages, the commands' answers and the join and leave messages show in it.
+        [Fact]
+        public void ChatShowsMessagesCommandsAndJoinAndLeave()
+        {
+            using GameSession game = GameSession.Start("chat");
+            Assert.Null(RemoteClients.Join("Bob"));
+            game.RunFor(0.5f);
+            Assert.Contains("Bob joined the game", ChatLines());
+            game.Tap("OpenChatWindow");
+            game.RunFor(0.5f);
+            Assert.True(game.Devices.Type("ChatInput", "hello"));
+            Assert.Contains("<b>" + game.Player.playerName + "</b>: hello", ChatLines());
+            Assert.True(game.Devices.Type("ChatInput", "/list"));
+            Assert.Contains("0 - " + game.Player.playerName + "\n1 - Bob", ChatLines());
+            Assert.True(game.Devices.Type("ChatInput", "/kick Nobody"));
+            Assert.NotNull(Bob());
+            Assert.True(game.Devices.Type("ChatInput", "/kick Bob"));
+            game.RunFor(0.5f);
+            Assert.Contains("Bob left the game", ChatLines());
+            Assert.Null(Bob());
+            Assert.Empty(game.Exceptions);
+        }
+
+        // A client of another version is refused; a player who comes back gets its own backpack again, found by its name.
+        [Fact]
+        public void WrongVersionIsRefusedAndAReturningPlayerIsRestoredByName()
+        {
+            using GameSession first = GameSession.Start("restore");
+            Assert.Equal("refused: The game versions differ", RemoteClients.Join("Bob", "0.9"));
+            Assert.Null(RemoteClients.Join("Bob"));
+            first.RunFor(0.5f);
+            Inventory backpack = Bob().GetPlayerBackpack().GetInventory();
+            InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId("Iron"), backpack, null);
+            Assert.True(RemoteClients.Leave("Bob"));
+            first.RunFor(0.5f);
+            Managers.GetManager<SavedDataHandler>().SaveWorldData();
+
+            using GameSession second = first.Restart("restore");
+            Assert.Null(RemoteClients.Join("Bob"));
+            second.RunFor(0.5f);
+            Inventory restored = Bob().GetPlayerBackpack().GetInventory();
+            Assert.Equal(backpack.GetId(), restored.GetId());
+            Assert.Equal(new[] { "Iron" }, restored.GetInsideWorldObjects().Select(wo => wo.GetGroup().GetId()));
+            Assert.Empty(second.Exceptions);
+        }
+
+        private static PlayerMainController Bob()
+        {
+            return Managers.GetManager<PlayersManager>().playersControllers.Find(player => player.playerName == "Bob");
+        }
+
+        private static string[] ChatLines()
+        {
+            return PlayerDevices.FindUi("ChatMessages/Messages").GetComponentsInChildren<TMP_Text>(true)
+                .Select(text => text.text.Replace("<i>", "").Replace("</i>", "")).ToArray();
+        }
+    }
+}
