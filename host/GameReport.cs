@@ -50,6 +50,11 @@ namespace SpaceCraft.Host
             }
             ProgressReport.Write(output);
             WriteRemotePlayers(output);
+            UiWindowMap map = UnityEngine.Object.FindFirstObjectByType<UiWindowMap>();
+            if (map != null)
+            {
+                output.WriteLine($"[Host] map open: zoom {map.cameraMap.orthographicSize:0.#} m, camera view: {(map.cameraView.activeSelf ? "yes" : "no")}, centred on ({map.cameraMap.transform.position.x:0}, {map.cameraMap.transform.position.z:0})");
+            }
             saveName = saveName ?? Managers.GetManager<SavedDataHandler>()?.saveFileName;
             if (!string.IsNullOrEmpty(saveName))
             {

@@ -80,6 +80,29 @@ namespace SpaceCraft.Tests
             Assert.Empty(second.Exceptions);
         }
 
+        // J36: with the map chip on, the map input opens the map with the other players' markers; a first-tier map rocket
+        // in space gives the camera view and lets the zoom go one step out, no further.
+        [Fact]
+        public void MapShowsThePlayersMarkersAndZoomsAsFarAsItsRocketsAllow()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("map", PlayerSave.Text(PlanetSceneBuilder.SpawnPoint, 100, 100, 100, new string[0], new[] { "MapChip" }));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("RocketMap1"), new Vector3(0, -100, 0), Quaternion.identity);
+            Assert.Null(RemoteClients.Join("Bob"));
+            game.RunFor(0.5f);
+            Bob().transform.position = PlanetSceneBuilder.SpawnPoint + new Vector3(60, 0, 0); // where Bob's own game moved him
+            game.Tap("ShowMap");
+            game.RunFor(0.5f);
+            UiWindowMap map = Object.FindFirstObjectByType<UiWindowMap>();
+            Assert.True(map.cameraView.activeSelf);
+            Assert.Equal(300f, map.cameraMap.orthographicSize);
+            game.Tap("MapZoom");
+            game.Tap("MapZoom");
+            Assert.Equal(512.5f, map.cameraMap.orthographicSize);
+            Assert.Contains(PlayersDataManager.Instance.GetComponentsInChildren<TMP_Text>(), text => text.text == "Bob");
+            Assert.Empty(game.Exceptions);
+        }
+
         private static PlayerMainController Bob()
         {
             return Managers.GetManager<PlayersManager>().playersControllers.Find(player => player.playerName == "Bob");

@@ -71,6 +71,7 @@ namespace SpaceCraft.Host
             assets.UnlockingData.name = "UnlockingData";
             assets.Progress = ProgressAssets.Create(assets);
             assets.Logistics = LogisticsAssets.Create(assets);
+            MapAssets.Create(assets);
             assets.GameSettingsPresets.Add(Settings("Chill", DataConfig.GameSettingMode.Chill, DataConfig.GameSettingDyingConsequences.NoConsequences, 0.8));
             assets.GameSettingsPresets.Add(Settings("Standard", DataConfig.GameSettingMode.Standard, DataConfig.GameSettingDyingConsequences.DropSomeItems, 1));
             assets.GameSettingsPresets.Add(Settings("Intense", DataConfig.GameSettingMode.Intense, DataConfig.GameSettingDyingConsequences.DropAllItems, 1.5));

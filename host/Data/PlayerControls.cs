@@ -47,6 +47,7 @@ namespace SpaceCraft.Host
             Add(ui, "Sort", InputActionType.Button, "<Gamepad>/leftShoulder");
             Add(ui, "MoveAll", InputActionType.Button, "<Gamepad>/rightShoulder");
             Add(ui, "Logistic", InputActionType.Button, "<Gamepad>/select");
+            Add(ui, "MapZoom", InputActionType.Button, "<Gamepad>/rightStickPress");
             Add(ui, "Hue", InputActionType.Value, "<Gamepad>/rightStick/x");
             Add(ui, "CopyColor", InputActionType.Button, "<Gamepad>/leftTrigger");
             Add(ui, "PasteColor", InputActionType.Button, "<Gamepad>/rightStickPress");

@@ -31,6 +31,7 @@ namespace SpaceCraft.Host
             BuildPause(windows);
             MenuWindowsBuilder.Build(windows);
             ChatWindowBuilder.Build(windows, _assets.Controls);
+            MapWindowBuilder.Build(windows, _assets);
             new ItemWindowsBuilder(_assets).Build(windows, displayers);
             new ProgressWindowsBuilder(_assets).Build(windows);
             new SignalWindowsBuilder(_assets).Build(windows);

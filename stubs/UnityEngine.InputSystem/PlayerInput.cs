@@ -47,7 +47,8 @@ namespace UnityEngine.InputSystem
         private void OnDisable()
         {
             _enabledInstances.Remove(this);
-            if (_actions != null)
+            // Unity gives each further player's PlayerInput its own copy of the actions: those in use by another stay on.
+            if (_actions != null && !_enabledInstances.Exists(other => other != null && other._actions == _actions))
             {
                 _actions.Disable();
             }
