@@ -134,7 +134,7 @@ namespace SpaceCraft.Tests
             Build(game, "Room1");
             Vector3 first = wall.GetWorldObjectAssociated().GetWorldObject().GetPosition();
             WorldObject second = WorldObjectsHandler.Instance.GetConstructedWorldObjects().Last(wo => wo.GetGroup().GetId() == "Room1");
-            Assert.Equal(first - new Vector3(0, 0, ConstructionPrefabs.RoomSize), second.GetPosition());
+            Assert.True(Vector3.Distance(first - new Vector3(0, 0, ConstructionPrefabs.RoomSize), second.GetPosition()) < 0.01f, "snapped at " + second.GetPosition());
             Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
         }
 

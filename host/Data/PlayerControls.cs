@@ -33,6 +33,7 @@ namespace SpaceCraft.Host
             Add(player, "PressEnter", InputActionType.Button, "<Keyboard>/enter");
             Add(player, "DevSecretKey", InputActionType.Button, "<Keyboard>/f12");
             Add(player, "TogglePlayMode", InputActionType.Button, "<Keyboard>/f9");
+            Add(player, "SkipIntro", InputActionType.Button, "<Keyboard>/space");
             Add(player, "TogglePlayerNames", InputActionType.Button, "<Keyboard>/f2");
             Add(player, "AccessibilityKey", InputActionType.Button, "<Keyboard>/leftCtrl");
             Add(player, "Emote", InputActionType.Value, "<Keyboard>/1");
@@ -47,6 +48,7 @@ namespace SpaceCraft.Host
             Add(ui, "Sort", InputActionType.Button, "<Gamepad>/leftShoulder");
             Add(ui, "MoveAll", InputActionType.Button, "<Gamepad>/rightShoulder");
             Add(ui, "Logistic", InputActionType.Button, "<Gamepad>/select");
+            Add(ui, "MapZoom", InputActionType.Button, "<Gamepad>/rightStickPress");
             Add(ui, "Hue", InputActionType.Value, "<Gamepad>/rightStick/x");
             Add(ui, "CopyColor", InputActionType.Button, "<Gamepad>/leftTrigger");
             Add(ui, "PasteColor", InputActionType.Button, "<Gamepad>/rightStickPress");

@@ -30,6 +30,8 @@ namespace SpaceCraft.Host
             BuildGamepadHandler(windows);
             BuildPause(windows);
             MenuWindowsBuilder.Build(windows);
+            ChatWindowBuilder.Build(windows, _assets.Controls);
+            MapWindowBuilder.Build(windows, _assets);
             new ItemWindowsBuilder(_assets).Build(windows, displayers);
             new ProgressWindowsBuilder(_assets).Build(windows);
             new SignalWindowsBuilder(_assets).Build(windows);
@@ -75,6 +77,7 @@ namespace SpaceCraft.Host
             pause.saveText.gameObject.AddComponent<LocalizedText>().textId = "UI_SAVE";
             Ui.Button("BackToGame", window, pause.OnBackToGame, "Back to game");
             Ui.Button("Options", window, pause.OnOptions, "Options");
+            Ui.Button("Feedback", window, pause.OnFeedback, "Feedback");
             Ui.Button("Quit", window, pause.OnQuit, "Quit");
             pause.multiMargin = Ui.Node("MultiMargin", window);
             pause.inviteButton = Ui.Button("Invite", window, pause.OnFriendInvite, "Invite").gameObject;
