@@ -12,6 +12,77 @@ namespace SpaceCraft.Tests
     // machines placed in front of the spawn point (the player faces +x; a machine's parts stand on its -x side).
     public class LogisticsTests
     {
+        // J24: the extractor turns a bee and two flowers into traits; the synthesizer combines the species and both
+        // colours (not fewer) into a DNA sequence holding them; the incubator analyses it to bee larvae, grows them with
+        // energy, locks its inventory while they grow, and the player cancels.
+        [Fact]
+        public void TraitsBecomeADnaSequenceThatTheIncubatorGrowsUntilCancelled()
+        {
+            using GameSession game = GameSession.Start("j24");
+            Place("EnergyGenerator1", new Vector3(495, 20, 505));
+            WorldObject extractor = Place("DNAExtractor1", new Vector3(502, 20, 500));
+            WorldObject synthetizer = Place("DNASynthetizer1", new Vector3(502, 20, 502));
+            WorldObject incubator = Place("Incubator1", new Vector3(502.6f, 20, 498));
+            game.RunFor(5f);
+            Add("Bee1", extractor);
+            Add("FlowerRed", extractor);
+            Add("FlowerBlue", extractor);
+
+            game.Tap("Action");
+            game.RunFor(0.5f);
+            Assert.True(game.Devices.Click("Extract"));
+            game.RunFor(3f);
+            Inventory extracted = InventoriesHandler.Instance.GetInventoryById(extractor.GetLinkedInventoryId());
+            Assert.Equal(new[] { "ColorB", "ColorA", "Species" }, extracted.GetInsideWorldObjects().Select(wo => wo.GetGeneticTraitType().ToString()));
+            Move(game, "Container", "GeneticTrait", 3);
+            game.Tap("Escape");
+            game.Devices.Look(-375, 0);
+            game.RunFor(0.5f);
+            game.Tap("Action");
+            game.RunFor(0.5f);
+            Move(game, "Backpack", "GeneticTrait", 2);
+            Assert.False(game.Devices.Click("Synthetize"));
+            Move(game, "Backpack", "GeneticTrait", 1);
+            Assert.True(game.Devices.Click("Synthetize"));
+            game.RunFor(0.5f);
+            WorldObject sequence = InventoriesHandler.Instance.GetInventoryById(synthetizer.GetLinkedInventoryId()).GetInsideWorldObjects().Single();
+            Assert.Equal(Color.red, GeneticTraitHandler.Instance.GetTraitFromSequence(sequence, DataConfig.GeneticTraitType.ColorA).GetColor());
+            Assert.NotNull(GeneticTraitHandler.Instance.GetTraitFromSequence(sequence, DataConfig.GeneticTraitType.Species));
+            Move(game, "Container", "DNASequence", 1);
+            game.Tap("Escape");
+            game.Devices.Look(750, 0);
+            game.RunFor(0.5f);
+            game.Tap("Action");
+            game.RunFor(0.5f);
+            Move(game, "Backpack", "DNASequence", 1);
+            game.RunFor(1f);
+            Assert.True(game.Devices.Click("Analyse"));
+            game.RunFor(12f);
+            GrowthProxy growth = incubator.GetGameObject().GetComponent<GrowthProxy>();
+            Assert.Equal("Bee1Larvae", incubator.GetGameObject().GetComponent<LinkedGroupsProxy>().GetLinkedGroups().Single().id);
+            Assert.InRange(growth.GetGrowth(), 10f, 30f);
+            Move(game, "Container", "DNASequence", 1);
+            Assert.Equal(new[] { "DNASequence" }, Contents(incubator));
+
+            Assert.True(game.Devices.Click("CancelCraft"));
+            game.RunFor(1f);
+            Assert.Equal(0f, growth.GetGrowth());
+            Assert.Empty(incubator.GetGameObject().GetComponent<LinkedGroupsProxy>().GetLinkedGroups());
+            Move(game, "Container", "DNASequence", 1);
+            Assert.Empty(Contents(incubator));
+            Assert.Empty(game.Exceptions);
+        }
+
+        // Clicks that many items of a group across, from the backpack or the container side of the open window.
+        private static void Move(GameSession game, string side, string groupId, int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                Assert.True(game.Devices.Click(side + "/InventoryDisplayer(Clone)/Grid/" + groupId), side + " holds no " + groupId);
+                game.RunFor(0.2f);
+            }
+        }
+
         // J25: the player sets one container to supply iron and another to demand it; the drone leaves its station,
         // carries the iron across and comes back; the Logistics window counts them; the settings are saved and loaded.
         [Fact]

@@ -4,7 +4,8 @@ using UnityEngine.StandIn;
 
 namespace SpaceCraft.Host
 {
-    // The groups and data of the logistics, space and trade machines: the drone, its station and a container; a rocket
+    // The groups and data of the genetics, logistics, space and trade machines: the traits of a bee and two flowers, the
+    // DNA machines and the larvae the incubator grows; the drone, its station and a container; a rocket
     // that raises the oxygen multiplier from space, its launch platform and the space multiplier that keeps the launched
     // rockets, the planet's model in the space view, the trade platform with the trade values of the ores, and the
     // departure platform with the items and the story event its endings ask for.
@@ -15,6 +16,10 @@ namespace SpaceCraft.Host
         public GroupDataItem Rocket { get; private set; }
 
         public GroupDataItem Drone { get; private set; }
+
+        public GroupDataItem Bee { get; private set; }
+
+        public GroupDataItem Larvae { get; private set; }
 
         public GroupDataItem WardenKey { get; private set; }
 
@@ -31,6 +36,7 @@ namespace SpaceCraft.Host
             logistics.CreateSpaceGroups(assets);
             logistics.CreateTradeGroups(assets);
             logistics.CreateLogisticGroups(assets);
+            logistics.CreateGeneticsGroups(assets);
             logistics.CreateDepartureGroups(assets);
             assets.Planet.planetSpaceViewPrefab = Objects.CreatePrefab("PrimeSpaceView", planet =>
             {
@@ -85,6 +91,40 @@ namespace SpaceCraft.Host
             station.inventorySize = 2;
             GroupDataConstructible container = Add(assets, GroupAssets.Constructible("Container2", LogisticPrefabs.Container(), DataConfig.GroupCategory.BaseBuilding, iron, iron));
             container.inventorySize = 10;
+        }
+
+        // A bee gives the species trait, two flowers the colours; the incubator grows bee larvae from a DNA sequence.
+        private void CreateGeneticsGroups(GameAssets assets)
+        {
+            GroupDataItem iron = assets.Item("Iron");
+            Bee = Add(assets, GroupAssets.Item("Bee1", WorldPrefabs.Item("Bee1")));
+            GroupDataItem red = Add(assets, GroupAssets.Item("FlowerRed", WorldPrefabs.Item("FlowerRed")));
+            GroupDataItem blue = Add(assets, GroupAssets.Item("FlowerBlue", WorldPrefabs.Item("FlowerBlue")));
+            Larvae = Add(assets, GroupAssets.Item("Bee1Larvae", WorldPrefabs.Item("Bee1Larvae")));
+            Larvae.craftableInList = new List<DataConfig.CraftableIn> { DataConfig.CraftableIn.CraftIncubatorT1 };
+            GroupAssets.WithRecipe(Larvae, assets.Item("DNASequence"));
+            assets.Planet.availableGeneticTraits = new List<GeneticTraitData>
+            {
+                Trait("TraitBee", DataConfig.GeneticTraitType.Species, Color.black, 1, Bee),
+                Trait("TraitRed", DataConfig.GeneticTraitType.ColorA, Color.red, 0, red),
+                Trait("TraitBlue", DataConfig.GeneticTraitType.ColorB, Color.blue, 0, blue)
+            };
+            Add(assets, GroupAssets.Constructible("DNAExtractor1", GeneticsPrefabs.Machine("DNAExtractor1", DataConfig.UiType.DNAExtractor), DataConfig.GroupCategory.Machines, iron)).inventorySize = 4;
+            Add(assets, GroupAssets.Constructible("DNASynthetizer1", GeneticsPrefabs.Machine("DNASynthetizer1", DataConfig.UiType.DNASynthetizer), DataConfig.GroupCategory.Machines, iron)).inventorySize = 4;
+            GroupDataConstructible incubator = Add(assets, GroupAssets.Constructible("Incubator1", GeneticsPrefabs.Machine("Incubator1", DataConfig.UiType.Genetics), DataConfig.GroupCategory.Machines, iron));
+            incubator.inventorySize = 2;
+            incubator.unitGenerationEnergy = -0.5f;
+        }
+
+        private static GeneticTraitData Trait(string name, DataConfig.GeneticTraitType traitType, Color color, int value, GroupData extractedFrom)
+        {
+            GeneticTraitData trait = ScriptableObject.CreateInstance<GeneticTraitData>();
+            trait.name = name;
+            trait.traitType = traitType;
+            trait.traitColor = color;
+            trait.traitValue = value;
+            trait.extractedFromGroup = extractedFrom;
+            return trait;
         }
 
         private void CreateDepartureGroups(GameAssets assets)

@@ -115,6 +115,7 @@ namespace SpaceCraft.Host
             VisualsResourcesHandler visuals = managers.AddComponent<VisualsResourcesHandler>();
             InventoryPrefabs.SetVisuals(visuals);
             LogisticPrefabs.AddLogisticSelector(visuals.inventoryDisplayer, _assets.Controls);
+            GeneticsPrefabs.SetVisuals(visuals);
             ConstructionPrefabs.SetPanels(managers.AddComponent<PanelsResources>(), _assets);
             UnlockingHandler unlocking = managers.AddComponent<UnlockingHandler>();
             unlocking.unlockingData = _assets.UnlockingData;

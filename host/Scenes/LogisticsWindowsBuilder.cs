@@ -6,7 +6,8 @@ using UnityEngine.UI;
 
 namespace SpaceCraft.Host
 {
-    // The windows of the logistics, space and trade machines, hidden until opened: Logistics (supply, demand, drones),
+    // The windows of the genetics, logistics, space and trade machines, hidden until opened: the DNA extractor, the
+    // synthesizer, Genetics (the incubator), Logistics (supply, demand, drones),
     // Rockets (launched rockets and the space view), Trade (the catalog bought with tokens) and the Departure Platform
     // (its endings); the black screen of the ending.
     public class LogisticsWindowsBuilder
@@ -22,6 +23,7 @@ namespace SpaceCraft.Host
         public void Build(GameObject windows, GameObject ui)
         {
             _groupLine = GroupLine();
+            BuildGenetics(windows);
             BuildLogistics(windows);
             BuildRockets(windows);
             BuildTrade(windows);
@@ -52,6 +54,57 @@ namespace SpaceCraft.Host
             Button button = Ui.Node(name, line.plusMinusContainer).AddComponent<Button>();
             PersistentCalls.Add(button.onClick, line.OnClickPlusMinus, offset);
             Ui.Text("Label", button.gameObject, offset > 0 ? "+" : "-");
+        }
+
+        // The DNA extractor (Extract), the synthesizer (Synthetize once the species and both colours are in) and the
+        // incubator's Genetics window (Analyse, CancelCraft, the growth), each a container window with the backpack.
+        private void BuildGenetics(GameObject windows)
+        {
+            UiWindowDNAExtractor extractor = GeneticsWindow<UiWindowDNAExtractor>("UiWindowDNAExtractor", windows, "DNA extractor");
+            extractor.groupList = UiPrefabs.GroupList(extractor.gameObject);
+            extractor.groupList.groupDisplayerGameObject = InventoryPrefabs.GroupDisplayer();
+            extractor.groupDataSpecies1 = _assets.Logistics.Bee;
+            extractor.groupDataSpecies2 = _assets.Logistics.Bee;
+            extractor.groupDataSpecies3 = _assets.Logistics.Bee;
+            extractor.extractUiContainer = Ui.Node("ExtractUi", extractor.gameObject);
+            Ui.Button("Extract", extractor.extractUiContainer, extractor.OnClickExtractTraits, "Extract");
+            extractor.animationContainer = Ui.Node("Animation", extractor.gameObject, false);
+            extractor.traitImage = Ui.Image("Trait", extractor.animationContainer);
+
+            UiWindowDNASynthetizer synthetizer = GeneticsWindow<UiWindowDNASynthetizer>("UiWindowDNASynthetizer", windows, "DNA synthesizer");
+            synthetizer.buttonSynthetize = Ui.Button("Synthetize", synthetizer.gameObject, synthetizer.OnClickSynthethize, "Synthetize").gameObject;
+            synthetizer.notAllTraitsContainer = Ui.Text("NotAllTraits", synthetizer.gameObject, "Species and two colours needed").gameObject;
+
+            UiWindowGenetics genetics = GeneticsWindow<UiWindowGenetics>("UiWindowGenetics", windows, "Genetics");
+            GameObject window = genetics.gameObject;
+            window.AddComponent<SelectableEnabler>();
+            genetics.dnaLoading = Ui.Node("Analysing", window, false);
+            genetics.sequencingAnimationContainer = Ui.Node("Sequencing", window, false);
+            genetics.buttonAnalyze = Ui.Button("Analyse", window, genetics.Analyse, "Analyse").gameObject;
+            genetics.buttonCraft = Ui.Node("Craft", window, false);
+            genetics.buttonCancelCraft = Ui.Button("CancelCraft", window, genetics.CancelCraftProcess, "Cancel").gameObject;
+            genetics.resultNoMatch = Ui.Text("NoMatch", window, "No match").gameObject;
+            genetics.textGrowth = Ui.Text("Growth", window);
+            genetics.groupLarvae = _assets.Logistics.Larvae;
+            genetics.groupEgg = _assets.Logistics.Larvae;
+            genetics.groupAmphibiansEgg = _assets.Logistics.Larvae;
+        }
+
+        // A container window: the backpack, the machine's inventory and the loading group display.
+        private static T GeneticsWindow<T>(string name, GameObject windows, string title) where T : UiWindowContainer
+        {
+            GameObject window = Ui.Node(name, windows, false);
+            T container = window.AddComponent<T>();
+            container.title = Ui.Text("Title", window, title);
+            container.playerInventoryContainer = Ui.Node("Backpack", window);
+            container.containerInventoryContainer = Ui.Node("Container", window);
+            GameObject loading = Ui.Node("Loading", window, false);
+            container.groupLoadingDisplayer = loading.AddComponent<GroupLoadingDisplayer>();
+            container.groupLoadingDisplayer.groupDisplayerContainer = Ui.Node("Group", loading);
+            container.groupLoadingDisplayer.groupDisplayerGameObject = InventoryPrefabs.GroupDisplayer();
+            container.groupLoadingDisplayer.customImage = Ui.Image("Image", loading);
+            container.groupLoadingDisplayer.interoContainer = Ui.Node("Unknown", loading, false);
+            return container;
         }
 
         // Every inventory's supply and demand groups, and the drones: all, those going to a supply, those going to a demand.

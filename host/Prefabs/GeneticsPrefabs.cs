@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace SpaceCraft.Host
+{
+    // The genetics machines: the DNA extractor (items to traits), the synthesizer (traits to a DNA sequence) and the
+    // incubator (its Genetics window analyses the ingredients to a recipe and grows it with energy); the trait icons.
+    public static class GeneticsPrefabs
+    {
+        public static GameObject Machine(string name, DataConfig.UiType uiType)
+        {
+            return WorldPrefabs.Building(name, new Vector3(1, 2, 1), (root, model) =>
+            {
+                root.AddComponent<InventoryAssociated>();
+                root.AddComponent<InventoryAssociatedProxy>();
+                ActionOpenable openable = model.AddComponent<ActionOpenable>();
+                openable.uiType = uiType;
+                if (uiType == DataConfig.UiType.Genetics)
+                {
+                    openable.craftableType = DataConfig.CraftableIn.CraftIncubatorT1;
+                    root.AddComponent<GrowthProxy>();
+                    root.AddComponent<LinkedGroupsProxy>();
+                    root.AddComponent<MachineGrowerIfLinkedGroup>().timeToGrow = 1;
+                    root.AddComponent<RequireEnergy>();
+                }
+            });
+        }
+
+        public static void SetVisuals(VisualsResourcesHandler visuals)
+        {
+            visuals.geneticTraitIcons = new List<Sprite>();
+            foreach (DataConfig.GeneticTraitType traitType in System.Enum.GetValues(typeof(DataConfig.GeneticTraitType)))
+            {
+                visuals.geneticTraitIcons.Add(GroupAssets.Icon("Trait" + traitType));
+            }
+        }
+    }
+}
