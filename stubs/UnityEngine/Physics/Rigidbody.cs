@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Rigidbody (Unity engine): holds its body values; forces change the velocity, and each physics
-// step moves a body that has a velocity by it (no gravity, no collisions).
+// step moves a body driven by a continuous force (a thrust) by its velocity (no gravity, no collisions).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,7 +9,6 @@ namespace UnityEngine
         private float _mass = 1f;
         private static readonly List<Rigidbody> s_moving = new List<Rigidbody>();
         private Vector3 _angularVelocity;
-        private Vector3 _linearVelocity;
 
         public float mass
         {
@@ -21,18 +20,7 @@ namespace UnityEngine
 
         public float linearDamping { get; set; }
 
-        public Vector3 linearVelocity
-        {
-            get { return _linearVelocity; }
-            set
-            {
-                _linearVelocity = value;
-                if (value != Vector3.zero && !s_moving.Contains(this))
-                {
-                    s_moving.Add(this);
-                }
-            }
-        }
+        public Vector3 linearVelocity { get; set; }
 
         // Force: the velocity change of one physics step; Impulse: at once.
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -43,6 +31,10 @@ namespace UnityEngine
             }
             float scale = mode == ForceMode.Impulse ? 1f / _mass : Time.deltaTime / _mass;
             linearVelocity = linearVelocity + force * scale;
+            if (mode == ForceMode.Force && !s_moving.Contains(this))
+            {
+                s_moving.Add(this);
+            }
         }
 
         public void AddTorque(Vector3 torque)
@@ -54,19 +46,19 @@ namespace UnityEngine
             _angularVelocity = _angularVelocity + torque * (Time.deltaTime / _mass);
         }
 
-        // One physics step: the moving bodies go on by their velocity.
+        // One physics step: the driven bodies go on by their velocity.
         internal static void Move(float step)
         {
             for (int i = s_moving.Count - 1; i >= 0; i--)
             {
                 Rigidbody body = s_moving[i];
-                if (body == null || body._linearVelocity == Vector3.zero)
+                if (body == null)
                 {
                     s_moving.RemoveAt(i);
                 }
                 else if (!body.isKinematic && body.gameObject.activeInHierarchy)
                 {
-                    body.transform.position = body.transform.position + body._linearVelocity * step;
+                    body.transform.position = body.transform.position + body.linearVelocity * step;
                 }
             }
         }
