@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace SpaceCraft.Host
@@ -18,6 +19,9 @@ namespace SpaceCraft.Host
         {
             managers.GetComponent<AudioResourcesHandler>().alertUnlockableUnlocked = Clip("AlertUnlockable");
             managers.GetComponent<GlobalAudioHandler>().checkTutorial = Clip("CheckTutorial");
+            VisualsResourcesHandler visuals = managers.GetComponent<VisualsResourcesHandler>();
+            visuals.unitTypes = new List<DataConfig.WorldUnitType> { DataConfig.WorldUnitType.Terraformation };
+            visuals.unitSprites = new List<Sprite> { GroupAssets.Icon("UnitTerraformation") };
 
             AchievementsHandler achievements = managers.AddComponent<AchievementsHandler>();
             achievements.stageSky = _assets.StageBlueSky;

@@ -36,6 +36,22 @@ namespace SpaceCraft.Host
             blueprints.buttonsSwitch = Ui.Node("ButtonsSwitch", window, false);
             blueprints.gamepadButtonDecode = Ui.Node("GamepadDecode", window, false);
             blueprints.inputDecode = _assets.Controls.Reference("Submit");
+            UnlockablesGraph(window, DataConfig.WorldUnitType.Terraformation);
+        }
+
+        // The groups a unit unlocks, by their unlocking value: those unlocked first, then the locked ones.
+        private static void UnlockablesGraph(GameObject window, DataConfig.WorldUnitType unit)
+        {
+            GameObject node = Ui.Node("Unlockables" + unit, window);
+            UnlockablesGraph graph = node.AddComponent<UnlockablesGraph>();
+            graph.worldUnitType = unit;
+            graph.unitLabel = Ui.Text("UnitLabel", node);
+            graph.unitValue = Ui.Text("UnitValue", node);
+            graph.unitIcon = Ui.Image("UnitIcon", node);
+            graph.groupDisplayer = InventoryPrefabs.GroupDisplayer();
+            graph.listRectTransform = Ui.Node("List", node).GetComponent<RectTransform>();
+            graph.arrowLeft = Ui.Button("ArrowLeft", node, () => graph.ClickOnceArrow(false)).gameObject;
+            graph.arrowRight = Ui.Button("ArrowRight", node, () => graph.ClickOnceArrow(true)).gameObject;
         }
 
         private void BuildMessages(GameObject windows)

@@ -8,7 +8,7 @@ namespace SpaceCraft.Host
     // event is launched (GameEvent).
     public class StoryPlacesBuilder
     {
-        public static readonly Vector3 NotePosition = PlanetSceneBuilder.SpawnPoint + new Vector3(5, 0, 5);
+        public static readonly Vector3 NotePosition = PlanetSceneBuilder.SpawnPoint + new Vector3(2, 0, 3);
 
         public static readonly Vector3 AchievementPlace = PlanetSceneBuilder.SpawnPoint + new Vector3(25, 0, 0);
 

@@ -29,14 +29,15 @@ namespace Unity.Netcode
             get => _list[index];
             set
             {
+                // The value set is kept even when the type's Equals calls it the same (it may compare a key only);
+                // only a change is raised.
                 T previousValue = _list[index];
-                if (previousValue.Equals(value))
-                {
-                    return;
-                }
                 CheckLocalWrite();
                 _list[index] = value;
-                Raise(NetworkListEvent<T>.EventType.Value, value, previousValue, index);
+                if (!previousValue.Equals(value))
+                {
+                    Raise(NetworkListEvent<T>.EventType.Value, value, previousValue, index);
+                }
             }
         }
 

@@ -5,14 +5,16 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.StandIn
 {
-    // The mouse in the menus, as the EventSystem passes its events on: a click on a UI object reaches the click
-    // handlers of that object, or of its nearest parent that has some (a Button's onClick, an EventTrigger's entry);
+    // The mouse in the menus, as the EventSystem passes its events on: a click on a UI object reaches the pointer-down,
+    // then the click handlers of that object, or of its nearest parent that has some (a Button's onClick, an EventTrigger's entry);
     // entering and leaving an object reach its enter and exit handlers the same way.
     // What a handler throws is logged, and the others still run.
     public static class Pointer
     {
+        // A click: the button goes down on the object, then (let go on it) clicks it.
         public static void Click(GameObject target, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
         {
+            Send<IPointerDownHandler>(target, button, handler => handler.OnPointerDown);
             Send<IPointerClickHandler>(target, button, handler => handler.OnPointerClick);
         }
 

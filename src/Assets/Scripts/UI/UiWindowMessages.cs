@@ -50,11 +50,13 @@ namespace SpaceCraft
         private void ListMessages(DataConfig.MessageType messageType = DataConfig.MessageType.FromOuterSpace)
         {
             GameObjects.DestroyAllChildren(messagesTitleBlockGrid.gameObject, true);
+            int firstListed = -1;
             for (int i = 0; i < MessagesHandler.Instance.GetReceivedMessageCount(); i++)
             {
                 Message message = MessagesHandler.Instance.GetReceivedMessage(i);
                 if (message.GetMessageData().GetMessageType() == messageType)
                 {
+                    firstListed = firstListed < 0 ? i : firstListed;
                     GameObject obj = Instantiate(messageTitleBlock, messagesTitleBlockGrid.transform);
                     obj.GetComponent<MessageTitleBlock>().SetDisplay(i, message.GetMessageData(), message.GetIsRead());
                     obj.AddComponent<EventGamepadAction>().SetEventGamepadAction(OnItemClickedViaGamepad, null, null,i);
@@ -63,7 +65,7 @@ namespace SpaceCraft
                 }
             }
             
-            ClickOnItem(0); // This also calls MarkAsRead on the Message data
+            ClickOnItem(Mathf.Max(firstListed, 0)); // This also calls MarkAsRead on the Message data
             autoScroll.Refresh();
         }
         

@@ -17,7 +17,7 @@ namespace SpaceCraft
                 string textToReturn = "";
                 for (int i = 0; i < sentences.Length; i++)
                 {
-                    textToReturn += sentences[i] + ". ";
+                    textToReturn += sentences[i] + (i < sentences.Length - 1 ? ". " : "");
                     if (i % 2 == 0)
                     {
                         textToReturn += "<br><br>";
