@@ -9,6 +9,65 @@ namespace SpaceCraft.Tests
     public class InstancesAndWeatherTests
     {
         [Fact]
+        public void PortalGeneratorOpensAnInstanceThePlayerVisitsAndItsTimeRunsOut()
+        {
+            using GameSession game = GameSession.Start("j29");
+            Transform player = game.Player.transform;
+            Inventory backpack = game.Player.GetPlayerBackpack().GetInventory();
+            foreach (string id in new[] { "Iron", "Iron", "Iron", "Iron", "Cobalt", "Cobalt", "Cobalt", "Cobalt", "Silicon", "Silicon", "Silicon", "Silicon" })
+            {
+                InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId(id), backpack);
+            }
+            GameObject generator = null;
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("PortalGenerator1"), player.position + player.forward * 3, Quaternion.LookRotation(player.forward), result: go => generator = go);
+            game.RunFor(1f);
+
+            game.Tap("Action");
+            Assert.Equal(DataConfig.UiType.PortalGenerator, Managers.GetManager<WindowsHandler>().GetOpenedUi());
+            Assert.True(game.Devices.Click("Scan"));
+            game.RunFor(3f);
+            Assert.Equal(3, Object.FindObjectsByType<UiWorldInstanceSelector>(FindObjectsSortMode.None).Length);
+            Assert.True(game.Devices.Click("Open"), game.Devices.Screen());
+            game.RunFor(2f);
+            WorldInstanceData opened = Managers.GetManager<WorldInstanceHandler>().GetOpenedWorldInstanceData();
+            Assert.NotNull(opened);
+            Assert.Equal(12 - opened.GetRecipe().GetIngredientsGroupInRecipe().Count, backpack.GetInsideWorldObjects().Count);
+            Assert.True(generator.transform.Find("Portal").gameObject.activeSelf);
+
+            game.Devices.Move(1, 0);
+            game.RunFor(0.7f);
+            game.Devices.Move(0, 1);
+            Assert.True(game.RunUntil(() => player.position.y > 1400, 10f), "player at " + player.position);
+            game.RunFor(3f);
+            game.Devices.Move(0, 0);
+            Assert.True(ProceduralInstancesHandler.Instance.IsInsideAnInstance(player.position), "player at " + player.position);
+            game.RunFor(3f);
+            Assert.Equal(9, Object.FindFirstObjectByType<Tessera.TesseraGenerator>().transform.childCount);
+            game.Devices.Move(0, -1);
+            Assert.True(game.RunUntil(() => player.position.y < 100, 20f), "player at " + player.position);
+            game.Devices.Move(0, 0);
+            game.Tap("Escape");
+            Assert.True(game.Devices.Click("UiWindowPause/Save"));
+            Assert.Contains("\"openedInstanceSeed\":" + opened.GetSeed() + ",", File.ReadAllText(game.SaveFilePath("j29")));
+            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+
+            using GameSession second = game.Restart("j29");
+            second.RunFor(2f);
+            Assert.Equal(opened.GetSeed(), Managers.GetManager<WorldInstanceHandler>().GetOpenedWorldInstanceData().GetSeed());
+            second.Devices.Move(-1, 0);
+            second.RunFor(0.7f);
+            second.Devices.Move(0, 1);
+            second.RunFor(0.4f);
+            second.Devices.Move(0, 0);
+            second.Tap("Action");
+            Assert.True(second.Devices.Click("Close"), second.Devices.Screen());
+            second.RunFor(1f);
+            Assert.Null(Managers.GetManager<WorldInstanceHandler>().GetOpenedWorldInstanceData());
+            Assert.Equal(2, UnityEngine.SceneManagement.SceneManager.sceneCount);
+            Assert.Empty(second.Exceptions);
+        }
+
+        [Fact]
         public void MeteorShowerFallsNearThePlayerOutsideHurtsAndLeavesResourcesThatDespawn()
         {
             using GameSession game = OftenWeather("j30");

@@ -48,6 +48,7 @@ namespace SpaceCraft.Host
             Add(ui, "Hue", InputActionType.Value, "<Gamepad>/rightStick/x");
             Add(ui, "CopyColor", InputActionType.Button, "<Gamepad>/leftTrigger");
             Add(ui, "PasteColor", InputActionType.Button, "<Gamepad>/rightStickPress");
+            Add(ui, "Scan", InputActionType.Button, "<Gamepad>/leftStickPress");
         }
 
         public InputActionAsset Asset { get; }

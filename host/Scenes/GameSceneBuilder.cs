@@ -100,8 +100,8 @@ namespace SpaceCraft.Host
             meteo.meteoSound.meteoAudioSource.loop = true;
             managers.AddComponent<AsteroidsHandler>();
             managers.AddComponent<AsteroidsImpactHandler>();
-            managers.AddComponent<WorldInstanceGenerator>();
-            managers.AddComponent<WorldInstanceHandler>();
+            managers.AddComponent<WorldInstanceGenerator>().instanceScenesData = InstancePrefabs.InstanceScenes(_assets);
+            managers.AddComponent<WorldInstanceHandler>().positionToInstantiate = InstancePrefabs.InstancesPlace(managers);
             managers.AddComponent<LogisticManager>();
             managers.AddComponent<RequireEnergyHandler>();
             managers.AddComponent<AchievementsHandler>();
@@ -114,6 +114,7 @@ namespace SpaceCraft.Host
             Serialized.Set(globalAudio, "_audioSource", uiAudio.AddComponent<AudioSource>());
             managers.AddComponent<AudioResourcesHandler>();
             InventoryPrefabs.SetVisuals(managers.AddComponent<VisualsResourcesHandler>());
+            managers.GetComponent<VisualsResourcesHandler>().portalTunnel = InstancePrefabs.PortalTunnel();
             ConstructionPrefabs.SetPanels(managers.AddComponent<PanelsResources>(), _assets);
             UnlockingHandler unlocking = managers.AddComponent<UnlockingHandler>();
             unlocking.unlockingData = _assets.UnlockingData;
@@ -134,6 +135,7 @@ namespace SpaceCraft.Host
             handlers.AddComponent<UnlockedGroupsHandler>();
             ProceduralInstancesHandler instances = handlers.AddComponent<ProceduralInstancesHandler>();
             Serialized.Set(instances, "_proceduralInstanceGeneratorGroup", _assets.Groups["PortalGenerator1"]);
+            InstancePrefabs.SetGenerators(instances);
             GeneticTraitHandler geneticTraits = handlers.AddComponent<GeneticTraitHandler>();
             geneticTraits.groupOfGeneticTrait = _assets.Groups["GeneticTrait"];
             geneticTraits.groupOfDNASequence = _assets.Groups["DNASequence"];

@@ -32,6 +32,7 @@ namespace SpaceCraft.Host
             MenuWindowsBuilder.Build(windows);
             new ItemWindowsBuilder(_assets).Build(windows, displayers);
             new SignalWindowsBuilder(_assets).Build(windows);
+            new PortalWindowBuilder(_assets).Build(windows);
         }
 
         // While a window is open the gameplay actions are off but the pause action (it closes the window), Enter and the

@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Tessera;
+using Unity.Netcode;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace SpaceCraft.Host
+{
+    // The prefabs of procedural instances: the portal generator (its portal opens when an instance is open), the return
+    // portal created in the instance, the tunnel the player waits in between both, and the wreck generator
+    // (GenerateOnTrigger: its tiles are laid from the seed when a player enters it).
+    public static class InstancePrefabs
+    {
+        public static GameObject PortalGenerator()
+        {
+            GameObject returnPortal = Objects.CreatePrefab("ReturnPortal", root => Portal(root, new Vector3(0, 0, 3)));
+            return WorldPrefabs.Building("PortalGenerator1", new Vector3(3, 3, 1), (root, model) =>
+            {
+                model.AddComponent<ActionUsePortalGenerator>();
+                GameObject portal = new GameObject("Portal");
+                portal.transform.SetParent(root.transform, false);
+                portal.transform.localPosition = new Vector3(3.5f, 0, -1.5f);
+                MachinePortalGenerator generator = root.AddComponent<MachinePortalGenerator>();
+                generator.machinePortal = Portal(portal, new Vector3(0, 0, -3));
+                generator.returnPortalGameObject = returnPortal;
+                generator.particlesOnOpen = new List<ParticleSystem> { portal.AddComponent<ParticleSystem>() };
+                generator.soundOnOpening = root.AddComponent<AudioSource>();
+                generator.soundOnClose = root.AddComponent<AudioSource>();
+                generator.soundIsOpen = root.AddComponent<AudioSource>();
+            });
+        }
+
+        // The world instances the portal generator offers: their scene and the ingredients their recipes take.
+        public static WorldInstanceGeneratorData InstanceScenes(GameAssets assets)
+        {
+            WorldInstanceGeneratorData data = ScriptableObject.CreateInstance<WorldInstanceGeneratorData>();
+            data.name = "WorldInstanceGeneratorData";
+            data.instanceSceneNamesCommon.Add(WorldInstanceSceneBuilder.SceneName);
+            data.instanceSceneNamesUnCommon.Add(WorldInstanceSceneBuilder.SceneName);
+            data.instanceSceneNamesRare.Add(WorldInstanceSceneBuilder.SceneName);
+            data.basePossibleIngredients = new List<GroupDataItem> { assets.Item("Iron"), assets.Item("Cobalt") };
+            data.rarePossibleIngredients = new List<GroupDataItem> { assets.Item("Silicon") };
+            return data;
+        }
+
+        // Where an open instance's scene is placed: far above the planet.
+        public static GameObject InstancesPlace(GameObject parent)
+        {
+            GameObject place = new GameObject("WorldInstancesPlace");
+            place.transform.SetParent(parent.transform, false);
+            place.transform.position = new Vector3(500, 1500, 500);
+            return place;
+        }
+
+        // ProceduralInstancesHandler's generators (its serialized GeneratorData): the wreck generator.
+        public static void SetGenerators(ProceduralInstancesHandler instances)
+        {
+            FieldInfo field = typeof(ProceduralInstancesHandler).GetField("_generators", BindingFlags.Instance | BindingFlags.NonPublic);
+            Type dataType = field.FieldType.GetElementType();
+            object wreck = Activator.CreateInstance(dataType);
+            Serialized.Set(wreck, "generator", WreckGenerator(Tile("WreckFloor", 0.2f), Tile("WreckWall", 3)));
+            Array generators = Array.CreateInstance(dataType, 1);
+            generators.SetValue(wreck, 0);
+            field.SetValue(instances, generators);
+        }
+
+        // Where the player waits while going through a portal: a floor far from everything.
+        public static GameObject PortalTunnel()
+        {
+            return Objects.CreatePrefab("PortalTunnel", root =>
+            {
+                BoxCollider floor = root.AddComponent<BoxCollider>();
+                floor.size = new Vector3(6, 0.2f, 6);
+                floor.center = new Vector3(0, -0.1f, 0);
+            });
+        }
+
+        // The wreck's generator: a trigger sphere around it; entering it lays a grid of tiles (floors and containers).
+        private static GameObject WreckGenerator(params GameObject[] tiles)
+        {
+            return Objects.CreatePrefab("WreckGenerator", root =>
+            {
+                root.AddComponent<NetworkObject>();
+                SphereCollider zone = root.AddComponent<SphereCollider>();
+                zone.isTrigger = true;
+                zone.radius = 15;
+                GameObject tilesRoot = new GameObject("Tiles");
+                tilesRoot.transform.SetParent(root.transform, false);
+                TesseraGenerator tessera = tilesRoot.AddComponent<TesseraGenerator>();
+                tessera.size = new Vector3(3, 1, 3);
+                tessera.cellSize = new Vector3(4, 3, 4);
+                foreach (GameObject tile in tiles)
+                {
+                    tessera.tiles.Add(new TileEntry { tile = tile.GetComponent<TesseraTile>() ?? tile.AddComponent<TesseraTile>(), weight = 1 });
+                }
+                GameObject props = new GameObject("RandomProps");
+                props.transform.SetParent(root.transform, false);
+                GenerateOnTrigger generate = root.AddComponent<GenerateOnTrigger>();
+                Serialized.Set(generate, "_generator", tessera);
+                Serialized.Set(generate, "_randomGeneratedPropsContainer", props);
+            });
+        }
+
+        // A wreck tile: a floor piece with a wall or without.
+        private static GameObject Tile(string name, float wallHeight)
+        {
+            return Objects.CreatePrefab(name, root =>
+            {
+                root.AddComponent<TesseraTile>();
+                WorldPrefabs.AddModel(root, new Vector3(4, wallHeight, 4));
+                BoxCollider floor = root.AddComponent<BoxCollider>();
+                floor.size = new Vector3(4, 0.2f, 4);
+            });
+        }
+
+        // A portal: a trigger the player walks into, and the place where a player coming through it goes out.
+        private static MachinePortal Portal(GameObject parent, Vector3 exit)
+        {
+            BoxCollider door = parent.AddComponent<BoxCollider>();
+            door.isTrigger = true;
+            door.size = new Vector3(2, 3, 0.5f);
+            door.center = new Vector3(0, 1.5f, 0);
+            MachinePortal portal = parent.AddComponent<MachinePortal>();
+            portal.exitPosition = new GameObject("Exit");
+            portal.exitPosition.transform.SetParent(parent.transform, false);
+            portal.exitPosition.transform.localPosition = exit;
+            portal.inputsToDisableInTunnel = new UnityEngine.InputSystem.InputActionReference[0];
+            return portal;
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace SpaceCraft.Host
+{
+    // A world instance scene (loaded additively when a portal opens, its roots moved to WorldInstanceHandler's place):
+    // a ground, where the player comes out, where a wreck stands and the scene's variation.
+    public class WorldInstanceSceneBuilder
+    {
+        public const string SceneName = "WorldInstanceWrecks";
+
+        public void Build(Scene scene)
+        {
+            GameObject root = new GameObject("WorldInstance");
+            BoxCollider ground = root.AddComponent<BoxCollider>();
+            ground.size = new Vector3(120, 1, 120);
+            ground.center = new Vector3(0, -0.5f, 0);
+            WorldInstanceScene instance = root.AddComponent<WorldInstanceScene>();
+            instance.possibleSpawnLocations = new List<GameObject> { Child(root, "PlayerSpawn", new Vector3(0, 0, -20)) };
+            instance.wreckEntries = new List<GameObject> { Child(root, "WreckEntry", new Vector3(0, 0, 10)) };
+            instance.worldVariations = new List<WorldVariation> { root.AddComponent<WorldVariation>() };
+        }
+
+        private static GameObject Child(GameObject root, string name, Vector3 position)
+        {
+            GameObject child = new GameObject(name);
+            child.transform.SetParent(root.transform, false);
+            child.transform.localPosition = position;
+            return child;
+        }
+    }
+}
