@@ -49,6 +49,7 @@ namespace SpaceCraft.Host
             Add(ui, "CopyColor", InputActionType.Button, "<Gamepad>/leftTrigger");
             Add(ui, "PasteColor", InputActionType.Button, "<Gamepad>/rightStickPress");
             Add(ui, "Scan", InputActionType.Button, "<Gamepad>/leftStickPress");
+            Add(ui, "Launch", InputActionType.Button, "<Gamepad>/start");
         }
 
         public InputActionAsset Asset { get; }
