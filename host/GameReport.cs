@@ -33,6 +33,7 @@ namespace SpaceCraft.Host
                 WorldUnitsReport.Write(output, units);
             }
             WeatherReport.Write(output);
+            InstanceReport.Write(output);
             PlayerMainController player = GameBoot.LocalPlayer();
             if (player != null)
             {

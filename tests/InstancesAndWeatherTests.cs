@@ -13,33 +13,7 @@ namespace SpaceCraft.Tests
         {
             using GameSession game = GameSession.Start("j29");
             Transform player = game.Player.transform;
-            Inventory backpack = game.Player.GetPlayerBackpack().GetInventory();
-            foreach (string id in new[] { "Iron", "Iron", "Iron", "Iron", "Cobalt", "Cobalt", "Cobalt", "Cobalt", "Silicon", "Silicon", "Silicon", "Silicon" })
-            {
-                InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId(id), backpack);
-            }
-            GameObject generator = null;
-            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("PortalGenerator1"), player.position + player.forward * 3, Quaternion.LookRotation(player.forward), result: go => generator = go);
-            game.RunFor(1f);
-
-            game.Tap("Action");
-            Assert.Equal(DataConfig.UiType.PortalGenerator, Managers.GetManager<WindowsHandler>().GetOpenedUi());
-            Assert.True(game.Devices.Click("Scan"));
-            game.RunFor(3f);
-            Assert.Equal(3, Object.FindObjectsByType<UiWorldInstanceSelector>(FindObjectsSortMode.None).Length);
-            Assert.True(game.Devices.Click("Open"), game.Devices.Screen());
-            game.RunFor(2f);
-            WorldInstanceData opened = Managers.GetManager<WorldInstanceHandler>().GetOpenedWorldInstanceData();
-            Assert.NotNull(opened);
-            Assert.Equal(12 - opened.GetRecipe().GetIngredientsGroupInRecipe().Count, backpack.GetInsideWorldObjects().Count);
-            Assert.True(generator.transform.Find("Portal").gameObject.activeSelf);
-
-            game.Devices.Move(1, 0);
-            game.RunFor(0.7f);
-            game.Devices.Move(0, 1);
-            Assert.True(game.RunUntil(() => player.position.y > 1400, 10f), "player at " + player.position);
-            game.RunFor(3f);
-            game.Devices.Move(0, 0);
+            (GameObject _, WorldInstanceData opened, int timeLeft) = OpenInstanceAndWalkInside(game);
             Assert.True(ProceduralInstancesHandler.Instance.IsInsideAnInstance(player.position), "player at " + player.position);
             game.RunFor(3f);
             Assert.Equal(9, Object.FindFirstObjectByType<Tessera.TesseraGenerator>().transform.childCount);
@@ -48,12 +22,15 @@ namespace SpaceCraft.Tests
             game.Devices.Move(0, 0);
             game.Tap("Escape");
             Assert.True(game.Devices.Click("UiWindowPause/Save"));
-            Assert.Contains("\"openedInstanceSeed\":" + opened.GetSeed() + ",", File.ReadAllText(game.SaveFilePath("j29")));
-            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+            Assert.InRange(opened.GetTimeLeft(), timeLeft - 40, timeLeft - 10);
+            Assert.Contains("\"openedInstanceSeed\":" + opened.GetSeed() + ",\"openedInstanceTimeLeft\":" + opened.GetTimeLeft(), File.ReadAllText(game.SaveFilePath("j29")));
+            Assert.Empty(game.Exceptions);
 
             using GameSession second = game.Restart("j29");
             second.RunFor(2f);
-            Assert.Equal(opened.GetSeed(), Managers.GetManager<WorldInstanceHandler>().GetOpenedWorldInstanceData().GetSeed());
+            WorldInstanceData loaded = Managers.GetManager<WorldInstanceHandler>().GetOpenedWorldInstanceData();
+            Assert.Equal(opened.GetSeed(), loaded.GetSeed());
+            Assert.InRange(loaded.GetTimeLeft(), opened.GetTimeLeft() - 6, opened.GetTimeLeft() - 1);
             second.Devices.Move(-1, 0);
             second.RunFor(0.7f);
             second.Devices.Move(0, 1);
@@ -65,6 +42,36 @@ namespace SpaceCraft.Tests
             Assert.Null(Managers.GetManager<WorldInstanceHandler>().GetOpenedWorldInstanceData());
             Assert.Equal(2, UnityEngine.SceneManagement.SceneManager.sceneCount);
             Assert.Empty(second.Exceptions);
+        }
+
+        [Fact]
+        public void ClosingTheInstanceKillsThePlayerInsideWhoRespawnsOnThePlanet()
+        {
+            using GameSession game = GameSession.Start("closing");
+            (GameObject generator, WorldInstanceData opened, int _) = OpenInstanceAndWalkInside(game);
+            Assert.True(ProceduralInstancesHandler.Instance.IsInsideAnInstance(game.Player.transform.position));
+
+            WorldObjectsHandler.Instance.DestroyWorldObject(generator.GetComponent<WorldObjectAssociated>().GetWorldObject(), true);
+            game.RunFor(5f);
+            Assert.Null(Managers.GetManager<WorldInstanceHandler>().GetOpenedWorldInstanceData());
+            Assert.True(game.Player.transform.position.y < 100, "player at " + game.Player.transform.position);
+            Assert.False(ProceduralInstancesHandler.Instance.GetHasInstances(opened.GetSeed()));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void InstanceChoiceFollowsItsSeed()
+        {
+            using GameSession game = GameSession.Start("seed");
+            WorldInstanceHandler instances = Managers.GetManager<WorldInstanceHandler>();
+            string Choice(int seed)
+            {
+                WorldInstanceData data = instances.GetWorldInstanceDataViaSeed(seed, 900);
+                return data.GetSceneName() + data.GetLootRarirityLevel() + data.GetDifficultyLevel() + string.Join(",", data.GetRecipe().GetIngredientsGroupInRecipe().Select(g => g.id));
+            }
+            Assert.Equal(Choice(123456), Choice(123456));
+            Assert.True(Enumerable.Range(1, 20).Select(i => Choice(i * 100000007)).Distinct().Count() > 5);
+            Assert.Empty(game.Exceptions);
         }
 
         [Fact]
@@ -121,6 +128,43 @@ namespace SpaceCraft.Tests
             Assert.Equal(30f, Crash(game, new Vector3(0, 0, 10)), 0);
             Assert.Equal(65f, Crash(game, new Vector3(0, 0, 3)), 0);
             Assert.Empty(game.Exceptions);
+        }
+
+        // The player opens an instance at a portal generator in front of them (the backpack holds what it takes), walks
+        // into the portal, comes out in the instance and walks on into the wreck; the portal's instance and its time.
+        private static (GameObject, WorldInstanceData, int) OpenInstanceAndWalkInside(GameSession game)
+        {
+            Transform player = game.Player.transform;
+            Inventory backpack = game.Player.GetPlayerBackpack().GetInventory();
+            foreach (string id in new[] { "Iron", "Iron", "Iron", "Iron", "Cobalt", "Cobalt", "Cobalt", "Cobalt", "Silicon", "Silicon", "Silicon", "Silicon" })
+            {
+                InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId(id), backpack);
+            }
+            GameObject generator = null;
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("PortalGenerator1"), player.position + player.forward * 3, Quaternion.LookRotation(player.forward), result: go => generator = go);
+            game.RunFor(1f);
+
+            game.Tap("Action");
+            Assert.Equal(DataConfig.UiType.PortalGenerator, Managers.GetManager<WindowsHandler>().GetOpenedUi());
+            Assert.True(game.Devices.Click("Scan"));
+            game.RunFor(3f);
+            Assert.Equal(3, Object.FindObjectsByType<UiWorldInstanceSelector>(FindObjectsSortMode.None).Length);
+            Assert.True(game.Devices.Click("Open"), game.Devices.Screen());
+            game.RunFor(2f);
+            WorldInstanceData opened = Managers.GetManager<WorldInstanceHandler>().GetOpenedWorldInstanceData();
+            Assert.NotNull(opened);
+            int timeLeft = opened.GetTimeLeft();
+            Assert.Equal(12 - opened.GetRecipe().GetIngredientsGroupInRecipe().Count, backpack.GetInsideWorldObjects().Count);
+            Assert.True(generator.transform.Find("Portal").gameObject.activeSelf);
+
+            game.Devices.Move(1, 0);
+            game.RunFor(0.7f);
+            game.Devices.Move(0, 1);
+            Assert.True(game.RunUntil(() => player.position.y > 1400, 10f), "player at " + player.position);
+            game.Devices.Move(0, 1);
+            game.RunFor(3f);
+            game.Devices.Move(0, 0);
+            return (generator, opened, timeLeft);
         }
 
         // A game whose settings launch a weather try every second (once the first minute has passed).

@@ -178,7 +178,7 @@ namespace SpaceCraft.Host
             Add(GroupAssets.Constructible("Lamp1", SignalPrefabs.Lamp(), DataConfig.GroupCategory.BaseBuilding, iron, silicon));
             Add(GroupAssets.Constructible("Teleporter1", SignalPrefabs.Teleporter(), DataConfig.GroupCategory.Machines, iron, cobalt, silicon));
             Add(GroupAssets.Constructible("Beacon1", SignalPrefabs.Beacon(), DataConfig.GroupCategory.BaseBuilding, iron, silicon));
-            Add(GroupAssets.Constructible("PortalGenerator1", InstancePrefabs.PortalGenerator(), DataConfig.GroupCategory.Machines, iron, cobalt, silicon));
+            Add(GroupAssets.Constructible("PortalGenerator1", InstancePrefabs.PortalGenerator(Controls), DataConfig.GroupCategory.Machines, iron, cobalt, silicon));
 
             CraftAssets.Add(this);
             BuildAssets.Add(this);

@@ -4,6 +4,7 @@ using System.Reflection;
 using Tessera;
 using Unity.Netcode;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.StandIn;
 
 namespace SpaceCraft.Host
@@ -13,9 +14,10 @@ namespace SpaceCraft.Host
     // (GenerateOnTrigger: its tiles are laid from the seed when a player enters it).
     public static class InstancePrefabs
     {
-        public static GameObject PortalGenerator()
+        public static GameObject PortalGenerator(PlayerControls controls)
         {
-            GameObject returnPortal = Objects.CreatePrefab("ReturnPortal", root => Portal(root, new Vector3(0, 0, 3)));
+            InputActionReference[] inTunnel = { controls.Reference("Move"), controls.Reference("Jump") };
+            GameObject returnPortal = Objects.CreatePrefab("ReturnPortal", root => Portal(root, new Vector3(0, 0, 3), inTunnel));
             return WorldPrefabs.Building("PortalGenerator1", new Vector3(3, 3, 1), (root, model) =>
             {
                 model.AddComponent<ActionUsePortalGenerator>();
@@ -23,7 +25,7 @@ namespace SpaceCraft.Host
                 portal.transform.SetParent(root.transform, false);
                 portal.transform.localPosition = new Vector3(3.5f, 0, -1.5f);
                 MachinePortalGenerator generator = root.AddComponent<MachinePortalGenerator>();
-                generator.machinePortal = Portal(portal, new Vector3(0, 0, -3));
+                generator.machinePortal = Portal(portal, new Vector3(0, 0, -3), inTunnel);
                 generator.returnPortalGameObject = returnPortal;
                 generator.particlesOnOpen = new List<ParticleSystem> { portal.AddComponent<ParticleSystem>() };
                 generator.soundOnOpening = root.AddComponent<AudioSource>();
@@ -115,8 +117,9 @@ namespace SpaceCraft.Host
             });
         }
 
-        // A portal: a trigger the player walks into, and the place where a player coming through it goes out.
-        private static MachinePortal Portal(GameObject parent, Vector3 exit)
+        // A portal: a trigger the player walks into, and the place where a player coming through it goes out; the player
+        // does not move in the tunnel.
+        private static MachinePortal Portal(GameObject parent, Vector3 exit, InputActionReference[] inTunnel)
         {
             BoxCollider door = parent.AddComponent<BoxCollider>();
             door.isTrigger = true;
@@ -126,7 +129,7 @@ namespace SpaceCraft.Host
             portal.exitPosition = new GameObject("Exit");
             portal.exitPosition.transform.SetParent(parent.transform, false);
             portal.exitPosition.transform.localPosition = exit;
-            portal.inputsToDisableInTunnel = new UnityEngine.InputSystem.InputActionReference[0];
+            portal.inputsToDisableInTunnel = inTunnel;
             return portal;
         }
     }

@@ -1,0 +1,27 @@
+using System.IO;
+using Tessera;
+using UnityEngine;
+
+namespace SpaceCraft.Host
+{
+    // The report's instance line: the world instance open through the portal generators (its seed, the time left) and
+    // the wreck tiles generated in it.
+    public static class InstanceReport
+    {
+        public static void Write(TextWriter output)
+        {
+            WorldInstanceHandler instances = Managers.GetManager<WorldInstanceHandler>();
+            WorldInstanceData opened = instances != null ? instances.GetOpenedWorldInstanceData() : null;
+            if (opened == null)
+            {
+                return;
+            }
+            int tiles = 0;
+            foreach (TesseraGenerator wreck in Object.FindObjectsByType<TesseraGenerator>(FindObjectsSortMode.None))
+            {
+                tiles += wreck.transform.childCount;
+            }
+            output.WriteLine($"[Host] instance: {opened.GetSceneName()} seed {opened.GetSeed()}, time left {opened.GetTimeLeft()} s, wreck tiles {tiles}");
+        }
+    }
+}
