@@ -16,7 +16,7 @@ namespace SpaceCraft.Host
             shower.spawnOneEvery = 3;
             shower.maxAsteroidsSimultaneous = 2;
             shower.maxAsteroidsTotal = 2;
-            shower.distanceFromPlayer = 15;
+            shower.distanceFromPlayer = 12;
             return shower;
         }
 
@@ -24,6 +24,7 @@ namespace SpaceCraft.Host
         {
             return Objects.CreatePrefab("Asteroid", root =>
             {
+                root.layer = LayerMask.NameToLayer(GameConfig.layerIgnoreRaycast);
                 root.AddComponent<Rigidbody>().isKinematic = true;
                 SphereCollider sphere = root.AddComponent<SphereCollider>();
                 sphere.isTrigger = true;
