@@ -51,6 +51,8 @@ namespace SpaceCraft.Host
             Add(ui, "PasteColor", InputActionType.Button, "<Gamepad>/rightStickPress");
             Add(ui, "Scan", InputActionType.Button, "<Gamepad>/leftStickPress");
             Add(ui, "Launch", InputActionType.Button, "<Gamepad>/start");
+            Add(ui, "PriorityPlus", InputActionType.Button, "<Gamepad>/dpad/right");
+            Add(ui, "PriorityMinus", InputActionType.Button, "<Gamepad>/dpad/left");
         }
 
         public InputActionAsset Asset { get; }
