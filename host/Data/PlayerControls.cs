@@ -52,6 +52,7 @@ namespace SpaceCraft.Host
             Add(ui, "Hue", InputActionType.Value, "<Gamepad>/rightStick/x");
             Add(ui, "CopyColor", InputActionType.Button, "<Gamepad>/leftTrigger");
             Add(ui, "PasteColor", InputActionType.Button, "<Gamepad>/rightStickPress");
+            Add(ui, "Scan", InputActionType.Button, "<Gamepad>/leftStickPress");
             Add(ui, "Launch", InputActionType.Button, "<Gamepad>/start");
             Add(ui, "PriorityPlus", InputActionType.Button, "<Gamepad>/dpad/right");
             Add(ui, "PriorityMinus", InputActionType.Button, "<Gamepad>/dpad/left");

@@ -100,8 +100,8 @@ namespace SpaceCraft.Host
             meteo.meteoSound.meteoAudioSource.loop = true;
             managers.AddComponent<AsteroidsHandler>();
             managers.AddComponent<AsteroidsImpactHandler>();
-            managers.AddComponent<WorldInstanceGenerator>();
-            managers.AddComponent<WorldInstanceHandler>();
+            managers.AddComponent<WorldInstanceGenerator>().instanceScenesData = InstancePrefabs.InstanceScenes(_assets);
+            managers.AddComponent<WorldInstanceHandler>().positionToInstantiate = InstancePrefabs.InstancesPlace(managers);
             managers.AddComponent<LogisticManager>().droneStationGroup = _assets.Groups["DroneStation1"];
             managers.AddComponent<RequireEnergyHandler>();
             PlanetVisualsBuilder.AddToManagers(managers, _assets);
@@ -117,6 +117,7 @@ namespace SpaceCraft.Host
             InventoryPrefabs.SetVisuals(visuals);
             LogisticPrefabs.AddLogisticSelector(visuals.inventoryDisplayer, _assets.Controls);
             GeneticsPrefabs.SetVisuals(visuals);
+            visuals.portalTunnel = InstancePrefabs.PortalTunnel();
             ConstructionPrefabs.SetPanels(managers.AddComponent<PanelsResources>(), _assets);
             UnlockingHandler unlocking = managers.AddComponent<UnlockingHandler>();
             unlocking.unlockingData = _assets.UnlockingData;
@@ -138,6 +139,7 @@ namespace SpaceCraft.Host
             handlers.AddComponent<UnlockedGroupsHandler>();
             ProceduralInstancesHandler instances = handlers.AddComponent<ProceduralInstancesHandler>();
             Serialized.Set(instances, "_proceduralInstanceGeneratorGroup", _assets.Groups["PortalGenerator1"]);
+            InstancePrefabs.SetGenerators(instances);
             GeneticTraitHandler geneticTraits = handlers.AddComponent<GeneticTraitHandler>();
             geneticTraits.groupOfGeneticTrait = _assets.Groups["GeneticTrait"];
             geneticTraits.groupOfDNASequence = _assets.Groups["DNASequence"];

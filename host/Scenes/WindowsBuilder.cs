@@ -35,6 +35,7 @@ namespace SpaceCraft.Host
             new ItemWindowsBuilder(_assets).Build(windows, displayers);
             new ProgressWindowsBuilder(_assets).Build(windows);
             new SignalWindowsBuilder(_assets).Build(windows);
+            new PortalWindowBuilder(_assets).Build(windows);
             new LogisticsWindowsBuilder(_assets).Build(windows, ui);
         }
 
