@@ -156,6 +156,8 @@ namespace SpaceCraft.Host
 
             Add(GroupAssets.Constructible("PortalGenerator1", WorldPrefabs.Building("PortalGenerator1", new Vector3(3, 3, 3)), DataConfig.GroupCategory.Machines, iron, cobalt, silicon));
 
+            MachineAssets.Create(this);
+
             StaticAvailableObjects = ScriptableObject.CreateInstance<StaticAvailableObjects>();
             StaticAvailableObjects.name = "StaticAvailableObjects";
             StaticAvailableObjects.groupsData = new List<GroupData>(Groups.Values);

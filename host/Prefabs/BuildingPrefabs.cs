@@ -104,9 +104,16 @@ namespace SpaceCraft.Host
             });
         }
 
-        private static void Deconstructible(GameObject root, GameObject model)
+        // On a collider of its own: ActionDeconstructible moves its object to the deconstruction layer, which the
+        // player's aim (but when deconstructing) and the machines' range checks leave out.
+        public static void Deconstructible(GameObject root, GameObject model)
         {
-            ActionDeconstructible deconstructible = model.AddComponent<ActionDeconstructible>();
+            GameObject part = new GameObject("Deconstruct");
+            part.transform.SetParent(model.transform, false);
+            BoxCollider box = part.AddComponent<BoxCollider>();
+            box.size = model.GetComponent<BoxCollider>().size;
+            box.center = model.GetComponent<BoxCollider>().center;
+            ActionDeconstructible deconstructible = part.AddComponent<ActionDeconstructible>();
             deconstructible.gameObjectRoot = root;
             deconstructible.deconstructTime = 1;
         }

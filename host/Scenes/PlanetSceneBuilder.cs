@@ -1,10 +1,11 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
 namespace SpaceCraft.Host
 {
     // The planet scene named by the PlanetData (loaded additively by PlanetLoader): PlanetScene, the ground as
-    // terrain tiles (one around the spawn point, one far away), and a decoration far from the spawn point that
+    // terrain tiles (one around the spawn point, one far away), an ore vein, and a decoration far from the spawn point that
     // switches itself off while the player is far (PerformancerDisableIfFarAway).
     public class PlanetSceneBuilder
     {
@@ -13,6 +14,8 @@ namespace SpaceCraft.Host
         public const float GroundHeight = 20f;
 
         public static readonly Vector3 SpawnPoint = new Vector3(500, GroundHeight, 500);
+
+        public static readonly Vector3 OreVeinPosition = new Vector3(530, GroundHeight - 0.5f, 500);
 
         public static readonly Vector3 FarRockPosition = new Vector3(620, GroundHeight, 500);
 
@@ -36,6 +39,8 @@ namespace SpaceCraft.Host
             WorldPrefabs.AddModel(rock, new Vector3(4, 3, 4));
             rock.AddComponent<BoxCollider>().size = new Vector3(4, 3, 4);
             rock.AddComponent<PerformancerDisableIfFarAway>().disableIfPlayerIsFarerThan = 60;
+
+            MachinePrefabs.OreVein(OreVeinPosition, new List<GroupData> { _assets.Groups["Iridium"] });
         }
 
         private static void Terrain(TerrainLayer layer, string name, Vector3 position)

@@ -5,7 +5,13 @@ namespace UnityEngine
 {
     public static class Random
     {
-        private static readonly System.Random _generator = System.Random.Shared;
+        private static System.Random _generator = System.Random.Shared;
+
+        // Seeds the draws: the same seed gives the same sequence.
+        public static void InitState(int seed)
+        {
+            _generator = new System.Random(seed);
+        }
 
         // A float in [0, 1], both ends included.
         public static float value => (float)(_generator.Next(0, 0x1000000 + 1) / (double)0x1000000);

@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+
+namespace SpaceCraft.Host
+{
+    // The machines' groups and the items they use: ore extractors, an autocrafter, a disintegrator, an optimizer and
+    // its fuses. Added to the game's groups before the static objects list is made.
+    public static class MachineAssets
+    {
+        public static void Create(GameAssets assets)
+        {
+            GroupDataItem iron = assets.Item("Iron");
+            GroupDataItem cobalt = assets.Item("Cobalt");
+            GroupDataItem silicon = assets.Item("Silicon");
+            GroupDataItem titanium = Add(assets, GroupAssets.Item("Titanium", WorldPrefabs.Item("Titanium")));
+            Add(assets, GroupAssets.Item("Iridium", WorldPrefabs.Item("Iridium")));
+
+            GroupDataConstructible veins = Add(assets, GroupAssets.Constructible("OreExtractor2", MachinePrefabs.OreExtractorVeins(new List<GroupData> { iron }, assets.StageBlueSky, new List<GroupData> { titanium }), DataConfig.GroupCategory.Machines, iron, titanium));
+            Machine(veins, 12, -1f);
+            GroupDataConstructible selector = Add(assets, GroupAssets.Constructible("OreExtractor3", MachinePrefabs.OreExtractorSelector(new List<GroupData> { iron, cobalt, silicon }), DataConfig.GroupCategory.Machines, iron, titanium));
+            Machine(selector, 12, -1f);
+            GroupDataConstructible autoCrafter = Add(assets, GroupAssets.Constructible("AutoCrafter1", MachinePrefabs.AutoCrafter(), DataConfig.GroupCategory.Machines, iron, silicon));
+            Machine(autoCrafter, 8, -0.5f);
+            GroupDataConstructible disintegrator = Add(assets, GroupAssets.Constructible("Disintegrator1", MachinePrefabs.Disintegrator(), DataConfig.GroupCategory.Machines, iron, cobalt));
+            Machine(disintegrator, 4, -0.5f);
+            disintegrator.secondaryInventoriesSize = new List<int> { 4 };
+            GroupDataConstructible optimizer = Add(assets, GroupAssets.Constructible("Optimizer1", MachinePrefabs.Optimizer(), DataConfig.GroupCategory.Machines, iron, silicon));
+            optimizer.inventorySize = 2;
+
+            GroupDataItem fuseHeat = Add(assets, GroupAssets.Item("FuseHeat1", WorldPrefabs.Item("FuseHeat1")));
+            fuseHeat.itemSubCategory = DataConfig.ItemSubCategory.FuseHeat;
+            fuseHeat.unitMultiplierHeat = 200;
+            GroupDataItem fuseProduction = Add(assets, GroupAssets.Item("FuseProduction1", WorldPrefabs.Item("FuseProduction1")));
+            fuseProduction.itemSubCategory = DataConfig.ItemSubCategory.FuseProduction;
+            fuseProduction.value = 100;
+        }
+
+        private static void Machine(GroupDataConstructible machine, int inventorySize, float energy)
+        {
+            machine.inventorySize = inventorySize;
+            machine.unitGenerationEnergy = energy;
+        }
+
+        private static T Add<T>(GameAssets assets, T group) where T : GroupData
+        {
+            assets.Groups.Add(group.id, group);
+            return group;
+        }
+    }
+}

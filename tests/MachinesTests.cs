@@ -1,0 +1,149 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using SpaceCraft.Host;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace SpaceCraft.Tests
+{
+    // J18-J23: machines placed in a save file run from the start on the energy of the save's generators; the player
+    // opens them and saves from the pause menu.
+    public class MachinesTests
+    {
+        [Fact]
+        public void OreExtractorsMineTheirOresTheVeinsTheStageExtrasAndTheChosenOre()
+        {
+            Random.InitState(18);
+            using GameSession game = GameSession.StartWithSaveFile("j18", Save(200000,
+                new[] { Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "EnergyGenerator1", "512,20,490"), Wo(3, "OreExtractor2", "530,20,500", 10), Wo(4, "OreExtractor3", "505,20,510", 11, "Cobalt") },
+                Inv(10, 12), Inv(11, 12)));
+            game.RunFor(490f);
+
+            Assert.Equal(new[] { "Iridium", "Iron", "Titanium" }, Contents(10).Distinct().OrderBy(id => id));
+            Assert.Equal(12, Contents(10).Count);
+            Assert.All(Contents(11), id => Assert.Equal("Cobalt", id));
+            string saved = SaveFromPauseMenu(game, "j18");
+            Assert.Contains("\"gId\":\"Iridium\"", saved);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void DisintegratorBreaksItemsIntoTheirIngredients()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("j20", Save(0,
+                new[] { Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "Disintegrator1", "505,20,510", 10, "", "11"), Wo(3, "OxygenTank1", "0,0,0"), Wo(4, "Backpack1", "0,0,0"), Wo(5, "Iron", "0,0,0") },
+                Inv(10, 4, 3, 4, 5), Inv(11, 4)));
+            game.RunFor(25f);
+
+            Assert.Equal(new[] { "Iron" }, Contents(10));
+            Assert.Equal(new[] { "Cobalt", "Iron", "Iron", "Iron" }, Contents(11).OrderBy(id => id));
+            Assert.Contains("{\"id\":11,\"woIds\":\"", SaveFromPauseMenu(game, "j20"));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void OptimizerFusesBoostTheNearestMachinesInRangeUntilRemoved()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("j21", Save(0,
+                new[]
+                {
+                    Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "EnergyGenerator1", "512,20,490"), Wo(3, "EnergyGenerator1", "514,20,490"), Wo(4, "EnergyGenerator1", "516,20,490"),
+                    Wo(5, "Optimizer1", "520,20,520", 10), Wo(6, "FuseHeat1", "0,0,0"), Wo(7, "FuseProduction1", "0,0,0"),
+                    Wo(8, "Heater1", "522,20,520"), Wo(9, "Heater1", "525,20,520"), Wo(10, "Heater1", "530,20,520"),
+                    Wo(11, "OreExtractor1", "520,20,524", 11), Wo(12, "OreExtractor1", "520,20,540", 12)
+                },
+                Inv(10, 2, 6, 7), Inv(11, 12), Inv(12, 12)));
+            game.RunFor(110f);
+
+            WorldUnit heat = Managers.GetManager<WorldUnitsHandler>().GetUnit(DataConfig.WorldUnitType.Heat);
+            Assert.Equal(0.3f * 2 * 2 + 0.3f, heat.GetCurrentValuePersSec(), 3);
+            Assert.Equal(5, Contents(11).Count);
+            Assert.Equal(2, Contents(12).Count);
+
+            Inventory optimizer = InventoriesHandler.Instance.GetInventoryById(10);
+            InventoriesHandler.Instance.RemoveItemFromInventory(optimizer.GetInsideWorldObjects()[0], optimizer);
+            game.RunFor(2f);
+            Assert.Equal(0.3f * 3, heat.GetCurrentValuePersSec(), 3);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void MachinesStopWhenFullAndExtractorsMineStageExtrasOnlyOnceReached()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("full", Save(0,
+                new[]
+                {
+                    Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "EnergyGenerator1", "512,20,490"), Wo(3, "EnergyGenerator1", "514,20,490"),
+                    Wo(4, "OreExtractor1", "505,20,510", 10), Wo(5, "Iron", "0,0,0"), Wo(6, "Iron", "0,0,0"), Wo(7, "OreExtractor2", "530,20,500", 11),
+                    Wo(8, "Disintegrator1", "505,20,520", 12, "", "13"), Wo(9, "OxygenTank1", "0,0,0"), Wo(10, "Iron", "0,0,0")
+                },
+                Inv(10, 2, 5, 6), Inv(11, 12), Inv(12, 4, 9), Inv(13, 1, 10)));
+            game.RunFor(250f);
+
+            Assert.Equal(2, Contents(10).Count);
+            Assert.Equal(6, Contents(11).Count);
+            Assert.DoesNotContain("Titanium", Contents(11));
+            Assert.Equal(new[] { "OxygenTank1" }, Contents(12));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void MachinesDoNothingWithoutEnoughEnergy()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("noenergy", Save(0,
+                new[]
+                {
+                    Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "OreExtractor1", "505,20,510", 10), Wo(3, "OreExtractor2", "530,20,500", 11),
+                    Wo(4, "Disintegrator1", "505,20,520", 12, "", "13"), Wo(5, "OxygenTank1", "0,0,0")
+                },
+                Inv(10, 12), Inv(11, 12), Inv(12, 4, 5), Inv(13, 4)));
+            game.RunFor(130f);
+
+            Assert.Empty(Contents(10));
+            Assert.Empty(Contents(11));
+            Assert.Equal(new[] { "OxygenTank1" }, Contents(12));
+            Assert.Empty(game.Exceptions);
+        }
+
+        private static List<string> Contents(int inventoryId)
+        {
+            return InventoriesHandler.Instance.GetInventoryById(inventoryId).GetInsideWorldObjects().Select(wo => wo.GetGroup().GetId()).ToList();
+        }
+
+        // The player saves from the pause menu and goes back to the game; returns the save file's text.
+        private static string SaveFromPauseMenu(GameSession game, string saveName)
+        {
+            game.Tap("Escape");
+            UiWindowPause pause = (UiWindowPause)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.Pause);
+            Pointer.Click(pause.saveButton.gameObject);
+            Pointer.Click(pause.transform.Find("BackToGame").gameObject);
+            return File.ReadAllText(game.SaveFilePath(saveName));
+        }
+
+        // A save file as JSONExport writes it: the units (heat only), the escape pod and these world objects, the
+        // player's two inventories and these.
+        private static string Save(float heat, string[] worldObjects, params string[] inventories)
+        {
+            string units = "{\"unitOxygenLevel\":0.0,\"unitHeatLevel\":" + heat + ",\"unitPressureLevel\":0.0,\"unitPlantsLevel\":0.0,\"unitInsectsLevel\":0.0,\"unitAnimalsLevel\":0.0,\"terraTokens\":0,\"allTimeTerraTokens\":0,\"unlockedGroups\":\"\",\"openedInstanceSeed\":0,\"openedInstanceTimeLeft\":0}";
+            string pod = "{\"id\":205212102,\"gId\":\"EscapePod\",\"liId\":0,\"liGrps\":\"\",\"pos\":\"500,20,500\",\"rot\":\"0,0.70710677,0,0.70710677\",\"wear\":0,\"pnls\":\"\",\"color\":\"0,0,0,0\",\"text\":null,\"grwth\":0}";
+            string settings = "{\"saveDisplayName\":\"\",\"planetId\":\"Prime\",\"modifierTerraformationPace\":1.0,\"modifierPowerConsumption\":1.0,\"modifierGaugeDrain\":1.0,\"modifierMeteoOccurence\":1.0,\"mode\":\"Standard\",\"dyingConsequencesLabel\":\"DropSomeItems\",\"startLocationLabel\":\"Standard\",\"worldSeed\":1,\"hasPlayedIntro\":false,\"gameStartLocation\":\"Standard\"}";
+            return units + "@@" + string.Join("|\n", new[] { pod }.Concat(worldObjects)) + "@" + string.Join("|\n", new[] { Inv(1, 12), Inv(2, 4) }.Concat(inventories))
+                + "@{\"craftedObjects\":0,\"totalSaveFileLoad\":0,\"totalSaveFileTime\":0}@@@" + settings + "@@@";
+        }
+
+        // World object number n (id 205000000 + n) of the group, at the position ("0,0,0" inside an inventory).
+        private static string Wo(int n, string group, string position, int inventory = 0, string linkedGroups = "", string secondaryInventories = "", int growth = 0)
+        {
+            return "{\"id\":" + (205000000 + n) + ",\"gId\":\"" + group + "\",\"liId\":" + inventory + ",\"siIds\":\"" + secondaryInventories + "\",\"liGrps\":\"" + linkedGroups
+                + "\",\"pos\":\"" + position + "\",\"rot\":\"0,0,0,1\",\"wear\":0,\"pnls\":\"\",\"color\":\"0,0,0,0\",\"text\":null,\"grwth\":" + growth + "}";
+        }
+
+        // An inventory holding world objects number n... (see Wo).
+        private static string Inv(int id, int size, params int[] worldObjects)
+        {
+            return "{\"id\":" + id + ",\"woIds\":\"" + string.Join(",", worldObjects.Select(n => 205000000 + n)) + "\",\"size\":" + size + "}";
+        }
+    }
+}
