@@ -104,16 +104,17 @@ namespace SpaceCraft.Host
             });
         }
 
-        // On a collider of its own: ActionDeconstructible moves its object to the deconstruction layer, which the
-        // player's aim (but when deconstructing) and the machines' range checks leave out.
+        // On a collider of its own beside the model's: ActionDeconstructible puts it on the deconstruction layer, which
+        // only the multitool's deconstruct mode aims at.
         public static void Deconstructible(GameObject root, GameObject model)
         {
-            GameObject part = new GameObject("Deconstruct");
-            part.transform.SetParent(model.transform, false);
-            BoxCollider box = part.AddComponent<BoxCollider>();
-            box.size = model.GetComponent<BoxCollider>().size;
-            box.center = model.GetComponent<BoxCollider>().center;
-            ActionDeconstructible deconstructible = part.AddComponent<ActionDeconstructible>();
+            GameObject deconstruct = new GameObject("Deconstruct");
+            deconstruct.transform.SetParent(model.transform, false);
+            BoxCollider modelBox = model.GetComponent<BoxCollider>();
+            BoxCollider box = deconstruct.AddComponent<BoxCollider>();
+            box.size = modelBox.size;
+            box.center = modelBox.center;
+            ActionDeconstructible deconstructible = deconstruct.AddComponent<ActionDeconstructible>();
             deconstructible.gameObjectRoot = root;
             deconstructible.deconstructTime = 1;
         }
