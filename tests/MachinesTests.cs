@@ -13,19 +13,30 @@ namespace SpaceCraft.Tests
     public class MachinesTests
     {
         [Fact]
-        public void OreExtractorsMineTheirOresTheVeinsTheStageExtrasAndTheChosenOre()
+        public void OreExtractorsMineTheirOresTheVeinsTheStageExtrasAndTheOreChosenInTheirWindow()
         {
             Random.InitState(18);
             using GameSession game = GameSession.StartWithSaveFile("j18", Save(200000,
-                new[] { Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "EnergyGenerator1", "512,20,490"), Wo(3, "OreExtractor2", "530,20,500", 10), Wo(4, "OreExtractor3", "505,20,510", 11, "Cobalt") },
+                new[] { Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "EnergyGenerator1", "512,20,490"), Wo(3, "OreExtractor2", "530,20,500", 10), Wo(4, "OreExtractor3", "503,20,500", 11) },
                 Inv(10, 12), Inv(11, 12)));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(3f);
+
+            game.Tap("Action");
+            UiWindowGroupSelector window = (UiWindowGroupSelector)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.GroupSelector);
+            Assert.True(window.gameObject.activeSelf);
+            Assert.True(game.Devices.Click("UiWindowGroupSelector/GroupSelector/Selected"));
+            Assert.True(game.Devices.Click("item:Cobalt"));
+            Assert.Contains("Selected: item Cobalt", game.Devices.Screen());
+            game.Tap("Escape");
             game.RunFor(490f);
 
             Assert.Equal(new[] { "Iridium", "Iron", "Titanium" }, Contents(10).Distinct().OrderBy(id => id));
             Assert.Equal(12, Contents(10).Count);
+            Assert.NotEmpty(Contents(11));
             Assert.All(Contents(11), id => Assert.Equal("Cobalt", id));
             string saved = SaveFromPauseMenu(game, "j18");
-            Assert.Contains("\"gId\":\"Iridium\"", saved);
+            Assert.Contains("\"liGrps\":\"Cobalt\"", saved);
             Assert.Empty(game.Exceptions);
         }
 
@@ -33,12 +44,17 @@ namespace SpaceCraft.Tests
         public void DisintegratorBreaksItemsIntoTheirIngredients()
         {
             using GameSession game = GameSession.StartWithSaveFile("j20", Save(0,
-                new[] { Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "Disintegrator1", "505,20,510", 10, "", "11"), Wo(3, "OxygenTank1", "0,0,0"), Wo(4, "Backpack1", "0,0,0"), Wo(5, "Iron", "0,0,0") },
+                new[] { Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "Disintegrator1", "503,20,500", 10, "", "11"), Wo(3, "OxygenTank1", "0,0,0"), Wo(4, "Backpack1", "0,0,0"), Wo(5, "Iron", "0,0,0") },
                 Inv(10, 4, 3, 4, 5), Inv(11, 4)));
             game.RunFor(25f);
 
             Assert.Equal(new[] { "Iron" }, Contents(10));
             Assert.Equal(new[] { "Cobalt", "Iron", "Iron", "Iron" }, Contents(11).OrderBy(id => id));
+            game.Devices.Look(0, 100);
+            game.RunFor(0.1f);
+            game.Tap("Action");
+            Assert.Contains("InventoryBlock(Clone): item Cobalt", game.Devices.Screen());
+            game.Tap("Escape");
             Assert.Contains("{\"id\":11,\"woIds\":\"", SaveFromPauseMenu(game, "j20"));
             Assert.Empty(game.Exceptions);
         }
@@ -50,9 +66,9 @@ namespace SpaceCraft.Tests
                 new[]
                 {
                     Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "EnergyGenerator1", "512,20,490"), Wo(3, "EnergyGenerator1", "514,20,490"), Wo(4, "EnergyGenerator1", "516,20,490"),
-                    Wo(5, "Optimizer1", "520,20,520", 10), Wo(6, "FuseHeat1", "0,0,0"), Wo(7, "FuseProduction1", "0,0,0"),
-                    Wo(8, "Heater1", "522,20,520"), Wo(9, "Heater1", "525,20,520"), Wo(10, "Heater1", "530,20,520"),
-                    Wo(11, "OreExtractor1", "520,20,524", 11), Wo(12, "OreExtractor1", "520,20,540", 12)
+                    Wo(5, "Optimizer1", "503,20,500", 10), Wo(6, "FuseHeat1", "0,0,0"), Wo(7, "FuseProduction1", "0,0,0"),
+                    Wo(8, "Heater1", "505,20,503"), Wo(9, "Heater1", "507,20,503"), Wo(10, "Heater1", "515,20,503"),
+                    Wo(11, "OreExtractor1", "503,20,506", 11), Wo(12, "OreExtractor1", "503,20,525", 12)
                 },
                 Inv(10, 2, 6, 7), Inv(11, 12), Inv(12, 12)));
             game.RunFor(110f);
@@ -62,9 +78,11 @@ namespace SpaceCraft.Tests
             Assert.Equal(5, Contents(11).Count);
             Assert.Equal(2, Contents(12).Count);
 
-            Inventory optimizer = InventoriesHandler.Instance.GetInventoryById(10);
-            InventoriesHandler.Instance.RemoveItemFromInventory(optimizer.GetInsideWorldObjects()[0], optimizer);
+            game.Tap("Action");
+            Assert.True(game.Devices.Click("item:FuseHeat1"));
+            game.Tap("Escape");
             game.RunFor(2f);
+            Assert.Equal(new[] { "FuseHeat1" }, game.Player.GetPlayerBackpack().GetInventory().GetInsideWorldObjects().Select(wo => wo.GetGroup().GetId()));
             Assert.Equal(0.3f * 3, heat.GetCurrentValuePersSec(), 3);
             Assert.Empty(game.Exceptions);
         }
@@ -116,9 +134,8 @@ namespace SpaceCraft.Tests
         private static string SaveFromPauseMenu(GameSession game, string saveName)
         {
             game.Tap("Escape");
-            UiWindowPause pause = (UiWindowPause)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.Pause);
-            Pointer.Click(pause.saveButton.gameObject);
-            Pointer.Click(pause.transform.Find("BackToGame").gameObject);
+            game.Devices.Click("UiWindowPause/Save");
+            game.Devices.Click("UiWindowPause/BackToGame");
             return File.ReadAllText(game.SaveFilePath(saveName));
         }
 

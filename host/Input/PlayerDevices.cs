@@ -120,18 +120,23 @@ namespace SpaceCraft.Host
                 {
                     screen.AppendLine(node.name + ": " + text.text);
                 }
-                GroupDisplayer item = node.GetComponent<GroupDisplayer>();
-                if (item != null && item.image != null && item.image.sprite != null)
+                string item = ShownItem(node);
+                if (item != null)
                 {
-                    screen.AppendLine(node.name + ": item " + item.image.sprite.name);
+                    screen.AppendLine(node.name + ": item " + item);
                 }
             }
             return screen.ToString();
         }
 
-        // The first active UI object, in the canvases' order, of that name or whose last parents' names end that path.
+        // The first active UI object, in the canvases' order, of that name or whose last parents' names end that path;
+        // for "item:GROUP", the first item display of that group.
         public static GameObject FindUi(string nameOrPath)
         {
+            if (nameOrPath.StartsWith("item:"))
+            {
+                return UiObjects().Find(node => ShownItem(node) == nameOrPath.Substring(5));
+            }
             string[] names = nameOrPath.Split('/');
             foreach (GameObject node in UiObjects())
             {
@@ -148,6 +153,15 @@ namespace SpaceCraft.Host
                 }
             }
             return null;
+        }
+
+        // The group id of the item a display or an inventory slot shows (its icon's name), or null.
+        private static string ShownItem(GameObject node)
+        {
+            GroupDisplayer item = node.GetComponent<GroupDisplayer>();
+            InventoryBlock block = node.GetComponent<InventoryBlock>();
+            Image icon = item != null ? item.image : block != null ? block.groupImage : null;
+            return icon != null && icon.sprite != null ? icon.sprite.name : null;
         }
 
         // The active objects under the outermost active canvases, depth first.

@@ -64,7 +64,11 @@ namespace SpaceCraft.Host
         // An icon with its background, fill and name (ingredients in the item infos, the group selector's choice).
         public static GroupDisplayer GroupDisplayer(string name, GameObject parent)
         {
-            GameObject node = Ui.Node(name, parent);
+            return AddGroupDisplayer(Ui.Node(name, parent));
+        }
+
+        public static GroupDisplayer AddGroupDisplayer(GameObject node)
+        {
             GroupDisplayer displayer = node.AddComponent<GroupDisplayer>();
             displayer.background = node.AddComponent<Image>();
             displayer.image = Ui.Image("Icon", node);

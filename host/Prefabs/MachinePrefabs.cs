@@ -61,7 +61,8 @@ namespace SpaceCraft.Host
             });
         }
 
-        // Breaks the items of its first inventory into ingredients put into its second (a secondary inventory of its group).
+        // Breaks the items of its first inventory into ingredients put into its second (a secondary inventory of its group),
+        // opened on its top part.
         public static GameObject Disintegrator()
         {
             return Machine("Disintegrator1", new Vector3(2, 2, 2), (root, model) =>
@@ -74,6 +75,10 @@ namespace SpaceCraft.Host
                 disintegrator.secondInventoryAssociatedProxy = output.AddComponent<InventoryAssociatedProxy>();
                 Serialized.Set(disintegrator.secondInventoryAssociatedProxy, "_secondaryInventoryIndex", 0);
                 model.AddComponent<ActionOpenable>();
+                BoxCollider outputBox = output.AddComponent<BoxCollider>();
+                outputBox.size = new Vector3(2, 1, 2);
+                outputBox.center = new Vector3(0, 2.5f, 0);
+                output.AddComponent<ActionOpenable>();
             });
         }
 

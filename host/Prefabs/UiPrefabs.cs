@@ -4,7 +4,8 @@ using UnityEngine.UI;
 
 namespace SpaceCraft.Host
 {
-    // UI prefabs that the HUD instantiates: an information line (tutorial steps, pinned recipes) with its group list.
+    // UI prefabs that the HUD instantiates: an information line (tutorial steps, pinned recipes) with its group list,
+    // whose groups are each a group displayer.
     public static class UiPrefabs
     {
         public static GameObject InformationDisplayer()
@@ -35,6 +36,11 @@ namespace SpaceCraft.Host
             list.grid.AddComponent<GridLayoutGroup>();
             list.imageMore = Ui.Node("More", node);
             list.showMoreAt = 8;
+            list.groupDisplayerGameObject = Objects.CreatePrefab("Group", root =>
+            {
+                root.AddComponent<RectTransform>();
+                InventoryPrefabs.AddGroupDisplayer(root);
+            });
             return list;
         }
     }

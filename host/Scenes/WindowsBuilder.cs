@@ -6,7 +6,7 @@ namespace SpaceCraft.Host
 {
     // The HUD's windows holder: WindowsHandler (it finds its windows among its children), WindowsGamepadHandler (gamepad
     // selection and hints in the windows), DisplayersHandler, and the windows, hidden until opened: the pause menu and
-    // the item windows (ItemWindowsBuilder).
+    // the item windows (ItemWindowsBuilder) and the machines' (MachineWindowsBuilder).
     public class WindowsBuilder
     {
         private readonly GameAssets _assets;
@@ -26,6 +26,7 @@ namespace SpaceCraft.Host
             BuildGamepadHandler(windows);
             BuildPause(windows);
             new ItemWindowsBuilder(_assets).Build(windows, displayers);
+            MachineWindowsBuilder.Build(windows);
         }
 
         // While a window is open the gameplay actions are off but the pause action (it closes the window).

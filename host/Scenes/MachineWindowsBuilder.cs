@@ -1,0 +1,35 @@
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+namespace SpaceCraft.Host
+{
+    // The machines' windows, hidden until opened: the group selector (ActionGroupSelector opens it on an ore extractor or
+    // an autocrafter): the backpack and the machine's inventory, the chosen group (a click opens the list to choose
+    // from), the autocrafter's loading and the groups it finds in range.
+    public static class MachineWindowsBuilder
+    {
+        public static void Build(GameObject windows)
+        {
+            GameObject window = Ui.Node("UiWindowGroupSelector", windows, false);
+            UiWindowGroupSelector selector = window.AddComponent<UiWindowGroupSelector>();
+            selector.title = Ui.Text("Title", window, "Group selector");
+            selector.playerInventoryContainer = Ui.Node("Backpack", window);
+            selector.containerInventoryContainer = Ui.Node("Container", window);
+
+            GameObject choice = Ui.Node("GroupSelector", window);
+            selector.groupSelector = choice.AddComponent<GroupSelector>();
+            selector.groupSelector.groupDisplayer = InventoryPrefabs.GroupDisplayer("Selected", choice);
+            PersistentCalls.Add(selector.groupSelector.groupDisplayer.gameObject.AddComponent<Button>().onClick, selector.groupSelector.OnOpenList);
+            selector.groupSelector.listContainer = Ui.Node("List", choice);
+            selector.groupSelector.groupList = UiPrefabs.GroupList(selector.groupSelector.listContainer);
+
+            selector.textOreExtractorContainer = Ui.Node("OreExtractor", window);
+            Ui.Text("Text", selector.textOreExtractorContainer, "Choose the ore to extract");
+            selector.textAutoCrafterContainer = Ui.Node("AutoCrafter", window);
+            Ui.Text("Text", selector.textAutoCrafterContainer, "Choose the item to craft from the items in range");
+            selector.loadingAutoCrafterImage = Ui.Image("Loading", selector.textAutoCrafterContainer);
+            selector.groupListOreExtractor = UiPrefabs.GroupList(Ui.Node("InRange", selector.textAutoCrafterContainer));
+        }
+    }
+}
