@@ -26,7 +26,7 @@ namespace SpaceCraft.Tests
             UiWindowGroupSelector window = (UiWindowGroupSelector)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.GroupSelector);
             Assert.True(window.gameObject.activeSelf);
             Assert.True(game.Devices.Click("UiWindowGroupSelector/GroupSelector/Selected"));
-            Assert.True(game.Devices.Click("item:Cobalt"));
+            Assert.True(game.Devices.Click("List/GroupList/Mask/Grid/Cobalt"));
             Assert.Contains("Selected: item Cobalt", game.Devices.Screen());
             game.Tap("Escape");
             game.RunFor(490f);
@@ -79,7 +79,7 @@ namespace SpaceCraft.Tests
             Assert.Equal(2, Contents(12).Count);
 
             game.Tap("Action");
-            Assert.True(game.Devices.Click("item:FuseHeat1"));
+            Assert.True(game.Devices.Click("Container/InventoryDisplayer(Clone)/Grid/FuseHeat1"));
             game.Tap("Escape");
             game.RunFor(2f);
             Assert.Equal(new[] { "FuseHeat1" }, game.Player.GetPlayerBackpack().GetInventory().GetInsideWorldObjects().Select(wo => wo.GetGroup().GetId()));

@@ -10,7 +10,7 @@ namespace SpaceCraft.Host
     // A step that names an unknown action or no active object says so, and the run goes on.
     public static class InputScript
     {
-        public const string Help = "wait S | press/release/tap ACTION | move X Y | look DX DY | scroll N | click/rightclick/hover NAME | type NAME TEXT | screen";
+        public const string Help = "wait S | press/release/tap ACTION | move X Y | look DX DY | scroll N | click/rightclick/hover NAME | type NAME TEXT | drag NAME VALUE | screen";
 
         // Runs the lines; returns the game time they took (unscaled: a paused game still counts).
         public static float Run(string[] lines, PlayerDevices devices, TextWriter output)
@@ -82,6 +82,9 @@ namespace SpaceCraft.Host
                 case "type":
                     done = devices.Type(argument, words.Length > 2 ? words[2] : "");
                     break;
+                case "drag":
+                    done = Drag(argument, Number(words[2]));
+                    break;
                 case "screen":
                     output.WriteLine($"[Screen] at {Time.unscaledTime:0.##} s");
                     foreach (string shown in devices.Screen().Split('\n', StringSplitOptions.RemoveEmptyEntries))
@@ -96,10 +99,23 @@ namespace SpaceCraft.Host
             if (!done)
             {
                 return words[0] == "type" ? "no active input field " + argument
+                    : words[0] == "drag" ? "no active slider " + argument
                     : words[0].EndsWith("click") || words[0] == "hover" ? "no active UI object " + argument
                     : "no action " + argument;
             }
             return null;
+        }
+
+        // The slider's handle dragged to the place of the value.
+        private static bool Drag(string nameOrPath, float value)
+        {
+            GameObject target = PlayerDevices.FindUi(nameOrPath);
+            UnityEngine.UI.Slider slider = target != null ? target.GetComponentInChildren<UnityEngine.UI.Slider>() : null;
+            if (slider != null)
+            {
+                slider.value = value;
+            }
+            return slider != null;
         }
 
         private static float Number(string word)

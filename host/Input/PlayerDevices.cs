@@ -120,7 +120,7 @@ namespace SpaceCraft.Host
                 {
                     screen.AppendLine(node.name + ": " + text.text);
                 }
-                string item = ShownItem(node);
+                string item = ItemShown(node);
                 if (item != null)
                 {
                     screen.AppendLine(node.name + ": item " + item);
@@ -130,19 +130,15 @@ namespace SpaceCraft.Host
         }
 
         // The first active UI object, in the canvases' order, of that name or whose last parents' names end that path;
-        // for "item:GROUP", the first item display of that group.
+        // the last name may also be the item the object shows (Grid/Iron: the first slot of that grid holding iron).
         public static GameObject FindUi(string nameOrPath)
         {
-            if (nameOrPath.StartsWith("item:"))
-            {
-                return UiObjects().Find(node => ShownItem(node) == nameOrPath.Substring(5));
-            }
             string[] names = nameOrPath.Split('/');
             foreach (GameObject node in UiObjects())
             {
                 Transform current = node.transform;
                 int i = names.Length - 1;
-                while (i >= 0 && current != null && current.name == names[i])
+                while (i >= 0 && current != null && (current.name == names[i] || (i == names.Length - 1 && ItemShown(current.gameObject) == names[i])))
                 {
                     current = current.parent;
                     i--;
@@ -155,12 +151,15 @@ namespace SpaceCraft.Host
             return null;
         }
 
-        // The group id of the item a display or an inventory slot shows (its icon's name), or null.
-        private static string ShownItem(GameObject node)
+        // The group an item display shows (its icon is named after the group): a group displayer, an inventory slot, or an
+        // icon that shows the group's infos on hover (the craft and construction windows); null for anything else.
+        private static string ItemShown(GameObject node)
         {
-            GroupDisplayer item = node.GetComponent<GroupDisplayer>();
-            InventoryBlock block = node.GetComponent<InventoryBlock>();
-            Image icon = item != null ? item.image : block != null ? block.groupImage : null;
+            Image icon = node.GetComponent<GroupDisplayer>()?.image ?? node.GetComponent<InventoryBlock>()?.groupImage;
+            if (icon == null && node.GetComponent<EventHoverShowGroup>() != null)
+            {
+                icon = node.GetComponent<Image>();
+            }
             return icon != null && icon.sprite != null ? icon.sprite.name : null;
         }
 

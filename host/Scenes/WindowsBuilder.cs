@@ -23,18 +23,23 @@ namespace SpaceCraft.Host
             windowsHandler.postProcessMenusVolume = Ui.Node("PostProcessMenus", windows, false);
             windowsHandler.toHideWhenInWindow = toHideWhenInWindow;
             DisplayersHandler displayers = windows.AddComponent<DisplayersHandler>();
+            displayers.informationsDisplayer = Ui.Node("Informations", windows).AddComponent<InformationsDisplayer>();
+            displayers.informationsDisplayer.informationDisplayerGameObject = UiPrefabs.InformationDisplayer();
+            displayers.informationsDisplayer.grid = Ui.Node("Grid", displayers.informationsDisplayer.gameObject);
             BuildGamepadHandler(windows);
             BuildPause(windows);
+            MenuWindowsBuilder.Build(windows);
             new ItemWindowsBuilder(_assets).Build(windows, displayers);
             MachineWindowsBuilder.Build(windows);
+            new SignalWindowsBuilder(_assets).Build(windows);
         }
 
-        // While a window is open the gameplay actions are off but the pause action (it closes the window).
+        // While a window is open the gameplay actions are off but the pause action (it closes the window) and Enter.
         private void BuildGamepadHandler(GameObject windows)
         {
             PlayerControls controls = _assets.Controls;
             WindowsGamepadHandler gamepad = windows.AddComponent<WindowsGamepadHandler>();
-            Serialized.Set(gamepad, "_gameplayInputsActiveInUI", new[] { controls.Reference("Escape") });
+            Serialized.Set(gamepad, "_gameplayInputsActiveInUI", new[] { controls.Reference("Escape"), controls.Reference("PressEnter") });
             Serialized.Set(gamepad, "_inputMap", controls.Asset);
             Serialized.Set(gamepad, "_inputUISubmit", controls.Reference("Submit"));
             Serialized.Set(gamepad, "_inputUIPin", controls.Reference("Pin"));
@@ -66,6 +71,8 @@ namespace SpaceCraft.Host
             pause.saveText = pause.saveButton.GetComponentInChildren<TextMeshProUGUI>(true);
             pause.saveText.gameObject.AddComponent<LocalizedText>().textId = "UI_SAVE";
             Ui.Button("BackToGame", window, pause.OnBackToGame, "Back to game");
+            Ui.Button("Options", window, pause.OnOptions, "Options");
+            Ui.Button("Quit", window, pause.OnQuit, "Quit");
             pause.multiMargin = Ui.Node("MultiMargin", window);
             pause.inviteButton = Ui.Button("Invite", window, pause.OnFriendInvite, "Invite").gameObject;
             pause.inviteCodeButton = Ui.Button("InviteCode", window, pause.OnDisplayCode, "Invite code").gameObject;
