@@ -164,6 +164,8 @@ namespace SpaceCraft.Host
             vegetube.unitGenerationPlants = 0.2f;
             vegetube.unitGenerationEnergy = -0.3f;
 
+            PlayerItems.Create(Groups, iron, silicon);
+
             Add(GroupAssets.Constructible("Sign", SignalPrefabs.Sign(), DataConfig.GroupCategory.BaseBuilding, iron));
             Add(GroupAssets.Constructible("Lamp1", SignalPrefabs.Lamp(), DataConfig.GroupCategory.BaseBuilding, iron, silicon));
             Add(GroupAssets.Constructible("Teleporter1", SignalPrefabs.Teleporter(), DataConfig.GroupCategory.Machines, iron, cobalt, silicon));

@@ -41,6 +41,7 @@ namespace SpaceCraft.Host
             rock.AddComponent<PerformancerDisableIfFarAway>().disableIfPlayerIsFarerThan = 60;
 
             MachinePrefabs.OreVein(OreVeinPosition, new List<GroupData> { _assets.Groups["Iridium"] });
+            new PlanetPropsBuilder(_assets).Build();
         }
 
         private static void Terrain(TerrainLayer layer, string name, Vector3 position)
