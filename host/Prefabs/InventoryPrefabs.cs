@@ -61,13 +61,22 @@ namespace SpaceCraft.Host
             });
         }
 
-        // An icon with its background, fill and name (ingredients in the item infos, the group selector's choice).
-        public static GroupDisplayer GroupDisplayer(string name, GameObject parent)
+        // An icon with its background, fill and name (a group list's entry, as prefab; ingredients in the item infos).
+        public static GameObject GroupDisplayer()
         {
-            return AddGroupDisplayer(Ui.Node(name, parent));
+            return Objects.CreatePrefab("GroupDisplayer", root =>
+            {
+                root.AddComponent<RectTransform>();
+                GroupDisplayer(root);
+            });
         }
 
-        public static GroupDisplayer AddGroupDisplayer(GameObject node)
+        public static GroupDisplayer GroupDisplayer(string name, GameObject parent)
+        {
+            return GroupDisplayer(Ui.Node(name, parent));
+        }
+
+        private static GroupDisplayer GroupDisplayer(GameObject node)
         {
             GroupDisplayer displayer = node.AddComponent<GroupDisplayer>();
             displayer.background = node.AddComponent<Image>();

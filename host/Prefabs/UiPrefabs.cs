@@ -4,8 +4,7 @@ using UnityEngine.UI;
 
 namespace SpaceCraft.Host
 {
-    // UI prefabs that the HUD instantiates: an information line (tutorial steps, pinned recipes) with its group list,
-    // whose groups are each a group displayer.
+    // UI prefabs that the HUD instantiates: an information line (tutorial steps, pinned recipes) with its group list.
     public static class UiPrefabs
     {
         public static GameObject InformationDisplayer()
@@ -34,13 +33,9 @@ namespace SpaceCraft.Host
             mask.AddComponent<RectMask2D>();
             list.grid = Ui.Node("Grid", mask);
             list.grid.AddComponent<GridLayoutGroup>();
+            list.groupDisplayerGameObject = InventoryPrefabs.GroupDisplayer();
             list.imageMore = Ui.Node("More", node);
             list.showMoreAt = 8;
-            list.groupDisplayerGameObject = Objects.CreatePrefab("Group", root =>
-            {
-                root.AddComponent<RectTransform>();
-                InventoryPrefabs.AddGroupDisplayer(root);
-            });
             return list;
         }
     }
