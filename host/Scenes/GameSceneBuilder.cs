@@ -97,7 +97,9 @@ namespace SpaceCraft.Host
             meteoAudio.transform.SetParent(managers.transform, false);
             meteo.meteoSound = meteoAudio.AddComponent<MeteoSound>();
             meteo.meteoSound.meteoAudioSource = meteoAudio.AddComponent<AudioSource>();
+            meteo.meteoSound.meteoAudioSource.loop = true;
             managers.AddComponent<AsteroidsHandler>();
+            managers.AddComponent<AsteroidsImpactHandler>();
             managers.AddComponent<WorldInstanceGenerator>();
             managers.AddComponent<WorldInstanceHandler>();
             managers.AddComponent<LogisticManager>();
@@ -112,6 +114,7 @@ namespace SpaceCraft.Host
             Serialized.Set(globalAudio, "_audioSource", uiAudio.AddComponent<AudioSource>());
             managers.AddComponent<AudioResourcesHandler>();
             InventoryPrefabs.SetVisuals(managers.AddComponent<VisualsResourcesHandler>());
+            ConstructionPrefabs.SetPanels(managers.AddComponent<PanelsResources>(), _assets);
             UnlockingHandler unlocking = managers.AddComponent<UnlockingHandler>();
             unlocking.unlockingData = _assets.UnlockingData;
             unlocking.bluePrintChipGroupData = _assets.Groups["BlueprintT1"];
