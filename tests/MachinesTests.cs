@@ -10,8 +10,14 @@ namespace SpaceCraft.Tests
 {
     // J18-J23: machines placed in a save file run from the start on the energy of the save's generators; the player
     // opens them and saves from the pause menu.
-    public class MachinesTests
+    public class MachinesTests : System.IDisposable
     {
+        // The tests after these draw unseeded again.
+        public void Dispose()
+        {
+            Random.InitState(System.Environment.TickCount);
+        }
+
         [Fact]
         public void OreExtractorsMineTheirOresTheVeinsTheStageExtrasAndTheOreChosenInTheirWindow()
         {
