@@ -48,6 +48,7 @@ namespace SpaceCraft.Host
             {
                 output.WriteLine("[Host] no local player in the world");
             }
+            ProgressReport.Write(output);
             saveName = saveName ?? Managers.GetManager<SavedDataHandler>()?.saveFileName;
             if (!string.IsNullOrEmpty(saveName))
             {

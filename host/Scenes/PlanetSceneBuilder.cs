@@ -43,6 +43,7 @@ namespace SpaceCraft.Host
 
             MachinePrefabs.OreVein(OreVeinPosition, new List<GroupData> { _assets.Groups["Iridium"] });
             new PlanetPropsBuilder(_assets).Build();
+            new StoryPlacesBuilder(_assets).Build();
         }
 
         private static void Terrain(TerrainLayer layer, string name, Vector3 position)

@@ -32,6 +32,7 @@ namespace SpaceCraft.Host
             MenuWindowsBuilder.Build(windows);
             new ItemWindowsBuilder(_assets).Build(windows, displayers);
             MachineWindowsBuilder.Build(windows);
+            new ProgressWindowsBuilder(_assets).Build(windows);
             new SignalWindowsBuilder(_assets).Build(windows);
             new LogisticsWindowsBuilder(_assets).Build(windows, ui);
         }
