@@ -47,6 +47,38 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
+        public void AutoCrafterCraftsTheItemChosenInItsWindowFromItemsAndContainersInRange()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("j19", Save(0,
+                new[]
+                {
+                    Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "AutoCrafter1", "503,20,500", 10), Wo(3, "Container1", "510,20,505", 11),
+                    Wo(4, "Silicon", "0,0,0"), Wo(5, "Silicon", "0,0,0"), Wo(6, "Silicon", "506,20,497"), Wo(7, "Silicon", "540,20,540")
+                },
+                Inv(10, 8), Inv(11, 16, 4, 5)));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(3f);
+
+            game.Tap("Action");
+            UiWindowGroupSelector window = (UiWindowGroupSelector)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.GroupSelector);
+            Assert.True(window.textAutoCrafterContainer.activeSelf);
+            Assert.Contains("GroupDisplayer(Clone): item Container1", game.Devices.Screen());
+            Assert.True(game.Devices.Click("UiWindowGroupSelector/GroupSelector/Selected"));
+            Assert.True(game.Devices.Click("List/GroupList/Mask/Grid/OxygenCapsule1"));
+            game.RunFor(5f);
+            Assert.True(window.loadingAutoCrafterImage.gameObject.activeSelf);
+            Assert.InRange(window.loadingAutoCrafterImage.fillAmount, 0.01f, 0.99f);
+            game.Tap("Escape");
+            game.RunFor(40f);
+
+            Assert.Equal(new[] { "OxygenCapsule1", "OxygenCapsule1", "OxygenCapsule1" }, Contents(10));
+            Assert.Empty(Contents(11));
+            Assert.Single(WorldObjectsHandler.Instance.GetAllWorldObjects().Values, wo => wo.GetGroup().GetId() == "Silicon");
+            Assert.Contains("\"craftedObjects\":3", SaveFromPauseMenu(game, "j19"));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
         public void DisintegratorBreaksItemsIntoTheirIngredients()
         {
             using GameSession game = GameSession.StartWithSaveFile("j20", Save(0,
@@ -94,6 +126,36 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
+        public void GrowersGrowAGrabbedVegetableConvertAtFullGrowthAndMakeInsectsFromTheirInventory()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("j22", Save(0,
+                new[]
+                {
+                    Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "VegetableGrower1", "503,20,500", 10), Wo(3, "Vegetable0Seed", "0,0,0"),
+                    Wo(4, "Incubator1", "510,20,510", 11, "Vegetable0Seed"), Wo(5, "Vegetable0Growable", "0,0,0"),
+                    Wo(6, "Beehive1", "515,20,490", 12), Wo(7, "Bee1Larvae", "0,0,0"), Wo(8, "Beehive1", "520,20,490", 13)
+                },
+                Inv(10, 1, 3), Inv(11, 2, 5), Inv(12, 2, 7), Inv(13, 2)));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            Assert.True(game.RunUntil(() => WorldObjectsHandler.Instance.GetAllWorldObjects().Values.Any(wo => wo.GetGroup().GetId() == "Vegetable0Growable" && wo.GetGameObject() != null), 60f));
+            Assert.Equal(0.5f * 2, Managers.GetManager<WorldUnitsHandler>().GetUnit(DataConfig.WorldUnitType.Insects).GetCurrentValuePersSec(), 3);
+
+            game.RunFor(1f);
+            Assert.Contains("ItemName: Vegetable", game.Devices.Screen());
+            game.Tap("Action");
+            game.RunFor(1f);
+            Assert.Equal(new[] { "Vegetable0Growable" }, game.Player.GetPlayerBackpack().GetInventory().GetInsideWorldObjects().Select(wo => wo.GetGroup().GetId()));
+            bool seedBack = Contents(10).Count == 1;
+            Assert.Equal(seedBack, WorldObjectsHandler.Instance.GetWorldObjectViaId(205000003) != null);
+            game.RunFor(30f);
+            Assert.Equal(new[] { "Vegetable0Seed" }, Contents(11));
+            WorldObject incubator = WorldObjectsHandler.Instance.GetWorldObjectViaId(205000004);
+            Assert.Empty(incubator.GetLinkedGroups());
+            Assert.True(incubator.GetGrowth() < 10);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
         public void MachinesStopWhenFullAndExtractorsMineStageExtrasOnlyOnceReached()
         {
             using GameSession game = GameSession.StartWithSaveFile("full", Save(0,
@@ -101,15 +163,17 @@ namespace SpaceCraft.Tests
                 {
                     Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "EnergyGenerator1", "512,20,490"), Wo(3, "EnergyGenerator1", "514,20,490"),
                     Wo(4, "OreExtractor1", "505,20,510", 10), Wo(5, "Iron", "0,0,0"), Wo(6, "Iron", "0,0,0"), Wo(7, "OreExtractor2", "530,20,500", 11),
-                    Wo(8, "Disintegrator1", "505,20,520", 12, "", "13"), Wo(9, "OxygenTank1", "0,0,0"), Wo(10, "Iron", "0,0,0")
+                    Wo(8, "Disintegrator1", "505,20,520", 12, "", "13"), Wo(9, "OxygenTank1", "0,0,0"), Wo(10, "Iron", "0,0,0"),
+                    Wo(11, "AutoCrafter1", "520,20,480", 14, "OxygenCapsule1"), Wo(12, "OxygenCapsule1", "0,0,0"), Wo(13, "Silicon", "522,20,480")
                 },
-                Inv(10, 2, 5, 6), Inv(11, 12), Inv(12, 4, 9), Inv(13, 1, 10)));
+                Inv(10, 2, 5, 6), Inv(11, 12), Inv(12, 4, 9), Inv(13, 1, 10), Inv(14, 1, 12)));
             game.RunFor(250f);
 
             Assert.Equal(2, Contents(10).Count);
             Assert.Equal(6, Contents(11).Count);
             Assert.DoesNotContain("Titanium", Contents(11));
             Assert.Equal(new[] { "OxygenTank1" }, Contents(12));
+            Assert.Contains(WorldObjectsHandler.Instance.GetAllWorldObjects().Values, wo => wo.GetGroup().GetId() == "Silicon");
             Assert.Empty(game.Exceptions);
         }
 
@@ -120,14 +184,16 @@ namespace SpaceCraft.Tests
                 new[]
                 {
                     Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "OreExtractor1", "505,20,510", 10), Wo(3, "OreExtractor2", "530,20,500", 11),
-                    Wo(4, "Disintegrator1", "505,20,520", 12, "", "13"), Wo(5, "OxygenTank1", "0,0,0")
+                    Wo(4, "Disintegrator1", "505,20,520", 12, "", "13"), Wo(5, "OxygenTank1", "0,0,0"),
+                    Wo(6, "AutoCrafter1", "520,20,480", 14, "OxygenCapsule1"), Wo(7, "Silicon", "522,20,480")
                 },
-                Inv(10, 12), Inv(11, 12), Inv(12, 4, 5), Inv(13, 4)));
+                Inv(10, 12), Inv(11, 12), Inv(12, 4, 5), Inv(13, 4), Inv(14, 4)));
             game.RunFor(130f);
 
             Assert.Empty(Contents(10));
             Assert.Empty(Contents(11));
             Assert.Equal(new[] { "OxygenTank1" }, Contents(12));
+            Assert.Empty(Contents(14));
             Assert.Empty(game.Exceptions);
         }
 

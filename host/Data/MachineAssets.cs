@@ -3,7 +3,8 @@ using System.Collections.Generic;
 namespace SpaceCraft.Host
 {
     // The machines' groups and the items they use: ore extractors, an autocrafter, a disintegrator, an optimizer and
-    // its fuses. Added to the game's groups before the static objects list is made.
+    // its fuses, a food grower (its vegetable is grabbed), an incubator, a beehive and bee larvae. Added to the game's
+    // groups before the static objects list is made.
     public static class MachineAssets
     {
         public static void Create(GameAssets assets)
@@ -25,6 +26,18 @@ namespace SpaceCraft.Host
             disintegrator.secondaryInventoriesSize = new List<int> { 4 };
             GroupDataConstructible optimizer = Add(assets, GroupAssets.Constructible("Optimizer1", MachinePrefabs.Optimizer(), DataConfig.GroupCategory.Machines, iron, silicon));
             optimizer.inventorySize = 2;
+
+            GroupDataConstructible grower = Add(assets, GroupAssets.Constructible("VegetableGrower1", MachinePrefabs.FoodGrower(), DataConfig.GroupCategory.Biomass, iron, silicon));
+            Machine(grower, 1, -0.5f);
+            GroupDataConstructible incubator = Add(assets, GroupAssets.Constructible("Incubator1", MachinePrefabs.Incubator(), DataConfig.GroupCategory.Biomass, iron, cobalt));
+            Machine(incubator, 2, -0.5f);
+            GroupDataConstructible beehive = Add(assets, GroupAssets.Constructible("Beehive1", MachinePrefabs.Beehive(), DataConfig.GroupCategory.Biomass, iron, silicon));
+            Machine(beehive, 2, 0);
+            beehive.unitGenerationInsects = 0.5f;
+            GroupDataItem bees = Add(assets, GroupAssets.Item("Bee1Larvae", WorldPrefabs.Item("Bee1Larvae")));
+            bees.itemSubCategory = DataConfig.ItemSubCategory.LarvaeBee;
+            bees.unitMultiplierInsects = 200;
+            assets.Item("Vegetable0Growable").associatedGameObject.AddComponent<ActionGrabable>();
 
             GroupDataItem fuseHeat = Add(assets, GroupAssets.Item("FuseHeat1", WorldPrefabs.Item("FuseHeat1")));
             fuseHeat.itemSubCategory = DataConfig.ItemSubCategory.FuseHeat;

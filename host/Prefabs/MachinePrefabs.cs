@@ -4,7 +4,8 @@ using UnityEngine;
 namespace SpaceCraft.Host
 {
     // The machines' prefabs with the game's machine components: ore extractors (vein mining, terra-stage extras, a
-    // chosen ore), an autocrafter, a disintegrator and an optimizer. Each runs while its energy network has energy.
+    // chosen ore), an autocrafter, a disintegrator, an optimizer, a food grower, an incubator and a beehive. Each runs
+    // while its energy network has energy.
     public static class MachinePrefabs
     {
         // Mines what the veins under it hold (one mining ray) and, once the terra stage is reached, its stage extras.
@@ -33,7 +34,8 @@ namespace SpaceCraft.Host
             });
         }
 
-        // An ore vein in the planet scene (under the ground): the extractors with mining rays above it mine its groups.
+        // An ore vein in the planet scene, under the ground (what falls on the ground hits the ground): the extractors
+        // with mining rays above it mine its groups.
         public static GameObject OreVein(Vector3 position, List<GroupData> groups)
         {
             GameObject vein = new GameObject("OreVein");
@@ -92,6 +94,49 @@ namespace SpaceCraft.Host
                 optimizer.pointerOnHover = WorldPrefabs.AddModel(root, new Vector3(0.2f, 0.5f, 0.2f));
                 optimizer.pointerOnHover.name = "Pointer";
                 optimizer.materialOnHover = new Material(Shader.Find("Standard"));
+                model.AddComponent<ActionOpenable>();
+            }, false);
+        }
+
+        // A food grower: the seed in its inventory grows its vegetable on top; grown, the vegetable is a world object
+        // that the player grabs, and the seed comes back by chance.
+        public static GameObject FoodGrower()
+        {
+            return Machine("VegetableGrower1", new Vector3(1, 1.4f, 1), (root, model) =>
+            {
+                MachineGrower grower = root.AddComponent<MachineGrower>();
+                grower.growSpeed = 0.02f;
+                grower.chanceOfGettingSeedsOnHundred = 50;
+                grower.spawnWorldObjectWhenFullyGrow = true;
+                grower.spawnPoint = new GameObject("SpawnPoint");
+                grower.spawnPoint.transform.SetParent(root.transform, false);
+                grower.spawnPoint.transform.localPosition = new Vector3(0, 1.45f, 0);
+                grower.thingsToRotate = new List<GameObject>();
+                root.AddComponent<GrowthProxy>();
+                model.AddComponent<ActionOpenable>();
+            });
+        }
+
+        // Grows while it has a linked group (chosen in the genetics window), then swaps its contents for that group.
+        public static GameObject Incubator()
+        {
+            return Machine("Incubator1", new Vector3(2, 2, 2), (root, model) =>
+            {
+                root.AddComponent<MachineGrowerIfLinkedGroup>().timeToGrow = 1;
+                root.AddComponent<MachineConvertRecipe>();
+                root.AddComponent<GrowthProxy>();
+                root.AddComponent<LinkedGroupsProxy>();
+                model.AddComponent<ActionOpenable>();
+            });
+        }
+
+        // Makes its group's insects only while its inventory holds something, multiplied by what the items inside add.
+        public static GameObject Beehive()
+        {
+            return Machine("Beehive1", new Vector3(1, 1.5f, 1), (root, model) =>
+            {
+                root.AddComponent<WorldUnitGenerationViaInventory>().worldUnitType = DataConfig.WorldUnitType.Insects;
+                root.AddComponent<WorldUnitMultiplierViaInventory>().worldUnitType = DataConfig.WorldUnitType.Insects;
                 model.AddComponent<ActionOpenable>();
             }, false);
         }

@@ -15,7 +15,7 @@ namespace SpaceCraft.Host
 
         public static readonly Vector3 SpawnPoint = new Vector3(500, GroundHeight, 500);
 
-        public static readonly Vector3 OreVeinPosition = new Vector3(530, GroundHeight - 0.5f, 500);
+        public static readonly Vector3 OreVeinPosition = new Vector3(530, GroundHeight - 1.5f, 500);
 
         public static readonly Vector3 FarRockPosition = new Vector3(620, GroundHeight, 500);
 
