@@ -156,6 +156,24 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
+        public void ButterflyFarmLarvaeAddButterfliesToItsFlockUntilTakenOut()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("j23", Save(0,
+                new[] { Wo(1, "ButterflyFarm1", "503,20,500", 10), Wo(2, "Butterfly1Larvae", "0,0,0"), Wo(3, "Butterfly1Larvae", "0,0,0") },
+                Inv(10, 2, 2, 3)));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(3f);
+            Assert.Equal(6, Object.FindObjectsByType<FlockChildInsect>(FindObjectsSortMode.None).Length);
+
+            game.Tap("Action");
+            Assert.True(game.Devices.Click("Container/InventoryDisplayer(Clone)/Grid/Butterfly1Larvae"));
+            game.Tap("Escape");
+            game.RunFor(1f);
+            Assert.Equal(3, Object.FindObjectsByType<FlockChildInsect>(FindObjectsSortMode.None).Length);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
         public void MachinesStopWhenFullAndExtractorsMineStageExtrasOnlyOnceReached()
         {
             using GameSession game = GameSession.StartWithSaveFile("full", Save(0,

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace SpaceCraft.Host
 {
     // The machines' groups and the items they use: ore extractors, an autocrafter, a disintegrator, an optimizer and
-    // its fuses, a food grower (its vegetable is grabbed), an incubator, a beehive and bee larvae. Added to the game's
-    // groups before the static objects list is made.
+    // its fuses, a food grower (its vegetable is grabbed), an incubator, a beehive and bee larvae, a butterfly farm,
+    // butterfly larvae and their butterflies. Added to the game's groups before the static objects list is made.
     public static class MachineAssets
     {
         public static void Create(GameAssets assets)
@@ -37,6 +37,12 @@ namespace SpaceCraft.Host
             GroupDataItem bees = Add(assets, GroupAssets.Item("Bee1Larvae", WorldPrefabs.Item("Bee1Larvae")));
             bees.itemSubCategory = DataConfig.ItemSubCategory.LarvaeBee;
             bees.unitMultiplierInsects = 200;
+            Add(assets, GroupAssets.Constructible("ButterflyFarm1", MachinePrefabs.ButterflyFarm(), DataConfig.GroupCategory.Biomass, iron, silicon)).inventorySize = 2;
+            GroupDataItem butterfly = Add(assets, GroupAssets.Item("Butterfly1", MachinePrefabs.Insect("Butterfly1")));
+            butterfly.associatedGameObject.GetComponent<FlockChild>().flockGroup = butterfly;
+            GroupDataItem butterflyLarvae = Add(assets, GroupAssets.Item("Butterfly1Larvae", WorldPrefabs.Item("Butterfly1Larvae")));
+            butterflyLarvae.itemSubCategory = DataConfig.ItemSubCategory.LarvaeButterfly;
+            butterflyLarvae.growableGroup = butterfly;
             assets.Item("Vegetable0Growable").associatedGameObject.AddComponent<ActionGrabable>();
 
             GroupDataItem fuseHeat = Add(assets, GroupAssets.Item("FuseHeat1", WorldPrefabs.Item("FuseHeat1")));

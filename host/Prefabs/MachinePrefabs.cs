@@ -1,11 +1,12 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.StandIn;
 
 namespace SpaceCraft.Host
 {
     // The machines' prefabs with the game's machine components: ore extractors (vein mining, terra-stage extras, a
-    // chosen ore), an autocrafter, a disintegrator, an optimizer, a food grower, an incubator and a beehive. Each runs
-    // while its energy network has energy.
+    // chosen ore), an autocrafter, a disintegrator, an optimizer, a food grower, an incubator, a beehive and a butterfly
+    // farm with its insects. Each (but the last three) runs while its energy network has energy.
     public static class MachinePrefabs
     {
         // Mines what the veins under it hold (one mining ray) and, once the terra stage is reached, its stage extras.
@@ -139,6 +140,37 @@ namespace SpaceCraft.Host
                 root.AddComponent<WorldUnitMultiplierViaInventory>().worldUnitType = DataConfig.WorldUnitType.Insects;
                 model.AddComponent<ActionOpenable>();
             }, false);
+        }
+
+        // A butterfly farm: each larva in its inventory adds butterflies to the flock flying in its area.
+        public static GameObject ButterflyFarm()
+        {
+            return Machine("ButterflyFarm1", new Vector3(2, 2, 2), (root, model) =>
+            {
+                MachineFlockSpawner spawner = root.AddComponent<MachineFlockSpawner>();
+                spawner.authorizedSubCategoryToSpawn = new List<DataConfig.ItemSubCategory> { DataConfig.ItemSubCategory.LarvaeButterfly };
+                spawner.numberOfFlockChildPerItem = 3;
+                spawner.minimumCreatureIfPerformanced = 3;
+                GameObject area = new GameObject("FlockArea");
+                area.transform.SetParent(root.transform, false);
+                area.transform.localPosition = new Vector3(0, 3, 0);
+                spawner.flockController = area.AddComponent<FlockController>();
+                spawner.flockController.areaCollider = area.AddComponent<BoxCollider>();
+                spawner.flockController.areaCollider.isTrigger = true;
+                spawner.flockController.areaCollider.size = new Vector3(2, 2, 2);
+                spawner.flockController.sizeOfChildren = 1;
+                model.AddComponent<ActionOpenable>();
+            }, false);
+        }
+
+        // A flying insect of a flock (its group is set once made).
+        public static GameObject Insect(string name)
+        {
+            return Objects.CreatePrefab(name, root =>
+            {
+                WorldPrefabs.AddModel(root, new Vector3(0.1f, 0.1f, 0.1f));
+                root.AddComponent<FlockChildInsect>().speed = 1;
+            });
         }
 
         private static MachineGenerator Generator(GameObject root, List<GroupData> ores)
