@@ -39,6 +39,7 @@ namespace SpaceCraft.Host
             WorldPrefabs.AddModel(rock, new Vector3(4, 3, 4));
             rock.AddComponent<BoxCollider>().size = new Vector3(4, 3, 4);
             rock.AddComponent<PerformancerDisableIfFarAway>().disableIfPlayerIsFarerThan = 60;
+            PlanetVisualsBuilder.BuildPlanetObjects(_assets);
             AsteroidZonesBuilder.Build(SpawnPoint);
 
             MachinePrefabs.OreVein(OreVeinPosition, new List<GroupData> { _assets.Groups["Iridium"] });
