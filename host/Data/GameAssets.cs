@@ -189,6 +189,8 @@ namespace SpaceCraft.Host
 
             CraftAssets.Add(this);
             BuildAssets.Add(this);
+            MachineAssets.Create(this);
+
             StaticAvailableObjects = ScriptableObject.CreateInstance<StaticAvailableObjects>();
             StaticAvailableObjects.name = "StaticAvailableObjects";
             StaticAvailableObjects.groupsData = new List<GroupData>(Groups.Values);

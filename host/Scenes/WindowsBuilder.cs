@@ -6,7 +6,7 @@ namespace SpaceCraft.Host
 {
     // The HUD's windows holder: WindowsHandler (it finds its windows among its children), WindowsGamepadHandler (gamepad
     // selection and hints in the windows), DisplayersHandler, and the windows, hidden until opened: the pause menu and
-    // the item windows (ItemWindowsBuilder).
+    // the item windows (ItemWindowsBuilder) and the machines' (MachineWindowsBuilder).
     public class WindowsBuilder
     {
         private readonly GameAssets _assets;
@@ -33,6 +33,7 @@ namespace SpaceCraft.Host
             ChatWindowBuilder.Build(windows, _assets.Controls);
             MapWindowBuilder.Build(windows, _assets);
             new ItemWindowsBuilder(_assets).Build(windows, displayers);
+            MachineWindowsBuilder.Build(windows);
             new ProgressWindowsBuilder(_assets).Build(windows);
             new SignalWindowsBuilder(_assets).Build(windows);
             new PortalWindowBuilder(_assets).Build(windows);

@@ -1,0 +1,203 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace SpaceCraft.Host
+{
+    // The machines' prefabs with the game's machine components: ore extractors (vein mining, terra-stage extras, a
+    // chosen ore), an autocrafter, a disintegrator, an optimizer, a food grower, an incubator, a beehive and a butterfly
+    // farm with its insects. Each (but the last three) runs while its energy network has energy.
+    public static class MachinePrefabs
+    {
+        // Mines what the veins under it hold (one mining ray) and, once the terra stage is reached, its stage extras.
+        public static GameObject OreExtractorVeins(List<GroupData> ores, TerraformStage terraStage, List<GroupData> terraStageOres)
+        {
+            return Machine("OreExtractor2", new Vector3(2, 3, 2), (root, model) =>
+            {
+                MachineGenerator generator = Generator(root, ores);
+                generator.terraStage = terraStage;
+                generator.groupDatasTerraStage = terraStageOres;
+                model.AddComponent<ActionOpenable>();
+            });
+        }
+
+        // Mines only the ore chosen in its group selector window (its linked group), among its ores and the veins' under it.
+        public static GameObject OreExtractorSelector(List<GroupData> ores)
+        {
+            return Machine("OreExtractor3", new Vector3(2, 3, 2), (root, model) =>
+            {
+                MachineGenerator generator = Generator(root, new List<GroupData>());
+                generator.setGroupsDataViaLinkedGroup = true;
+                root.AddComponent<LinkedGroupsProxy>();
+                ActionGroupSelector selector = model.AddComponent<ActionGroupSelector>();
+                selector.isOreExtractor = true;
+                selector.oreList = ores;
+            });
+        }
+
+        // An ore vein in the planet scene, under the ground (what falls on the ground hits the ground): the extractors
+        // with mining rays above it mine its groups.
+        public static GameObject OreVein(Vector3 position, List<GroupData> groups)
+        {
+            GameObject vein = new GameObject("OreVein");
+            vein.transform.position = position;
+            vein.AddComponent<BoxCollider>().size = new Vector3(6, 1, 6);
+            MachineGenerationGroupVein groupVein = vein.AddComponent<MachineGenerationGroupVein>();
+            groupVein.groups = groups;
+            groupVein.oreVeinIdentifer = DataConfig.OreVeinIdentifer.tier1;
+            return vein;
+        }
+
+        public static GameObject AutoCrafter()
+        {
+            return Machine("AutoCrafter1", new Vector3(2, 2, 2), (root, model) =>
+            {
+                MachineAutoCrafter crafter = root.AddComponent<MachineAutoCrafter>();
+                crafter.range = 20;
+                crafter.craftEveryXSec = 10;
+                crafter.craftableIdentifier = DataConfig.CraftableIn.Null;
+                crafter.craftSpawn = WorldPrefabs.AddModel(root, new Vector3(0.3f, 0.3f, 0.3f));
+                crafter.craftSpawn.name = "CraftSpawn";
+                crafter.craftSpawn.transform.localPosition = new Vector3(0, 2, 0);
+                root.AddComponent<LinkedGroupsProxy>();
+                model.AddComponent<ActionGroupSelector>().isAutoCrafter = true;
+            });
+        }
+
+        // Breaks the items of its first inventory into ingredients put into its second (a secondary inventory of its group),
+        // opened on its top part.
+        public static GameObject Disintegrator()
+        {
+            return Machine("Disintegrator1", new Vector3(2, 2, 2), (root, model) =>
+            {
+                MachineDisintegrator disintegrator = root.AddComponent<MachineDisintegrator>();
+                disintegrator.breakEveryXSec = 10;
+                disintegrator.giveXIngredientsBack = 2;
+                GameObject output = new GameObject("Output");
+                output.transform.SetParent(root.transform, false);
+                disintegrator.secondInventoryAssociatedProxy = output.AddComponent<InventoryAssociatedProxy>();
+                Serialized.Set(disintegrator.secondInventoryAssociatedProxy, "_secondaryInventoryIndex", 0);
+                model.AddComponent<ActionOpenable>();
+                BoxCollider outputBox = output.AddComponent<BoxCollider>();
+                outputBox.size = new Vector3(2, 1, 2);
+                outputBox.center = new Vector3(0, 2.5f, 0);
+                output.AddComponent<ActionOpenable>();
+            });
+        }
+
+        public static GameObject Optimizer()
+        {
+            return Machine("Optimizer1", new Vector3(1, 2, 1), (root, model) =>
+            {
+                MachineOptimizer optimizer = root.AddComponent<MachineOptimizer>();
+                optimizer.range = 15;
+                optimizer.maxWorldObjectPerFuse = 2;
+                optimizer.pointerOnHover = WorldPrefabs.AddModel(root, new Vector3(0.2f, 0.5f, 0.2f));
+                optimizer.pointerOnHover.name = "Pointer";
+                optimizer.materialOnHover = new Material(Shader.Find("Standard"));
+                model.AddComponent<ActionOpenable>();
+            }, false);
+        }
+
+        // A food grower: the seed in its inventory grows its vegetable on top; grown, the vegetable is a world object
+        // that the player grabs, and the seed comes back by chance.
+        public static GameObject FoodGrower()
+        {
+            return Machine("VegetableGrower1", new Vector3(1, 1.4f, 1), (root, model) =>
+            {
+                MachineGrower grower = root.AddComponent<MachineGrower>();
+                grower.growSpeed = 0.02f;
+                grower.chanceOfGettingSeedsOnHundred = 50;
+                grower.spawnWorldObjectWhenFullyGrow = true;
+                grower.spawnPoint = new GameObject("SpawnPoint");
+                grower.spawnPoint.transform.SetParent(root.transform, false);
+                grower.spawnPoint.transform.localPosition = new Vector3(0, 1.45f, 0);
+                grower.thingsToRotate = new List<GameObject>();
+                root.AddComponent<GrowthProxy>();
+                model.AddComponent<ActionOpenable>();
+            });
+        }
+
+        // Grows while it has a linked group (chosen in the genetics window), then swaps its contents for that group.
+        public static GameObject Incubator()
+        {
+            return Machine("Incubator1", new Vector3(2, 2, 2), (root, model) =>
+            {
+                root.AddComponent<MachineGrowerIfLinkedGroup>().timeToGrow = 1;
+                root.AddComponent<MachineConvertRecipe>();
+                root.AddComponent<GrowthProxy>();
+                root.AddComponent<LinkedGroupsProxy>();
+                model.AddComponent<ActionOpenable>();
+            });
+        }
+
+        // Makes its group's insects only while its inventory holds something, multiplied by what the items inside add.
+        public static GameObject Beehive()
+        {
+            return Machine("Beehive1", new Vector3(1, 1.5f, 1), (root, model) =>
+            {
+                root.AddComponent<WorldUnitGenerationViaInventory>().worldUnitType = DataConfig.WorldUnitType.Insects;
+                root.AddComponent<WorldUnitMultiplierViaInventory>().worldUnitType = DataConfig.WorldUnitType.Insects;
+                model.AddComponent<ActionOpenable>();
+            }, false);
+        }
+
+        // A butterfly farm: each larva in its inventory adds butterflies to the flock flying in its area.
+        public static GameObject ButterflyFarm()
+        {
+            return Machine("ButterflyFarm1", new Vector3(2, 2, 2), (root, model) =>
+            {
+                MachineFlockSpawner spawner = root.AddComponent<MachineFlockSpawner>();
+                spawner.authorizedSubCategoryToSpawn = new List<DataConfig.ItemSubCategory> { DataConfig.ItemSubCategory.LarvaeButterfly };
+                spawner.numberOfFlockChildPerItem = 3;
+                spawner.minimumCreatureIfPerformanced = 3;
+                GameObject area = new GameObject("FlockArea");
+                area.transform.SetParent(root.transform, false);
+                area.transform.localPosition = new Vector3(0, 3, 0);
+                spawner.flockController = area.AddComponent<FlockController>();
+                spawner.flockController.areaCollider = area.AddComponent<BoxCollider>();
+                spawner.flockController.areaCollider.isTrigger = true;
+                spawner.flockController.areaCollider.size = new Vector3(2, 2, 2);
+                spawner.flockController.sizeOfChildren = 1;
+                model.AddComponent<ActionOpenable>();
+            }, false);
+        }
+
+        // A flying insect of a flock (its group is set once made).
+        public static GameObject Insect(string name)
+        {
+            return Objects.CreatePrefab(name, root =>
+            {
+                WorldPrefabs.AddModel(root, new Vector3(0.1f, 0.1f, 0.1f));
+                root.AddComponent<FlockChildInsect>().speed = 1;
+            });
+        }
+
+        private static MachineGenerator Generator(GameObject root, List<GroupData> ores)
+        {
+            MachineGenerator generator = root.AddComponent<MachineGenerator>();
+            generator.spawnEveryXSec = 40;
+            generator.groupDatas = ores;
+            generator.miningRays = 1;
+            generator.oreAllowedToMine = new List<DataConfig.OreVeinIdentifer> { DataConfig.OreVeinIdentifer.tier1 };
+            return generator;
+        }
+
+        // A building with an inventory (InventoryAssociated and its proxy), that the player deconstructs, and (but for
+        // machines that need none) a RequireEnergy.
+        private static GameObject Machine(string name, Vector3 size, System.Action<GameObject, GameObject> parts, bool requireEnergy = true)
+        {
+            return WorldPrefabs.Building(name, size, (root, model) =>
+            {
+                parts(root, model);
+                root.AddComponent<InventoryAssociated>();
+                root.AddComponent<InventoryAssociatedProxy>();
+                if (requireEnergy)
+                {
+                    root.AddComponent<RequireEnergy>();
+                }
+                BuildingPrefabs.Deconstructible(root, model);
+            });
+        }
+    }
+}

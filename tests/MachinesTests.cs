@@ -1,0 +1,256 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using SpaceCraft.Host;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace SpaceCraft.Tests
+{
+    // J18-J23: machines placed in a save file run from the start on the energy of the save's generators; the player
+    // opens them and saves from the pause menu.
+    public class MachinesTests : System.IDisposable
+    {
+        // The tests after these draw unseeded again.
+        public void Dispose()
+        {
+            Random.InitState(System.Environment.TickCount);
+        }
+
+        [Fact]
+        public void OreExtractorsMineTheirOresTheVeinsTheStageExtrasAndTheOreChosenInTheirWindow()
+        {
+            Random.InitState(18);
+            using GameSession game = GameSession.StartWithSaveFile("j18", Save(200000,
+                new[] { Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "EnergyGenerator1", "512,20,490"), Wo(3, "OreExtractor2", "530,20,500", 10), Wo(4, "OreExtractor3", "503,20,500", 11) },
+                Inv(10, 12), Inv(11, 12)));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(3f);
+
+            game.Tap("Action");
+            UiWindowGroupSelector window = (UiWindowGroupSelector)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.GroupSelector);
+            Assert.True(window.gameObject.activeSelf);
+            Assert.True(game.Devices.Click("UiWindowGroupSelector/GroupSelector/Selected"));
+            Assert.True(game.Devices.Click("List/GroupList/Mask/Grid/Cobalt"));
+            Assert.Contains("Selected: item Cobalt", game.Devices.Screen());
+            game.Tap("Escape");
+            game.RunFor(490f);
+
+            Assert.Equal(new[] { "Iridium", "Iron", "Titanium" }, Contents(10).Distinct().OrderBy(id => id));
+            Assert.Equal(12, Contents(10).Count);
+            Assert.NotEmpty(Contents(11));
+            Assert.All(Contents(11), id => Assert.Equal("Cobalt", id));
+            string saved = SaveFromPauseMenu(game, "j18");
+            Assert.Contains("\"liGrps\":\"Cobalt\"", saved);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void AutoCrafterCraftsTheItemChosenInItsWindowFromItemsAndContainersInRange()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("j19", Save(0,
+                new[]
+                {
+                    Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "AutoCrafter1", "503,20,500", 10), Wo(3, "Container1", "510,20,505", 11),
+                    Wo(4, "Silicon", "0,0,0"), Wo(5, "Silicon", "0,0,0"), Wo(6, "Silicon", "506,20,497"), Wo(7, "Silicon", "540,20,540")
+                },
+                Inv(10, 8), Inv(11, 16, 4, 5)));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(3f);
+
+            game.Tap("Action");
+            UiWindowGroupSelector window = (UiWindowGroupSelector)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.GroupSelector);
+            Assert.True(window.textAutoCrafterContainer.activeSelf);
+            Assert.Contains("GroupDisplayer(Clone): item Container1", game.Devices.Screen());
+            Assert.True(game.Devices.Click("UiWindowGroupSelector/GroupSelector/Selected"));
+            Assert.True(game.Devices.Click("List/GroupList/Mask/Grid/OxygenCapsule1"));
+            game.RunFor(5f);
+            Assert.True(window.loadingAutoCrafterImage.gameObject.activeSelf);
+            Assert.InRange(window.loadingAutoCrafterImage.fillAmount, 0.01f, 0.99f);
+            game.Tap("Escape");
+            game.RunFor(40f);
+
+            Assert.Equal(new[] { "OxygenCapsule1", "OxygenCapsule1", "OxygenCapsule1" }, Contents(10));
+            Assert.Empty(Contents(11));
+            Assert.Single(WorldObjectsHandler.Instance.GetAllWorldObjects().Values, wo => wo.GetGroup().GetId() == "Silicon");
+            Assert.Contains("\"craftedObjects\":3", SaveFromPauseMenu(game, "j19"));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void DisintegratorBreaksItemsIntoTheirIngredients()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("j20", Save(0,
+                new[] { Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "Disintegrator1", "503,20,500", 10, "", "11"), Wo(3, "OxygenTank1", "0,0,0"), Wo(4, "Backpack1", "0,0,0"), Wo(5, "Iron", "0,0,0") },
+                Inv(10, 4, 3, 4, 5), Inv(11, 4)));
+            game.RunFor(25f);
+
+            Assert.Equal(new[] { "Iron" }, Contents(10));
+            Assert.Equal(new[] { "Cobalt", "Iron", "Iron", "Iron" }, Contents(11).OrderBy(id => id));
+            game.Devices.Look(0, 100);
+            game.RunFor(0.1f);
+            game.Tap("Action");
+            Assert.Contains("InventoryBlock(Clone): item Cobalt", game.Devices.Screen());
+            game.Tap("Escape");
+            Assert.Contains("{\"id\":11,\"woIds\":\"", SaveFromPauseMenu(game, "j20"));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void OptimizerFusesBoostTheNearestMachinesInRangeUntilRemoved()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("j21", Save(0,
+                new[]
+                {
+                    Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "EnergyGenerator1", "512,20,490"), Wo(3, "EnergyGenerator1", "514,20,490"), Wo(4, "EnergyGenerator1", "516,20,490"),
+                    Wo(5, "Optimizer1", "503,20,500", 10), Wo(6, "FuseHeat1", "0,0,0"), Wo(7, "FuseProduction1", "0,0,0"),
+                    Wo(8, "Heater1", "505,20,503"), Wo(9, "Heater1", "507,20,503"), Wo(10, "Heater1", "515,20,503"),
+                    Wo(11, "OreExtractor1", "503,20,506", 11), Wo(12, "OreExtractor1", "503,20,525", 12)
+                },
+                Inv(10, 2, 6, 7), Inv(11, 12), Inv(12, 12)));
+            game.RunFor(110f);
+
+            WorldUnit heat = Managers.GetManager<WorldUnitsHandler>().GetUnit(DataConfig.WorldUnitType.Heat);
+            Assert.Equal(0.3f * 2 * 2 + 0.3f, heat.GetCurrentValuePersSec(), 3);
+            Assert.Equal(5, Contents(11).Count);
+            Assert.Equal(2, Contents(12).Count);
+
+            game.Tap("Action");
+            Assert.True(game.Devices.Click("Container/InventoryDisplayer(Clone)/Grid/FuseHeat1"));
+            game.Tap("Escape");
+            game.RunFor(2f);
+            Assert.Equal(new[] { "FuseHeat1" }, game.Player.GetPlayerBackpack().GetInventory().GetInsideWorldObjects().Select(wo => wo.GetGroup().GetId()));
+            Assert.Equal(0.3f * 3, heat.GetCurrentValuePersSec(), 3);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void GrowersGrowAGrabbedVegetableConvertAtFullGrowthAndMakeInsectsFromTheirInventory()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("j22", Save(0,
+                new[]
+                {
+                    Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "VegetableGrower1", "503,20,500", 10), Wo(3, "Vegetable0Seed", "0,0,0"),
+                    Wo(4, "Incubator1", "510,20,510", 11, "Vegetable0Seed"), Wo(5, "Vegetable0Growable", "0,0,0"),
+                    Wo(6, "Beehive1", "515,20,490", 12), Wo(7, "Bee1Larvae", "0,0,0"), Wo(8, "Beehive1", "520,20,490", 13)
+                },
+                Inv(10, 1, 3), Inv(11, 2, 5), Inv(12, 2, 7), Inv(13, 2)));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            Assert.True(game.RunUntil(() => WorldObjectsHandler.Instance.GetAllWorldObjects().Values.Any(wo => wo.GetGroup().GetId() == "Vegetable0Growable" && wo.GetGameObject() != null), 60f));
+            Assert.Equal(0.5f * 2, Managers.GetManager<WorldUnitsHandler>().GetUnit(DataConfig.WorldUnitType.Insects).GetCurrentValuePersSec(), 3);
+
+            game.RunFor(1f);
+            Assert.Contains("ItemName: Vegetable", game.Devices.Screen());
+            game.Tap("Action");
+            game.RunFor(1f);
+            Assert.Equal(new[] { "Vegetable0Growable" }, game.Player.GetPlayerBackpack().GetInventory().GetInsideWorldObjects().Select(wo => wo.GetGroup().GetId()));
+            bool seedBack = Contents(10).Count == 1;
+            Assert.Equal(seedBack, WorldObjectsHandler.Instance.GetWorldObjectViaId(205000003) != null);
+            game.RunFor(30f);
+            Assert.Equal(new[] { "Vegetable0Seed" }, Contents(11));
+            WorldObject incubator = WorldObjectsHandler.Instance.GetWorldObjectViaId(205000004);
+            Assert.Empty(incubator.GetLinkedGroups());
+            Assert.True(incubator.GetGrowth() < 10);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void ButterflyFarmLarvaeAddButterfliesToItsFlockUntilTakenOut()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("j23", Save(0,
+                new[] { Wo(1, "ButterflyFarm1", "503,20,500", 10), Wo(2, "Butterfly1Larvae", "0,0,0"), Wo(3, "Butterfly1Larvae", "0,0,0") },
+                Inv(10, 2, 2, 3)));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(3f);
+            Assert.Equal(6, Object.FindObjectsByType<FlockChildInsect>(FindObjectsSortMode.None).Length);
+
+            game.Tap("Action");
+            Assert.True(game.Devices.Click("Container/InventoryDisplayer(Clone)/Grid/Butterfly1Larvae"));
+            game.Tap("Escape");
+            game.RunFor(1f);
+            Assert.Equal(3, Object.FindObjectsByType<FlockChildInsect>(FindObjectsSortMode.None).Length);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void MachinesStopWhenFullAndExtractorsMineStageExtrasOnlyOnceReached()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("full", Save(0,
+                new[]
+                {
+                    Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "EnergyGenerator1", "512,20,490"), Wo(3, "EnergyGenerator1", "514,20,490"),
+                    Wo(4, "OreExtractor1", "505,20,510", 10), Wo(5, "Iron", "0,0,0"), Wo(6, "Iron", "0,0,0"), Wo(7, "OreExtractor2", "530,20,500", 11),
+                    Wo(8, "Disintegrator1", "505,20,520", 12, "", "13"), Wo(9, "OxygenTank1", "0,0,0"), Wo(10, "Iron", "0,0,0"),
+                    Wo(11, "AutoCrafter1", "520,20,480", 14, "OxygenCapsule1"), Wo(12, "OxygenCapsule1", "0,0,0"), Wo(13, "Silicon", "522,20,480")
+                },
+                Inv(10, 2, 5, 6), Inv(11, 12), Inv(12, 4, 9), Inv(13, 1, 10), Inv(14, 1, 12)));
+            game.RunFor(250f);
+
+            Assert.Equal(2, Contents(10).Count);
+            Assert.Equal(6, Contents(11).Count);
+            Assert.DoesNotContain("Titanium", Contents(11));
+            Assert.Equal(new[] { "OxygenTank1" }, Contents(12));
+            Assert.Contains(WorldObjectsHandler.Instance.GetAllWorldObjects().Values, wo => wo.GetGroup().GetId() == "Silicon");
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void MachinesDoNothingWithoutEnoughEnergy()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("noenergy", Save(0,
+                new[]
+                {
+                    Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "OreExtractor1", "505,20,510", 10), Wo(3, "OreExtractor2", "530,20,500", 11),
+                    Wo(4, "Disintegrator1", "505,20,520", 12, "", "13"), Wo(5, "OxygenTank1", "0,0,0"),
+                    Wo(6, "AutoCrafter1", "520,20,480", 14, "OxygenCapsule1"), Wo(7, "Silicon", "522,20,480")
+                },
+                Inv(10, 12), Inv(11, 12), Inv(12, 4, 5), Inv(13, 4), Inv(14, 4)));
+            game.RunFor(130f);
+
+            Assert.Empty(Contents(10));
+            Assert.Empty(Contents(11));
+            Assert.Equal(new[] { "OxygenTank1" }, Contents(12));
+            Assert.Empty(Contents(14));
+            Assert.Empty(game.Exceptions);
+        }
+
+        private static List<string> Contents(int inventoryId)
+        {
+            return InventoriesHandler.Instance.GetInventoryById(inventoryId).GetInsideWorldObjects().Select(wo => wo.GetGroup().GetId()).ToList();
+        }
+
+        // The player saves from the pause menu and goes back to the game; returns the save file's text.
+        private static string SaveFromPauseMenu(GameSession game, string saveName)
+        {
+            game.Tap("Escape");
+            game.Devices.Click("UiWindowPause/Save");
+            game.Devices.Click("UiWindowPause/BackToGame");
+            return File.ReadAllText(game.SaveFilePath(saveName));
+        }
+
+        // A save file as JSONExport writes it: the units (heat only), the escape pod and these world objects, the
+        // player's two inventories and these.
+        private static string Save(float heat, string[] worldObjects, params string[] inventories)
+        {
+            string units = "{\"unitOxygenLevel\":0.0,\"unitHeatLevel\":" + heat + ",\"unitPressureLevel\":0.0,\"unitPlantsLevel\":0.0,\"unitInsectsLevel\":0.0,\"unitAnimalsLevel\":0.0,\"terraTokens\":0,\"allTimeTerraTokens\":0,\"unlockedGroups\":\"\",\"openedInstanceSeed\":0,\"openedInstanceTimeLeft\":0}";
+            string pod = "{\"id\":205212102,\"gId\":\"EscapePod\",\"liId\":0,\"liGrps\":\"\",\"pos\":\"500,20,500\",\"rot\":\"0,0.70710677,0,0.70710677\",\"wear\":0,\"pnls\":\"\",\"color\":\"0,0,0,0\",\"text\":null,\"grwth\":0}";
+            string settings = "{\"saveDisplayName\":\"\",\"planetId\":\"Prime\",\"modifierTerraformationPace\":1.0,\"modifierPowerConsumption\":1.0,\"modifierGaugeDrain\":1.0,\"modifierMeteoOccurence\":1.0,\"mode\":\"Standard\",\"dyingConsequencesLabel\":\"DropSomeItems\",\"startLocationLabel\":\"Standard\",\"worldSeed\":1,\"hasPlayedIntro\":false,\"gameStartLocation\":\"Standard\"}";
+            return units + "@@" + string.Join("|\n", new[] { pod }.Concat(worldObjects)) + "@" + string.Join("|\n", new[] { Inv(1, 12), Inv(2, 4) }.Concat(inventories))
+                + "@{\"craftedObjects\":0,\"totalSaveFileLoad\":0,\"totalSaveFileTime\":0}@@@" + settings + "@@@";
+        }
+
+        // World object number n (id 205000000 + n) of the group, at the position ("0,0,0" inside an inventory).
+        private static string Wo(int n, string group, string position, int inventory = 0, string linkedGroups = "", string secondaryInventories = "", int growth = 0)
+        {
+            return "{\"id\":" + (205000000 + n) + ",\"gId\":\"" + group + "\",\"liId\":" + inventory + ",\"siIds\":\"" + secondaryInventories + "\",\"liGrps\":\"" + linkedGroups
+                + "\",\"pos\":\"" + position + "\",\"rot\":\"0,0,0,1\",\"wear\":0,\"pnls\":\"\",\"color\":\"0,0,0,0\",\"text\":null,\"grwth\":" + growth + "}";
+        }
+
+        // An inventory holding world objects number n... (see Wo).
+        private static string Inv(int id, int size, params int[] worldObjects)
+        {
+            return "{\"id\":" + id + ",\"woIds\":\"" + string.Join(",", worldObjects.Select(n => 205000000 + n)) + "\",\"size\":" + size + "}";
+        }
+    }
+}
