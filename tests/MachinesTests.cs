@@ -132,7 +132,7 @@ namespace SpaceCraft.Tests
                 new[]
                 {
                     Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "VegetableGrower1", "503,20,500", 10), Wo(3, "Vegetable0Seed", "0,0,0"),
-                    Wo(4, "Incubator1", "510,20,510", 11, "Vegetable0Seed"), Wo(5, "Vegetable0Growable", "0,0,0"),
+                    Wo(4, "SeedIncubator1", "510,20,510", 11, "Vegetable0Seed"), Wo(5, "Vegetable0Growable", "0,0,0"),
                     Wo(6, "Beehive1", "515,20,490", 12), Wo(7, "Bee1Larvae", "0,0,0"), Wo(8, "Beehive1", "520,20,490", 13)
                 },
                 Inv(10, 1, 3), Inv(11, 2, 5), Inv(12, 2, 7), Inv(13, 2)));

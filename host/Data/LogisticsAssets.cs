@@ -100,7 +100,7 @@ namespace SpaceCraft.Host
             Bee = Add(assets, GroupAssets.Item("Bee1", WorldPrefabs.Item("Bee1")));
             GroupDataItem red = Add(assets, GroupAssets.Item("FlowerRed", WorldPrefabs.Item("FlowerRed")));
             GroupDataItem blue = Add(assets, GroupAssets.Item("FlowerBlue", WorldPrefabs.Item("FlowerBlue")));
-            Larvae = Add(assets, GroupAssets.Item("Bee1Larvae", WorldPrefabs.Item("Bee1Larvae")));
+            Larvae = assets.Item("Bee1Larvae");
             Larvae.craftableInList = new List<DataConfig.CraftableIn> { DataConfig.CraftableIn.CraftIncubatorT1 };
             GroupAssets.WithRecipe(Larvae, assets.Item("DNASequence"));
             assets.Planet.availableGeneticTraits = new List<GeneticTraitData>

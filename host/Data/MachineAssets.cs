@@ -29,7 +29,7 @@ namespace SpaceCraft.Host
 
             GroupDataConstructible grower = Add(assets, GroupAssets.Constructible("VegetableGrower1", MachinePrefabs.FoodGrower(), DataConfig.GroupCategory.Biomass, iron, silicon));
             Machine(grower, 1, -0.5f);
-            GroupDataConstructible incubator = Add(assets, GroupAssets.Constructible("Incubator1", MachinePrefabs.Incubator(), DataConfig.GroupCategory.Biomass, iron, cobalt));
+            GroupDataConstructible incubator = Add(assets, GroupAssets.Constructible("SeedIncubator1", MachinePrefabs.Incubator(), DataConfig.GroupCategory.Biomass, iron, cobalt));
             Machine(incubator, 2, -0.5f);
             GroupDataConstructible beehive = Add(assets, GroupAssets.Constructible("Beehive1", MachinePrefabs.Beehive(), DataConfig.GroupCategory.Biomass, iron, silicon));
             Machine(beehive, 2, 0);

@@ -121,7 +121,7 @@ namespace SpaceCraft.Host
         // Grows while it has a linked group (chosen in the genetics window), then swaps its contents for that group.
         public static GameObject Incubator()
         {
-            return Machine("Incubator1", new Vector3(2, 2, 2), (root, model) =>
+            return Machine("SeedIncubator1", new Vector3(2, 2, 2), (root, model) =>
             {
                 root.AddComponent<MachineGrowerIfLinkedGroup>().timeToGrow = 1;
                 root.AddComponent<MachineConvertRecipe>();
