@@ -136,7 +136,8 @@ namespace SpaceCraft.Tests
         {
             Transform player = game.Player.transform;
             Inventory backpack = game.Player.GetPlayerBackpack().GetInventory();
-            foreach (string id in new[] { "Iron", "Iron", "Iron", "Iron", "Cobalt", "Cobalt", "Cobalt", "Cobalt", "Silicon", "Silicon", "Silicon", "Silicon" })
+            backpack.SetSize(13);
+            foreach (string id in new[] { "Iron", "Iron", "Iron", "Iron", "Cobalt", "Cobalt", "Cobalt", "Cobalt", "Silicon", "Silicon", "Silicon", "Silicon", "Silicon" })
             {
                 InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId(id), backpack);
             }
@@ -154,7 +155,7 @@ namespace SpaceCraft.Tests
             WorldInstanceData opened = Managers.GetManager<WorldInstanceHandler>().GetOpenedWorldInstanceData();
             Assert.NotNull(opened);
             int timeLeft = opened.GetTimeLeft();
-            Assert.Equal(12 - opened.GetRecipe().GetIngredientsGroupInRecipe().Count, backpack.GetInsideWorldObjects().Count);
+            Assert.Equal(13 - opened.GetRecipe().GetIngredientsGroupInRecipe().Count, backpack.GetInsideWorldObjects().Count);
             Assert.True(generator.transform.Find("Portal").gameObject.activeSelf);
 
             game.Devices.Move(1, 0);
