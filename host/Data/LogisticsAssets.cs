@@ -137,9 +137,7 @@ namespace SpaceCraft.Host
             WardenDeviceExplosion = ScriptableObject.CreateInstance<StoryEventData>();
             WardenDeviceExplosion.name = "WardenDeviceExplosion";
             WardenDeviceExplosion.id = "WardenDeviceExplosion";
-            Humble = ScriptableObject.CreateInstance<PlanetData>();
-            Humble.name = "Humble";
-            Humble.id = "Humble";
+            Humble = assets.DlcPlanet;
             assets.Planet.manualStoryEvents ??= new List<StoryEventData>();
             assets.Planet.manualStoryEvents.Add(WardenDeviceExplosion);
         }
