@@ -6,7 +6,8 @@ using Xunit;
 namespace SpaceCraft.Tests
 {
     // J05: what the player aims at (PlayerAimController's ray from the camera) shows its name; the action input mines
-    // the rock after the multitool's mining time and grabs an item from the ground, unless the backpack is full.
+    // the rock after the multitool's mining time and grabs an item from the ground, unless the backpack is full; it
+    // triggers an explosive charge (ActionExplodable), which then shows its blown state.
     public class AimAndActTests
     {
         [Fact]
@@ -47,6 +48,26 @@ namespace SpaceCraft.Tests
             Assert.DoesNotContain("Iron", Backpack(game));
             Assert.DoesNotContain("Cobalt", Backpack(game));
             Assert.NotNull(GameObject.Find("RockIron"));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void TheActionTriggersTheExplosiveChargeWhichShowsItsBlownState()
+        {
+            using GameSession game = GameSession.Start("explode");
+            game.Player.SetPlayerPlacement(PlanetPropsBuilder.YardPoint, Quaternion.Euler(0, 90, 0), true);
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("ExplosiveCharge"), PlanetPropsBuilder.YardPoint + new Vector3(2, 0, 0), Quaternion.identity);
+            game.Devices.Look(0, -200);
+            game.RunFor(1f);
+            Assert.Contains("HoverText: Trigger", game.Devices.Screen());
+
+            game.Devices.Tap("Action");
+            game.RunFor(0.5f);
+            GameObject charge = GameObject.Find("ExplosiveCharge(Clone)");
+            Assert.True(charge.transform.Find("Blown").gameObject.activeSelf);
+            Assert.False(charge.transform.Find("Model").gameObject.activeSelf);
+            Assert.DoesNotContain("Trigger", game.Devices.Screen());
+            Assert.Equal(3, charge.GetComponent<WorldObjectAssociated>().GetWorldObject().GetSetting());
             Assert.Empty(game.Exceptions);
         }
 

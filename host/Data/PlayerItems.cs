@@ -4,7 +4,8 @@ using UnityEngine;
 namespace SpaceCraft.Host
 {
     // The player's own items: the equipment (water filter, jetpack, multitool chips, compass and map chips), a food
-    // with an effect on the player, and the canister that PlayerStatus drops the lost items into when the player dies.
+    // with an effect on the player, the canister that PlayerStatus drops the lost items into when the player dies, and
+    // an explosive charge that the player triggers (its setting, 3 once triggered, shows its blown state).
     public static class PlayerItems
     {
         public static void Create(Dictionary<string, GroupData> groups, GroupDataItem iron, GroupDataItem silicon)
@@ -33,6 +34,16 @@ namespace SpaceCraft.Host
                 model.AddComponent<ActionOpenable>();
             });
             Add(groups, GroupAssets.Constructible("Canister", canister, DataConfig.GroupCategory.Misc)).inventorySize = 15;
+
+            GameObject charge = WorldPrefabs.Building("ExplosiveCharge", new Vector3(0.8f, 1, 0.8f), (root, model) =>
+            {
+                root.AddComponent<SettingProxy>();
+                GameObject blown = WorldPrefabs.AddModel(root, new Vector3(0.8f, 0.1f, 0.8f));
+                blown.name = "Blown";
+                root.AddComponent<WorldObjectMultipleStates>().states = new List<GameObject> { model, blown };
+                model.AddComponent<ActionExplodable>();
+            });
+            Add(groups, GroupAssets.Constructible("ExplosiveCharge", charge, DataConfig.GroupCategory.Misc));
         }
 
         private static void Equipment(Dictionary<string, GroupData> groups, string id, DataConfig.EquipableType type, int value, params GroupDataItem[] recipe)
