@@ -6,7 +6,8 @@ using Xunit;
 namespace SpaceCraft.Tests
 {
     // J07: an item put into the equipment changes what it changes (PlayerEquipment), and taking it out reverts it;
-    // the multitool's mode cycles with the scroll input, its light toggles with its input while a light chip allows.
+    // the multitool's mode cycles with the scroll input, its light toggles with its input while a light chip allows;
+    // the map input opens the map only with the map chip on.
     public class EquipmentTests
     {
         [Fact]
@@ -47,21 +48,31 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void TheJetpackLiftsAndTheCompassShowsUntilTheyAreTakenOff()
+        public void TheJetpackLiftsAndTheCompassAndTheMapShowUntilTheyAreTakenOff()
         {
-            using GameSession game = Join("Jetpack1", "HudCompass");
+            string[] items = { "Jetpack1", "HudCompass", "MapChip" };
+            using GameSession game = Join(items);
+            game.Devices.Tap("ShowMap");
+            Assert.Null(PlayerDevices.FindUi("UiWindowMap"));
             game.Devices.Tap("OpenInventory");
-            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/Jetpack1"));
-            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/HudCompass"));
+            Assert.All(items, item => Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/" + item)));
             game.Devices.Tap("Escape");
             Assert.NotNull(PlayerDevices.FindUi("CompassBand"));
+            game.RunFor(0.2f);
+            game.Devices.Tap("ShowMap");
+            game.RunFor(0.2f);
+            Assert.NotNull(PlayerDevices.FindUi("UiWindowMap"));
+            game.Devices.Tap("Escape");
             Assert.True(JumpAndJetpack(game) > 3f);
 
             game.Devices.Tap("OpenInventory");
-            Assert.True(game.Devices.Click("Equipment/InventoryDisplayer(Clone)/Grid/Jetpack1"));
-            Assert.True(game.Devices.Click("Equipment/InventoryDisplayer(Clone)/Grid/HudCompass"));
+            Assert.All(items, item => Assert.True(game.Devices.Click("Equipment/InventoryDisplayer(Clone)/Grid/" + item)));
             game.Devices.Tap("Escape");
             Assert.Null(PlayerDevices.FindUi("CompassBand"));
+            game.RunFor(0.2f);
+            game.Devices.Tap("ShowMap");
+            game.RunFor(0.2f);
+            Assert.Null(PlayerDevices.FindUi("UiWindowMap"));
             Assert.True(JumpAndJetpack(game) < 1.5f);
             Assert.Empty(game.Exceptions);
         }
