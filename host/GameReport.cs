@@ -34,6 +34,7 @@ namespace SpaceCraft.Host
             }
             WeatherReport.Write(output);
             InstanceReport.Write(output);
+            AnimalReport.Write(output);
             PlayerMainController player = GameBoot.LocalPlayer();
             if (player != null)
             {

@@ -221,7 +221,7 @@ namespace SpaceCraft.Tests
         }
 
         // The player saves from the pause menu and goes back to the game; returns the save file's text.
-        private static string SaveFromPauseMenu(GameSession game, string saveName)
+        internal static string SaveFromPauseMenu(GameSession game, string saveName)
         {
             game.Tap("Escape");
             game.Devices.Click("UiWindowPause/Save");
@@ -231,7 +231,7 @@ namespace SpaceCraft.Tests
 
         // A save file as JSONExport writes it: the units (heat only), the escape pod and these world objects, the
         // player's two inventories and these.
-        private static string Save(float heat, string[] worldObjects, params string[] inventories)
+        internal static string Save(float heat, string[] worldObjects, params string[] inventories)
         {
             string units = "{\"unitOxygenLevel\":0.0,\"unitHeatLevel\":" + heat + ",\"unitPressureLevel\":0.0,\"unitPlantsLevel\":0.0,\"unitInsectsLevel\":0.0,\"unitAnimalsLevel\":0.0,\"terraTokens\":0,\"allTimeTerraTokens\":0,\"unlockedGroups\":\"\",\"openedInstanceSeed\":0,\"openedInstanceTimeLeft\":0}";
             string pod = "{\"id\":205212102,\"gId\":\"EscapePod\",\"liId\":0,\"liGrps\":\"\",\"pos\":\"500,20,500\",\"rot\":\"0,0.70710677,0,0.70710677\",\"wear\":0,\"pnls\":\"\",\"color\":\"0,0,0,0\",\"text\":null,\"grwth\":0}";
@@ -241,14 +241,14 @@ namespace SpaceCraft.Tests
         }
 
         // World object number n (id 205000000 + n) of the group, at the position ("0,0,0" inside an inventory).
-        private static string Wo(int n, string group, string position, int inventory = 0, string linkedGroups = "", string secondaryInventories = "", int growth = 0)
+        internal static string Wo(int n, string group, string position, int inventory = 0, string linkedGroups = "", string secondaryInventories = "", int growth = 0)
         {
             return "{\"id\":" + (205000000 + n) + ",\"gId\":\"" + group + "\",\"liId\":" + inventory + ",\"siIds\":\"" + secondaryInventories + "\",\"liGrps\":\"" + linkedGroups
                 + "\",\"pos\":\"" + position + "\",\"rot\":\"0,0,0,1\",\"wear\":0,\"pnls\":\"\",\"color\":\"0,0,0,0\",\"text\":null,\"grwth\":" + growth + "}";
         }
 
         // An inventory holding world objects number n... (see Wo).
-        private static string Inv(int id, int size, params int[] worldObjects)
+        internal static string Inv(int id, int size, params int[] worldObjects)
         {
             return "{\"id\":" + id + ",\"woIds\":\"" + string.Join(",", worldObjects.Select(n => 205000000 + n)) + "\",\"size\":" + size + "}";
         }

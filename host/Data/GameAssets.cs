@@ -73,6 +73,7 @@ namespace SpaceCraft.Host
             assets.UnlockingData.name = "UnlockingData";
             assets.Progress = ProgressAssets.Create(assets);
             assets.Logistics = LogisticsAssets.Create(assets);
+            AnimalAssets.Create(assets);
             MapAssets.Create(assets);
             assets.Visuals = PlanetVisualsAssets.Create(assets);
             assets.GameSettingsPresets.Add(Settings("Chill", DataConfig.GameSettingMode.Chill, DataConfig.GameSettingDyingConsequences.NoConsequences, 0.8));

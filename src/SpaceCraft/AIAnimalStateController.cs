@@ -90,15 +90,20 @@ namespace SpaceCraft
             }
         }
 
-        // A random spot within the wander radius, set on the ground below it when there is one.
+        // A random spot within the wander radius, set on the ground below it when there is one (not on an animal).
         private Vector3 GetRandomPositionAroundHome()
         {
             Vector2 offset = Random.insideUnitCircle * _wanderRadius;
             Vector3 position = new Vector3(_homePosition.x + offset.x, _homePosition.y, _homePosition.z + offset.y);
             Ray ray = new Ray(position + Vector3.up * 10f, Vector3.up * -1f);
-            if (Physics.Raycast(ray, out RaycastHit hit, maxDistance: 30f, layerMask: ~LayerMask.GetMask(GameConfig.commonIgnoredAndWater)))
+            float groundDistance = float.PositiveInfinity;
+            foreach (RaycastHit hit in Physics.RaycastAll(ray, 30f, ~LayerMask.GetMask(GameConfig.commonIgnoredAndWater)))
             {
-                position.y = hit.point.y;
+                if (hit.distance < groundDistance && hit.collider.GetComponentInParent<AIAnimalStateController>() == null)
+                {
+                    groundDistance = hit.distance;
+                    position.y = hit.point.y;
+                }
             }
             return position;
         }

@@ -1,0 +1,54 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace SpaceCraft.Tests
+{
+    // J23 animals: an enclosure in a save file spawns an animal for each DNA sequence inside (species 0, the planet's
+    // animal); the player opens it (its gate on its -x side) and takes sequences out or puts them in.
+    public class AnimalsTests
+    {
+        [Fact]
+        public void EnclosureSpawnsAnAnimalForEachDnaSequenceUntilTakenOut()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("enclosure", MachinesTests.Save(0,
+                new[] { MachinesTests.Wo(1, "AnimalEnclosure1", "506,20,500", 10), Sequence(2, 11, 80), Sequence(3, 12, 80), Species(4), Species(5) },
+                MachinesTests.Inv(10, 4, 2, 3), MachinesTests.Inv(11, 8, 4), MachinesTests.Inv(12, 8, 5)));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(3f);
+            Assert.Equal(2, Animals().Length);
+            WorldUnit animals = Managers.GetManager<WorldUnitsHandler>().GetUnit(DataConfig.WorldUnitType.Animals);
+            Assert.Equal(0.5f * 2, animals.GetCurrentValuePersSec(), 3);
+
+            game.Tap("Action");
+            Assert.True(game.Devices.Click("Container/InventoryDisplayer(Clone)/Grid/DNASequence"));
+            game.RunFor(1f);
+            Assert.Single(Animals());
+            Assert.Equal(0.5f, animals.GetCurrentValuePersSec(), 3);
+
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/DNASequence"));
+            game.Tap("Escape");
+            game.RunFor(1f);
+            Assert.Equal(2, Animals().Length);
+            Assert.Contains("{\"id\":10,\"woIds\":\"205000003,205000002\"", MachinesTests.SaveFromPauseMenu(game, "enclosure"));
+            Assert.Empty(game.Exceptions);
+        }
+
+        private static AIAnimalStateController[] Animals()
+        {
+            return Object.FindObjectsByType<AIAnimalStateController>(FindObjectsSortMode.None);
+        }
+
+        // DNA sequence number n (see MachinesTests.Wo), its traits in the inventory, its hunger.
+        private static string Sequence(int n, int inventory, float hunger)
+        {
+            return MachinesTests.Wo(n, "DNASequence", "0,0,0", inventory).Replace("}", ",\"hunger\":" + hunger + "}");
+        }
+
+        // A species trait of value 0 (the planet's animal), number n.
+        private static string Species(int n)
+        {
+            return MachinesTests.Wo(n, "GeneticTrait", "0,0,0").Replace("}", ",\"trtInd\":1,\"trtVal\":0}");
+        }
+    }
+}
