@@ -34,13 +34,53 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
+        [Fact]
+        public void HungryAnimalsEatFromAFeederInRangeAndTheirMultiplierFollows()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("feeding", WithPlayer(MachinesTests.Save(0,
+                new[]
+                {
+                    MachinesTests.Wo(1, "AnimalEnclosure1", "506,20,510", 10), Sequence(2, 11, 30), Sequence(3, 12, 1), Species(4), Species(5),
+                    MachinesTests.Wo(6, "AnimalFeeder1", "503,20,500", 13), MachinesTests.Wo(7, "AnimalFeeder1", "506,20,570", 14),
+                    MachinesTests.Wo(8, "Vegetable0Growable", "0,0,0"), MachinesTests.Wo(9, "Vegetable0Growable", "0,0,0"), MachinesTests.Wo(10, "Vegetable0Growable", "0,0,0"),
+                    MachinesTests.Wo(11, "Vegetable0Growable", "0,0,0")
+                },
+                MachinesTests.Inv(10, 4, 2, 3), MachinesTests.Inv(11, 8, 4), MachinesTests.Inv(12, 8, 5), MachinesTests.Inv(13, 4), MachinesTests.Inv(14, 4, 11))
+                .Replace("{\"id\":1,\"woIds\":\"\"", "{\"id\":1,\"woIds\":\"205000008,205000009,205000010\"")));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(12f);
+            WorldUnit animals = Managers.GetManager<WorldUnitsHandler>().GetUnit(DataConfig.WorldUnitType.Animals);
+            Assert.Equal(0.5f * (1 + 0.5f), animals.GetCurrentValuePersSec(), 3);
+
+            game.Tap("Action");
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/Vegetable0Growable"));
+                game.RunFor(0.1f);
+            }
+            game.Tap("Escape");
+            game.RunFor(1f);
+            Assert.Equal(0.5f * 2, animals.GetCurrentValuePersSec(), 3);
+            Assert.InRange(WorldObjectsHandler.Instance.GetWorldObjectViaId(205000003).GetHunger(), 29f, 30f);
+            Assert.Empty(InventoriesHandler.Instance.GetInventoryById(13).GetInsideWorldObjects());
+            Assert.Single(InventoriesHandler.Instance.GetInventoryById(14).GetInsideWorldObjects());
+            Assert.Empty(game.Exceptions);
+        }
+
         private static AIAnimalStateController[] Animals()
         {
             return Object.FindObjectsByType<AIAnimalStateController>(FindObjectsSortMode.None);
         }
 
+        // The save with the host player in it, its backpack inventory 1 and equipment 2.
+        private static string WithPlayer(string save)
+        {
+            return save.Replace("}@@{", "}@{\"id\":0,\"name\":\"Convict-1\",\"inventoryId\":1,\"equipmentId\":2,\"playerPosition\":\"500,20,500\","
+                + "\"playerRotation\":\"0,0.7071068,0,0.7071067\",\"playerGaugeOxygen\":100,\"playerGaugeThirst\":100,\"playerGaugeHealth\":100,\"host\":true}@{");
+        }
+
         // DNA sequence number n (see MachinesTests.Wo), its traits in the inventory, its hunger.
-        private static string Sequence(int n, int inventory, float hunger)
+        private static string Sequence(int n, int inventory, int hunger)
         {
             return MachinesTests.Wo(n, "DNASequence", "0,0,0", inventory).Replace("}", ",\"hunger\":" + hunger + "}");
         }

@@ -21,10 +21,10 @@ namespace SpaceCraft.Host
             });
         }
 
-        // Its food is lit up while the player aims at it, with the animals it feeds.
+        // A hopper: its food and the animals it feeds are lit up while the player aims at it.
         public static GameObject Feeder()
         {
-            return Building("AnimalFeeder1", new Vector3(1, 1, 1), (root, model) =>
+            return Building("AnimalFeeder1", new Vector3(1, 2, 1), (root, model) =>
             {
                 model.AddComponent<ActionnableChangeMaterialsOfWorldObjects>().SetMaterialWhenHovering(new Material(Shader.Find("Standard")));
             });
