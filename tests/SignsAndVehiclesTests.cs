@@ -79,10 +79,53 @@ namespace SpaceCraft.Tests
             Assert.Empty(second.Exceptions);
         }
 
-        private static GameObject Place(GameSession game, string groupId, Vector3 position)
+        [Fact]
+        public void PlayerTakesControlOfAVehicleDrivesItAndLeavesIt()
+        {
+            using GameSession game = GameSession.Start("j38");
+            Transform player = game.Player.transform;
+            Vector3 ahead = player.forward;
+            Vector3 left = Vector3.Cross(ahead, Vector3.up);
+            Transform vehicle = Place(game, "Vehicle1", player.position + ahead * 3, left).transform;
+            Vector3 start = vehicle.position;
+            game.Tap("Action");
+            game.Devices.Move(0, 1);
+            game.RunFor(3f);
+            Assert.InRange(Vector3.Dot(vehicle.position - start, left), 8f, 10f);
+            Assert.True(Vector3.Distance(vehicle.Find("Seat").position, player.position) < 0.1f, "player at " + player.position);
+            game.Devices.Move(1, 1);
+            game.RunFor(1f);
+            Assert.True(Vector3.Dot(vehicle.forward, ahead) > 0.5f, "turned to " + vehicle.forward);
+            game.Devices.Move(0, -1);
+            game.RunFor(2.5f);
+            game.Devices.Move(0, 0);
+            game.RunFor(1f);
+            Vector3 parked = vehicle.position;
+            game.Tap("Escape");
+            game.Tap("Escape");
+            game.RunFor(1f);
+            Vector3 afterLeaving = player.position;
+            Assert.True(Vector3.Distance(afterLeaving, parked) < 3f, "player at " + afterLeaving);
+            game.Devices.Move(0, 1);
+            game.RunFor(1f);
+            game.Devices.Move(0, 0);
+            Assert.True(Vector3.Distance(player.position, afterLeaving) > 3f);
+            Assert.Equal(parked, vehicle.position);
+            int vehicleId = vehicle.GetComponent<WorldObjectAssociated>().GetWorldObject().GetId();
+            game.Tap("Escape");
+            Assert.True(game.Devices.Click("UiWindowPause/Save"));
+
+            Assert.Empty(game.Exceptions);
+            using GameSession second = game.Restart("j38");
+            Assert.True(Vector3.Distance(parked, WorldObjectsHandler.Instance.GetWorldObjectViaId(vehicleId).GetPosition()) < 0.01f);
+            Assert.Empty(second.Exceptions);
+        }
+
+        // Placed facing the player, or facing that way.
+        private static GameObject Place(GameSession game, string groupId, Vector3 position, Vector3? facing = null)
         {
             GameObject placed = null;
-            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId(groupId), position, Quaternion.LookRotation(-game.Player.transform.forward), result: go => placed = go);
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId(groupId), position, Quaternion.LookRotation(facing ?? -game.Player.transform.forward), result: go => placed = go);
             game.RunFor(1f);
             return placed;
         }

@@ -190,6 +190,7 @@ namespace SpaceCraft.Host
             CraftAssets.Add(this);
             BuildAssets.Add(this);
             MachineAssets.Create(this);
+            VehicleAssets.Create(this);
 
             StaticAvailableObjects = ScriptableObject.CreateInstance<StaticAvailableObjects>();
             StaticAvailableObjects.name = "StaticAvailableObjects";

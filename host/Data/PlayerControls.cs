@@ -37,6 +37,10 @@ namespace SpaceCraft.Host
             Add(player, "TogglePlayerNames", InputActionType.Button, "<Keyboard>/f2");
             Add(player, "AccessibilityKey", InputActionType.Button, "<Keyboard>/leftCtrl");
             Add(player, "Emote", InputActionType.Value, "<Keyboard>/1");
+            Add(player, "Throttle", InputActionType.Value, "<Gamepad>/rightTrigger");
+            Add(player, "Brake", InputActionType.Value, "<Gamepad>/leftTrigger");
+            Add(player, "ResetVehicle", InputActionType.Button, "<Keyboard>/r");
+            Add(player, "SwitchView", InputActionType.Button, "<Keyboard>/v");
             InputActionMap ui = Asset.AddActionMap("UI");
             Add(ui, "Navigate", InputActionType.Value, "<Gamepad>/leftStick");
             Add(ui, "Submit", InputActionType.Button, "<Gamepad>/buttonSouth");
