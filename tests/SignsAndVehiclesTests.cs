@@ -121,6 +121,42 @@ namespace SpaceCraft.Tests
             Assert.Empty(second.Exceptions);
         }
 
+        [Fact]
+        public void VehicleEquipmentChipsEnlargeItsInventoriesAndRaiseItsSpeed()
+        {
+            string[] chips = { "VehicleStorage1", "VehicleExpansion1", "VehicleSpeed1" };
+            using GameSession game = GameSession.StartWithSaveFile("j38", PlayerSave.Text(new Vector3(500, 20, 500), 100, 100, 100, chips, new string[0]));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            Transform player = game.Player.transform;
+            Vector3 start = player.position;
+            Transform vehicle = Place(game, "Vehicle1", start + player.forward * 4.5f).transform;
+            game.Tap("Action");
+            Assert.Equal(DataConfig.UiType.Container, Managers.GetManager<WindowsHandler>().GetOpenedUi());
+            foreach (string chip in chips)
+            {
+                Assert.True(game.Devices.Click("Grid/" + chip), chip);
+            }
+            game.Tap("Escape");
+            WorldObject worldObject = vehicle.GetComponent<WorldObjectAssociated>().GetWorldObject();
+            Assert.Equal(12, InventoriesHandler.Instance.GetInventoryById(worldObject.GetLinkedInventoryId()).GetSize());
+            Inventory equipment = InventoriesHandler.Instance.GetInventoryById(worldObject.GetSecondaryInventoriesId()[0]);
+            Assert.Equal(3, equipment.GetSize());
+            Assert.Equal(3, equipment.GetInsideWorldObjects().Count);
+
+            // A step aside, off the equipment slot, to the body: 35 m/s at full throttle (27 without the speed chip).
+            game.Devices.Move(1, 0);
+            game.RunUntil(() => Vector3.Distance(player.position, start) > 0.7f, 1f);
+            game.Devices.Move(0, 0);
+            game.RunFor(0.5f);
+            game.Tap("Action");
+            game.Devices.Move(0, 1);
+            game.RunFor(19f);
+            Vector3 before = vehicle.position;
+            game.RunFor(1f);
+            Assert.InRange(Vector3.Distance(vehicle.position, before), 34.5f, 35.5f);
+            Assert.Empty(game.Exceptions);
+        }
+
         // Placed facing the player, or facing that way.
         private static GameObject Place(GameSession game, string groupId, Vector3 position, Vector3? facing = null)
         {

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 namespace SpaceCraft.Host
 {
     // The vehicles' groups: a vehicle, crafted in the world at a vehicle crafter, with its storage (its inventory) and its
-    // equipment (its secondary inventory). Added to the game's groups before the static objects list is made.
+    // equipment (its secondary inventory), and the chips that equip it: more storage, more equipment slots, more speed
+    // (in percent). Added to the game's groups before the static objects list is made.
     public static class VehicleAssets
     {
         public static void Create(GameAssets assets)
@@ -16,6 +17,18 @@ namespace SpaceCraft.Host
             vehicle.inventorySize = 8;
             vehicle.secondaryInventoriesSize = new List<int> { 2 };
             assets.Groups.Add(vehicle.id, vehicle);
+            Chip(assets, "VehicleStorage1", DataConfig.EquipableType.BackpackIncrease, 4, iron, iron);
+            Chip(assets, "VehicleExpansion1", DataConfig.EquipableType.EquipmentIncrease, 1, iron, cobalt);
+            Chip(assets, "VehicleSpeed1", DataConfig.EquipableType.Speed, 30, cobalt, cobalt);
+        }
+
+        private static void Chip(GameAssets assets, string id, DataConfig.EquipableType type, int value, params GroupDataItem[] recipe)
+        {
+            GroupDataItem chip = GroupAssets.WithRecipe(GroupAssets.Item(id, WorldPrefabs.Item(id), DataConfig.ItemCategory.Equipment), recipe);
+            chip.itemSubCategory = DataConfig.ItemSubCategory.VehicleEquipment;
+            chip.equipableType = type;
+            chip.value = value;
+            assets.Groups.Add(id, chip);
         }
     }
 }
