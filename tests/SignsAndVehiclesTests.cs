@@ -157,6 +157,32 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
+        [Fact]
+        public void BackToGarageListsTheVehiclesBringsTheChosenOneThenCoolsDown()
+        {
+            using GameSession game = GameSession.Start("j38");
+            Transform player = game.Player.transform;
+            Transform vehicle = Place(game, "Vehicle1", player.position + new Vector3(60, 0, 40)).transform;
+            Transform garage = Place(game, "VehicleGarage1", player.position + player.forward * 5, Vector3.Cross(player.forward, Vector3.up)).transform;
+            game.Tap("Action");
+            Assert.Equal(DataConfig.UiType.VehicleBackToGarage, Managers.GetManager<WindowsHandler>().GetOpenedUi());
+            Assert.Equal("4s", PlayerDevices.FindUi("WaitingScreen/Timer").GetComponent<TextMeshProUGUI>().text);
+            Assert.Null(PlayerDevices.FindUi("Line(Clone)"));
+            game.RunFor(5f);
+            Assert.Null(PlayerDevices.FindUi("WaitingScreen"));
+            GameObject line = PlayerDevices.FindUi("Line(Clone)");
+            Assert.Equal("560 : 20 : 540", line.GetComponentInChildren<TextMeshProUGUI>().text);
+            Assert.True(game.Devices.Click("Line(Clone)"));
+            Assert.False(Managers.GetManager<WindowsHandler>().GetHasUiOpen());
+            game.RunFor(1f);
+            Assert.True(Vector3.Distance(garage.position, vehicle.position) < 0.01f, "vehicle at " + vehicle.position);
+
+            game.Tap("Action");
+            Assert.InRange(int.Parse(PlayerDevices.FindUi("WaitingScreen/Timer").GetComponent<TextMeshProUGUI>().text.TrimEnd('s')), 595, 600);
+            Assert.Null(PlayerDevices.FindUi("Line(Clone)"));
+            Assert.Empty(game.Exceptions);
+        }
+
         // Placed facing the player, or facing that way.
         private static GameObject Place(GameSession game, string groupId, Vector3 position, Vector3? facing = null)
         {

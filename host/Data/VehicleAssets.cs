@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace SpaceCraft.Host
 {
     // The vehicles' groups: a vehicle, crafted in the world at a vehicle crafter, with its storage (its inventory) and its
-    // equipment (its secondary inventory), and the chips that equip it: more storage, more equipment slots, more speed
+    // equipment (its secondary inventory), the garage that vehicles are brought back to, and the chips that equip it: more storage, more equipment slots, more speed
     // (in percent). Added to the game's groups before the static objects list is made.
     public static class VehicleAssets
     {
@@ -17,6 +17,8 @@ namespace SpaceCraft.Host
             vehicle.inventorySize = 8;
             vehicle.secondaryInventoriesSize = new List<int> { 2 };
             assets.Groups.Add(vehicle.id, vehicle);
+            GroupDataConstructible garage = GroupAssets.Constructible("VehicleGarage1", VehiclePrefabs.Garage(), DataConfig.GroupCategory.Machines, iron, iron, cobalt);
+            assets.Groups.Add(garage.id, garage);
             Chip(assets, "VehicleStorage1", DataConfig.EquipableType.BackpackIncrease, 4, iron, iron);
             Chip(assets, "VehicleExpansion1", DataConfig.EquipableType.EquipmentIncrease, 1, iron, cobalt);
             Chip(assets, "VehicleSpeed1", DataConfig.EquipableType.Speed, 30, cobalt, cobalt);

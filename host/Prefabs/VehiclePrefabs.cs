@@ -84,6 +84,7 @@ namespace SpaceCraft.Host
                 GameObject screen = Child(root, "GarageScreen", new Vector3(-2.7f, 1.2f, 0));
                 BoxCollider box = screen.AddComponent<BoxCollider>();
                 box.size = new Vector3(0.4f, 0.8f, 0.5f);
+                box.center = new Vector3(0, 0.4f, 0);
                 Serialized.Set(screen.AddComponent<ActionOpenUi>(), "uiType", DataConfig.UiType.VehicleBackToGarage);
             });
         }

@@ -36,6 +36,7 @@ namespace SpaceCraft.Host
             MachineWindowsBuilder.Build(windows);
             new ProgressWindowsBuilder(_assets).Build(windows);
             new SignalWindowsBuilder(_assets).Build(windows);
+            VehicleWindowsBuilder.Build(windows);
             new PortalWindowBuilder(_assets).Build(windows);
             new LogisticsWindowsBuilder(_assets).Build(windows, ui);
         }

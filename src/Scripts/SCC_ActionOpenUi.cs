@@ -45,6 +45,11 @@ namespace SpaceCraft
                     .Where(wo => wo.GetGroup().GetId() == uiWindowTeleporter.teleporterGroup.id && wo.GetGameObject() != null).Select(wo => wo.GetGameObject())));
             }
 
+            if (uiOpened is UiWindowVehicleBackToGarage uiWindowVehicleBackToGarage)
+            {
+                uiWindowVehicleBackToGarage.SetSpawnPositionAndGarage(GetComponentInParent<VehicleBackToGarage>().transform, gameObject);
+            }
+
 
         }
 
