@@ -79,10 +79,115 @@ namespace SpaceCraft.Tests
             Assert.Empty(second.Exceptions);
         }
 
-        private static GameObject Place(GameSession game, string groupId, Vector3 position)
+        [Fact]
+        public void PlayerTakesControlOfAVehicleDrivesItAndLeavesIt()
+        {
+            using GameSession game = GameSession.Start("j38");
+            Transform player = game.Player.transform;
+            Vector3 ahead = player.forward;
+            Vector3 left = Vector3.Cross(ahead, Vector3.up);
+            Transform vehicle = Place(game, "Vehicle1", player.position + ahead * 3, left).transform;
+            Vector3 start = vehicle.position;
+            game.Tap("Action");
+            game.Devices.Move(0, 1);
+            game.RunFor(3f);
+            Assert.InRange(Vector3.Dot(vehicle.position - start, left), 8f, 10f);
+            Assert.True(Vector3.Distance(vehicle.Find("Seat").position, player.position) < 0.1f, "player at " + player.position);
+            game.Devices.Move(1, 1);
+            game.RunFor(1f);
+            Assert.True(Vector3.Dot(vehicle.forward, ahead) > 0.5f, "turned to " + vehicle.forward);
+            game.Devices.Move(0, -1);
+            game.RunFor(2.5f);
+            game.Devices.Move(0, 0);
+            game.RunFor(1f);
+            Vector3 parked = vehicle.position;
+            game.Tap("Escape");
+            game.Tap("Escape");
+            game.RunFor(1f);
+            Vector3 afterLeaving = player.position;
+            Assert.True(Vector3.Distance(afterLeaving, parked) < 3f, "player at " + afterLeaving);
+            game.Devices.Move(0, 1);
+            game.RunFor(1f);
+            game.Devices.Move(0, 0);
+            Assert.True(Vector3.Distance(player.position, afterLeaving) > 3f);
+            Assert.Equal(parked, vehicle.position);
+            int vehicleId = vehicle.GetComponent<WorldObjectAssociated>().GetWorldObject().GetId();
+            game.Tap("Escape");
+            Assert.True(game.Devices.Click("UiWindowPause/Save"));
+
+            Assert.Empty(game.Exceptions);
+            using GameSession second = game.Restart("j38");
+            Assert.True(Vector3.Distance(parked, WorldObjectsHandler.Instance.GetWorldObjectViaId(vehicleId).GetPosition()) < 0.01f);
+            Assert.Empty(second.Exceptions);
+        }
+
+        [Fact]
+        public void VehicleEquipmentChipsEnlargeItsInventoriesAndRaiseItsSpeed()
+        {
+            string[] chips = { "VehicleStorage1", "VehicleExpansion1", "VehicleSpeed1" };
+            using GameSession game = GameSession.StartWithSaveFile("j38", PlayerSave.Text(new Vector3(500, 20, 500), 100, 100, 100, chips, new string[0]));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            Transform player = game.Player.transform;
+            Vector3 start = player.position;
+            Transform vehicle = Place(game, "Vehicle1", start + player.forward * 4.5f).transform;
+            game.Tap("Action");
+            Assert.Equal(DataConfig.UiType.Container, Managers.GetManager<WindowsHandler>().GetOpenedUi());
+            foreach (string chip in chips)
+            {
+                Assert.True(game.Devices.Click("Grid/" + chip), chip);
+            }
+            game.Tap("Escape");
+            WorldObject worldObject = vehicle.GetComponent<WorldObjectAssociated>().GetWorldObject();
+            Assert.Equal(12, InventoriesHandler.Instance.GetInventoryById(worldObject.GetLinkedInventoryId()).GetSize());
+            Inventory equipment = InventoriesHandler.Instance.GetInventoryById(worldObject.GetSecondaryInventoriesId()[0]);
+            Assert.Equal(3, equipment.GetSize());
+            Assert.Equal(3, equipment.GetInsideWorldObjects().Count);
+
+            // A step aside, off the equipment slot, to the body: 35 m/s at full throttle (27 without the speed chip).
+            game.Devices.Move(1, 0);
+            game.RunUntil(() => Vector3.Distance(player.position, start) > 0.7f, 1f);
+            game.Devices.Move(0, 0);
+            game.RunFor(0.5f);
+            game.Tap("Action");
+            game.Devices.Move(0, 1);
+            game.RunFor(19f);
+            Vector3 before = vehicle.position;
+            game.RunFor(1f);
+            Assert.InRange(Vector3.Distance(vehicle.position, before), 34.5f, 35.5f);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void BackToGarageListsTheVehiclesBringsTheChosenOneThenCoolsDown()
+        {
+            using GameSession game = GameSession.Start("j38");
+            Transform player = game.Player.transform;
+            Transform vehicle = Place(game, "Vehicle1", player.position + new Vector3(60, 0, 40)).transform;
+            Transform garage = Place(game, "VehicleGarage1", player.position + player.forward * 5, Vector3.Cross(player.forward, Vector3.up)).transform;
+            game.Tap("Action");
+            Assert.Equal(DataConfig.UiType.VehicleBackToGarage, Managers.GetManager<WindowsHandler>().GetOpenedUi());
+            Assert.Equal("4s", PlayerDevices.FindUi("WaitingScreen/Timer").GetComponent<TextMeshProUGUI>().text);
+            Assert.Null(PlayerDevices.FindUi("Line(Clone)"));
+            game.RunFor(5f);
+            Assert.Null(PlayerDevices.FindUi("WaitingScreen"));
+            GameObject line = PlayerDevices.FindUi("Line(Clone)");
+            Assert.Equal("560 : 20 : 540", line.GetComponentInChildren<TextMeshProUGUI>().text);
+            Assert.True(game.Devices.Click("Line(Clone)"));
+            Assert.False(Managers.GetManager<WindowsHandler>().GetHasUiOpen());
+            game.RunFor(1f);
+            Assert.True(Vector3.Distance(garage.position, vehicle.position) < 0.01f, "vehicle at " + vehicle.position);
+
+            game.Tap("Action");
+            Assert.InRange(int.Parse(PlayerDevices.FindUi("WaitingScreen/Timer").GetComponent<TextMeshProUGUI>().text.TrimEnd('s')), 595, 600);
+            Assert.Null(PlayerDevices.FindUi("Line(Clone)"));
+            Assert.Empty(game.Exceptions);
+        }
+
+        // Placed facing the player, or facing that way.
+        private static GameObject Place(GameSession game, string groupId, Vector3 position, Vector3? facing = null)
         {
             GameObject placed = null;
-            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId(groupId), position, Quaternion.LookRotation(-game.Player.transform.forward), result: go => placed = go);
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId(groupId), position, Quaternion.LookRotation(facing ?? -game.Player.transform.forward), result: go => placed = go);
             game.RunFor(1f);
             return placed;
         }
