@@ -108,7 +108,7 @@ namespace SpaceCraft.Tests
             game.Tap("Action");
             game.RunFor(1.5f);
             string[] lines = Object.FindFirstObjectByType<UiWindowLogistics>().GetComponentsInChildren<UiGroupLine>().Select(line => line.labelText.text + " " + line.quantityText.text).ToArray();
-            Assert.Equal(new[] { " 1", "Logistic_menu_supply 0", "Logistic_menu_demand 0", "Logistic_menu_supply 1", "Logistic_menu_demand 1" }, lines);
+            Assert.Equal(new[] { " 1", "Supply 0", "Demand 0", "Supply 1", "Demand 1" }, lines);
             game.Tap("Escape");
             game.Tap("Escape");
             game.RunFor(0.5f);
@@ -269,7 +269,7 @@ namespace SpaceCraft.Tests
 
             game.Tap("Action");
             game.RunFor(0.5f);
-            Assert.StartsWith("UI_nothing_to_launch_in_space", Managers.GetManager<BaseHudHandler>().hoverText.text);
+            Assert.StartsWith("Nothing to launch into space", Managers.GetManager<BaseHudHandler>().hoverText.text);
             game.Devices.Look(-280, 0);
             game.RunFor(0.5f);
             game.Tap("Action");
