@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -5,7 +6,8 @@ using Xunit;
 namespace SpaceCraft.Tests
 {
     // J23 animals: an enclosure in a save file spawns an animal for each DNA sequence inside (species 0, the planet's
-    // animal); the player opens it (its gate on its -x side) and takes sequences out or puts them in.
+    // animal); the player opens it (its gate on its -x side) and takes sequences out or puts them in, fills a feeder
+    // for the hungry animals, and pets an animal.
     public class AnimalsTests
     {
         [Fact]
@@ -65,6 +67,60 @@ namespace SpaceCraft.Tests
             Assert.Empty(InventoriesHandler.Instance.GetInventoryById(13).GetInsideWorldObjects());
             Assert.Single(InventoriesHandler.Instance.GetInventoryById(14).GetInsideWorldObjects());
             Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void PettingAnAnimalGivesACopyOfOneOfItsTraitsOnceIn30SecondsAndNothingOnceStarving()
+        {
+            using GameSession game = StartFacingAnAnimal(3, false);
+            Assert.Contains("HoverText: Pet", game.Devices.Screen());
+
+            game.Tap("Action");
+            game.RunFor(0.5f);
+            WorldObject trait = Assert.Single(Traits(game));
+            Assert.Equal(DataConfig.GeneticTraitType.ColorA, trait.GetGeneticTraitType());
+            Assert.Equal(Color.red, trait.GetColor());
+            Assert.Contains("Text: Genetic trait", game.Devices.Screen());
+            game.RunFor(4f);
+            game.Tap("Action");
+            game.RunFor(30f);
+            game.Tap("Action");
+            game.RunFor(0.5f);
+            Assert.Single(Traits(game));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void PettingWithAFullBackpackDropsTheTraitBesideTheAnimal()
+        {
+            using GameSession game = StartFacingAnAnimal(80, true);
+            game.Tap("Action");
+            game.RunFor(0.5f);
+            WorldObject dropped = WorldObjectsHandler.Instance.GetAllWorldObjects().Values.Single(wo => wo.GetGroup().GetId() == "GeneticTrait" && wo.GetGameObject() != null);
+            Assert.InRange(dropped.GetGameObject().transform.position.x, 502f, 504f);
+            Assert.Empty(game.Exceptions);
+        }
+
+        // A game where the player faces an enclosure (its gate on the far side) whose animal holds a red colour trait, at that
+        // hunger; the player's backpack holds an iron, and is full with it or not.
+        private static GameSession StartFacingAnAnimal(int hunger, bool fullBackpack)
+        {
+            GameSession game = GameSession.StartWithSaveFile("pet", WithPlayer(MachinesTests.Save(0,
+                new[]
+                {
+                    MachinesTests.Wo(1, "AnimalEnclosure1", "503,20,500", 10).Replace("0,0,0,1", "0,1,0,0"), Sequence(2, 11, hunger),
+                    MachinesTests.Wo(3, "GeneticTrait", "0,0,0").Replace("\"color\":\"0,0,0,0\"", "\"color\":\"1,0,0,1\"").Replace("}", ",\"trtInd\":2,\"trtVal\":0}"),
+                    MachinesTests.Wo(4, "Iron", "0,0,0")
+                },
+                MachinesTests.Inv(10, 4, 2), MachinesTests.Inv(11, 8, 3)).Replace("{\"id\":1,\"woIds\":\"\",\"size\":12}", "{\"id\":1,\"woIds\":\"205000004\",\"size\":" + (fullBackpack ? 1 : 12) + "}")));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(2f);
+            return game;
+        }
+
+        private static IEnumerable<WorldObject> Traits(GameSession game)
+        {
+            return game.Player.GetPlayerBackpack().GetInventory().GetInsideWorldObjects().Where(wo => wo.GetGroup().GetId() == "GeneticTrait");
         }
 
         private static AIAnimalStateController[] Animals()
