@@ -26,7 +26,7 @@ namespace SpaceCraft.Host
             Scenes.Register(IntroSceneBuilder.SceneName, new IntroSceneBuilder(assets).Build);
             Scenes.Register(GameSceneBuilder.SceneName, new GameSceneBuilder(assets).Build);
             Scenes.Register(PlanetSceneBuilder.SceneName, new PlanetSceneBuilder(assets).Build);
-            Scenes.Register(WorldInstanceSceneBuilder.SceneName, new WorldInstanceSceneBuilder().Build);
+            Scenes.Register(WorldInstanceSceneBuilder.SceneName, new WorldInstanceSceneBuilder(assets).Build);
 
             System.Reflection.Assembly game = typeof(Intro).Assembly;
             Engine.RunRuntimeInitializers(game, RuntimeInitializeLoadType.SubsystemRegistration);

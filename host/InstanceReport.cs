@@ -5,7 +5,7 @@ using UnityEngine;
 namespace SpaceCraft.Host
 {
     // The report's instance line: the world instance open through the portal generators (its seed, the time left) and
-    // the wreck tiles generated in it.
+    // the wreck tiles and the world objects (props, loot containers and their loot) generated in it.
     public static class InstanceReport
     {
         public static void Write(TextWriter output)
@@ -21,7 +21,12 @@ namespace SpaceCraft.Host
             {
                 tiles += wreck.transform.childCount;
             }
-            output.WriteLine($"[Host] instance: {opened.GetSceneName()} seed {opened.GetSeed()}, time left {opened.GetTimeLeft()} s, wreck tiles {tiles}");
+            int generated = 0;
+            foreach (GenerateOnTrigger wreck in Object.FindObjectsByType<GenerateOnTrigger>(FindObjectsSortMode.None))
+            {
+                generated += wreck.GetGeneratedNetworkObjectIds().Count;
+            }
+            output.WriteLine($"[Host] instance: {opened.GetSceneName()} seed {opened.GetSeed()}, time left {opened.GetTimeLeft()} s, wreck tiles {tiles}, generated world objects {generated}");
         }
     }
 }

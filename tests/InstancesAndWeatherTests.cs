@@ -45,6 +45,22 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
+        public void EnteringTheWreckPutsTwoLootContainersThePlayerOpensToTakeTheirLoot()
+        {
+            using GameSession game = GameSession.Start("loot");
+            OpenInstanceAndWalkInside(game);
+            game.RunFor(3f);
+            WorldObject[] containers = WorldObjectsHandler.Instance.GetAllWorldObjects().Values.Where(wo => wo.GetGroup().GetId() == "WreckContainer").ToArray();
+            Assert.Equal(2, containers.Length);
+            game.Player.SetPlayerPlacement(containers[0].GetPosition() - Vector3.right * 2, Quaternion.LookRotation(Vector3.right), true);
+            game.RunFor(0.5f);
+            game.Tap("Action");
+            Assert.Contains("window UiWindowContainer", game.Devices.Screen());
+            Assert.True(game.Devices.Click("Container/InventoryDisplayer(Clone)/Grid/Iron"), game.Devices.Screen());
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
         public void ClosingTheInstanceKillsThePlayerInsideWhoRespawnsOnThePlanet()
         {
             using GameSession game = GameSession.Start("closing");

@@ -190,6 +190,7 @@ namespace SpaceCraft.Host
             CraftAssets.Add(this);
             BuildAssets.Add(this);
             MachineAssets.Create(this);
+            Add(InstancePrefabs.WreckContainer(this));
 
             StaticAvailableObjects = ScriptableObject.CreateInstance<StaticAvailableObjects>();
             StaticAvailableObjects.name = "StaticAvailableObjects";

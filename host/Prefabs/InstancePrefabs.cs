@@ -56,13 +56,15 @@ namespace SpaceCraft.Host
             return place;
         }
 
-        // ProceduralInstancesHandler's generators (its serialized GeneratorData): the wreck generator.
-        public static void SetGenerators(ProceduralInstancesHandler instances)
+        // ProceduralInstancesHandler's generators (its serialized GeneratorData): the wreck generator, its tiles each with a
+        // place for a loot container.
+        public static void SetGenerators(ProceduralInstancesHandler instances, GameAssets assets)
         {
             FieldInfo field = typeof(ProceduralInstancesHandler).GetField("_generators", BindingFlags.Instance | BindingFlags.NonPublic);
             Type dataType = field.FieldType.GetElementType();
             object wreck = Activator.CreateInstance(dataType);
-            Serialized.Set(wreck, "generator", WreckGenerator(Tile("WreckFloor", 0.2f), Tile("WreckWall", 3)));
+            GroupData container = assets.Groups["WreckContainer"];
+            Serialized.Set(wreck, "generator", WreckGenerator(container, Tile("WreckFloor", 0.2f, container), Tile("WreckWall", 3, container)));
             Array generators = Array.CreateInstance(dataType, 1);
             generators.SetValue(wreck, 0);
             field.SetValue(instances, generators);
@@ -79,8 +81,63 @@ namespace SpaceCraft.Host
             });
         }
 
-        // The wreck's generator: a trigger sphere around it; entering it lays a grid of tiles (floors and containers).
-        private static GameObject WreckGenerator(params GameObject[] tiles)
+        // The loot container of wrecks (an item: the world holds it in a network container with its inventory), filled when
+        // it is generated: iron always, cobalt or titanium by chance, and loot by the terraformation stage and the instance.
+        public static GroupDataItem WreckContainer(GameAssets assets)
+        {
+            GameObject prefab = Objects.CreatePrefab("WreckContainer", root =>
+            {
+                WorldPrefabs.AddModel(root, new Vector3(1, 2, 0.8f));
+                BoxCollider box = root.AddComponent<BoxCollider>();
+                box.size = new Vector3(1, 2, 0.8f);
+                box.center = new Vector3(0, 1, 0);
+                root.AddComponent<ActionOpenable>();
+                root.AddComponent<InventoryAssociated>();
+                InventoryFromScene loot = root.AddComponent<InventoryFromScene>();
+                Serialized.Set(loot, "size", 8);
+                Serialized.Set(loot, "everyTimeGroups", new List<GroupData> { assets.Item("Iron") });
+                Serialized.Set(loot, "chanceForEachGroup", 50);
+                Serialized.Set(loot, "someTimesGroups", new List<GroupData> { assets.Item("Cobalt"), assets.Item("Titanium") });
+                Serialized.Set(loot, "terraStageLootAdded", 4);
+                Serialized.Set(loot, "hasWorldInstanceLoot", true);
+            });
+            GroupDataItem container = GroupAssets.Item("WreckContainer", prefab);
+            container.inventorySize = 8;
+            return container;
+        }
+
+        // The loot of containers: by the first terraformation stage, and in world instances by their rarity.
+        public static void SetLoot(InventoryLootHandler loot, GameAssets assets)
+        {
+            loot.lootTerraStages = new List<InventoryLootStage> { LootStage(assets.TerraformStages[0], assets.Item("Iron"), assets.Item("Cobalt"), assets.Item("Silicon")) };
+            loot.lootWorldInstances = LootStage(null, assets.Item("Silicon"), assets.Item("Titanium"), assets.Item("Iridium"));
+        }
+
+        // A place where the generation puts a prop by its chance, from the seed (as a world object when networkObjects).
+        public static void PropSpot(GameObject parent, Vector3 position, bool networkObjects, params (int, GameObject)[] props)
+        {
+            GameObject spot = new GameObject("PropSpot");
+            spot.transform.SetParent(parent.transform, false);
+            spot.transform.localPosition = position;
+            RandomizePropData data = spot.AddComponent<RandomizePropData>();
+            data.networkObjects = networkObjects;
+            data.ignoreIfGenerated = new RandomizePropData[0];
+            data.props = Array.ConvertAll(props, p => new RandomizePropData.RandomData { chancePourcentage = p.Item1, prop = p.Item2 });
+        }
+
+        private static InventoryLootStage LootStage(TerraformStage stage, GroupData common, GroupData unCommon, GroupData rare)
+        {
+            InventoryLootStage loot = ScriptableObject.CreateInstance<InventoryLootStage>();
+            loot.terraStage = stage;
+            loot.commonItems = new List<GroupData> { common };
+            loot.unCommonItems = new List<GroupData> { unCommon };
+            loot.rareItems = new List<GroupData> { rare };
+            return loot;
+        }
+
+        // The wreck's generator: a trigger sphere around it; entering it lays a grid of tiles (floors and walls) and puts
+        // two loot containers at the places the tiles hold.
+        private static GameObject WreckGenerator(GroupData container, params GameObject[] tiles)
         {
             return Objects.CreatePrefab("WreckGenerator", root =>
             {
@@ -102,11 +159,18 @@ namespace SpaceCraft.Host
                 GenerateOnTrigger generate = root.AddComponent<GenerateOnTrigger>();
                 Serialized.Set(generate, "_generator", tessera);
                 Serialized.Set(generate, "_randomGeneratedPropsContainer", props);
+                FieldInfo limitedField = typeof(GenerateOnTrigger).GetField("_limitedGroups", BindingFlags.Instance | BindingFlags.NonPublic);
+                object limited = Activator.CreateInstance(limitedField.FieldType.GetGenericArguments()[0]);
+                Serialized.Set(limited, "groupData", container);
+                Serialized.Set(limited, "maxQuantity", 2);
+                System.Collections.IList limitedGroups = (System.Collections.IList)Activator.CreateInstance(limitedField.FieldType);
+                limitedGroups.Add(limited);
+                limitedField.SetValue(generate, limitedGroups);
             });
         }
 
-        // A wreck tile: a floor piece with a wall or without.
-        private static GameObject Tile(string name, float wallHeight)
+        // A wreck tile: a floor piece with a wall or without, and a place for a loot container in a corner.
+        private static GameObject Tile(string name, float wallHeight, GroupData container)
         {
             return Objects.CreatePrefab(name, root =>
             {
@@ -114,6 +178,7 @@ namespace SpaceCraft.Host
                 WorldPrefabs.AddModel(root, new Vector3(4, wallHeight, 4));
                 BoxCollider floor = root.AddComponent<BoxCollider>();
                 floor.size = new Vector3(4, 0.2f, 4);
+                PropSpot(root, new Vector3(1.4f, 0.1f, 1.4f), true, (100, container.associatedGameObject));
             });
         }
 

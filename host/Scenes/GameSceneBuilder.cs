@@ -102,6 +102,7 @@ namespace SpaceCraft.Host
             managers.AddComponent<AsteroidsImpactHandler>();
             managers.AddComponent<WorldInstanceGenerator>().instanceScenesData = InstancePrefabs.InstanceScenes(_assets);
             managers.AddComponent<WorldInstanceHandler>().positionToInstantiate = InstancePrefabs.InstancesPlace(managers);
+            InstancePrefabs.SetLoot(managers.AddComponent<InventoryLootHandler>(), _assets);
             managers.AddComponent<LogisticManager>().droneStationGroup = _assets.Groups["DroneStation1"];
             managers.AddComponent<RequireEnergyHandler>();
             PlanetVisualsBuilder.AddToManagers(managers, _assets);
@@ -139,7 +140,7 @@ namespace SpaceCraft.Host
             handlers.AddComponent<UnlockedGroupsHandler>();
             ProceduralInstancesHandler instances = handlers.AddComponent<ProceduralInstancesHandler>();
             Serialized.Set(instances, "_proceduralInstanceGeneratorGroup", _assets.Groups["PortalGenerator1"]);
-            InstancePrefabs.SetGenerators(instances);
+            InstancePrefabs.SetGenerators(instances, _assets);
             GeneticTraitHandler geneticTraits = handlers.AddComponent<GeneticTraitHandler>();
             geneticTraits.groupOfGeneticTrait = _assets.Groups["GeneticTrait"];
             geneticTraits.groupOfDNASequence = _assets.Groups["DNASequence"];

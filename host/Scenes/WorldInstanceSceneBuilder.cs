@@ -5,10 +5,18 @@ using UnityEngine.SceneManagement;
 namespace SpaceCraft.Host
 {
     // A world instance scene (loaded additively when a portal opens, its roots moved to WorldInstanceHandler's place):
-    // a ground, where the player comes out, where a wreck stands and the scene's variation.
+    // a ground, where the player comes out, where a wreck stands, the scene's variation and two places where a resource
+    // lies by the instance's seed.
     public class WorldInstanceSceneBuilder
     {
         public const string SceneName = "WorldInstanceWrecks";
+
+        private readonly GameAssets _assets;
+
+        public WorldInstanceSceneBuilder(GameAssets assets)
+        {
+            _assets = assets;
+        }
 
         public void Build(Scene scene)
         {
@@ -20,6 +28,15 @@ namespace SpaceCraft.Host
             instance.possibleSpawnLocations = new List<GameObject> { Child(root, "PlayerSpawn", new Vector3(0, 0, -20)) };
             instance.wreckEntries = new List<GameObject> { Child(root, "WreckEntry", new Vector3(0, 0, 10)) };
             instance.worldVariations = new List<WorldVariation> { root.AddComponent<WorldVariation>() };
+            foreach (float x in new[] { -3f, 3f })
+            {
+                InstancePrefabs.PropSpot(root, new Vector3(x, 0, -14), true, (33, Prefab("Iron")), (33, Prefab("Cobalt")), (33, Prefab("Silicon")));
+            }
+        }
+
+        private GameObject Prefab(string groupId)
+        {
+            return _assets.Groups[groupId].associatedGameObject;
         }
 
         private static GameObject Child(GameObject root, string name, Vector3 position)
