@@ -8,7 +8,7 @@ namespace SpaceCraft.Host
 {
     // The main menu scene "Intro": the menu (Intro and the containers it shows and hides), the save choice
     // (SaveFilesSelector) with its new-game settings window (GameSettingsUi), the gamepad's GamepadConfig and the
-    // handlers the game keeps across scenes (SavedDataHandler, StaticDataHandler).
+    // handlers the game keeps across scenes (SavedDataHandler, StaticDataHandler, SteamRichPresence: a Steam invite's join).
     public class IntroSceneBuilder
     {
         public const string SceneName = "Intro";
@@ -28,6 +28,7 @@ namespace SpaceCraft.Host
             staticData.AddComponent<StaticDataHandler>().staticAvailableObjects = _assets.StaticAvailableObjects;
 
             new GameObject("EventSystem").AddComponent<EventSystem>();
+            new GameObject("SteamRichPresence").AddComponent<SteamRichPresence>();
 
             GameObject canvas = Ui.Canvas("Canvas");
             GameObject loading = Ui.Node("LoadingContainer", canvas, false);
