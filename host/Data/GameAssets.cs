@@ -192,6 +192,7 @@ namespace SpaceCraft.Host
             BuildAssets.Add(this);
             MachineAssets.Create(this);
             VehicleAssets.Create(this);
+            Add(InstancePrefabs.WreckContainer(this));
 
             StaticAvailableObjects = ScriptableObject.CreateInstance<StaticAvailableObjects>();
             StaticAvailableObjects.name = "StaticAvailableObjects";
