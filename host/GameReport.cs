@@ -41,7 +41,8 @@ namespace SpaceCraft.Host
                 Inventory equipment = player.GetPlayerEquipment().GetInventory();
                 output.WriteLine($"[Host] player {player.playerName} at {player.transform.position}, backpack #{backpack.GetId()} ({backpack.GetInsideWorldObjects().Count}/{backpack.GetSize()}), equipment #{equipment.GetId()} ({equipment.GetInsideWorldObjects().Count}/{equipment.GetSize()})");
                 PlayerLookable look = player.GetPlayerLookable();
-                output.WriteLine($"[Host] view: field of view {player.GetComponentInChildren<UnityEngine.Camera>().fieldOfView:0.#}, mouse sensitivity {look.GetMouseSensitivity():0.###}, gamepad sensitivity {look.GetGamepadSensitivity():0.#}");
+                UnityEngine.Camera camera = player.GetComponentInChildren<UnityEngine.Camera>();
+                output.WriteLine($"[Host] view: field of view {camera.fieldOfView:0.#}, mouse sensitivity {look.GetMouseSensitivity():0.###}, gamepad sensitivity {look.GetGamepadSensitivity():0.#}, camera at {camera.transform.localPosition} (shaken when off its place)");
                 PlayerGaugesHandler gauges = player.GetPlayerGaugesHandler();
                 output.WriteLine($"[Host] gauges: oxygen {gauges.GetPlayerOxygenValue():0.#}, water {gauges.GetPlayerThirstValue():0.#}, health {gauges.GetPlayerHealthValue():0.#}");
             }

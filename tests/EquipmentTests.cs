@@ -78,7 +78,7 @@ namespace SpaceCraft.Tests
         }
 
         // Jumps, presses jump again in the air and holds it for two seconds; how high the player got above the ground.
-        private static float JumpAndJetpack(GameSession game)
+        internal static float JumpAndJetpack(GameSession game)
         {
             game.RunFor(2f);
             float ground = game.Player.transform.position.y;

@@ -6,7 +6,8 @@ namespace SpaceCraft.Tests
 {
     // J08: the look input turns the player and tilts the camera by the options' mouse sensitivity and axis inversion; the
     // move and run inputs carry the player's CharacterController at PlayerMovable's speeds; in the pond the player swims;
-    // the emote input shows the player in third person (PlayerThirdPersonView) until the back input.
+    // the emote input shows the player in third person (PlayerThirdPersonView) until the back input; the jetpack does not
+    // lift in a no-fly zone; a rocket's lift-off shakes the camera (PlayerCameraShake) as far as the screen shake option says.
     public class MovingTests
     {
         [Fact]
@@ -54,6 +55,57 @@ namespace SpaceCraft.Tests
             game.RunFor(0.2f);
             Assert.False(player.GetPlayerThirdPersonView().GetIsActive());
             Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void TheJetpackDoesNotLiftInTheNoFlyZoneButDoesOutOfIt()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("nofly", PlayerSave.Text(PlanetPropsBuilder.NoFlyZonePosition, 100, 100, 100, new string[0], new[] { "Jetpack1" }));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            Assert.True(EquipmentTests.JumpAndJetpack(game) < 1.5f);
+            game.Devices.Move(0, -1);
+            game.RunFor(1.5f);
+            game.Devices.Move(0, 0);
+            Assert.True(EquipmentTests.JumpAndJetpack(game) > 3f);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void ARocketLiftOffShakesTheCameraUnlessTheScreenShakeOptionIsOff()
+        {
+            using GameSession game = GameSession.Start("shake");
+            Vector3 pad = PlanetSceneBuilder.SpawnPoint + new Vector3(4, 0, 0.6f);
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Launchpad1"), pad, Quaternion.identity);
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("RocketOxygen1"), pad + new Vector3(0, 0.5f, 0), Quaternion.identity);
+            game.RunFor(1.5f);
+            game.Devices.Tap("Action");
+            Assert.True(CameraShift(game) > 0.01f);
+
+            game.Devices.Tap("Escape");
+            game.RunFor(0.3f);
+            Assert.True(game.Devices.Click("UiWindowPause/Options"));
+            game.RunFor(0.3f);
+            PlayerDevices.FindUi("UiWindowOptions/ScreenShake").GetComponent<UnityEngine.UI.Slider>().value = 0;
+            Assert.True(game.Devices.Click("Apply"));
+            Assert.True(game.Devices.Click("UiWindowPause/BackToGame"));
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("RocketOxygen1"), pad + new Vector3(0, 0.5f, 0), Quaternion.identity);
+            game.RunFor(1f);
+            game.Devices.Tap("Action");
+            Assert.Equal(0f, CameraShift(game));
+            Assert.Empty(game.Exceptions);
+        }
+
+        // How far the camera got from its place in the player in half a second.
+        private static float CameraShift(GameSession game)
+        {
+            Transform camera = game.Player.GetPlayerLookable().m_Camera;
+            float shift = 0;
+            for (int i = 0; i < 10; i++)
+            {
+                game.RunFor(0.05f);
+                shift = Mathf.Max(shift, Vector3.Distance(camera.localPosition, new Vector3(0, 1.6f, 0)));
+            }
+            return shift;
         }
     }
 }
