@@ -156,6 +156,32 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
+        public void OutsideGrowerGrowsVegetablesOnTheGroundAroundItThatThePlayerGrabs()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("j22outside", Save(0,
+                new[] { Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "OutsideGrower1", "509,20,502", 10), Wo(3, "Vegetable0Seed", "0,0,0") },
+                Inv(10, 2, 3)));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(30f);
+            Assert.Equal(3, VegetablesOnTheGround());
+
+            game.Devices.Move(0, 1);
+            game.RunFor(1f);
+            game.Devices.Move(0, 0);
+            game.Devices.Look(0, -260);
+            game.RunFor(1f);
+            Assert.Contains("ItemName: Vegetable", game.Devices.Screen());
+            game.Tap("Action");
+            game.RunFor(1f);
+            Assert.Equal(new[] { "Vegetable0Growable" }, game.Player.GetPlayerBackpack().GetInventory().GetInsideWorldObjects().Select(wo => wo.GetGroup().GetId()));
+            Assert.Equal(2, VegetablesOnTheGround());
+            game.RunFor(30f);
+            Assert.Equal(3, VegetablesOnTheGround());
+            Assert.Equal(4, SaveFromPauseMenu(game, "j22outside").Split("\"gId\":\"Vegetable0Growable\"").Length - 1);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
         public void ButterflyFarmLarvaeAddButterfliesToItsFlockUntilTakenOut()
         {
             using GameSession game = GameSession.StartWithSaveFile("j23", Save(0,
@@ -203,21 +229,28 @@ namespace SpaceCraft.Tests
                 {
                     Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "OreExtractor1", "505,20,510", 10), Wo(3, "OreExtractor2", "530,20,500", 11),
                     Wo(4, "Disintegrator1", "505,20,520", 12, "", "13"), Wo(5, "OxygenTank1", "0,0,0"),
-                    Wo(6, "AutoCrafter1", "520,20,480", 14, "OxygenCapsule1"), Wo(7, "Silicon", "522,20,480")
+                    Wo(6, "AutoCrafter1", "520,20,480", 14, "OxygenCapsule1"), Wo(7, "Silicon", "522,20,480"),
+                    Wo(8, "OutsideGrower1", "509,20,502", 15), Wo(9, "Vegetable0Seed", "0,0,0")
                 },
-                Inv(10, 12), Inv(11, 12), Inv(12, 4, 5), Inv(13, 4), Inv(14, 4)));
+                Inv(10, 12), Inv(11, 12), Inv(12, 4, 5), Inv(13, 4), Inv(14, 4), Inv(15, 2, 9)));
             game.RunFor(130f);
 
             Assert.Empty(Contents(10));
             Assert.Empty(Contents(11));
             Assert.Equal(new[] { "OxygenTank1" }, Contents(12));
             Assert.Empty(Contents(14));
+            Assert.Equal(0, VegetablesOnTheGround());
             Assert.Empty(game.Exceptions);
         }
 
         private static List<string> Contents(int inventoryId)
         {
             return InventoriesHandler.Instance.GetInventoryById(inventoryId).GetInsideWorldObjects().Select(wo => wo.GetGroup().GetId()).ToList();
+        }
+
+        private static int VegetablesOnTheGround()
+        {
+            return WorldObjectsHandler.Instance.GetAllWorldObjects().Values.Count(wo => wo.GetGroup().GetId() == "Vegetable0Growable" && wo.GetGameObject() != null);
         }
 
         // The player saves from the pause menu and goes back to the game; returns the save file's text.

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace SpaceCraft.Host
 {
     // The machines' groups and the items they use: ore extractors, an autocrafter, a disintegrator, an optimizer and
-    // its fuses, a food grower (its vegetable is grabbed), an incubator, a beehive and bee larvae, a butterfly farm,
-    // butterfly larvae and their butterflies. Added to the game's groups before the static objects list is made.
+    // its fuses, a food grower (its vegetable is grabbed), an outside farm, an incubator, a beehive and bee larvae, a
+    // butterfly farm, butterfly larvae and their butterflies. Added to the game's groups before the static objects list is made.
     public static class MachineAssets
     {
         public static void Create(GameAssets assets)
@@ -29,6 +29,8 @@ namespace SpaceCraft.Host
 
             GroupDataConstructible grower = Add(assets, GroupAssets.Constructible("VegetableGrower1", MachinePrefabs.FoodGrower(), DataConfig.GroupCategory.Biomass, iron, silicon));
             Machine(grower, 1, -0.5f);
+            GroupDataConstructible outsideGrower = Add(assets, GroupAssets.Constructible("OutsideGrower1", MachinePrefabs.OutsideGrower(), DataConfig.GroupCategory.Biomass, iron, silicon));
+            Machine(outsideGrower, 2, -0.5f);
             GroupDataConstructible incubator = Add(assets, GroupAssets.Constructible("SeedIncubator1", MachinePrefabs.Incubator(), DataConfig.GroupCategory.Biomass, iron, cobalt));
             Machine(incubator, 2, -0.5f);
             GroupDataConstructible beehive = Add(assets, GroupAssets.Constructible("Beehive1", MachinePrefabs.Beehive(), DataConfig.GroupCategory.Biomass, iron, silicon));

@@ -5,8 +5,8 @@ using UnityEngine.StandIn;
 namespace SpaceCraft.Host
 {
     // The machines' prefabs with the game's machine components: ore extractors (vein mining, terra-stage extras, a
-    // chosen ore), an autocrafter, a disintegrator, an optimizer, a food grower, an incubator, a beehive and a butterfly
-    // farm with its insects. Each (but the last three) runs while its energy network has energy.
+    // chosen ore), an autocrafter, a disintegrator, an optimizer, a food grower, an outside farm, an incubator, a beehive
+    // and a butterfly farm with its insects. Each (but the last three) runs while its energy network has energy.
     public static class MachinePrefabs
     {
         // Mines what the veins under it hold (one mining ray) and, once the terra stage is reached, its stage extras.
@@ -113,6 +113,30 @@ namespace SpaceCraft.Host
                 grower.spawnPoint.transform.SetParent(root.transform, false);
                 grower.spawnPoint.transform.localPosition = new Vector3(0, 1.45f, 0);
                 grower.thingsToRotate = new List<GameObject>();
+                root.AddComponent<GrowthProxy>();
+                model.AddComponent<ActionOpenable>();
+            });
+        }
+
+        // An outside farm: the seeds in its inventory grow their vegetables on the ground around it; grown, each is a
+        // world object that the player grabs, and a new one grows in its place.
+        public static GameObject OutsideGrower()
+        {
+            return Machine("OutsideGrower1", new Vector3(1, 1, 1), (root, model) =>
+            {
+                MachineOutsideGrower grower = root.AddComponent<MachineOutsideGrower>();
+                grower.spawNumber = 4;
+                grower.thingsToGrow = new List<GameObject>();
+                grower.modelsToOverride = new List<GameObject>();
+                grower.growSpeed = 0.1f;
+                grower.updateInterval = 1;
+                grower.radius = 6;
+                grower.growSize = 1;
+                grower.grownThingsContainer = new GameObject("GrownThings");
+                grower.grownThingsContainer.transform.SetParent(root.transform, false);
+                grower.spawnOnTerrain = true;
+                grower.canRecolt = true;
+                grower.canGrabAtXPercent = 100;
                 root.AddComponent<GrowthProxy>();
                 model.AddComponent<ActionOpenable>();
             });
