@@ -1,3 +1,4 @@
+using System.Linq;
 using SpaceCraft.Host;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -6,7 +7,8 @@ namespace SpaceCraft.Tests
 {
     // J42: with a pad plugged in and used, GamepadConfig switches to controller mode, selects the open window's first
     // button and shows the back hint; the pad's back action closes the window; unplugging the pad pauses the game and a
-    // key press goes back to keyboard and mouse.
+    // key press goes back to keyboard and mouse; in the equipment window the stick moves the selection from slot to slot
+    // (the input module and the selectables' navigation) and the submit button equips the selected item.
     public class GamepadTests
     {
         [Fact]
@@ -30,6 +32,29 @@ namespace SpaceCraft.Tests
             Assert.NotNull(PlayerDevices.FindUi("UiWindowPause"));
             game.Devices.Tap("Escape");
             Assert.False(GamepadConfig.Instance.GetIsUsingController());
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void ThePadsStickMovesThroughTheBackpackAndItsSubmitEquipsTheSelectedItem()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("pad", PlayerSave.Text(PlanetPropsBuilder.YardPoint, 100, 100, 100, new[] { "Iron", "OxygenTank1" }, new string[0]));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.Devices.Gamepad(true);
+            game.Devices.Tap("OpenInventory");
+            game.RunFor(0.3f);
+            Assert.Contains("Name: Iron", game.Devices.Screen());
+            game.Devices.Move(0, -1);
+            game.Devices.Move(0, 0);
+            game.RunFor(0.1f);
+            Assert.Contains("Name: Oxygen", game.Devices.Screen());
+
+            game.Devices.Tap("Submit");
+            game.RunFor(0.3f);
+            Assert.Equal("OxygenTank1", game.Player.GetPlayerEquipment().GetInventory().GetInsideWorldObjects().Single().GetGroup().GetId());
+            game.Devices.Tap("Back");
+            game.RunFor(0.2f);
+            Assert.Null(PlayerDevices.FindUi("UiWindowEquipment"));
             Assert.Empty(game.Exceptions);
         }
     }

@@ -49,10 +49,14 @@ namespace SpaceCraft.Host
             return Release(actionName);
         }
 
-        // The move keys or stick, kept until the next move (0 0 lets go).
+        // The move keys or stick, kept until the next move (0 0 lets go); the pad's stick also navigates the menus.
         public void Move(float x, float y)
         {
             _controls.Find("Move").SetValue(new Vector2(x, y), _gamepad);
+            if (_gamepad != null)
+            {
+                _controls.Find("Navigate").SetValue(new Vector2(x, y), _gamepad);
+            }
         }
 
         // A pad plugged in (then the presses, moves and looks come from it) or unplugged (back to keyboard and mouse).

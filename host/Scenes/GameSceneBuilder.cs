@@ -24,7 +24,7 @@ namespace SpaceCraft.Host
 
         public void Build(Scene scene)
         {
-            new GameObject("EventSystem").AddComponent<EventSystem>();
+            GamepadConfigBuilder.EventSystem(_assets.Controls);
 
             GameObject sun = new GameObject("Sun");
             sun.transform.rotation = Quaternion.Euler(50, -30, 0);

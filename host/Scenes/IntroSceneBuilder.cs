@@ -27,7 +27,7 @@ namespace SpaceCraft.Host
             GameObject staticData = new GameObject("StaticDataHandler");
             staticData.AddComponent<StaticDataHandler>().staticAvailableObjects = _assets.StaticAvailableObjects;
 
-            new GameObject("EventSystem").AddComponent<EventSystem>();
+            GamepadConfigBuilder.EventSystem(_assets.Controls);
 
             GameObject canvas = Ui.Canvas("Canvas");
             GameObject loading = Ui.Node("LoadingContainer", canvas, false);

@@ -43,6 +43,8 @@ namespace SpaceCraft.Host
             GameObject window = equipment.gameObject;
             equipment.playerInventoryContainer = Ui.Node("Backpack", window);
             equipment.equipmentInventoryContainer = Ui.Node("Equipment", window);
+            ((RectTransform)equipment.playerInventoryContainer.transform).anchoredPosition = new Vector2(-300, 0);
+            ((RectTransform)equipment.equipmentInventoryContainer.transform).anchoredPosition = new Vector2(300, 0);
             equipment.terraTokensContainer = Ui.Node("TerraTokens", window);
             equipment.currentTokens = Ui.Text("Tokens", equipment.terraTokensContainer);
         }

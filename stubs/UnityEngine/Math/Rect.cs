@@ -27,6 +27,10 @@ namespace UnityEngine
             _height = size.y;
         }
 
+        public float xMin => Math.Min(_x, _x + _width);
+
+        public float yMax => Math.Max(_y, _y + _height);
+
         public float width
         {
             get => _width;

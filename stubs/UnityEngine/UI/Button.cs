@@ -20,6 +20,15 @@ namespace UnityEngine.UI
             set { _onClick = value; }
         }
 
+        // The submit input (the pad's south button) on the selected button presses it.
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            if (IsActive() && IsInteractable())
+            {
+                _onClick.Invoke();
+            }
+        }
+
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             if (eventData != null && eventData.button != PointerEventData.InputButton.Left)

@@ -18,5 +18,9 @@ namespace UnityEngine.UI
         public Selectable selectOnUp { get; set; }
 
         public Selectable selectOnDown { get; set; }
+
+        public Selectable selectOnLeft { get; set; }
+
+        public Selectable selectOnRight { get; set; }
     }
 }
