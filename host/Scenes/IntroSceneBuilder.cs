@@ -27,7 +27,7 @@ namespace SpaceCraft.Host
             GameObject staticData = new GameObject("StaticDataHandler");
             staticData.AddComponent<StaticDataHandler>().staticAvailableObjects = _assets.StaticAvailableObjects;
 
-            new GameObject("EventSystem").AddComponent<EventSystem>();
+            GamepadConfigBuilder.EventSystem(_assets.Controls);
             new GameObject("SteamRichPresence").AddComponent<SteamRichPresence>();
 
             GameObject canvas = Ui.Canvas("Canvas");
