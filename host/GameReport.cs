@@ -34,6 +34,7 @@ namespace SpaceCraft.Host
             }
             WeatherReport.Write(output);
             InstanceReport.Write(output);
+            MachinesReport.Write(output);
             PlayerMainController player = GameBoot.LocalPlayer();
             if (player != null)
             {

@@ -200,6 +200,22 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
+        public void WildSpawnerFillsItsHerdWithDnaSequencesOfItsSpeciesEachWithOneOfItsColours()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("j23wild", Save(0, new string[0]));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(2f);
+
+            WorldObject herd = WorldObjectsHandler.Instance.GetWorldObjectViaId(WildAnimalPrefabs.SpotId);
+            List<WorldObject> sequences = InventoriesHandler.Instance.GetInventoryById(herd.GetLinkedInventoryId()).GetInsideWorldObjects().ToList();
+            Assert.All(sequences, sequence => Assert.Equal("DNASequence", sequence.GetGroup().GetId()));
+            Assert.Equal(new[] { "Species 0 RGBA(0.000, 0.000, 0.000, 1.000), ColorA 0 RGBA(1.000, 0.000, 0.000, 1.000)", "Species 0 RGBA(0.000, 0.000, 0.000, 1.000), ColorA 0 RGBA(0.000, 0.000, 1.000, 1.000)" },
+                sequences.Select(sequence => string.Join(", ", InventoriesHandler.Instance.GetInventoryById(sequence.GetLinkedInventoryId()).GetInsideWorldObjects().Select(trait => trait.GetGeneticTraitType() + " " + trait.GetGeneticTraitValue() + " " + trait.GetColor()))));
+            Assert.Contains("\"gId\":\"DNASequence\"", SaveFromPauseMenu(game, "j23wild"));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
         public void MachinesStopWhenFullAndExtractorsMineStageExtrasOnlyOnceReached()
         {
             using GameSession game = GameSession.StartWithSaveFile("full", Save(0,

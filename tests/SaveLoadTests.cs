@@ -75,7 +75,8 @@ namespace SpaceCraft.Tests
 
             Assert.True(NetworkManager.Singleton.IsHost);
             Assert.True(Managers.GetManager<PlanetLoader>().GetIsLoaded());
-            Assert.All(WorldObjectsHandler.Instance.GetAllWorldObjects().Values, wo => Assert.True(WorldObjectsIdHandler.IsWorldObjectFromScene(wo.GetId())));
+            // The scene's objects, and the DNA sequences (with their traits) of the wild herd in the scene.
+            Assert.All(WorldObjectsHandler.Instance.GetAllWorldObjects().Values, wo => Assert.True(WorldObjectsIdHandler.IsWorldObjectFromScene(wo.GetId()) || wo.GetGroup().GetId() is "DNASequence" or "GeneticTrait"));
             Assert.Null(game.Player);
             Assert.Equal("not a save file", File.ReadAllText(game.SaveFilePath("corrupt")));
             Assert.Empty(game.Exceptions);

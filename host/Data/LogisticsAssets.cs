@@ -116,7 +116,7 @@ namespace SpaceCraft.Host
             incubator.unitGenerationEnergy = -0.5f;
         }
 
-        private static GeneticTraitData Trait(string name, DataConfig.GeneticTraitType traitType, Color color, int value, GroupData extractedFrom)
+        public static GeneticTraitData Trait(string name, DataConfig.GeneticTraitType traitType, Color color, int value, GroupData extractedFrom)
         {
             GeneticTraitData trait = ScriptableObject.CreateInstance<GeneticTraitData>();
             trait.name = name;

@@ -4,7 +4,8 @@ namespace SpaceCraft.Host
 {
     // The machines' groups and the items they use: ore extractors, an autocrafter, a disintegrator, an optimizer and
     // its fuses, a food grower (its vegetable is grabbed), an outside farm, an incubator, a beehive and bee larvae, a
-    // butterfly farm, butterfly larvae and their butterflies. Added to the game's groups before the static objects list is made.
+    // butterfly farm, butterfly larvae and their butterflies, the wild animals' herd. Added to the game's groups before
+    // the static objects list is made.
     public static class MachineAssets
     {
         public static void Create(GameAssets assets)
@@ -46,6 +47,8 @@ namespace SpaceCraft.Host
             butterflyLarvae.itemSubCategory = DataConfig.ItemSubCategory.LarvaeButterfly;
             butterflyLarvae.growableGroup = butterfly;
             assets.Item("Vegetable0Growable").associatedGameObject.AddComponent<ActionGrabable>();
+
+            Add(assets, GroupAssets.Item("WildAnimalSpawner", WorldPrefabs.Item("WildAnimalSpawner")));
 
             GroupDataItem fuseHeat = Add(assets, GroupAssets.Item("FuseHeat1", WorldPrefabs.Item("FuseHeat1")));
             fuseHeat.itemSubCategory = DataConfig.ItemSubCategory.FuseHeat;

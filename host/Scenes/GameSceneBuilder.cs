@@ -143,6 +143,7 @@ namespace SpaceCraft.Host
             GeneticTraitHandler geneticTraits = handlers.AddComponent<GeneticTraitHandler>();
             geneticTraits.groupOfGeneticTrait = _assets.Groups["GeneticTrait"];
             geneticTraits.groupOfDNASequence = _assets.Groups["DNASequence"];
+            Serialized.Set(handlers.AddComponent<WorldAnimalSpawnerHandler>(), "_spawner", WildAnimalPrefabs.Herd(_assets.Groups["WildAnimalSpawner"]));
             handlers.AddComponent<MessagesHandler>().defaultReceivedMessages = new List<MessageData> { _assets.Progress.MessageWelcome };
             handlers.AddComponent<ChatHandler>();
             Serialized.Set(handlers.AddComponent<PlayersDataManager>(), "_playerMapMarker", MapPrefabs.PlayerMarker());

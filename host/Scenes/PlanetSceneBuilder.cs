@@ -5,8 +5,8 @@ using UnityEngine.SceneManagement;
 namespace SpaceCraft.Host
 {
     // The planet scene named by the PlanetData (loaded additively by PlanetLoader): PlanetScene, the ground as
-    // terrain tiles (one around the spawn point, one far away), an ore vein, and a decoration far from the spawn point that
-    // switches itself off while the player is far (PerformancerDisableIfFarAway).
+    // terrain tiles (one around the spawn point, one far away), an ore vein, a wild animals' spot, and a decoration far
+    // from the spawn point that switches itself off while the player is far (PerformancerDisableIfFarAway).
     public class PlanetSceneBuilder
     {
         public const string SceneName = "Prime";
@@ -44,6 +44,7 @@ namespace SpaceCraft.Host
 
             MachinePrefabs.OreVein(OreVeinPosition, new List<GroupData> { _assets.Groups["Iridium"] });
             new PlanetPropsBuilder(_assets).Build();
+            WildAnimalPrefabs.Spot();
             new StoryPlacesBuilder(_assets).Build();
         }
 
