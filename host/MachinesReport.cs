@@ -5,11 +5,24 @@ using UnityEngine;
 namespace SpaceCraft.Host
 {
     // The report's wild animals line: each wild spawner spot, its herd's inventory and the DNA sequences in it, each with
-    // its traits (species and value, colours).
+    // its traits (species and value, colours); the larvae line: the larvae lying around the player.
     public static class MachinesReport
     {
         public static void Write(TextWriter output)
         {
+            PlayerMainController player = GameBoot.LocalPlayer();
+            if (player != null)
+            {
+                List<string> larvae = new List<string>();
+                foreach (WorldObject worldObject in WorldObjectsHandler.Instance.GetAllWorldObjects().Values)
+                {
+                    if (worldObject.GetGameObject() != null && player.GetPlayerLarvaeAround().larvaesToSpawn.Exists(group => group.id == worldObject.GetGroup().GetId()))
+                    {
+                        larvae.Add($"{worldObject.GetGroup().GetId()} {Vector3.Distance(worldObject.GetPosition(), player.transform.position):0} m away");
+                    }
+                }
+                output.WriteLine($"[Host] larvae around the player: {(larvae.Count == 0 ? "none" : string.Join(", ", larvae))}");
+            }
             foreach (WorldAnimalSpawnerData spot in Object.FindObjectsByType<WorldAnimalSpawnerData>(FindObjectsSortMode.None))
             {
                 int id = spot.GetComponentInParent<WorldUniqueId>().GetWorldUniqueId();

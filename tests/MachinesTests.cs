@@ -216,6 +216,60 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
+        public void LarvaeAppearAroundThePlayerOutsideAndTheNearestIsGrabbed()
+        {
+            using GameSession game = LarvaeAround(500000, 2f);
+            List<WorldObject> larvae = LarvaeOnTheGround(game);
+            Assert.InRange(larvae.Count, 1, 5);
+            Vector3 to = larvae[0].GetPosition() - game.Player.transform.position;
+            game.Devices.Look(((System.MathF.Atan2(to.x, to.z) * 57.29578f - game.Player.transform.eulerAngles.y + 540) % 360 - 180) / 0.12f, 0);
+            Assert.True(game.RunUntil(() =>
+            {
+                game.Devices.Look(0, -15);
+                return game.Devices.Screen().Contains("ItemName: B");
+            }, 10f));
+            game.RunFor(1f);
+            Assert.Contains("ItemName: Butterfly larvae", game.Devices.Screen());
+            game.Tap("Action");
+            game.RunFor(1f);
+            Assert.Equal(new[] { "Butterfly1Larvae" }, game.Player.GetPlayerBackpack().GetInventory().GetInsideWorldObjects().Select(wo => wo.GetGroup().GetId()));
+            Assert.Empty(game.Exceptions);
+        }
+
+        // In the pod, no more larvae than the one the first placement may put before the player is known to be inside.
+        [Fact]
+        public void NoLarvaeBeforeTheirStageNorInThePod()
+        {
+            using (GameSession game = LarvaeAround(0, 2f))
+            {
+                Assert.Empty(LarvaeOnTheGround(game));
+            }
+            using GameSession inThePod = LarvaeAround(500000, 0f);
+            Assert.True(inThePod.Player.GetComponent<PlayerDirectEnvironment>().GetIsInLivable());
+            Assert.InRange(LarvaeOnTheGround(inThePod).Count, 0, 1);
+        }
+
+        // The player walks that long out of the pod, with that much heat, and stays there 20 s.
+        private static GameSession LarvaeAround(float heat, float walk)
+        {
+            GameSession game = GameSession.StartWithSaveFile("larvae", Save(heat, new string[0]));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.Devices.Move(0, 1);
+            game.RunFor(walk);
+            game.Devices.Move(0, 0);
+            game.RunFor(20f);
+            return game;
+        }
+
+        // The larvae on the ground within 20 m of the player, the nearest first.
+        private static List<WorldObject> LarvaeOnTheGround(GameSession game)
+        {
+            Vector3 player = game.Player.transform.position;
+            return WorldObjectsHandler.Instance.GetAllWorldObjects().Values.Where(wo => wo.GetGroup().GetId() == "Butterfly1Larvae" && wo.GetGameObject() != null && Vector3.Distance(wo.GetPosition(), player) <= 20)
+                .OrderBy(wo => Vector3.Distance(wo.GetPosition(), player)).ToList();
+        }
+
+        [Fact]
         public void MachinesStopWhenFullAndExtractorsMineStageExtrasOnlyOnceReached()
         {
             using GameSession game = GameSession.StartWithSaveFile("full", Save(0,

@@ -46,6 +46,7 @@ namespace SpaceCraft.Host
             GroupDataItem butterflyLarvae = Add(assets, GroupAssets.Item("Butterfly1Larvae", WorldPrefabs.Item("Butterfly1Larvae")));
             butterflyLarvae.itemSubCategory = DataConfig.ItemSubCategory.LarvaeButterfly;
             butterflyLarvae.growableGroup = butterfly;
+            butterflyLarvae.chanceToSpawn = 50;
             assets.Item("Vegetable0Growable").associatedGameObject.AddComponent<ActionGrabable>();
 
             Add(assets, GroupAssets.Item("WildAnimalSpawner", WorldPrefabs.Item("WildAnimalSpawner")));
@@ -56,6 +57,18 @@ namespace SpaceCraft.Host
             GroupDataItem fuseProduction = Add(assets, GroupAssets.Item("FuseProduction1", WorldPrefabs.Item("FuseProduction1")));
             fuseProduction.itemSubCategory = DataConfig.ItemSubCategory.FuseProduction;
             fuseProduction.value = 100;
+        }
+
+        // Larvae appear on the ground around the player outside, from blue sky on, more of them up to the rain.
+        public static void LarvaeAround(PlayerLarvaeAround larvae, GameAssets assets)
+        {
+            larvae.isActive = true;
+            larvae.larvaesStart = assets.StageBlueSky;
+            larvae.larvaesEnd = assets.StageRainStart;
+            larvae.larvaesToSpawn = new List<GroupDataItem> { assets.Item("Butterfly1Larvae") };
+            larvae.maxLarvaeToSpawn = 10;
+            larvae.radius = 20;
+            larvae.updateInterval = 1;
         }
 
         private static void Machine(GroupDataConstructible machine, int inventorySize, float energy)

@@ -106,7 +106,7 @@ namespace SpaceCraft.Host
                 dispatcher.devSecretKey = assets.Controls.Reference("DevSecretKey");
                 dispatcher.accessibilityKey = assets.Controls.Reference("AccessibilityKey");
                 root.AddComponent<PlayerPerformances>().viewCamera = camera;
-                root.AddComponent<PlayerLarvaeAround>();
+                MachineAssets.LarvaeAround(root.AddComponent<PlayerLarvaeAround>(), assets);
                 root.AddComponent<PlayerEffects>();
                 PlayerShareState shareState = root.AddComponent<PlayerShareState>();
                 root.AddComponent<PlayerUpdateVisualEquipment>();
