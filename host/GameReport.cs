@@ -35,6 +35,7 @@ namespace SpaceCraft.Host
             WeatherReport.Write(output);
             InstanceReport.Write(output);
             AnimalReport.Write(output);
+            MachinesReport.Write(output);
             PlayerMainController player = GameBoot.LocalPlayer();
             if (player != null)
             {

@@ -200,6 +200,76 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
+        public void WildSpawnerFillsItsHerdWithDnaSequencesOfItsSpeciesEachWithOneOfItsColours()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("j23wild", Save(0, new string[0]));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(2f);
+
+            WorldObject herd = WorldObjectsHandler.Instance.GetWorldObjectViaId(WildAnimalPrefabs.SpotId);
+            List<WorldObject> sequences = InventoriesHandler.Instance.GetInventoryById(herd.GetLinkedInventoryId()).GetInsideWorldObjects().ToList();
+            Assert.All(sequences, sequence => Assert.Equal("DNASequence", sequence.GetGroup().GetId()));
+            Assert.Equal(new[] { "Species 0 RGBA(0.000, 0.000, 0.000, 1.000), ColorA 0 RGBA(1.000, 0.000, 0.000, 1.000)", "Species 0 RGBA(0.000, 0.000, 0.000, 1.000), ColorA 0 RGBA(0.000, 0.000, 1.000, 1.000)" },
+                sequences.Select(sequence => string.Join(", ", InventoriesHandler.Instance.GetInventoryById(sequence.GetLinkedInventoryId()).GetInsideWorldObjects().Select(trait => trait.GetGeneticTraitType() + " " + trait.GetGeneticTraitValue() + " " + trait.GetColor()))));
+            Assert.Contains("\"gId\":\"DNASequence\"", SaveFromPauseMenu(game, "j23wild"));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void LarvaeAppearAroundThePlayerOutsideAndTheNearestIsGrabbed()
+        {
+            using GameSession game = LarvaeAround(500000, 2f);
+            List<WorldObject> larvae = LarvaeOnTheGround(game);
+            Assert.InRange(larvae.Count, 1, 5);
+            Vector3 to = larvae[0].GetPosition() - game.Player.transform.position;
+            game.Devices.Look(((System.MathF.Atan2(to.x, to.z) * 57.29578f - game.Player.transform.eulerAngles.y + 540) % 360 - 180) / 0.12f, 0);
+            Assert.True(game.RunUntil(() =>
+            {
+                game.Devices.Look(0, -15);
+                return game.Devices.Screen().Contains("ItemName: B");
+            }, 10f));
+            game.RunFor(1f);
+            Assert.Contains("ItemName: Butterfly larvae", game.Devices.Screen());
+            game.Tap("Action");
+            game.RunFor(1f);
+            Assert.Equal(new[] { "Butterfly1Larvae" }, game.Player.GetPlayerBackpack().GetInventory().GetInsideWorldObjects().Select(wo => wo.GetGroup().GetId()));
+            Assert.Empty(game.Exceptions);
+        }
+
+        // In the pod, no more larvae than the one the first placement may put before the player is known to be inside.
+        [Fact]
+        public void NoLarvaeBeforeTheirStageNorInThePod()
+        {
+            using (GameSession game = LarvaeAround(0, 2f))
+            {
+                Assert.Empty(LarvaeOnTheGround(game));
+            }
+            using GameSession inThePod = LarvaeAround(500000, 0f);
+            Assert.True(inThePod.Player.GetComponent<PlayerDirectEnvironment>().GetIsInLivable());
+            Assert.InRange(LarvaeOnTheGround(inThePod).Count, 0, 1);
+        }
+
+        // The player walks that long out of the pod, with that much heat, and stays there 20 s.
+        private static GameSession LarvaeAround(float heat, float walk)
+        {
+            GameSession game = GameSession.StartWithSaveFile("larvae", Save(heat, new string[0]));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.Devices.Move(0, 1);
+            game.RunFor(walk);
+            game.Devices.Move(0, 0);
+            game.RunFor(20f);
+            return game;
+        }
+
+        // The larvae on the ground within 20 m of the player, the nearest first.
+        private static List<WorldObject> LarvaeOnTheGround(GameSession game)
+        {
+            Vector3 player = game.Player.transform.position;
+            return WorldObjectsHandler.Instance.GetAllWorldObjects().Values.Where(wo => wo.GetGroup().GetId() == "Butterfly1Larvae" && wo.GetGameObject() != null && Vector3.Distance(wo.GetPosition(), player) <= 20)
+                .OrderBy(wo => Vector3.Distance(wo.GetPosition(), player)).ToList();
+        }
+
+        [Fact]
         public void MachinesStopWhenFullAndExtractorsMineStageExtrasOnlyOnceReached()
         {
             using GameSession game = GameSession.StartWithSaveFile("full", Save(0,

@@ -4,7 +4,8 @@ namespace SpaceCraft.Host
 {
     // The machines' groups and the items they use: ore extractors, an autocrafter, a disintegrator, an optimizer and
     // its fuses, a food grower (its vegetable is grabbed), an outside farm, an incubator, a beehive and bee larvae, a
-    // butterfly farm, butterfly larvae and their butterflies. Added to the game's groups before the static objects list is made.
+    // butterfly farm, butterfly larvae and their butterflies, the wild animals' herd. Added to the game's groups before
+    // the static objects list is made.
     public static class MachineAssets
     {
         public static void Create(GameAssets assets)
@@ -45,7 +46,10 @@ namespace SpaceCraft.Host
             GroupDataItem butterflyLarvae = Add(assets, GroupAssets.Item("Butterfly1Larvae", WorldPrefabs.Item("Butterfly1Larvae")));
             butterflyLarvae.itemSubCategory = DataConfig.ItemSubCategory.LarvaeButterfly;
             butterflyLarvae.growableGroup = butterfly;
+            butterflyLarvae.chanceToSpawn = 50;
             assets.Item("Vegetable0Growable").associatedGameObject.AddComponent<ActionGrabable>();
+
+            Add(assets, GroupAssets.Item("WildAnimalSpawner", WorldPrefabs.Item("WildAnimalSpawner")));
 
             GroupDataItem fuseHeat = Add(assets, GroupAssets.Item("FuseHeat1", WorldPrefabs.Item("FuseHeat1")));
             fuseHeat.itemSubCategory = DataConfig.ItemSubCategory.FuseHeat;
@@ -53,6 +57,18 @@ namespace SpaceCraft.Host
             GroupDataItem fuseProduction = Add(assets, GroupAssets.Item("FuseProduction1", WorldPrefabs.Item("FuseProduction1")));
             fuseProduction.itemSubCategory = DataConfig.ItemSubCategory.FuseProduction;
             fuseProduction.value = 100;
+        }
+
+        // Larvae appear on the ground around the player outside, from blue sky on, more of them up to the rain.
+        public static void LarvaeAround(PlayerLarvaeAround larvae, GameAssets assets)
+        {
+            larvae.isActive = true;
+            larvae.larvaesStart = assets.StageBlueSky;
+            larvae.larvaesEnd = assets.StageRainStart;
+            larvae.larvaesToSpawn = new List<GroupDataItem> { assets.Item("Butterfly1Larvae") };
+            larvae.maxLarvaeToSpawn = 10;
+            larvae.radius = 20;
+            larvae.updateInterval = 1;
         }
 
         private static void Machine(GroupDataConstructible machine, int inventorySize, float energy)

@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+namespace SpaceCraft.Host
+{
+    // The report's wild animals line: each wild spawner spot, its herd's inventory and the DNA sequences in it, each with
+    // its traits (species and value, colours); the larvae line: the larvae lying around the player.
+    public static class MachinesReport
+    {
+        public static void Write(TextWriter output)
+        {
+            PlayerMainController player = GameBoot.LocalPlayer();
+            if (player != null)
+            {
+                List<string> larvae = new List<string>();
+                foreach (WorldObject worldObject in WorldObjectsHandler.Instance.GetAllWorldObjects().Values)
+                {
+                    if (worldObject.GetGameObject() != null && player.GetPlayerLarvaeAround().larvaesToSpawn.Exists(group => group.id == worldObject.GetGroup().GetId()))
+                    {
+                        larvae.Add($"{worldObject.GetGroup().GetId()} {Vector3.Distance(worldObject.GetPosition(), player.transform.position):0} m away");
+                    }
+                }
+                output.WriteLine($"[Host] larvae around the player: {(larvae.Count == 0 ? "none" : string.Join(", ", larvae))}");
+            }
+            foreach (WorldAnimalSpawnerData spot in Object.FindObjectsByType<WorldAnimalSpawnerData>(FindObjectsSortMode.None))
+            {
+                int id = spot.GetComponentInParent<WorldUniqueId>().GetWorldUniqueId();
+                WorldObject herd = WorldObjectsHandler.Instance.GetWorldObjectViaId(id);
+                Inventory inventory = herd == null ? null : InventoriesHandler.Instance.GetInventoryById(herd.GetLinkedInventoryId());
+                List<string> sequences = new List<string>();
+                foreach (WorldObject sequence in inventory == null ? new List<WorldObject>() : new List<WorldObject>(inventory.GetInsideWorldObjects()))
+                {
+                    List<string> traits = new List<string>();
+                    foreach (WorldObject trait in InventoriesHandler.Instance.GetInventoryById(sequence.GetLinkedInventoryId()).GetInsideWorldObjects())
+                    {
+                        Color color = trait.GetColor();
+                        traits.Add($"{trait.GetGeneticTraitType()} {trait.GetGeneticTraitValue()} ({color.r:0.#}, {color.g:0.#}, {color.b:0.#})");
+                    }
+                    sequences.Add($"{sequence.GetGroup().GetId()} #{sequence.GetId()}: {string.Join(", ", traits)}");
+                }
+                Vector3 position = spot.transform.position;
+                output.WriteLine($"[Host] wild animal spawner #{id} at ({position.x:0}, {position.y:0}, {position.z:0}): "
+                    + (inventory == null ? "no herd" : $"inventory #{inventory.GetId()}, {string.Join("; ", sequences)}"));
+            }
+        }
+    }
+}
