@@ -11,22 +11,15 @@ namespace SpaceCraft.Host
         {
             assets.Item("DNASequence").unitMultiplierAnimals = 100;
             GroupDataItem iron = assets.Item("Iron");
-            GroupDataConstructible feeder = Add(assets, GroupAssets.Constructible("AnimalFeeder1", AnimalPrefabs.Feeder(), DataConfig.GroupCategory.Biomass, iron));
+            GroupDataConstructible feeder = assets.Add(GroupAssets.Constructible("AnimalFeeder1", AnimalPrefabs.Feeder(), DataConfig.GroupCategory.Biomass, iron));
             feeder.inventorySize = 4;
-            GroupDataConstructible enclosure = Add(assets, GroupAssets.Constructible("AnimalEnclosure1", AnimalPrefabs.Enclosure(feeder), DataConfig.GroupCategory.Biomass, iron, assets.Item("Silicon")));
+            GroupDataConstructible enclosure = assets.Add(GroupAssets.Constructible("AnimalEnclosure1", AnimalPrefabs.Enclosure(feeder), DataConfig.GroupCategory.Biomass, iron, assets.Item("Silicon")));
             enclosure.inventorySize = 4;
             enclosure.unitGenerationAnimals = 0.5f;
             assets.Planet.animals = new List<PlanetData.AnimalDefinition>
             {
                 new PlanetData.AnimalDefinition { id = 0, prefab = AnimalPrefabs.Animal("Animal0") }
             };
-        }
-
-        private static T Add<T>(GameAssets assets, T group) where T : GroupData
-        {
-            assets.Groups.Add(group.id, group);
-            assets.StaticAvailableObjects.groupsData.Add(group);
-            return group;
         }
     }
 }

@@ -8,16 +8,10 @@ namespace SpaceCraft.Host
         {
             GroupDataItem iron = assets.Item("Iron");
             GroupDataItem silicon = assets.Item("Silicon");
-            Add(assets, GroupAssets.Constructible("Room1", ConstructionPrefabs.Room(), DataConfig.GroupCategory.BaseBuilding, iron, iron));
-            Add(assets, GroupAssets.Constructible("WallGlass1", ConstructionPrefabs.PanelGhost("WallGlass1", DataConfig.BuildPanelType.Wall, DataConfig.BuildPanelSubType.WallGlass), DataConfig.GroupCategory.BaseBuilding, silicon));
-            Add(assets, GroupAssets.Constructible("FloorGlass1", ConstructionPrefabs.PanelGhost("FloorGlass1", DataConfig.BuildPanelType.Floor, DataConfig.BuildPanelSubType.FloorGlass), DataConfig.GroupCategory.BaseBuilding, silicon));
-            Add(assets, GroupAssets.Constructible("Recycler1", ConstructionPrefabs.Recycler(), DataConfig.GroupCategory.Machines, iron, silicon)).inventorySize = 1;
-        }
-
-        private static GroupDataConstructible Add(GameAssets assets, GroupDataConstructible group)
-        {
-            assets.Groups.Add(group.id, group);
-            return group;
+            assets.Add(GroupAssets.Constructible("Room1", ConstructionPrefabs.Room(), DataConfig.GroupCategory.BaseBuilding, iron, iron));
+            assets.Add(GroupAssets.Constructible("WallGlass1", ConstructionPrefabs.PanelGhost("WallGlass1", DataConfig.BuildPanelType.Wall, DataConfig.BuildPanelSubType.WallGlass), DataConfig.GroupCategory.BaseBuilding, silicon));
+            assets.Add(GroupAssets.Constructible("FloorGlass1", ConstructionPrefabs.PanelGhost("FloorGlass1", DataConfig.BuildPanelType.Floor, DataConfig.BuildPanelSubType.FloorGlass), DataConfig.GroupCategory.BaseBuilding, silicon));
+            assets.Add(GroupAssets.Constructible("Recycler1", ConstructionPrefabs.Recycler(), DataConfig.GroupCategory.Machines, iron, silicon)).inventorySize = 1;
         }
     }
 }

@@ -24,8 +24,7 @@ namespace SpaceCraft.Host
         private static GroupDataItem Add(GameAssets assets, GroupDataItem item, params GroupDataItem[] recipe)
         {
             GroupAssets.WithRecipe(item, recipe).craftableInList.Add(DataConfig.CraftableIn.CraftStationT1);
-            assets.Groups.Add(item.id, item);
-            return item;
+            return assets.Add(item);
         }
     }
 }

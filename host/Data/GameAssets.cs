@@ -199,9 +199,11 @@ namespace SpaceCraft.Host
             StaticAvailableObjects.groupsData = new List<GroupData>(Groups.Values);
         }
 
-        private T Add<T>(T group) where T : GroupData
+        // A group of the game's data; once the static data holds the groups, it too.
+        public T Add<T>(T group) where T : GroupData
         {
             Groups.Add(group.id, group);
+            StaticAvailableObjects?.groupsData.Add(group);
             return group;
         }
 

@@ -47,25 +47,18 @@ namespace SpaceCraft.Host
             return logistics;
         }
 
-        private static T Add<T>(GameAssets assets, T group) where T : GroupData
-        {
-            assets.Groups.Add(group.id, group);
-            assets.StaticAvailableObjects.groupsData.Add(group);
-            return group;
-        }
-
         private void CreateSpaceGroups(GameAssets assets)
         {
             GroupDataItem iron = assets.Item("Iron");
-            Rocket = Add(assets, GroupAssets.Item("RocketOxygen1", SpacePrefabs.Rocket("RocketOxygen1")));
+            Rocket = assets.Add(GroupAssets.Item("RocketOxygen1", SpacePrefabs.Rocket("RocketOxygen1")));
             Rocket.unitMultiplierOxygen = 100;
             GroupAssets.WithRecipe(Rocket, iron, iron, iron);
-            GroupDataConstructible multiplier = Add(assets, GroupAssets.Constructible(GameConfig.spaceGlobalMultipliersGroupIds[DataConfig.WorldUnitType.Oxygen],
+            GroupDataConstructible multiplier = assets.Add(GroupAssets.Constructible(GameConfig.spaceGlobalMultipliersGroupIds[DataConfig.WorldUnitType.Oxygen],
                 SpacePrefabs.SpaceMultiplier(DataConfig.WorldUnitType.Oxygen), DataConfig.GroupCategory.Misc));
             multiplier.inventorySize = 1000;
             multiplier.worlUnitMultiplied = DataConfig.WorldUnitType.Oxygen;
             multiplier.hideInCrafter = true;
-            Add(assets, GroupAssets.Constructible("Launchpad1", SpacePrefabs.LaunchPlatform(), DataConfig.GroupCategory.Machines, iron, iron));
+            assets.Add(GroupAssets.Constructible("Launchpad1", SpacePrefabs.LaunchPlatform(), DataConfig.GroupCategory.Machines, iron, iron));
         }
 
         // Iron is bought and sold; cobalt is only sold (a valuable).
@@ -77,19 +70,19 @@ namespace SpaceCraft.Host
             GroupDataItem cobalt = assets.Item("Cobalt");
             cobalt.tradeCategory = DataConfig.TradeCategory.hidden;
             cobalt.tradeValue = 10;
-            GroupDataConstructible platform = Add(assets, GroupAssets.Constructible("TradePlatform1", SpacePrefabs.TradePlatform(), DataConfig.GroupCategory.Machines, iron, iron, cobalt));
+            GroupDataConstructible platform = assets.Add(GroupAssets.Constructible("TradePlatform1", SpacePrefabs.TradePlatform(), DataConfig.GroupCategory.Machines, iron, iron, cobalt));
             platform.inventorySize = 4;
         }
 
         private void CreateLogisticGroups(GameAssets assets)
         {
             GroupDataItem iron = assets.Item("Iron");
-            Drone = Add(assets, GroupAssets.Item("Drone1", LogisticPrefabs.Drone()));
+            Drone = assets.Add(GroupAssets.Item("Drone1", LogisticPrefabs.Drone()));
             Drone.inventorySize = 1;
             GroupAssets.WithRecipe(Drone, iron, iron);
-            GroupDataConstructible station = Add(assets, GroupAssets.Constructible("DroneStation1", LogisticPrefabs.DroneStation(Drone), DataConfig.GroupCategory.Machines, iron, iron));
+            GroupDataConstructible station = assets.Add(GroupAssets.Constructible("DroneStation1", LogisticPrefabs.DroneStation(Drone), DataConfig.GroupCategory.Machines, iron, iron));
             station.inventorySize = 2;
-            GroupDataConstructible container = Add(assets, GroupAssets.Constructible("Container2", LogisticPrefabs.Container(), DataConfig.GroupCategory.BaseBuilding, iron, iron));
+            GroupDataConstructible container = assets.Add(GroupAssets.Constructible("Container2", LogisticPrefabs.Container(), DataConfig.GroupCategory.BaseBuilding, iron, iron));
             container.inventorySize = 10;
         }
 
@@ -97,9 +90,9 @@ namespace SpaceCraft.Host
         private void CreateGeneticsGroups(GameAssets assets)
         {
             GroupDataItem iron = assets.Item("Iron");
-            Bee = Add(assets, GroupAssets.Item("Bee1", WorldPrefabs.Item("Bee1")));
-            GroupDataItem red = Add(assets, GroupAssets.Item("FlowerRed", WorldPrefabs.Item("FlowerRed")));
-            GroupDataItem blue = Add(assets, GroupAssets.Item("FlowerBlue", WorldPrefabs.Item("FlowerBlue")));
+            Bee = assets.Add(GroupAssets.Item("Bee1", WorldPrefabs.Item("Bee1")));
+            GroupDataItem red = assets.Add(GroupAssets.Item("FlowerRed", WorldPrefabs.Item("FlowerRed")));
+            GroupDataItem blue = assets.Add(GroupAssets.Item("FlowerBlue", WorldPrefabs.Item("FlowerBlue")));
             Larvae = assets.Item("Bee1Larvae");
             Larvae.craftableInList = new List<DataConfig.CraftableIn> { DataConfig.CraftableIn.CraftIncubatorT1 };
             GroupAssets.WithRecipe(Larvae, assets.Item("DNASequence"));
@@ -109,9 +102,9 @@ namespace SpaceCraft.Host
                 Trait("TraitRed", DataConfig.GeneticTraitType.ColorA, Color.red, 0, red),
                 Trait("TraitBlue", DataConfig.GeneticTraitType.ColorB, Color.blue, 0, blue)
             };
-            Add(assets, GroupAssets.Constructible("DNAExtractor1", GeneticsPrefabs.Machine("DNAExtractor1", DataConfig.UiType.DNAExtractor), DataConfig.GroupCategory.Machines, iron)).inventorySize = 4;
-            Add(assets, GroupAssets.Constructible("DNASynthetizer1", GeneticsPrefabs.Machine("DNASynthetizer1", DataConfig.UiType.DNASynthetizer), DataConfig.GroupCategory.Machines, iron)).inventorySize = 4;
-            GroupDataConstructible incubator = Add(assets, GroupAssets.Constructible("Incubator1", GeneticsPrefabs.Machine("Incubator1", DataConfig.UiType.Genetics), DataConfig.GroupCategory.Machines, iron));
+            assets.Add(GroupAssets.Constructible("DNAExtractor1", GeneticsPrefabs.Machine("DNAExtractor1", DataConfig.UiType.DNAExtractor), DataConfig.GroupCategory.Machines, iron)).inventorySize = 4;
+            assets.Add(GroupAssets.Constructible("DNASynthetizer1", GeneticsPrefabs.Machine("DNASynthetizer1", DataConfig.UiType.DNASynthetizer), DataConfig.GroupCategory.Machines, iron)).inventorySize = 4;
+            GroupDataConstructible incubator = assets.Add(GroupAssets.Constructible("Incubator1", GeneticsPrefabs.Machine("Incubator1", DataConfig.UiType.Genetics), DataConfig.GroupCategory.Machines, iron));
             incubator.inventorySize = 2;
             incubator.unitGenerationEnergy = -0.5f;
         }
@@ -129,9 +122,9 @@ namespace SpaceCraft.Host
 
         private void CreateDepartureGroups(GameAssets assets)
         {
-            WardenKey = Add(assets, GroupAssets.Item("WardenKey", WorldPrefabs.Item("WardenKey")));
-            GoldenEffigy = Add(assets, GroupAssets.Item("GoldenEffigy", WorldPrefabs.Item("GoldenEffigy")));
-            GroupDataConstructible platform = Add(assets, GroupAssets.Constructible("DeparturePlatform", SpacePrefabs.DeparturePlatform(assets), DataConfig.GroupCategory.Machines, assets.Item("Iron")));
+            WardenKey = assets.Add(GroupAssets.Item("WardenKey", WorldPrefabs.Item("WardenKey")));
+            GoldenEffigy = assets.Add(GroupAssets.Item("GoldenEffigy", WorldPrefabs.Item("GoldenEffigy")));
+            GroupDataConstructible platform = assets.Add(GroupAssets.Constructible("DeparturePlatform", SpacePrefabs.DeparturePlatform(assets), DataConfig.GroupCategory.Machines, assets.Item("Iron")));
             platform.inventorySize = 4;
 
             WardenDeviceExplosion = ScriptableObject.CreateInstance<StoryEventData>();

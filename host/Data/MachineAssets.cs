@@ -13,48 +13,48 @@ namespace SpaceCraft.Host
             GroupDataItem iron = assets.Item("Iron");
             GroupDataItem cobalt = assets.Item("Cobalt");
             GroupDataItem silicon = assets.Item("Silicon");
-            GroupDataItem titanium = Add(assets, GroupAssets.Item("Titanium", WorldPrefabs.Item("Titanium")));
-            Add(assets, GroupAssets.Item("Iridium", WorldPrefabs.Item("Iridium")));
+            GroupDataItem titanium = assets.Add(GroupAssets.Item("Titanium", WorldPrefabs.Item("Titanium")));
+            assets.Add(GroupAssets.Item("Iridium", WorldPrefabs.Item("Iridium")));
 
-            GroupDataConstructible veins = Add(assets, GroupAssets.Constructible("OreExtractor2", MachinePrefabs.OreExtractorVeins(new List<GroupData> { iron }, assets.StageBlueSky, new List<GroupData> { titanium }), DataConfig.GroupCategory.Machines, iron, titanium));
+            GroupDataConstructible veins = assets.Add(GroupAssets.Constructible("OreExtractor2", MachinePrefabs.OreExtractorVeins(new List<GroupData> { iron }, assets.StageBlueSky, new List<GroupData> { titanium }), DataConfig.GroupCategory.Machines, iron, titanium));
             Machine(veins, 12, -1f);
-            GroupDataConstructible selector = Add(assets, GroupAssets.Constructible("OreExtractor3", MachinePrefabs.OreExtractorSelector(new List<GroupData> { iron, cobalt, silicon }), DataConfig.GroupCategory.Machines, iron, titanium));
+            GroupDataConstructible selector = assets.Add(GroupAssets.Constructible("OreExtractor3", MachinePrefabs.OreExtractorSelector(new List<GroupData> { iron, cobalt, silicon }), DataConfig.GroupCategory.Machines, iron, titanium));
             Machine(selector, 12, -1f);
-            GroupDataConstructible autoCrafter = Add(assets, GroupAssets.Constructible("AutoCrafter1", MachinePrefabs.AutoCrafter(), DataConfig.GroupCategory.Machines, iron, silicon));
+            GroupDataConstructible autoCrafter = assets.Add(GroupAssets.Constructible("AutoCrafter1", MachinePrefabs.AutoCrafter(), DataConfig.GroupCategory.Machines, iron, silicon));
             Machine(autoCrafter, 8, -0.5f);
-            GroupDataConstructible disintegrator = Add(assets, GroupAssets.Constructible("Disintegrator1", MachinePrefabs.Disintegrator(), DataConfig.GroupCategory.Machines, iron, cobalt));
+            GroupDataConstructible disintegrator = assets.Add(GroupAssets.Constructible("Disintegrator1", MachinePrefabs.Disintegrator(), DataConfig.GroupCategory.Machines, iron, cobalt));
             Machine(disintegrator, 4, -0.5f);
             disintegrator.secondaryInventoriesSize = new List<int> { 4 };
-            GroupDataConstructible optimizer = Add(assets, GroupAssets.Constructible("Optimizer1", MachinePrefabs.Optimizer(), DataConfig.GroupCategory.Machines, iron, silicon));
+            GroupDataConstructible optimizer = assets.Add(GroupAssets.Constructible("Optimizer1", MachinePrefabs.Optimizer(), DataConfig.GroupCategory.Machines, iron, silicon));
             optimizer.inventorySize = 2;
 
-            GroupDataConstructible grower = Add(assets, GroupAssets.Constructible("VegetableGrower1", MachinePrefabs.FoodGrower(), DataConfig.GroupCategory.Biomass, iron, silicon));
+            GroupDataConstructible grower = assets.Add(GroupAssets.Constructible("VegetableGrower1", MachinePrefabs.FoodGrower(), DataConfig.GroupCategory.Biomass, iron, silicon));
             Machine(grower, 1, -0.5f);
-            GroupDataConstructible outsideGrower = Add(assets, GroupAssets.Constructible("OutsideGrower1", MachinePrefabs.OutsideGrower(), DataConfig.GroupCategory.Biomass, iron, silicon));
+            GroupDataConstructible outsideGrower = assets.Add(GroupAssets.Constructible("OutsideGrower1", MachinePrefabs.OutsideGrower(), DataConfig.GroupCategory.Biomass, iron, silicon));
             Machine(outsideGrower, 2, -0.5f);
-            GroupDataConstructible incubator = Add(assets, GroupAssets.Constructible("SeedIncubator1", MachinePrefabs.Incubator(), DataConfig.GroupCategory.Biomass, iron, cobalt));
+            GroupDataConstructible incubator = assets.Add(GroupAssets.Constructible("SeedIncubator1", MachinePrefabs.Incubator(), DataConfig.GroupCategory.Biomass, iron, cobalt));
             Machine(incubator, 2, -0.5f);
-            GroupDataConstructible beehive = Add(assets, GroupAssets.Constructible("Beehive1", MachinePrefabs.Beehive(), DataConfig.GroupCategory.Biomass, iron, silicon));
+            GroupDataConstructible beehive = assets.Add(GroupAssets.Constructible("Beehive1", MachinePrefabs.Beehive(), DataConfig.GroupCategory.Biomass, iron, silicon));
             Machine(beehive, 2, 0);
             beehive.unitGenerationInsects = 0.5f;
-            GroupDataItem bees = Add(assets, GroupAssets.Item("Bee1Larvae", WorldPrefabs.Item("Bee1Larvae")));
+            GroupDataItem bees = assets.Add(GroupAssets.Item("Bee1Larvae", WorldPrefabs.Item("Bee1Larvae")));
             bees.itemSubCategory = DataConfig.ItemSubCategory.LarvaeBee;
             bees.unitMultiplierInsects = 200;
-            Add(assets, GroupAssets.Constructible("ButterflyFarm1", MachinePrefabs.ButterflyFarm(), DataConfig.GroupCategory.Biomass, iron, silicon)).inventorySize = 2;
-            GroupDataItem butterfly = Add(assets, GroupAssets.Item("Butterfly1", MachinePrefabs.Insect("Butterfly1")));
+            assets.Add(GroupAssets.Constructible("ButterflyFarm1", MachinePrefabs.ButterflyFarm(), DataConfig.GroupCategory.Biomass, iron, silicon)).inventorySize = 2;
+            GroupDataItem butterfly = assets.Add(GroupAssets.Item("Butterfly1", MachinePrefabs.Insect("Butterfly1")));
             butterfly.associatedGameObject.GetComponent<FlockChild>().flockGroup = butterfly;
-            GroupDataItem butterflyLarvae = Add(assets, GroupAssets.Item("Butterfly1Larvae", WorldPrefabs.Item("Butterfly1Larvae")));
+            GroupDataItem butterflyLarvae = assets.Add(GroupAssets.Item("Butterfly1Larvae", WorldPrefabs.Item("Butterfly1Larvae")));
             butterflyLarvae.itemSubCategory = DataConfig.ItemSubCategory.LarvaeButterfly;
             butterflyLarvae.growableGroup = butterfly;
             butterflyLarvae.chanceToSpawn = 50;
             assets.Item("Vegetable0Growable").associatedGameObject.AddComponent<ActionGrabable>();
 
-            Add(assets, GroupAssets.Item("WildAnimalSpawner", WorldPrefabs.Item("WildAnimalSpawner")));
+            assets.Add(GroupAssets.Item("WildAnimalSpawner", WorldPrefabs.Item("WildAnimalSpawner")));
 
-            GroupDataItem fuseHeat = Add(assets, GroupAssets.Item("FuseHeat1", WorldPrefabs.Item("FuseHeat1")));
+            GroupDataItem fuseHeat = assets.Add(GroupAssets.Item("FuseHeat1", WorldPrefabs.Item("FuseHeat1")));
             fuseHeat.itemSubCategory = DataConfig.ItemSubCategory.FuseHeat;
             fuseHeat.unitMultiplierHeat = 200;
-            GroupDataItem fuseProduction = Add(assets, GroupAssets.Item("FuseProduction1", WorldPrefabs.Item("FuseProduction1")));
+            GroupDataItem fuseProduction = assets.Add(GroupAssets.Item("FuseProduction1", WorldPrefabs.Item("FuseProduction1")));
             fuseProduction.itemSubCategory = DataConfig.ItemSubCategory.FuseProduction;
             fuseProduction.value = 100;
         }
@@ -75,12 +75,6 @@ namespace SpaceCraft.Host
         {
             machine.inventorySize = inventorySize;
             machine.unitGenerationEnergy = energy;
-        }
-
-        private static T Add<T>(GameAssets assets, T group) where T : GroupData
-        {
-            assets.Groups.Add(group.id, group);
-            return group;
         }
     }
 }

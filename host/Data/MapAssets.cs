@@ -9,8 +9,7 @@ namespace SpaceCraft.Host
             foreach (string id in new[] { "RocketMap1", "RocketMap2", "RocketInformations1" })
             {
                 GroupDataItem rocket = GroupAssets.Item(id, SpacePrefabs.Rocket(id));
-                assets.Groups.Add(rocket.id, rocket);
-                assets.StaticAvailableObjects.groupsData.Add(rocket);
+                assets.Add(rocket);
             }
         }
     }

@@ -41,14 +41,14 @@ namespace SpaceCraft.Host
             GroupDataItem iron = assets.Item("Iron");
             GroupDataItem silicon = assets.Item("Silicon");
             BlueprintChip = assets.Item("BlueprintT1");
-            Antenna = Add(assets, GroupAssets.Constructible("Antenna1", WorldPrefabs.Building("Antenna1", new Vector3(1, 4, 1)), DataConfig.GroupCategory.BaseBuilding, iron, iron));
-            Add(assets, GroupAssets.Constructible("ScreenUnlockables", Screen("ScreenUnlockables", DataConfig.UiType.Blueprints), DataConfig.GroupCategory.BaseBuilding, iron, silicon));
-            Add(assets, GroupAssets.Constructible("ScreenMessage", Screen("ScreenMessage", DataConfig.UiType.Messages), DataConfig.GroupCategory.BaseBuilding, iron, silicon));
+            Antenna = assets.Add(GroupAssets.Constructible("Antenna1", WorldPrefabs.Building("Antenna1", new Vector3(1, 4, 1)), DataConfig.GroupCategory.BaseBuilding, iron, iron));
+            assets.Add(GroupAssets.Constructible("ScreenUnlockables", Screen("ScreenUnlockables", DataConfig.UiType.Blueprints), DataConfig.GroupCategory.BaseBuilding, iron, silicon));
+            assets.Add(GroupAssets.Constructible("ScreenMessage", Screen("ScreenMessage", DataConfig.UiType.Messages), DataConfig.GroupCategory.BaseBuilding, iron, silicon));
 
-            Add(assets, GroupAssets.Constructible("Desk1", WorldPrefabs.Building("Desk1", new Vector3(2, 1, 1)), DataConfig.GroupCategory.BaseBuilding, iron)).unlockingValue = 500;
-            Add(assets, GroupAssets.WithRecipe(GroupAssets.Item("Fabric1", WorldPrefabs.Item("Fabric1")), silicon)).unlockingValue = 2000;
-            GroupDataConstructible bed = Add(assets, GroupAssets.Constructible("Bed1", WorldPrefabs.Building("Bed1", new Vector3(2, 1, 1)), DataConfig.GroupCategory.BaseBuilding, iron));
-            GroupDataConstructible chair = Add(assets, GroupAssets.Constructible("Chair1", WorldPrefabs.Building("Chair1", new Vector3(1, 1, 1)), DataConfig.GroupCategory.BaseBuilding, iron));
+            assets.Add(GroupAssets.Constructible("Desk1", WorldPrefabs.Building("Desk1", new Vector3(2, 1, 1)), DataConfig.GroupCategory.BaseBuilding, iron)).unlockingValue = 500;
+            assets.Add(GroupAssets.WithRecipe(GroupAssets.Item("Fabric1", WorldPrefabs.Item("Fabric1")), silicon)).unlockingValue = 2000;
+            GroupDataConstructible bed = assets.Add(GroupAssets.Constructible("Bed1", WorldPrefabs.Building("Bed1", new Vector3(2, 1, 1)), DataConfig.GroupCategory.BaseBuilding, iron));
+            GroupDataConstructible chair = assets.Add(GroupAssets.Constructible("Chair1", WorldPrefabs.Building("Chair1", new Vector3(1, 1, 1)), DataConfig.GroupCategory.BaseBuilding, iron));
             bed.unlockingWorldUnit = DataConfig.WorldUnitType.Null;
             chair.unlockingWorldUnit = DataConfig.WorldUnitType.Null;
             assets.UnlockingData.tier1GroupToUnlock.Add(bed);
@@ -70,13 +70,6 @@ namespace SpaceCraft.Host
             EventBlueSky.meteoDataEvent = assets.Planet.meteoEvents[0];
             EventBlueSky.unlockGroupOnReceive = Antenna;
             assets.Planet.availableStoryEvents.AddRange(new[] { EventLanding, EventBlueSky });
-        }
-
-        private static T Add<T>(GameAssets assets, T group) where T : GroupData
-        {
-            assets.Groups.Add(group.id, group);
-            assets.StaticAvailableObjects.groupsData.Add(group);
-            return group;
         }
 
         // A wall screen whose model opens a window when the player acts on it.

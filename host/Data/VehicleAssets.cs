@@ -16,9 +16,9 @@ namespace SpaceCraft.Host
             vehicle.craftedInWorld = true;
             vehicle.inventorySize = 8;
             vehicle.secondaryInventoriesSize = new List<int> { 2 };
-            assets.Groups.Add(vehicle.id, vehicle);
+            assets.Add(vehicle);
             GroupDataConstructible garage = GroupAssets.Constructible("VehicleGarage1", VehiclePrefabs.Garage(), DataConfig.GroupCategory.Machines, iron, iron, cobalt);
-            assets.Groups.Add(garage.id, garage);
+            assets.Add(garage);
             Chip(assets, "VehicleStorage1", DataConfig.EquipableType.BackpackIncrease, 4, iron, iron);
             Chip(assets, "VehicleExpansion1", DataConfig.EquipableType.EquipmentIncrease, 1, iron, cobalt);
             Chip(assets, "VehicleSpeed1", DataConfig.EquipableType.Speed, 30, cobalt, cobalt);
@@ -30,7 +30,7 @@ namespace SpaceCraft.Host
             chip.itemSubCategory = DataConfig.ItemSubCategory.VehicleEquipment;
             chip.equipableType = type;
             chip.value = value;
-            assets.Groups.Add(id, chip);
+            assets.Add(chip);
         }
     }
 }
