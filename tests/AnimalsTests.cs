@@ -123,9 +123,10 @@ namespace SpaceCraft.Tests
             return game.Player.GetPlayerBackpack().GetInventory().GetInsideWorldObjects().Where(wo => wo.GetGroup().GetId() == "GeneticTrait");
         }
 
+        // The animals about the enclosure at 506,20,500 (the wild herd stands 30 m behind the pod).
         private static AIAnimalStateController[] Animals()
         {
-            return Object.FindObjectsByType<AIAnimalStateController>(FindObjectsSortMode.None);
+            return Object.FindObjectsByType<AIAnimalStateController>(FindObjectsSortMode.None).Where(animal => Vector3.Distance(animal.transform.position, new Vector3(506, 20, 500)) < 15).ToArray();
         }
 
         // The save with the host player in it, its backpack inventory 1 and equipment 2.

@@ -223,6 +223,9 @@ namespace SpaceCraft.Tests
             Assert.InRange(larvae.Count, 1, 5);
             Vector3 to = larvae[0].GetPosition() - game.Player.transform.position;
             game.Devices.Look(((System.MathF.Atan2(to.x, to.z) * 57.29578f - game.Player.transform.eulerAngles.y + 540) % 360 - 180) / 0.12f, 0);
+            game.Devices.Move(0, 1);
+            Assert.True(game.RunUntil(() => Vector3.Distance(larvae[0].GetPosition(), game.Player.transform.position) < 2.5f, 10f));
+            game.Devices.Move(0, 0);
             Assert.True(game.RunUntil(() =>
             {
                 game.Devices.Look(0, -15);
