@@ -69,6 +69,12 @@ namespace UnityEngine
             return result;
         }
 
+        // Engine.Reset: the colliders of earlier runs (their prefabs too) are no longer met.
+        internal static void ForgetAll()
+        {
+            s_live.Clear();
+        }
+
         // Live, enabled, on an active GameObject of a loaded scene (prefabs are outside every scene).
         internal bool IsQueryable
         {

@@ -89,6 +89,15 @@ namespace UnityEngine
         {
         }
 
+        // Engine.Reset: the colliders, terrains, moving bodies and trigger overlaps of earlier runs are forgotten.
+        internal static void ForgetAll()
+        {
+            Collider.ForgetAll();
+            Terrain.ForgetAll();
+            Rigidbody.ForgetAll();
+            s_triggerPairs = new Dictionary<long, Collider[]>();
+        }
+
         // One physics step: sends OnTriggerEnter / OnTriggerStay / OnTriggerExit for the trigger overlaps that began, go on or ended.
         // Like Unity, a pair counts only when one side has a Rigidbody or is a CharacterController.
         public static void Simulate(float step)

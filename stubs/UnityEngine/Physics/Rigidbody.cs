@@ -62,5 +62,11 @@ namespace UnityEngine
                 }
             }
         }
+
+        // Engine.Reset: the bodies of earlier runs no longer move.
+        internal static void ForgetAll()
+        {
+            s_moving.Clear();
+        }
     }
 }

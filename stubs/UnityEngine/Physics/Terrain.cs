@@ -35,6 +35,12 @@ namespace UnityEngine
             }
         }
 
+        // Engine.Reset: the terrains of earlier runs are no longer met.
+        internal static void ForgetAll()
+        {
+            s_terrains.Clear();
+        }
+
         public TerrainData terrainData { get; set; }
 
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.TwoSided;

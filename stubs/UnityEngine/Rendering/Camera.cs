@@ -38,6 +38,12 @@ namespace UnityEngine
             }
         }
 
+        // Engine.Reset: the cameras of earlier runs are no longer met.
+        internal static void ForgetAll()
+        {
+            s_cameras.Clear();
+        }
+
         public float fieldOfView { get; set; } = 60f;
 
         public float nearClipPlane { get; set; } = 0.3f;

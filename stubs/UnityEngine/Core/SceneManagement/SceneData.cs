@@ -1,4 +1,4 @@
-// Stand-in helper for UnityEngine.SceneManagement (Unity engine): what the engine keeps about one scene (name, state, root objects).
+// Stand-in helper for UnityEngine.SceneManagement (Unity engine): what the engine keeps about one scene (name, state, root objects, the prefabs its builder made).
 using System.Collections.Generic;
 
 namespace UnityEngine.SceneManagement
@@ -20,5 +20,8 @@ namespace UnityEngine.SceneManagement
         public bool IsUnloaded { get; set; }
 
         public List<GameObject> Roots { get; } = new List<GameObject>();
+
+        // The prefabs its builder made: the scene's assets, destroyed when it unloads.
+        public List<GameObject> Prefabs { get; } = new List<GameObject>();
     }
 }

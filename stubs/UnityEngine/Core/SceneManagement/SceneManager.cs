@@ -16,6 +16,7 @@ namespace UnityEngine.SceneManagement
         private static readonly Stack<int> _creationTargets = new Stack<int>();
         private static SceneData _active;
         private static SceneData _dontDestroyOnLoad;
+        private static SceneData _building;
         private static int _lastHandle;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
@@ -121,6 +122,11 @@ namespace UnityEngine.SceneManagement
         internal static void PopCreationTarget()
         {
             _creationTargets.Pop();
+        }
+
+        internal static void NotePrefab(GameObject prefab)
+        {
+            _building?.Prefabs.Add(prefab);
         }
 
         internal static void AddRoot(GameObject gameObject)
@@ -253,6 +259,8 @@ namespace UnityEngine.SceneManagement
             Scene scene = new Scene(data.Handle);
             Objects.BeginBatch();
             _creationTargets.Push(data.Handle);
+            SceneData outer = _building;
+            _building = data;
             try
             {
                 _builders[sceneName](scene);
@@ -263,6 +271,7 @@ namespace UnityEngine.SceneManagement
             }
             finally
             {
+                _building = outer;
                 _creationTargets.Pop();
                 data.IsLoaded = true;
                 Objects.EndBatch();
@@ -278,6 +287,11 @@ namespace UnityEngine.SceneManagement
                 Objects.DestroyNow(root);
             }
             data.Roots.Clear();
+            foreach (GameObject prefab in data.Prefabs)
+            {
+                Objects.DestroyNow(prefab);
+            }
+            data.Prefabs.Clear();
             data.IsUnloaded = true;
             _loaded.Remove(data);
             if (_active == data)

@@ -144,7 +144,8 @@ namespace UnityEngine.StandIn
 
         /// <summary>
         /// Back to a fresh start (for tests): unloads every scene (destroying its objects), empties the destroy queue,
-        /// forgets scene builders, registered resources and PlayerPrefs read from disk, and resets time, the frame loop
+        /// forgets scene builders, registered resources, PlayerPrefs read from disk and the registries of colliders, terrains,
+        /// moving bodies and cameras (prefabs included), and resets time, the frame loop
         /// (frame and fixed times, pending fixed time), cursor and log filter.
         /// </summary>
         public static void Reset()
@@ -157,6 +158,8 @@ namespace UnityEngine.StandIn
             FixedTime = DefaultFixedTime;
             ResourceAssets.Clear();
             PlayerPrefs.Forget();
+            Physics.ForgetAll();
+            Camera.ForgetAll();
             _time = 0d;
             _unscaledTime = 0d;
             Time.time = 0f;

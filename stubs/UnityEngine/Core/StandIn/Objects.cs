@@ -76,6 +76,7 @@ namespace UnityEngine.StandIn
         /// <summary>
         /// Makes a prefab: a GameObject outside every scene (not found, never updated) that Instantiate copies.
         /// GameObjects created inside <paramref name="build"/> are prefab parts too; parent them under the root.
+        /// One made while a scene is built belongs to that scene, and is destroyed when the scene unloads.
         /// </summary>
         public static GameObject CreatePrefab(string name, Action<GameObject> build = null)
         {
@@ -84,6 +85,7 @@ namespace UnityEngine.StandIn
             {
                 GameObject prefab = new GameObject(name);
                 build?.Invoke(prefab);
+                SceneManager.NotePrefab(prefab);
                 return prefab;
             }
             finally
