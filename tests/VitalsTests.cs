@@ -28,11 +28,17 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
+        // J39: the creative toggle, on then off, gives the drain back.
         [Fact]
         public void TheDrainFollowsTheSettingsModifierAndThePondFillsWaterUpToItsMaximum()
         {
             using GameSession game = Join(PlayerSave.Text(PlanetPropsBuilder.PondPosition + new Vector3(-4, 0, 0), 100, 65, 100, new string[0], new[] { "WaterFilter" }, 0.5));
             PlayerGaugesHandler gauges = game.Player.GetGaugesHandler();
+            game.Devices.Press("DevSecretKey");
+            game.Devices.Tap("TogglePlayMode");
+            game.RunFor(0.5f);
+            game.Devices.Tap("TogglePlayMode");
+            game.Devices.Release("DevSecretKey");
             float water = gauges.GetPlayerThirstValue();
             float health = gauges.GetPlayerHealthValue();
             game.RunFor(10f);

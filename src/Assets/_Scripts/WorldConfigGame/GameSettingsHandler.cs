@@ -16,6 +16,7 @@ namespace SpaceCraft
         private NetworkVariable<FixedString4096Bytes> _source = new NetworkVariable<FixedString4096Bytes>();
         private NetworkVariable<int> _numPlayers = new NetworkVariable<int>(0);
         private JsonableGameState _gameSettings;
+        private float _gaugeDrainBeforeCreative;
         
         public override void OnNetworkSpawn()
         {
@@ -135,10 +136,13 @@ namespace SpaceCraft
         
         public void TogglePlayMode()
         {
+            if (!_gameSettings.GetFreeCraft())
+            {
+                _gaugeDrainBeforeCreative = _gameSettings.GetModifierGaugeDrain();
+            }
             _gameSettings.SetFreeCraft(!_gameSettings.GetFreeCraft());
             _gameSettings.SetEverythingUnlocked(_gameSettings.GetFreeCraft());
-            _gameSettings.SetGaugeDrain(_gameSettings.GetFreeCraft() ? 0.0f : 
-                Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().GetModifierGaugeDrain());
+            _gameSettings.SetGaugeDrain(_gameSettings.GetFreeCraft() ? 0.0f : _gaugeDrainBeforeCreative);
             string message = _gameSettings.GetFreeCraft() ? "Creative mode ON" : "Creative mode OFF";
             Managers.GetManager<DisplayersHandler>().GetInformationsDisplayer()
                 .AddInformation(0.75f, message, DataConfig.UiInformationsType.Tutorial);
