@@ -10,15 +10,19 @@ namespace SpaceCraft.Tests
     // Issue 15: other machines' players joining and leaving the host, and the chat.
     public class MultiplayerTests
     {
-        // J35: a second player joins with the game's version and the session id: it gets a player object, is listed with
-        // a map marker, and does not see the host's player while far; leaving keeps its state for the save.
+        // J35: a second player joins with the game's version and the session id: it gets a player object where it was saved,
+        // is listed with a map marker, and does not see the host's player while far; leaving keeps its state for the save.
         [Fact]
         public void ASecondPlayerJoinsIsListedAndCulledAndLeavingKeepsItsState()
         {
-            using GameSession game = GameSession.Start("multi");
+            using GameSession game = GameSession.StartWithSaveFile("multi", PlayerSave.Text(PlanetSceneBuilder.SpawnPoint, 100, 100, 100, new string[0], new string[0])
+                .Replace("\"host\":true}", "\"host\":true}|{\"name\":\"Bob\",\"inventoryId\":3,\"equipmentId\":4,\"playerPosition\":\"700,20,500\",\"playerRotation\":\"0,0,0,1\",\"playerGaugeOxygen\":100,\"playerGaugeThirst\":100,\"playerGaugeHealth\":100}")
+                .Replace("\"size\":4}", "\"size\":4}|{\"id\":3,\"woIds\":\"\",\"size\":12}|{\"id\":4,\"woIds\":\"\",\"size\":4}"));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
             Assert.Null(RemoteClients.Join("Bob"));
             game.RunFor(0.5f);
             PlayerMainController bob = Bob();
+            Assert.Equal(new Vector3(700, 20, 500), bob.transform.position);
             Assert.NotNull(bob.GetPlayerBackpack().GetInventory());
             Assert.Equal(2, PlayersDataManager.Instance.GetPlayerDataCount());
             Assert.Contains(PlayersDataManager.Instance.GetComponentsInChildren<TMP_Text>(true), text => text.text == "Bob");
@@ -30,7 +34,7 @@ namespace SpaceCraft.Tests
             game.Tap("Escape");
             game.RunFor(0.5f);
             Assert.True(game.Devices.Click("UiWindowPause/Save"));
-            Assert.Contains("\"name\":\"Bob\"", File.ReadAllText(game.SaveFilePath("multi")));
+            Assert.Contains("\"name\":\"Bob\",\"inventoryId\":3,\"equipmentId\":4,\"playerPosition\":\"700,20,500\"", File.ReadAllText(game.SaveFilePath("multi")));
             Assert.Empty(game.Exceptions);
         }
 
@@ -90,7 +94,6 @@ namespace SpaceCraft.Tests
             WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("RocketMap1"), new Vector3(0, -100, 0), Quaternion.identity);
             Assert.Null(RemoteClients.Join("Bob"));
             game.RunFor(0.5f);
-            Bob().transform.position = PlanetSceneBuilder.SpawnPoint + new Vector3(60, 0, 0); // where Bob's own game moved him
             game.Tap("ShowMap");
             game.RunFor(0.5f);
             UiWindowMap map = Object.FindFirstObjectByType<UiWindowMap>();

@@ -7,13 +7,15 @@ namespace SpaceCraft.Host
 {
     // The stand-in for the game running on other machines as clients of this host: a client connects with its version and
     // the session id (the approval as coded decides), and once its player object is spawned it does what its own
-    // PlayerMainController does as owner: tells the server it is ready, with its name. A client leaves by disconnecting.
+    // PlayerMainController does as owner: tells the server it is ready, with its name, and places its player where the server's
+    // InitPlayerClientRpc says (the host sees it there). A client leaves by disconnecting.
     public static class RemoteClients
     {
         // What kept the client out (the decline reason, translated), or null once joined.
         public static string Join(string playerName, string version = null)
         {
             string payload = $"{version ?? Application.version}|{Managers.GetManager<SavedDataHandler>().sessionId}";
+            NetworkManager.Singleton.StandInClientRpc = OnClientRpc;
             if (!NetworkManager.Singleton.ConnectStandInClient(Encoding.ASCII.GetBytes(payload), out ulong clientId, out string reason))
             {
                 return "refused: " + Localization.GetLocalizedString(reason);
@@ -29,6 +31,16 @@ namespace SpaceCraft.Host
                 }
             }
             return "no player object";
+        }
+
+        // The client's game runs InitPlayerClientRpc: its player placed at the position and turned to the heading sent.
+        private static void OnClientRpc(NetworkBehaviour target, string rpcName, object[] args)
+        {
+            if (rpcName == "InitPlayerClientRpc")
+            {
+                Quaternion rotation = (Quaternion)args[3];
+                ((PlayerMainController)target).SetPlayerPlacement((Vector3)args[2], Quaternion.LookRotation(Quaternion.Euler(0.0f, rotation.eulerAngles.y, 0.0f) * Vector3.forward, Vector3.up));
+            }
         }
 
         // The remote player of that name disconnects; false when there is none.

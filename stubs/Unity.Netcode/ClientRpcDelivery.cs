@@ -1,7 +1,7 @@
 // Stand-in for the part of Netcode for GameObjects' IL post-processing that sends a client RPC only to its target
 // clients: the game's client RPCs run as direct calls, so a call whose ClientRpcParams do not name this process's own
 // client (say, the other players in range when there are none, or only a joined player, whose game runs elsewhere) is
-// dropped instead of running here. Done with Harmony.
+// dropped instead of running here, and handed to NetworkManager.StandInClientRpc. Done with Harmony.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -54,8 +54,8 @@ namespace Unity.Netcode
             }
         }
 
-        // False (the call is dropped) when the RPC's parameters target a list of clients without the local one.
-        private static bool Prefix(object[] __args)
+        // False (the call is dropped, handed to the stand-in clients) when the RPC's parameters target a list of clients without the local one.
+        private static bool Prefix(NetworkBehaviour __instance, MethodBase __originalMethod, object[] __args)
         {
             foreach (object argument in __args)
             {
@@ -70,6 +70,7 @@ namespace Unity.Netcode
                             return true;
                         }
                     }
+                    NetworkManager.Singleton?.StandInClientRpc?.Invoke(__instance, __originalMethod.Name, __args);
                     return false;
                 }
             }

@@ -25,6 +25,9 @@ namespace Unity.Netcode
 
         public Action<ConnectionApprovalRequest, ConnectionApprovalResponse> ConnectionApprovalCallback;
 
+        // A client RPC aimed only at stand-in clients (their game runs elsewhere, not here): the behaviour, the RPC's name, its arguments.
+        public Action<NetworkBehaviour, string, object[]> StandInClientRpc;
+
         public event Action<ulong> OnClientDisconnectCallback;
 
         public event Action<bool> OnClientStopped;
