@@ -2,12 +2,13 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
 using UnityEngine.UI;
 
 namespace SpaceCraft.Host
 {
     // The main menu scene "Intro": the menu (Intro and the containers it shows and hides), the save choice
-    // (SaveFilesSelector) with its new-game settings window (GameSettingsUi), the gamepad's GamepadConfig and the
+    // (SaveFilesSelector: its list and the prefab of a save's button) with its new-game settings window (GameSettingsUi), the gamepad's GamepadConfig and the
     // handlers the game keeps across scenes (SavedDataHandler, StaticDataHandler, SteamRichPresence: a Steam invite's join).
     public class IntroSceneBuilder
     {
@@ -39,7 +40,13 @@ namespace SpaceCraft.Host
             GamepadConfigBuilder.Build(canvas, _assets.Controls);
 
             GameObject saveFiles = Ui.Node("SaveFilesContainer", canvas, false);
-            Ui.Node("SaveFilesList", saveFiles);
+            selector.saveFilesList = Ui.Node("SaveFilesList", saveFiles);
+            selector.saveFileButton = Objects.CreatePrefab("SaveFile", root =>
+            {
+                root.AddComponent<RectTransform>();
+                root.AddComponent<Button>();
+                Ui.Text("Label", root);
+            }).GetComponent<Button>();
 
             Intro intro = new GameObject("Intro").AddComponent<Intro>();
             intro.saveFilesContainer = saveFiles;
