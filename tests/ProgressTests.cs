@@ -159,22 +159,22 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // J16: the achievements of the stage reached, a building built, an item found and a place walked into are asked
-        // of the platforms (Steam is not running: not asked; GOG has no one signed in: refused, and the game goes on).
+        // J16: the achievements of the stage reached, a building built and a place walked into are asked of the platforms
+        // (Steam is not running: not asked; GOG has no one signed in: refused, and the game goes on). The DNA sequence's
+        // is left out: the wild herd's sequences ask it in every game, whatever the player does.
         [Fact]
-        public void AchievementsOfTheBlueSkyAnExtractorADnaSequenceAndAPlaceWalkedInto()
+        public void AchievementsOfTheBlueSkyAnExtractorAndAPlaceWalkedInto()
         {
             using GameSession game = Play("j16", 180000);
             int before = GalaxyInstance.Stats().AchievementsAsked.Count;
             Build("OreExtractor1", PlanetSceneBuilder.SpawnPoint + new Vector3(0, 0, 8));
-            InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId("DNASequence"), game.Player.GetPlayerBackpack().GetInventory());
 
             game.Devices.Move(0, 1);
             Assert.True(game.RunUntil(() => game.Player.transform.position.x > StoryPlacesBuilder.AchievementPlace.x, 30f), "player at " + game.Player.transform.position);
             game.Devices.Move(0, 0);
             game.RunFor(6f);
-            string[] asked = GalaxyInstance.Stats().AchievementsAsked.Skip(before).OrderBy(id => id).ToArray();
-            Assert.Equal(new[] { "CRAFT_DNASEQUENCE", "CRAFT_OREEXCTRACTOR", "LOCATION_DOOR", "REACH_BLUE_SKY" }, asked);
+            string[] asked = GalaxyInstance.Stats().AchievementsAsked.Skip(before).Where(id => id != "CRAFT_DNASEQUENCE").OrderBy(id => id).ToArray();
+            Assert.Equal(new[] { "CRAFT_OREEXCTRACTOR", "LOCATION_DOOR", "REACH_BLUE_SKY" }, asked);
             Assert.Empty(game.Exceptions);
         }
 
