@@ -106,6 +106,19 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
+        // J35: the multiplayer page's address joined, no server answers: the menu comes back with the reason.
+        [Fact]
+        public void JoinByAddressWithNoServerBringsTheMenuBackWithTheReason()
+        {
+            using GameSession menu = GameSession.OpenMenu();
+            Assert.True(menu.Devices.Click("MultiplayerButton"));
+            Assert.True(menu.Devices.Type("JoinAddress", "127.0.0.1:7777"));
+            Assert.True(menu.Devices.Click("Join"));
+            Assert.True(menu.RunUntil(() => menu.Devices.Screen().Contains("ConnectionError: "), 10f));
+            Assert.Contains("ConnectionError: Network error: Failed to connect to server.", menu.Devices.Screen());
+            Assert.Empty(menu.Exceptions);
+        }
+
         private static PlayerMainController Bob()
         {
             return Managers.GetManager<PlayersManager>().playersControllers.Find(player => player.playerName == "Bob");
