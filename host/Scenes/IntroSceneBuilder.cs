@@ -8,8 +8,9 @@ using UnityEngine.UI;
 namespace SpaceCraft.Host
 {
     // The main menu scene "Intro": the menu (Intro and the containers it shows and hides), the save choice
-    // (SaveFilesSelector: its list and the prefab of a save's button) with its new-game settings window (GameSettingsUi), the gamepad's GamepadConfig and the
-    // handlers the game keeps across scenes (SavedDataHandler, StaticDataHandler, SteamRichPresence: a Steam invite's join).
+    // (SaveFilesSelector: its list and the prefab of a save's button) with its new-game settings window (GameSettingsUi),
+    // the gamepad's GamepadConfig and the handlers the game keeps across scenes (SavedDataHandler, StaticDataHandler,
+    // SteamRichPresence: a Steam invite's join).
     public class IntroSceneBuilder
     {
         public const string SceneName = "Intro";
