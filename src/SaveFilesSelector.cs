@@ -7,9 +7,8 @@ using UnityEngine.UI;
 
 namespace SpaceCraft
 {
-    // The main menu's choice of a save: the saves page lists each save of the data folder as a button named by the save
-    // (the stand-in's PlayerPrefs file lies beside them); the chosen save becomes the one the session plays, and the game
-    // scene is loaded.
+    // The main menu's choice of a save: the saves page lists each save of the data folder as a button named by the save;
+    // the chosen save becomes the one the session plays, and the game scene is loaded.
     // An empty name joins the game of another player (the address or host is set beforehand on SavedDataHandler).
     // A new save first goes through the game settings window; validating it writes the new save file, then plays it.
     public class SaveFilesSelector : MonoBehaviour
@@ -26,13 +25,10 @@ namespace SpaceCraft
             foreach (string saveFilePath in Directory.GetFiles(Application.persistentDataPath, "*.json"))
             {
                 string saveFileName = Path.GetFileNameWithoutExtension(saveFilePath);
-                if (saveFileName != "PlayerPrefs")
-                {
-                    Button button = Instantiate(saveFileButton, saveFilesList.transform);
-                    button.name = saveFileName;
-                    button.GetComponentInChildren<TMP_Text>(true).text = saveFileName;
-                    button.onClick.AddListener(() => SelectedSaveFile(saveFileName));
-                }
+                Button button = Instantiate(saveFileButton, saveFilesList.transform);
+                button.name = saveFileName;
+                button.GetComponentInChildren<TMP_Text>(true).text = saveFileName;
+                button.onClick.AddListener(() => SelectedSaveFile(saveFileName));
             }
         }
 

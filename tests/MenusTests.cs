@@ -32,7 +32,7 @@ namespace SpaceCraft.Tests
             Assert.Equal("Retour", PlayerDevices.FindUi("OptionsMenu/Back/Label").GetComponent<TMP_Text>().text);
             Assert.True(menu.Devices.Click("OptionsMenu/Back"));
             Assert.Equal("Jouer", PlayerDevices.FindUi("BaseContainer/Play/Label").GetComponent<TMP_Text>().text);
-            string prefs = File.ReadAllText(Path.Combine(menu.DataPath, "PlayerPrefs.json"));
+            string prefs = File.ReadAllText(Path.Combine(menu.DataPath, "PlayerPrefs.prefs"));
             Assert.Contains("GameOptions.Controls.AutoRun", prefs);
 
             menu.PlayFromMenu("options");

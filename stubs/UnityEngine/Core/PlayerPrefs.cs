@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.PlayerPrefs (Unity engine): small settings kept in PlayerPrefs.json under Application.persistentDataPath, written on every change.
+// Stand-in for UnityEngine.PlayerPrefs (Unity engine): small settings kept in PlayerPrefs.prefs (JSON) under Application.persistentDataPath, apart from the saves (*.json), written on every change.
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public static class PlayerPrefs
     {
-        private const string FileName = "PlayerPrefs.json";
+        private const string FileName = "PlayerPrefs.prefs";
 
         private static Store _store;
         private static string _storePath;
