@@ -40,6 +40,17 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
+        public void WalkingIntoThePitUnderTheTerrainRespawnsThePlayerInThePodWithItsItems()
+        {
+            using GameSession game = Join(PlanetPropsBuilder.PitPosition + new Vector3(-36, 12, 0), "DropAllItems", 100);
+            game.Devices.Move(0, 1);
+            Assert.True(game.RunUntil(() => game.Player.transform.position.z > 480f, 30f), "player at " + game.Player.transform.position);
+            game.Devices.Move(0, 0);
+            Assert.Equal(3, game.Player.GetPlayerBackpack().GetInventory().GetInsideWorldObjects().Count);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
         public void AHighFallHurtsAndDyingLosesAllItemsOrTheHardcoreSaveAsTheSettingSays()
         {
             using (GameSession game = Join(PlanetPropsBuilder.SpireTop, "DropAllItems", 100))

@@ -5,7 +5,8 @@ namespace SpaceCraft.Host
 {
     // The game scene's HUD ("BaseStack", the path PlayerStatus and PlayerEffects look up): the hover and position texts
     // (BaseHudHandler), the oxygen, water and health gauges, the tutorial list, the dying overlay, the effects list,
-    // the windows (WindowsBuilder), the gamepad's GamepadConfig and the loading screen.
+    // the windows (WindowsBuilder), the gamepad's GamepadConfig with its bar of hints (one for each hint the game's code shows,
+    // and the keyboard's Escape hint that HideForGamepad hides while a pad is used) and the loading screen.
     public class HudBuilder
     {
         private readonly GameAssets _assets;
@@ -51,7 +52,12 @@ namespace SpaceCraft.Host
             Ui.Image("Dying", playerView).color = new Color(0, 0, 0, 0);
 
             new WindowsBuilder(_assets).Build(ui, new List<GameObject> { gauges });
-            GamepadConfigBuilder.Build(ui, _assets.Controls);
+            GameObject hints = GamepadConfigBuilder.Build(hudBase, _assets.Controls).gameObject;
+            foreach (string hint in new[] { "Build", "Cancel", "Chain", "ChangeColor", "ChangeText", "Climb", "Craft", "Deconstruct", "DestroyInventory", "Drink", "Drive", "Grab", "Launch", "Mine", "Open", "Pet", "Read", "Recycle", "Rotate", "ShowUI", "Teleporter", "Trigger", "Use" })
+            {
+                Ui.Text(hint, hints, hint).gameObject.SetActive(false);
+            }
+            Serialized.Set(hints.AddComponent<HideForGamepad>(), "_toHide", Ui.Text("Escape", hints, "Escape").gameObject);
             IntroVideoBuilder.Build(ui, hud, _assets);
             new ProgressHudBuilder(_assets).Build(ui);
 

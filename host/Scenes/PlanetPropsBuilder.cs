@@ -5,7 +5,8 @@ namespace SpaceCraft.Host
     // What the planet scene holds for the player around the yard (40 m from the spawn point, the player facing +x from
     // YardPoint): a rock of iron to mine in front, a pond to drink at (with a water filter) and swim in behind, a
     // breathable area on the left, a damage zone on the right, a 30 m high spire beyond the breathable area, and a no-fly
-    // zone (no jetpack) ahead on the left, 20 m high.
+    // zone (no jetpack) ahead on the left, 20 m high; far on the right (94 m south of the pod) a pit, a heightmap sample
+    // 12 m down, with the trigger under the terrain at its floor.
     public class PlanetPropsBuilder
     {
         public static readonly Vector3 YardPoint = PlanetSceneBuilder.SpawnPoint + new Vector3(0, 0, 40);
@@ -19,6 +20,8 @@ namespace SpaceCraft.Host
         public static readonly Vector3 DamageZonePosition = YardPoint + new Vector3(0, 0, -10);
 
         public static readonly Vector3 NoFlyZonePosition = YardPoint + new Vector3(10, 0, 10);
+
+        public static readonly Vector3 PitPosition = new Vector3(500, 8, 406.25f);
 
         public static readonly Vector3 SpireTop = YardPoint + new Vector3(0, 30, 20);
 
@@ -56,6 +59,8 @@ namespace SpaceCraft.Host
             Zone("BreathableArea", BreathableAreaPosition, new Vector3(4, 3, 4), GameConfig.layerIgnoreRaycast, DataConfig.HomemadeTag.IsInsideBreathableArea);
 
             Zone("NoFlyZone", NoFlyZonePosition, new Vector3(6, 20, 6), GameConfig.layerIgnoreRaycast, DataConfig.HomemadeTag.NoFlyZone);
+
+            Zone("UnderTerrain", PitPosition - new Vector3(0, 2, 0), new Vector3(6, 4, 6), GameConfig.layerIgnoreRaycast, DataConfig.HomemadeTag.IsUnderTerrain);
 
             GameObject damage = Zone("DamageZone", DamageZonePosition, new Vector3(4, 3, 4), GameConfig.layerIgnoreRaycast, null);
             DamageZone damageZone = damage.AddComponent<DamageZone>();

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 namespace SpaceCraft.Host
 {
     // The planet scene named by the PlanetData (loaded additively by PlanetLoader): PlanetScene, the ground as
-    // terrain tiles (one around the spawn point, one far away), an ore vein, a wild animals' spot, and a decoration far
+    // terrain tiles (one around the spawn point, with the yard's pit, one far away), an ore vein, a wild animals' spot, and a decoration far
     // from the spawn point that switches itself off while the player is far (PerformancerDisableIfFarAway).
     public class PlanetSceneBuilder
     {
@@ -31,7 +31,8 @@ namespace SpaceCraft.Host
             new GameObject("PlanetScene").AddComponent<PlanetScene>().planetList = _assets.PlanetList;
 
             TerrainLayer sand = _assets.Sand;
-            Terrain(sand, "TerrainSpawn", new Vector3(0, 0, 0));
+            TerrainData spawnGround = Terrain(sand, "TerrainSpawn", new Vector3(0, 0, 0));
+            spawnGround.SetHeights(16, 13, new float[,] { { PlanetPropsBuilder.PitPosition.y / 200f } });
             Terrain(sand, "TerrainFar", new Vector3(2000, 0, 0));
 
             GameObject rock = new GameObject("FarRock");
@@ -48,7 +49,7 @@ namespace SpaceCraft.Host
             new StoryPlacesBuilder(_assets).Build();
         }
 
-        private static void Terrain(TerrainLayer layer, string name, Vector3 position)
+        private static TerrainData Terrain(TerrainLayer layer, string name, Vector3 position)
         {
             GameObject terrainObject = new GameObject(name);
             terrainObject.layer = LayerMask.NameToLayer(GameConfig.layerTerrainName);
@@ -70,6 +71,7 @@ namespace SpaceCraft.Host
             Terrain terrain = terrainObject.AddComponent<Terrain>();
             terrain.terrainData = data;
             terrainObject.AddComponent<TerrainCollider>().terrainData = data;
+            return data;
         }
     }
 }
