@@ -51,7 +51,7 @@ namespace SpaceCraft.Tests
             game.Devices.Tap("Emote");
             Assert.True(player.GetPlayerThirdPersonView().GetIsActive());
             Assert.True(player.transform.Find("Model").gameObject.activeSelf);
-            game.Devices.Tap("Escape");
+            game.Devices.Tap("CloseUi");
             game.RunFor(0.2f);
             Assert.False(player.GetPlayerThirdPersonView().GetIsActive());
             Assert.Empty(game.Exceptions);

@@ -101,9 +101,9 @@ namespace SpaceCraft.Tests
             game.Devices.Move(0, 0);
             game.RunFor(1f);
             Vector3 parked = vehicle.position;
-            game.Tap("Escape");
-            game.Tap("Escape");
+            game.Tap("CloseUi");
             game.RunFor(1f);
+            Assert.False(Managers.GetManager<WindowsHandler>().GetHasUiOpen());
             Vector3 afterLeaving = player.position;
             Assert.True(Vector3.Distance(afterLeaving, parked) < 3f, "player at " + afterLeaving);
             game.Devices.Move(0, 1);

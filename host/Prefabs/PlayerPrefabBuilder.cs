@@ -114,7 +114,7 @@ namespace SpaceCraft.Host
                 Serialized.Set(thirdPerson, "_playerShareState", shareState);
                 Serialized.Set(thirdPerson, "_playerCanAct", root.GetComponent<PlayerCanAct>());
                 Serialized.Set(thirdPerson, "_playerGaugeHandler", gauges);
-                Serialized.Set(thirdPerson, "_backAction", assets.Controls.Reference("Escape"));
+                Serialized.Set(thirdPerson, "_backAction", assets.Controls.Reference("CloseUi"));
                 Serialized.Set(thirdPerson, "_fullModel", model);
                 Serialized.Set(thirdPerson, "_localAnimator", animator);
                 PlayerEmotesBuilder.Build(root, cameraObject, thirdPerson, assets.Controls);
