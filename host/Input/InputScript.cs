@@ -1,12 +1,14 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.StandIn;
 
 namespace SpaceCraft.Host
 {
-    // The host's --input file: the player's steps, one a line, run in order in game time ('#' starts a comment).
+    // The host's --input file: the player's steps, one a line, run in order in game time ('#' starts a comment, at the
+    // line's start or after a space; NAME#N names the Nth object of that name).
     // A step that names an unknown action or no active object says so, and the run goes on.
     public static class InputScript
     {
@@ -19,8 +21,8 @@ namespace SpaceCraft.Host
             for (int i = 0; i < lines.Length; i++)
             {
                 string line = lines[i];
-                int comment = line.IndexOf('#');
-                string[] words = (comment >= 0 ? line.Substring(0, comment) : line).Split((char[])null, 3, StringSplitOptions.RemoveEmptyEntries);
+                Match comment = Regex.Match(line, @"(^|\s)#");
+                string[] words = (comment.Success ? line.Substring(0, comment.Index) : line).Split((char[])null, 3, StringSplitOptions.RemoveEmptyEntries);
                 if (words.Length == 0 || Engine.QuitRequested)
                 {
                     continue;

@@ -151,7 +151,8 @@ namespace SpaceCraft.Host
         }
 
         // The first active UI object, in the canvases' order, of that name or whose last parents' names end that path;
-        // the last name may also be the item the object shows (Grid/Iron: the first slot of that grid holding iron).
+        // the last name may also be the item the object shows (Grid/Iron: the first slot of that grid holding iron);
+        // NAME#N names the Nth active object of that name among its parent's children.
         public static GameObject FindUi(string nameOrPath)
         {
             string[] names = nameOrPath.Split('/');
@@ -159,7 +160,7 @@ namespace SpaceCraft.Host
             {
                 Transform current = node.transform;
                 int i = names.Length - 1;
-                while (i >= 0 && current != null && (current.name == names[i] || (i == names.Length - 1 && ItemShown(current.gameObject) == names[i])))
+                while (i >= 0 && current != null && (Named(current, names[i]) || (i == names.Length - 1 && ItemShown(current.gameObject) == names[i])))
                 {
                     current = current.parent;
                     i--;
@@ -170,6 +171,21 @@ namespace SpaceCraft.Host
                 }
             }
             return null;
+        }
+
+        private static bool Named(Transform node, string name)
+        {
+            int hash = name.LastIndexOf('#');
+            if (hash < 0)
+            {
+                return node.name == name;
+            }
+            int n = 1;
+            for (int i = 0; node.parent != null && node.parent.GetChild(i) != node; i++)
+            {
+                n += node.parent.GetChild(i).name == node.name && node.parent.GetChild(i).gameObject.activeSelf ? 1 : 0;
+            }
+            return node.name == name.Substring(0, hash) && name.Substring(hash + 1) == n.ToString();
         }
 
         // The group an item display shows (its icon is named after the group): a group displayer, an inventory slot, or an
