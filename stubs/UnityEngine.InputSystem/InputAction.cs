@@ -20,6 +20,8 @@ namespace UnityEngine.InputSystem
         private bool _inProgress;
         private bool _pressed;
         private InputControl _activeControl;
+        private object _controlValue;
+        private InputControl _control;
         private int _pressedFrame = -1;
         private int _performedFrame = -1;
 
@@ -59,6 +61,11 @@ namespace UnityEngine.InputSystem
         public void Enable()
         {
             _enabled = true;
+            // The initial state check of a value action: a control still held acts at once.
+            if (_type == InputActionType.Value && Magnitude(_controlValue) > 0f)
+            {
+                SetValue(_controlValue, _control);
+            }
         }
 
         public void Disable()
@@ -118,6 +125,8 @@ namespace UnityEngine.InputSystem
             {
                 control = Keyboard.current;
             }
+            _controlValue = value;
+            _control = control;
             if (!_enabled || (control != null && !control.device.enabled))
             {
                 return;
