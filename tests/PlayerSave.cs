@@ -11,8 +11,8 @@ namespace SpaceCraft.Tests
         public static string Text(Vector3 position, float oxygen, float water, float health, string[] backpack, string[] equipment, double gaugeDrain = 1, string dying = "DropSomeItems")
         {
             List<string> worldObjects = new List<string> { WorldObject(203441872, "EscapePod", "500,20,500") };
-            string backpackIds = Items(backpack, 101, worldObjects);
-            string equipmentIds = Items(equipment, 201, worldObjects);
+            string backpackIds = Items(backpack, 200000101, worldObjects);
+            string equipmentIds = Items(equipment, 200000201, worldObjects);
             return "{\"unitOxygenLevel\":0.0,\"unitHeatLevel\":0.0,\"unitPressureLevel\":0.0,\"unitPlantsLevel\":0.0,\"unitInsectsLevel\":0.0,\"unitAnimalsLevel\":0.0,\"terraTokens\":0,\"allTimeTerraTokens\":0,\"unlockedGroups\":\"\",\"openedInstanceSeed\":0,\"openedInstanceTimeLeft\":0}"
                 + "@{\"id\":0,\"name\":\"Convict-1\",\"inventoryId\":1,\"equipmentId\":2,\"playerPosition\":\"" + Invariant(position.x) + "," + Invariant(position.y) + "," + Invariant(position.z)
                 + "\",\"playerRotation\":\"0,0.7071068,0,0.7071067\",\"playerGaugeOxygen\":" + Invariant(oxygen) + ",\"playerGaugeThirst\":" + Invariant(water) + ",\"playerGaugeHealth\":" + Invariant(health) + ",\"host\":true}"
