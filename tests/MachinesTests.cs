@@ -23,26 +23,30 @@ namespace SpaceCraft.Tests
         {
             Random.InitState(18);
             using GameSession game = GameSession.StartWithSaveFile("j18", Save(200000,
-                new[] { Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "EnergyGenerator1", "512,20,490"), Wo(3, "OreExtractor2", "530,20,500", 10), Wo(4, "OreExtractor3", "503,20,500", 11) },
+                new[] { Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "EnergyGenerator1", "512,20,490"), Wo(3, "OreExtractor2", "532,20,500", 10), Wo(4, "OreExtractor3", "528,20,500", 11) },
                 Inv(10, 12), Inv(11, 12)));
             Assert.True(game.Boot.RunUntilPlayerJoined(60f));
             game.RunFor(3f);
+            game.Devices.Move(0, 1);
+            Assert.True(game.RunUntil(() => game.Player.transform.position.x > 524.5f, 10f));
+            game.Devices.Move(0, 0);
+            game.RunFor(0.5f);
 
             game.Tap("Action");
             UiWindowGroupSelector window = (UiWindowGroupSelector)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.GroupSelector);
             Assert.True(window.gameObject.activeSelf);
             Assert.True(game.Devices.Click("UiWindowGroupSelector/GroupSelector/Selected"));
-            Assert.True(game.Devices.Click("List/GroupList/Mask/Grid/Cobalt"));
-            Assert.Contains("Selected: item Cobalt", game.Devices.Screen());
+            Assert.True(game.Devices.Click("List/GroupList/Mask/Grid/Iridium"));
+            Assert.Contains("Selected: item Iridium", game.Devices.Screen());
             game.Tap("Escape");
             game.RunFor(490f);
 
             Assert.Equal(new[] { "Iridium", "Iron", "Titanium" }, Contents(10).Distinct().OrderBy(id => id));
             Assert.Equal(12, Contents(10).Count);
             Assert.NotEmpty(Contents(11));
-            Assert.All(Contents(11), id => Assert.Equal("Cobalt", id));
+            Assert.All(Contents(11), id => Assert.Equal("Iridium", id));
             string saved = SaveFromPauseMenu(game, "j18");
-            Assert.Contains("\"liGrps\":\"Cobalt\"", saved);
+            Assert.Contains("\"liGrps\":\"Iridium\"", saved);
             Assert.Empty(game.Exceptions);
         }
 

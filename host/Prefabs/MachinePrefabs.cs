@@ -21,7 +21,8 @@ namespace SpaceCraft.Host
             });
         }
 
-        // Mines only the ore chosen in its group selector window (its linked group), among its ores and the veins' under it.
+        // Mines only the ore chosen in its group selector window (its linked group), among its ores and the veins' under it;
+        // the selector and the collider aimed at are on the root, where the generator adds the veins' ores to the selector.
         public static GameObject OreExtractorSelector(List<GroupData> ores)
         {
             return Machine("OreExtractor3", new Vector3(2, 3, 2), (root, model) =>
@@ -29,7 +30,11 @@ namespace SpaceCraft.Host
                 MachineGenerator generator = Generator(root, new List<GroupData>());
                 generator.setGroupsDataViaLinkedGroup = true;
                 root.AddComponent<LinkedGroupsProxy>();
-                ActionGroupSelector selector = model.AddComponent<ActionGroupSelector>();
+                BoxCollider box = root.AddComponent<BoxCollider>();
+                box.size = new Vector3(2, 3, 2);
+                box.center = new Vector3(0, 1.5f, 0);
+                model.GetComponent<BoxCollider>().enabled = false;
+                ActionGroupSelector selector = root.AddComponent<ActionGroupSelector>();
                 selector.isOreExtractor = true;
                 selector.oreList = ores;
             });
