@@ -146,6 +146,11 @@ namespace SpaceCraft.Host
                     GroupDisplayer shown = node.GetComponent<GroupDisplayer>();
                     screen.AppendLine(node.name + ": item " + item + (shown != null && shown.image.color.a < 1 ? " (greyed)" : ""));
                 }
+                Image image = node.GetComponent<Image>();
+                if (image != null && image.fillAmount > 0 && image.fillAmount < 1)
+                {
+                    screen.AppendLine(node.name + ": filled " + Mathf.RoundToInt(image.fillAmount * 100) + "%");
+                }
             }
             return screen.ToString();
         }
