@@ -57,6 +57,9 @@ namespace SpaceCraft.Host
             GroupDataItem fuseProduction = assets.Add(GroupAssets.Item("FuseProduction1", WorldPrefabs.Item("FuseProduction1")));
             fuseProduction.itemSubCategory = DataConfig.ItemSubCategory.FuseProduction;
             fuseProduction.value = 100;
+            GroupDataItem fuseTrade = assets.Add(GroupAssets.Item("FuseTradeRocketsSpeed1", WorldPrefabs.Item("FuseTradeRocketsSpeed1")));
+            fuseTrade.itemSubCategory = DataConfig.ItemSubCategory.FuseTradeRockets;
+            fuseTrade.value = 100;
         }
 
         // Larvae appear on the ground around the player outside, from blue sky on, more of them up to the rain.
