@@ -5,7 +5,8 @@ using UnityEngine;
 namespace SpaceCraft.Host
 {
     // The report's wild animals line: each wild spawner spot, its herd's inventory and the DNA sequences in it, each with
-    // its traits (species and value, colours); the larvae line: the larvae lying around the player.
+    // its traits (species and value, colours); the larvae line: the larvae lying around the player; each grower's growth
+    // and what grows on it.
     public static class MachinesReport
     {
         public static void Write(TextWriter output)
@@ -22,6 +23,13 @@ namespace SpaceCraft.Host
                     }
                 }
                 output.WriteLine($"[Host] larvae around the player: {(larvae.Count == 0 ? "none" : string.Join(", ", larvae))}");
+            }
+            foreach (MachineGrower grower in Object.FindObjectsByType<MachineGrower>(FindObjectsSortMode.None))
+            {
+                WorldObject machine = grower.GetComponent<WorldObjectAssociated>().GetWorldObject();
+                Transform grown = grower.spawnPoint.transform.childCount > 0 ? grower.spawnPoint.transform.GetChild(0) : null;
+                output.WriteLine($"[Host] grower {machine.GetGroup().GetId()} #{machine.GetId()}: growth {grower.GetComponent<GrowthProxy>().GetGrowth():0}%, "
+                    + (grown == null ? "nothing on it" : $"{grown.name} of scale {grown.localScale.x:0.##} on it"));
             }
             foreach (WorldAnimalSpawnerData spot in Object.FindObjectsByType<WorldAnimalSpawnerData>(FindObjectsSortMode.None))
             {

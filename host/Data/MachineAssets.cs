@@ -3,9 +3,9 @@ using System.Collections.Generic;
 namespace SpaceCraft.Host
 {
     // The machines' groups and the items they use: ore extractors, an autocrafter, a disintegrator, an optimizer and
-    // its fuses, a food grower (its vegetable is grabbed), an outside farm, an incubator, a beehive and bee larvae, a
-    // butterfly farm, butterfly larvae and their butterflies, the wild animals' herd. Added to the game's groups before
-    // the static objects list is made.
+    // its fuses, a food grower (its vegetable is grabbed), a tree spreader and its tree seed, an outside farm, an
+    // incubator, a beehive and bee larvae, a butterfly farm, butterfly larvae and their butterflies, the wild animals'
+    // herd. Added to the game's groups before the static objects list is made.
     public static class MachineAssets
     {
         public static void Create(GameAssets assets)
@@ -30,6 +30,10 @@ namespace SpaceCraft.Host
 
             GroupDataConstructible grower = assets.Add(GroupAssets.Constructible("VegetableGrower1", MachinePrefabs.FoodGrower(), DataConfig.GroupCategory.Biomass, iron, silicon));
             Machine(grower, 1, -0.5f);
+            GroupDataConstructible treeGrower = assets.Add(GroupAssets.Constructible("TreeSpreader1", MachinePrefabs.TreeGrower(), DataConfig.GroupCategory.Biomass, iron, silicon));
+            Machine(treeGrower, 1, -0.5f);
+            GroupDataItem treeSeed = assets.Add(GroupAssets.Item("Tree0Seed", WorldPrefabs.Item("Tree0Seed"), DataConfig.ItemCategory.SeedTree));
+            treeSeed.growableGroup = assets.Add(GroupAssets.Item("Tree0", MachinePrefabs.Tree("Tree0")));
             GroupDataConstructible outsideGrower = assets.Add(GroupAssets.Constructible("OutsideGrower1", MachinePrefabs.OutsideGrower(), DataConfig.GroupCategory.Biomass, iron, silicon));
             Machine(outsideGrower, 2, -0.5f);
             GroupDataConstructible incubator = assets.Add(GroupAssets.Constructible("SeedIncubator1", MachinePrefabs.Incubator(), DataConfig.GroupCategory.Biomass, iron, cobalt));

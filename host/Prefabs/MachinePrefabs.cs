@@ -5,8 +5,8 @@ using UnityEngine.StandIn;
 namespace SpaceCraft.Host
 {
     // The machines' prefabs with the game's machine components: ore extractors (vein mining, terra-stage extras, a
-    // chosen ore), an autocrafter, a disintegrator, an optimizer, a food grower, an outside farm, an incubator, a beehive
-    // and a butterfly farm with its insects. Each (but the last three) runs while its energy network has energy.
+    // chosen ore), an autocrafter, a disintegrator, an optimizer, a food grower, a tree spreader and its tree, an outside
+    // farm, an incubator, a beehive and a butterfly farm with its insects. Each (but the last three) runs while its energy network has energy.
     public static class MachinePrefabs
     {
         // Mines what the veins under it hold (one mining ray) and, once the terra stage is reached, its stage extras.
@@ -123,6 +123,24 @@ namespace SpaceCraft.Host
             });
         }
 
+        // A tree spreader: the tree seed in its inventory grows its tree on top, where the tree stays (the grower keeps the
+        // tree's first VegetationTree in place and removes the others).
+        public static GameObject TreeGrower()
+        {
+            return Machine("TreeSpreader1", new Vector3(2, 1, 2), (root, model) =>
+            {
+                MachineGrower grower = root.AddComponent<MachineGrower>();
+                grower.growSpeed = 0.01f;
+                grower.isTree = true;
+                grower.spawnPoint = new GameObject("SpawnPoint");
+                grower.spawnPoint.transform.SetParent(root.transform, false);
+                grower.spawnPoint.transform.localPosition = new Vector3(0, 1, 0);
+                grower.thingsToRotate = new List<GameObject>();
+                root.AddComponent<GrowthProxy>();
+                model.AddComponent<ActionOpenable>();
+            });
+        }
+
         // An outside farm: the seeds in its inventory grow their vegetables on the ground around it; grown, each is a
         // world object that the player grabs, and a new one grows in its place.
         public static GameObject OutsideGrower()
@@ -199,6 +217,15 @@ namespace SpaceCraft.Host
             {
                 WorldPrefabs.AddModel(root, new Vector3(0.1f, 0.1f, 0.1f));
                 root.AddComponent<FlockChildInsect>().speed = 1;
+            });
+        }
+
+        // A tree: its model on a child that sticks to the terrain where it stands (VegetationTree).
+        public static GameObject Tree(string name)
+        {
+            return Objects.CreatePrefab(name, root =>
+            {
+                WorldPrefabs.AddModel(root, new Vector3(0.6f, 4, 0.6f)).AddComponent<VegetationTree>();
             });
         }
 
