@@ -1,12 +1,13 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 namespace SpaceCraft.Host
 {
     // The report's wild animals line: each wild spawner spot, its herd's inventory and the DNA sequences in it, each with
     // its traits (species and value, colours); the larvae line: the larvae lying around the player; each grower's growth
-    // and what grows on it.
+    // and what grows on it; each flock's children.
     public static class MachinesReport
     {
         public static void Write(TextWriter output)
@@ -30,6 +31,17 @@ namespace SpaceCraft.Host
                 Transform grown = grower.spawnPoint.transform.childCount > 0 ? grower.spawnPoint.transform.GetChild(0) : null;
                 output.WriteLine($"[Host] grower {machine.GetGroup().GetId()} #{machine.GetId()}: growth {grower.GetComponent<GrowthProxy>().GetGrowth():0}%, "
                     + (grown == null ? "nothing on it" : $"{grown.name} of scale {grown.localScale.x:0.##} on it"));
+            }
+            foreach (FlockController flock in Object.FindObjectsByType<FlockController>(FindObjectsSortMode.None))
+            {
+                List<string> children = new List<string>();
+                foreach (FlockChild child in (List<FlockChild>)Serialized.Get(flock, "flockChildren") ?? new List<FlockChild>())
+                {
+                    children.Add(child.GetFlockGroup().GetId());
+                }
+                WorldObjectAssociated machine = flock.GetComponentInParent<WorldObjectAssociated>();
+                output.WriteLine($"[Host] flock of {(machine == null ? flock.name : machine.GetWorldObject().GetGroup().GetId() + " #" + machine.GetWorldObject().GetId())}: "
+                    + $"{children.Count} children{(children.Count == 0 ? "" : " (" + string.Join(", ", children.GroupBy(id => id).Select(group => group.Key + " x" + group.Count())) + ")")}");
             }
             foreach (WorldAnimalSpawnerData spot in Object.FindObjectsByType<WorldAnimalSpawnerData>(FindObjectsSortMode.None))
             {
