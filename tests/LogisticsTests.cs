@@ -176,13 +176,18 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // Token arithmetic and auto-launch: set to launch when full, the platform sends its rocket as the fourth item
-        // comes in; the rocket buys the chosen groups in order until one costs more than the tokens left.
+        // Token arithmetic and auto-launch: switched on in its container window to launch when full, the platform sends
+        // its rocket as the fourth item comes in; the rocket buys the chosen groups in order until one costs more than the tokens left.
         [Fact]
         public void FullPlatformLaunchesByItselfAndBuysWhatTheTokensAllow()
         {
             using GameSession game = StartBeside("TradePlatform1", out WorldObject platform);
-            platform.GetGameObject().GetComponent<SettingProxy>().SetSetting(1);
+            game.Devices.Look(150, 0);
+            game.RunFor(0.5f);
+            game.Tap("Action");
+            game.RunFor(0.5f);
+            Assert.True(game.Devices.Click("UiWindowContainer/AutoLaunch/On"));
+            game.Tap("Escape");
             Group iron = GroupsHandler.GetGroupViaId("Iron");
             platform.GetGameObject().GetComponent<MachineTradePlatform>().SetMachineTradeLinkedGroups(new List<Group> { iron, iron });
             TokensHandler.Instance.SetTotalTokens(3);

@@ -29,12 +29,21 @@ namespace SpaceCraft.Host
             displayers.builderDisplayer.snapsIcon = Ui.Image("Snapped", builder);
         }
 
+        // The container window: the backpack, the container, and the on/off switch of the setting its container has (the
+        // trade platform's launch when full).
         private static void BuildContainer(GameObject windows)
         {
             UiWindowContainer container = Window<UiWindowContainer>("UiWindowContainer", windows, "Container");
             GameObject window = container.gameObject;
             container.playerInventoryContainer = Ui.Node("Backpack", window);
             container.containerInventoryContainer = Ui.Node("Container", window);
+            UiContainerSettingOnOffButton autoLaunch = Ui.Node("AutoLaunch", window, false).AddComponent<UiContainerSettingOnOffButton>();
+            autoLaunch.settingType = DataConfig.UiSettingType.AutoLaunchTradeRocket;
+            autoLaunch.localisationLabelIdentifier = "UI_auto_launch_when_full";
+            autoLaunch.localisationLabelText = Ui.Text("Label", autoLaunch.gameObject);
+            autoLaunch.uiOnOffButtons = autoLaunch.gameObject.AddComponent<UiOnOffButtons>();
+            autoLaunch.uiOnOffButtons.onCheckMark = Ui.Image("Check", Ui.Button("On", autoLaunch.gameObject, autoLaunch.uiOnOffButtons.OnClickOn, "On").gameObject);
+            autoLaunch.uiOnOffButtons.offCheckMark = Ui.Image("Check", Ui.Button("Off", autoLaunch.gameObject, autoLaunch.uiOnOffButtons.OnClickOff, "Off").gameObject);
         }
 
         private static void BuildEquipment(GameObject windows)
