@@ -286,7 +286,8 @@ namespace SpaceCraft.Tests
         }
 
         // J28: the Departure Platform window offers the Wardens ending when the platform holds the warden key; starting
-        // it seats the player in the rising rocket, shows the logos on the black screen and returns to "Intro".
+        // it seats the player in the rising rocket, shows the ending's text, then the logos on the black screen and
+        // returns to "Intro".
         [Fact]
         public void WardensEndingRunsToTheIntro()
         {
@@ -301,9 +302,12 @@ namespace SpaceCraft.Tests
             game.RunFor(20f);
             Assert.False(window.gameObject.activeSelf);
             Assert.True(game.Player.transform.position.y > 40f, "player at " + game.Player.transform.position);
-            game.RunFor(15f);
+            game.RunFor(11f);
+            Assert.Contains("Text: The Wardens' key opens the way beyond the stars.", game.Devices.Screen());
+            Assert.False(BlackScreen.Instance.transform.Find("LogoGame").gameObject.activeSelf);
+            game.RunFor(14f);
             Assert.True(BlackScreen.Instance.transform.Find("LogoStudio").gameObject.activeSelf);
-            game.RunFor(5f);
+            game.RunFor(7f);
             Assert.Equal("Intro", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Empty(game.Exceptions);
         }

@@ -4,8 +4,9 @@ using UnityEngine;
 namespace SpaceCraft.Host
 {
     // The planet scene's story places: a note to read (ActionReadble), a place that unlocks an achievement when the
-    // player walks in (AchievementLocation) and a crash site whose smoke and sound play when the blue sky's story
-    // event is launched (GameEvent).
+    // player walks in (AchievementLocation), a crash site whose smoke and sound play when the blue sky's story
+    // event is launched (GameEvent), and the endings' points of view (World/EndingData/<ending id>), one each, 10 m
+    // ahead of the spawn point, with the text the black screen shows there (LocalizedText).
     public class StoryPlacesBuilder
     {
         public static readonly Vector3 NotePosition = PlanetSceneBuilder.SpawnPoint + new Vector3(2, 0, 3);
@@ -50,6 +51,21 @@ namespace SpaceCraft.Host
             AudioSource rumble = crashSite.AddComponent<AudioSource>();
             rumble.clip = AudioClip.Create("CrashRumble", 44100 * 20, 1, 44100, false);
             crash.soundsOnEvent = new List<AudioSource> { rumble };
+
+            GameObject endings = new GameObject("EndingData");
+            endings.transform.SetParent(new GameObject("World").transform, false);
+            foreach (string ending in SpacePrefabs.EndingIds)
+            {
+                GameObject pointsOfView = new GameObject(ending);
+                pointsOfView.transform.SetParent(endings.transform, false);
+                GameObject pointOfView = new GameObject("PointOfView");
+                pointOfView.transform.SetParent(pointsOfView.transform, false);
+                pointOfView.transform.position = PlanetSceneBuilder.SpawnPoint + new Vector3(0, 2, 10);
+                pointOfView.SetActive(false);
+                LocalizedText text = new GameObject("Text").AddComponent<LocalizedText>();
+                text.transform.SetParent(pointOfView.transform, false);
+                text.textId = "Ending_" + ending;
+            }
         }
     }
 }
