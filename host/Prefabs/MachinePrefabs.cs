@@ -6,7 +6,8 @@ namespace SpaceCraft.Host
 {
     // The machines' prefabs with the game's machine components: ore extractors (vein mining, terra-stage extras, a
     // chosen ore), an autocrafter, a disintegrator, an optimizer, a food grower, a tree spreader and its tree, an outside
-    // farm, an incubator, a beehive and a butterfly farm with its insects. Each (but the last three) runs while its energy network has energy.
+    // farm, an incubator, a beehive and a butterfly farm with its insects. Each (but the last three) runs while its
+    // energy network has energy.
     public static class MachinePrefabs
     {
         // Mines what the veins under it hold (one mining ray) and, once the terra stage is reached, its stage extras.

@@ -6,7 +6,8 @@ namespace SpaceCraft.Host
     // The planet scene's story places: a note to read (ActionReadble), a place that unlocks an achievement when the
     // player walks in (AchievementLocation), a crash site whose smoke and sound play when the blue sky's story
     // event is launched (GameEvent), and the endings' points of view (World/EndingData/<ending id>), one each, 10 m
-    // ahead of the spawn point, with the text the black screen shows there (LocalizedText).
+    // north of the spawn point (the ending sets the player 10 m behind it), with the text the black screen shows there
+    // (LocalizedText).
     public class StoryPlacesBuilder
     {
         public static readonly Vector3 NotePosition = PlanetSceneBuilder.SpawnPoint + new Vector3(2, 0, 3);
