@@ -5,8 +5,9 @@ using UnityEngine.StandIn;
 namespace SpaceCraft.Host
 {
     // The machines' prefabs with the game's machine components: ore extractors (vein mining, terra-stage extras, a
-    // chosen ore), an autocrafter, a disintegrator, an optimizer, a food grower, an outside farm, an incubator, a beehive
-    // and a butterfly farm with its insects. Each (but the last three) runs while its energy network has energy.
+    // chosen ore), an autocrafter, a disintegrator, an optimizer, a food grower, a tree spreader and its tree, an outside
+    // farm, an incubator, a beehive and a butterfly farm with its insects. Each (but the last three) runs while its
+    // energy network has energy.
     public static class MachinePrefabs
     {
         // Mines what the veins under it hold (one mining ray) and, once the terra stage is reached, its stage extras.
@@ -21,7 +22,8 @@ namespace SpaceCraft.Host
             });
         }
 
-        // Mines only the ore chosen in its group selector window (its linked group), among its ores and the veins' under it.
+        // Mines only the ore chosen in its group selector window (its linked group), among its ores and the veins' under it;
+        // the selector and the collider aimed at are on the root, where the generator adds the veins' ores to the selector.
         public static GameObject OreExtractorSelector(List<GroupData> ores)
         {
             return Machine("OreExtractor3", new Vector3(2, 3, 2), (root, model) =>
@@ -29,7 +31,11 @@ namespace SpaceCraft.Host
                 MachineGenerator generator = Generator(root, new List<GroupData>());
                 generator.setGroupsDataViaLinkedGroup = true;
                 root.AddComponent<LinkedGroupsProxy>();
-                ActionGroupSelector selector = model.AddComponent<ActionGroupSelector>();
+                BoxCollider box = root.AddComponent<BoxCollider>();
+                box.size = new Vector3(2, 3, 2);
+                box.center = new Vector3(0, 1.5f, 0);
+                model.GetComponent<BoxCollider>().enabled = false;
+                ActionGroupSelector selector = root.AddComponent<ActionGroupSelector>();
                 selector.isOreExtractor = true;
                 selector.oreList = ores;
             });
@@ -118,6 +124,24 @@ namespace SpaceCraft.Host
             });
         }
 
+        // A tree spreader: the tree seed in its inventory grows its tree on top, where the tree stays (the grower keeps the
+        // tree's first VegetationTree in place and removes the others).
+        public static GameObject TreeGrower()
+        {
+            return Machine("TreeSpreader1", new Vector3(2, 1, 2), (root, model) =>
+            {
+                MachineGrower grower = root.AddComponent<MachineGrower>();
+                grower.growSpeed = 0.01f;
+                grower.isTree = true;
+                grower.spawnPoint = new GameObject("SpawnPoint");
+                grower.spawnPoint.transform.SetParent(root.transform, false);
+                grower.spawnPoint.transform.localPosition = new Vector3(0, 1, 0);
+                grower.thingsToRotate = new List<GameObject>();
+                root.AddComponent<GrowthProxy>();
+                model.AddComponent<ActionOpenable>();
+            });
+        }
+
         // An outside farm: the seeds in its inventory grow their vegetables on the ground around it; grown, each is a
         // world object that the player grabs, and a new one grows in its place.
         public static GameObject OutsideGrower()
@@ -194,6 +218,15 @@ namespace SpaceCraft.Host
             {
                 WorldPrefabs.AddModel(root, new Vector3(0.1f, 0.1f, 0.1f));
                 root.AddComponent<FlockChildInsect>().speed = 1;
+            });
+        }
+
+        // A tree: its model on a child that sticks to the terrain where it stands (VegetationTree).
+        public static GameObject Tree(string name)
+        {
+            return Objects.CreatePrefab(name, root =>
+            {
+                WorldPrefabs.AddModel(root, new Vector3(0.6f, 4, 0.6f)).AddComponent<VegetationTree>();
             });
         }
 
