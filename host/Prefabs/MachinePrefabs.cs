@@ -221,6 +221,7 @@ namespace SpaceCraft.Host
                     root.AddComponent<RequireEnergy>();
                 }
                 BuildingPrefabs.Deconstructible(root, model);
+                ConstructionPrefabs.Placeable(root, size);
             });
         }
     }
