@@ -175,15 +175,15 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void DeconstructModeGivesBackTheRecipeOfABuildingAndOfAGlassPanel()
+        public void DeconstructModeGivesBackTheRecipeOfABuildingAndOfAGlassPanelJustBuilt()
         {
             using GameSession game = GameSession.Start("j11");
-            Inventory backpack = Backpack(game, "MultiDeconstruct");
+            Inventory backpack = Backpack(game, "MultiBuild", "MultiDeconstruct", "Silicon");
             WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Container1"), InFront(game), Quaternion.identity);
             WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Room1"), game.Player.transform.position - game.Player.transform.forward * 3, Quaternion.identity);
+            Equip(game, "MultiBuild");
             Equip(game, "MultiDeconstruct");
             Panel wall = Object.FindObjectsByType<Panel>(FindObjectsSortMode.None).Single(panel => panel.GetPanelType() == DataConfig.BuildPanelType.Wall);
-            wall.ChangePanel(DataConfig.BuildPanelSubType.WallGlass, true);
 
             game.Devices.Scroll(1);
             game.RunFor(0.5f);
@@ -191,7 +191,10 @@ namespace SpaceCraft.Tests
             game.Tap("Action");
             game.RunFor(2f);
             game.Devices.Look(1500, 0);
-            game.RunFor(0.5f);
+            Build(game, "WallGlass1");
+            Assert.Equal(DataConfig.BuildPanelSubType.WallGlass, wall.GetSubPanelType());
+            game.Devices.Scroll(-1);
+            game.RunFor(1f);
             game.Tap("Action");
             game.RunFor(1f);
 

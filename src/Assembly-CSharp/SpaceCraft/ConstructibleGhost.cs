@@ -60,6 +60,7 @@ public class ConstructibleGhost : MonoBehaviour
             ConstraintSamePanel constraintSamePanel = gameObject.GetComponent<ConstraintSamePanel>();
             if (constraintSamePanel != null)
             {
+                constraintSamePanel.enabled = false;
                 constraintSamePanel.GetAimedAtPanel().CancelLocalPanel();
                 constraintSamePanel.GetAimedAtPanel()
                     .ChangePanel(constraintSamePanel.GetAssociatedSubPanelType(), refreshIds: true, disolve: true);
