@@ -25,6 +25,7 @@ namespace SpaceCraft.Host
             food.effectOnPlayer.name = "EffectReduceOxygenConsumption";
             food.effectOnPlayer.effectOnPlayer = DataConfig.EffectOnPlayerType.ReduceOxygenConsumption;
             food.effectOnPlayer.durationInSeconds = 60;
+            food.effectOnPlayer.localizationDescriptionId = "EFFECT_DESC_ReduceOxygenConsumption";
             food.effectOnPlayer.icon = GroupAssets.Icon("EffectReduceOxygenConsumption");
 
             GameObject canister = WorldPrefabs.Building("Canister", new Vector3(0.6f, 0.8f, 0.6f), (root, model) =>
