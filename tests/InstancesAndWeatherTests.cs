@@ -41,6 +41,10 @@ namespace SpaceCraft.Tests
             second.RunFor(1f);
             Assert.Null(Managers.GetManager<WorldInstanceHandler>().GetOpenedWorldInstanceData());
             Assert.Equal(2, UnityEngine.SceneManagement.SceneManager.sceneCount);
+            second.Tap("Escape");
+            second.Tap("Escape");
+            Assert.True(second.Devices.Click("UiWindowPause/Save"));
+            Assert.Contains("\"gId\":\"PortalGenerator1\"", File.ReadAllText(second.SaveFilePath("j29")));
             Assert.Empty(second.Exceptions);
         }
 

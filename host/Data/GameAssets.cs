@@ -187,6 +187,7 @@ namespace SpaceCraft.Host
             Add(GroupAssets.Constructible("Teleporter1", SignalPrefabs.Teleporter(), DataConfig.GroupCategory.Machines, iron, cobalt, silicon));
             Add(GroupAssets.Constructible("Beacon1", SignalPrefabs.Beacon(), DataConfig.GroupCategory.BaseBuilding, iron, silicon));
             Add(GroupAssets.Constructible("PortalGenerator1", InstancePrefabs.PortalGenerator(Controls), DataConfig.GroupCategory.Machines, iron, cobalt, silicon));
+            Add(GroupAssets.Constructible("ProceduralInstanceGenerator", null, DataConfig.GroupCategory.Null));
 
             CraftAssets.Add(this);
             BuildAssets.Add(this);

@@ -139,7 +139,7 @@ namespace SpaceCraft.Host
             handlers.AddComponent<TokensHandler>();
             handlers.AddComponent<UnlockedGroupsHandler>();
             ProceduralInstancesHandler instances = handlers.AddComponent<ProceduralInstancesHandler>();
-            Serialized.Set(instances, "_proceduralInstanceGeneratorGroup", _assets.Groups["PortalGenerator1"]);
+            Serialized.Set(instances, "_proceduralInstanceGeneratorGroup", _assets.Groups["ProceduralInstanceGenerator"]);
             InstancePrefabs.SetGenerators(instances, _assets);
             GeneticTraitHandler geneticTraits = handlers.AddComponent<GeneticTraitHandler>();
             geneticTraits.groupOfGeneticTrait = _assets.Groups["GeneticTrait"];
