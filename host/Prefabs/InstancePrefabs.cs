@@ -135,8 +135,8 @@ namespace SpaceCraft.Host
             return loot;
         }
 
-        // The wreck's generator: a trigger sphere around it; entering it lays a grid of tiles (floors and walls) and puts
-        // two loot containers at the places the tiles hold.
+        // The wreck's generator: a trigger sphere around it and where the player arrives; entering it lays a grid of tiles
+        // (floors and walls) and puts two loot containers at the places the tiles hold.
         private static GameObject WreckGenerator(GroupData container, params GameObject[] tiles)
         {
             return Objects.CreatePrefab("WreckGenerator", root =>
@@ -144,7 +144,7 @@ namespace SpaceCraft.Host
                 root.AddComponent<NetworkObject>();
                 SphereCollider zone = root.AddComponent<SphereCollider>();
                 zone.isTrigger = true;
-                zone.radius = 15;
+                zone.radius = 32;
                 GameObject tilesRoot = new GameObject("Tiles");
                 tilesRoot.transform.SetParent(root.transform, false);
                 TesseraGenerator tessera = tilesRoot.AddComponent<TesseraGenerator>();
