@@ -88,7 +88,9 @@ namespace SpaceCraft.Host
             terrainVisuals.terrainMossUpdater.startMossTerraStage = _assets.StageMoss;
             terrainVisuals.terrainMossUpdater.endMossTerraStage = _assets.StageFlowers;
             managers.AddComponent<TerraformationEvolutionnersHandler>();
-            managers.AddComponent<MeteoSendInSpace>();
+            MeteoSendInSpace sendInSpace = managers.AddComponent<MeteoSendInSpace>();
+            sendInSpace.groupsData = new List<GroupData> { _assets.Groups["RocketOxygen1"], _assets.Groups["RocketMap1"], _assets.Groups["RocketMap2"], _assets.Groups["RocketInformations1"] };
+            sendInSpace.meteoEvents = sendInSpace.groupsData.ConvertAll(rocket => _assets.Planet.meteoEvents[2]);
             MeteoHandler meteo = managers.AddComponent<MeteoHandler>();
             meteo.updateTimer = 1;
             meteo.tryToLaunchEventEvery = 600;
