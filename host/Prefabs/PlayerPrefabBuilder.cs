@@ -91,6 +91,7 @@ namespace SpaceCraft.Host
                 movable.JumpImpulse = 5;
                 PlayerParticles particles = root.AddComponent<PlayerParticles>();
                 particles.rainParticles = AddChild<ParticleSystem>(root, "RainParticles");
+                particles.rainParticles.gameObject.SetActive(false);
                 particles.dustParticles = AddChild<ParticleSystem>(root, "DustParticles");
                 particles.dustParticlesFront = AddChild<ParticleSystem>(root, "DustParticlesFront");
                 particles.jetPackParticle = new GameObject("JetPackParticle");
