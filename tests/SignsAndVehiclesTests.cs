@@ -47,7 +47,10 @@ namespace SpaceCraft.Tests
             Assert.Equal(chosen, secondLamp.GetComponentInChildren<Light>().color);
 
             GameObject far = Place(game, "Teleporter1", start + new Vector3(0, 0, 40));
-            Place(game, "Teleporter1", start + player.forward * 1.2f);
+            GameObject own = Place(game, "Teleporter1", start + player.forward * 1.2f);
+            game.Devices.Move(0, -1);
+            Assert.True(game.RunUntil(() => Vector3.Distance(own.transform.position, player.position) > 3, 5f));
+            game.Devices.Move(0, 0);
             Assert.True(beaconMark.activeSelf);
             game.Tap("Action");
             Assert.Equal(DataConfig.UiType.Teleporter, windows.GetOpenedUi());

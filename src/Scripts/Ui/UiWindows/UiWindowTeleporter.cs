@@ -62,7 +62,7 @@ namespace SpaceCraft
             int i = 0;
             foreach (GameObject t in _teleporters)
             {
-                if (Vector3.Distance(_player.transform.position, t.transform.position) > 2.5f)
+                if (t.GetComponentInChildren<ActionnableInteractive>() != _actionnableInteractive)
                 {
                     TextProxy textProxy = t.GetComponent<TextProxy>();
                     if (!string.IsNullOrEmpty(textProxy.GetText()) && string.CompareOrdinal(textProxy.GetText(), "...") != 0)
