@@ -254,6 +254,7 @@ namespace SpaceCraft.Host
                     root.AddComponent<RequireEnergy>();
                 }
                 BuildingPrefabs.Deconstructible(root, model);
+                ConstructionPrefabs.Placeable(root, size);
             });
         }
     }
