@@ -40,7 +40,6 @@ namespace SpaceCraft.Host
                 root.AddComponent<InventoryAssociatedProxy>();
                 model.AddComponent<ActionOpenable>();
                 Deconstructible(root, model);
-                ConstructionPrefabs.Placeable(root, new Vector3(1, 1, 1));
             });
         }
 
@@ -55,7 +54,6 @@ namespace SpaceCraft.Host
                 crafter.craftSpawn.transform.localPosition = new Vector3(0, 1, 0);
                 crafter.audioOnCraft = root.AddComponent<AudioSource>();
                 Deconstructible(root, model);
-                ConstructionPrefabs.Placeable(root, new Vector3(1.5f, 1, 1));
             });
         }
 

@@ -31,7 +31,6 @@ namespace SpaceCraft.Host
             Vector3 size = new Vector3(RoomSize, 0.2f, RoomSize);
             return WorldPrefabs.Building("Room1", size, (root, model) =>
             {
-                Placeable(root, new Vector3(RoomSize, 3, RoomSize));
                 root.AddComponent<ConstraintOnGrid>().gridSize = 1;
                 AddPanel(root, "Floor", DataConfig.BuildPanelType.Floor, DataConfig.BuildPanelSubType.FloorPlain, new Vector3(0, 0.1f, 0), size);
                 AddPanel(root, "Wall", DataConfig.BuildPanelType.Wall, DataConfig.BuildPanelSubType.WallPlain, new Vector3(RoomSize / 2, 1.5f, 0), new Vector3(0.2f, 3, RoomSize));
@@ -76,7 +75,6 @@ namespace SpaceCraft.Host
             Vector3 size = new Vector3(1.5f, 1.2f, 1.5f);
             return WorldPrefabs.Building("Recycler1", size, (root, model) =>
             {
-                Placeable(root, size);
                 root.AddComponent<InventoryAssociated>();
                 root.AddComponent<InventoryAssociatedProxy>();
                 model.AddComponent<ActionOpenable>();

@@ -254,7 +254,6 @@ namespace SpaceCraft.Host
                     root.AddComponent<RequireEnergy>();
                 }
                 BuildingPrefabs.Deconstructible(root, model);
-                ConstructionPrefabs.Placeable(root, size);
             });
         }
     }

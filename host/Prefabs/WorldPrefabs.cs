@@ -41,8 +41,9 @@ namespace SpaceCraft.Host
             });
         }
 
-        // A building: networked root (ConstructibleProxy, WorldObjectAssociated) and a model child holding the collider
-        // and the actions a player aims at; returns the model so that callers add their machine parts.
+        // A building: networked root (ConstructibleProxy, WorldObjectAssociated), placed on surfaces and not into other
+        // buildings as a ghost, and a model child holding the collider and the actions a player aims at; returns the model
+        // so that callers add their machine parts.
         public static GameObject Building(string name, Vector3 size, System.Action<GameObject, GameObject> parts = null)
         {
             return Objects.CreatePrefab(name, root =>
@@ -54,6 +55,7 @@ namespace SpaceCraft.Host
                 BoxCollider box = model.AddComponent<BoxCollider>();
                 box.size = size;
                 box.center = new Vector3(0, size.y / 2, 0);
+                ConstructionPrefabs.Placeable(root, size);
                 parts?.Invoke(root, model);
             });
         }
