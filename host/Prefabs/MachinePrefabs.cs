@@ -111,16 +111,9 @@ namespace SpaceCraft.Host
         {
             return Machine("VegetableGrower1", new Vector3(1, 1.4f, 1), (root, model) =>
             {
-                MachineGrower grower = root.AddComponent<MachineGrower>();
-                grower.growSpeed = 0.02f;
+                MachineGrower grower = Grower(root, model, 0.02f, 1.45f);
                 grower.chanceOfGettingSeedsOnHundred = 50;
                 grower.spawnWorldObjectWhenFullyGrow = true;
-                grower.spawnPoint = new GameObject("SpawnPoint");
-                grower.spawnPoint.transform.SetParent(root.transform, false);
-                grower.spawnPoint.transform.localPosition = new Vector3(0, 1.45f, 0);
-                grower.thingsToRotate = new List<GameObject>();
-                root.AddComponent<GrowthProxy>();
-                model.AddComponent<ActionOpenable>();
             });
         }
 
@@ -130,15 +123,7 @@ namespace SpaceCraft.Host
         {
             return Machine("TreeSpreader1", new Vector3(2, 1, 2), (root, model) =>
             {
-                MachineGrower grower = root.AddComponent<MachineGrower>();
-                grower.growSpeed = 0.01f;
-                grower.isTree = true;
-                grower.spawnPoint = new GameObject("SpawnPoint");
-                grower.spawnPoint.transform.SetParent(root.transform, false);
-                grower.spawnPoint.transform.localPosition = new Vector3(0, 1, 0);
-                grower.thingsToRotate = new List<GameObject>();
-                root.AddComponent<GrowthProxy>();
-                model.AddComponent<ActionOpenable>();
+                Grower(root, model, 0.01f, 1).isTree = true;
             });
         }
 
@@ -228,6 +213,20 @@ namespace SpaceCraft.Host
             {
                 WorldPrefabs.AddModel(root, new Vector3(0.6f, 4, 0.6f)).AddComponent<VegetationTree>();
             });
+        }
+
+        // A grower opened as a container, its plant growing on a spawn point at that height.
+        private static MachineGrower Grower(GameObject root, GameObject model, float growSpeed, float spawnHeight)
+        {
+            MachineGrower grower = root.AddComponent<MachineGrower>();
+            grower.growSpeed = growSpeed;
+            grower.spawnPoint = new GameObject("SpawnPoint");
+            grower.spawnPoint.transform.SetParent(root.transform, false);
+            grower.spawnPoint.transform.localPosition = new Vector3(0, spawnHeight, 0);
+            grower.thingsToRotate = new List<GameObject>();
+            root.AddComponent<GrowthProxy>();
+            model.AddComponent<ActionOpenable>();
+            return grower;
         }
 
         private static MachineGenerator Generator(GameObject root, List<GroupData> ores)
