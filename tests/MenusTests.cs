@@ -87,6 +87,23 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
+        // J39: in a game with random ores (a new-game setting) the yard's iron rock is the ore the world seed chose in its
+        // place: the player mines that ore.
+        [Fact]
+        public void RandomOresPutAnotherOreInPlaceOfTheYardRock()
+        {
+            string save = PlayerSave.Text(PlanetPropsBuilder.RockPosition - new Vector3(1.5f, 0, 0), 100, 100, 100, new string[0], new string[0]);
+            using GameSession game = GameSession.StartWithSaveFile("randomores", save.Replace("\"randomizeMineables\":false", "\"randomizeMineables\":true"));
+            game.RunFor(3f);
+            game.Devices.Look(0, -400);
+            game.RunFor(1f);
+            Assert.Contains("ItemName: Iridium", game.Devices.Screen());
+            game.Tap("Action");
+            game.RunFor(2f);
+            Assert.Equal("Iridium", game.Player.GetPlayerBackpack().GetInventory().GetInsideWorldObjects()[0].GetGroup().GetId());
+            Assert.Empty(game.Exceptions);
+        }
+
         // The DLC planet is not owned (Steam not running, GOG not signed in): the menu shows it as a DLC, and its save
         // does not play: the session goes back to the menu.
         [Fact]

@@ -52,6 +52,9 @@ namespace SpaceCraft.Host
         // The new-game settings presets (GameSettingsPreset assets), in the order of DataConfig.GameSettingMode.
         public List<JsonableGameState> GameSettingsPresets { get; } = new List<JsonableGameState>();
 
+        // The ores WorldRandomizer swaps in a game with random ores (each one's prefab is also a rock to mine).
+        public List<GroupData> Ores { get; private set; }
+
         public GameObject PlayerPrefab { get; private set; }
 
         public GameObject NetworkManagerPrefab { get; private set; }
@@ -194,6 +197,7 @@ namespace SpaceCraft.Host
             MachineAssets.Create(this);
             VehicleAssets.Create(this);
             Add(InstancePrefabs.WreckContainer(this));
+            Ores = WorldPrefabs.MinableOres(iron, cobalt, silicon, Item("Titanium"), Item("Iridium"));
 
             StaticAvailableObjects = ScriptableObject.CreateInstance<StaticAvailableObjects>();
             StaticAvailableObjects.name = "StaticAvailableObjects";

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Unity.Netcode;
 using Unity.Netcode.Components;
 using UnityEngine;
@@ -58,6 +59,19 @@ namespace SpaceCraft.Host
                 ConstructionPrefabs.Placeable(root, size);
                 parts?.Invoke(root, model);
             });
+        }
+
+        // Ores whose prefab is also a rock of the planet scene (WorldRandomizer puts one in place of another ore's rock): a
+        // world object from the scene that the player mines; a network container holding the ore drops these parts.
+        public static List<GroupData> MinableOres(params GroupDataItem[] ores)
+        {
+            foreach (GroupDataItem ore in ores)
+            {
+                ore.associatedGameObject.AddComponent<WorldUniqueId>();
+                ore.associatedGameObject.AddComponent<WorldObjectFromScene>().SetGroupData(ore);
+                ore.associatedGameObject.AddComponent<ActionMinable>();
+            }
+            return new List<GroupData>(ores);
         }
 
         public static GameObject AddModel(GameObject parent, Vector3 size)

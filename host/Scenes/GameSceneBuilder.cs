@@ -107,6 +107,9 @@ namespace SpaceCraft.Host
             InstancePrefabs.SetLoot(managers.AddComponent<InventoryLootHandler>(), _assets);
             managers.AddComponent<LogisticManager>().droneStationGroup = _assets.Groups["DroneStation1"];
             managers.AddComponent<RequireEnergyHandler>();
+            WorldRandomizer randomizer = managers.AddComponent<WorldRandomizer>();
+            randomizer.toReplace = _assets.Ores;
+            randomizer.canBeReplacedBy = _assets.Ores;
             PlanetVisualsBuilder.AddToManagers(managers, _assets);
 
             managers.AddComponent<AudioSource>();

@@ -9,7 +9,8 @@ namespace UnityEngine.StandIn
     /// Hooked to the object model's events. Only scripts of scenes take part (prefab parts never do).
     /// <para>Awake: once, when the script is first active in its hierarchy (at creation when its GameObject is active);
     /// OnEnable: right after, and each time it becomes enabled and active again; OnDisable: when it stops being either;
-    /// OnDestroy: when destroyed, if Awake ran; Start: once, before the first update the script takes part in, only while enabled.</para>
+    /// OnDestroy: when destroyed, if Awake ran; Start: once, before the first update the script takes part in, only while enabled
+    /// and not about to be destroyed.</para>
     /// </summary>
     internal static class Lifecycle
     {
@@ -69,6 +70,11 @@ namespace UnityEngine.StandIn
             foreach (MonoBehaviour script in scripts)
             {
                 if (script._started || !script._enableSent || script._destroyed || script._destroying)
+                {
+                    continue;
+                }
+                // As in Unity, a script whose destroy (or its GameObject's) is due gets no Start.
+                if (Objects.IsDestroyDue(script) || Objects.IsDestroyDue(script.gameObject))
                 {
                     continue;
                 }

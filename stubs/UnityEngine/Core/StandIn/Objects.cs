@@ -326,6 +326,16 @@ namespace UnityEngine.StandIn
             return null;
         }
 
+        /// <summary>Whether a destroy of the object was requested and is due by now (the end of this frame destroys it).</summary>
+        internal static bool IsDestroyDue(Object target)
+        {
+            if (!target._destroyRequested)
+            {
+                return false;
+            }
+            return _pending.Exists(p => ReferenceEquals(p.target, target) && p.time <= Time.time);
+        }
+
         internal static void RequestDestroy(Object target, float delay)
         {
             if (Object.IsNullOrDestroyed(target))
