@@ -5,11 +5,16 @@ using UnityEngine;
 namespace SpaceCraft.Host
 {
     // The report's instance line: the world instance open through the portal generators (its seed, the time left) and
-    // the wreck tiles and the world objects (props, loot containers and their loot) generated in it.
+    // the wreck tiles and the world objects (props, loot containers and their loot) generated in it; a wreck line for each
+    // wreck generator (of an instance, owner its seed, or of the planet, owner 0).
     public static class InstanceReport
     {
         public static void Write(TextWriter output)
         {
+            foreach (GenerateOnTrigger wreck in Object.FindObjectsByType<GenerateOnTrigger>(FindObjectsSortMode.None))
+            {
+                output.WriteLine($"[Host] wreck at {wreck.transform.position} (owner {wreck.GetOwner()}, seed {wreck.GetSeed()}): tiles {wreck.GetComponentInChildren<TesseraGenerator>().transform.childCount}, generated world objects {wreck.GetGeneratedNetworkObjectIds().Count}");
+            }
             WorldInstanceHandler instances = Managers.GetManager<WorldInstanceHandler>();
             WorldInstanceData opened = instances != null ? instances.GetOpenedWorldInstanceData() : null;
             if (opened == null)

@@ -70,6 +70,17 @@ namespace SpaceCraft.Host
             field.SetValue(instances, generators);
         }
 
+        // A wreck's place on the planet (ProceduralSceneInstance, a world object of the scene): the wreck generator is made
+        // there once per save, seeded by the world seed and the place.
+        public static void PlanetWreck(Vector3 position, GroupData generatorGroup)
+        {
+            GameObject spot = new GameObject("PlanetWreck");
+            spot.transform.position = position;
+            Serialized.Set(spot.AddComponent<WorldUniqueId>(), "worldUniqueId", 101000080);
+            spot.AddComponent<WorldObjectFromScene>().SetGroupData(generatorGroup);
+            spot.AddComponent<ProceduralSceneInstance>();
+        }
+
         // Where the player waits while going through a portal: a floor far from everything.
         public static GameObject PortalTunnel()
         {

@@ -5,8 +5,9 @@ using UnityEngine.SceneManagement;
 namespace SpaceCraft.Host
 {
     // The planet scene named by the PlanetData (loaded additively by PlanetLoader): PlanetScene, the ground as
-    // terrain tiles (one around the spawn point, with the yard's pit, one far away), an ore vein, a wild animals' spot, and a decoration far
-    // from the spawn point that switches itself off while the player is far (PerformancerDisableIfFarAway).
+    // terrain tiles (one around the spawn point, with the yard's pit, one far away), an ore vein, a wild animals' spot, a
+    // wreck's place 70 m west of the spawn point, and a decoration far from the spawn point that switches itself off while
+    // the player is far (PerformancerDisableIfFarAway).
     public class PlanetSceneBuilder
     {
         public const string SceneName = "Prime";
@@ -16,6 +17,8 @@ namespace SpaceCraft.Host
         public static readonly Vector3 SpawnPoint = new Vector3(500, GroundHeight, 500);
 
         public static readonly Vector3 OreVeinPosition = new Vector3(530, GroundHeight - 1.5f, 500);
+
+        public static readonly Vector3 WreckPosition = new Vector3(430, GroundHeight, 500);
 
         public static readonly Vector3 FarRockPosition = new Vector3(620, GroundHeight, 500);
 
@@ -46,6 +49,7 @@ namespace SpaceCraft.Host
             MachinePrefabs.OreVein(OreVeinPosition, new List<GroupData> { _assets.Groups["Iridium"] });
             new PlanetPropsBuilder(_assets).Build();
             WildAnimalPrefabs.Spot();
+            InstancePrefabs.PlanetWreck(WreckPosition, _assets.Groups["ProceduralInstanceGenerator"]);
             new StoryPlacesBuilder(_assets).Build();
         }
 
