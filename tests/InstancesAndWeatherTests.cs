@@ -8,6 +8,7 @@ namespace SpaceCraft.Tests
     // J29, J30: procedural instances and their portals; weather events and meteor showers.
     public class InstancesAndWeatherTests
     {
+        // The wreck's entrance is open once the wreck is generated.
         [Fact]
         public void PortalGeneratorOpensAnInstanceThePlayerVisitsAndItsTimeRunsOut()
         {
@@ -16,7 +17,10 @@ namespace SpaceCraft.Tests
             (GameObject _, WorldInstanceData opened, int timeLeft) = OpenInstanceAndWalkInside(game);
             Assert.True(ProceduralInstancesHandler.Instance.IsInsideAnInstance(player.position), "player at " + player.position);
             game.RunFor(3f);
-            Assert.Equal(9, Object.FindFirstObjectByType<Tessera.TesseraGenerator>().transform.childCount);
+            Assert.Equal(9, Object.FindObjectsByType<Tessera.TesseraGenerator>(FindObjectsSortMode.None).Sum(t => t.transform.childCount));
+            Transform entrance = Object.FindObjectsByType<OpenDoorBasedOnGeneration>(FindObjectsSortMode.None).Select(d => d.transform).OrderBy(t => Vector3.Distance(t.position, player.position)).First();
+            Assert.False(entrance.Find("Blocker").gameObject.activeSelf);
+            Assert.Equal(6f, Vector3.Distance(entrance.Find("DoorLeft").position, entrance.Find("DoorRight").position), 1);
             game.Devices.Move(0, -1);
             Assert.True(game.RunUntil(() => player.position.y < 100, 20f), "player at " + player.position);
             game.Devices.Move(0, 0);
@@ -41,7 +45,8 @@ namespace SpaceCraft.Tests
             second.RunFor(1f);
             Assert.Null(Managers.GetManager<WorldInstanceHandler>().GetOpenedWorldInstanceData());
             Assert.Equal(2, UnityEngine.SceneManagement.SceneManager.sceneCount);
-            second.Tap("Escape");
+            // The wreck's socket went with the instance, which closes its watchers' windows.
+            Assert.DoesNotContain("window", second.Devices.Screen());
             second.Tap("Escape");
             Assert.True(second.Devices.Click("UiWindowPause/Save"));
             Assert.Contains("\"gId\":\"PortalGenerator1\"", File.ReadAllText(second.SaveFilePath("j29")));

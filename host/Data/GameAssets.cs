@@ -197,6 +197,8 @@ namespace SpaceCraft.Host
             MachineAssets.Create(this);
             VehicleAssets.Create(this);
             Add(InstancePrefabs.WreckContainer(this));
+            Add(InstancePrefabs.WreckSocket());
+            Add(InstancePrefabs.WreckPiece(this));
             Ores = WorldPrefabs.MinableOres(iron, cobalt, silicon, Item("Titanium"), Item("Iridium"));
 
             StaticAvailableObjects = ScriptableObject.CreateInstance<StaticAvailableObjects>();

@@ -11,7 +11,8 @@ namespace SpaceCraft.Host
 {
     // The prefabs of procedural instances: the portal generator (its portal opens when an instance is open), the return
     // portal created in the instance, the tunnel the player waits in between both, and the wreck generator
-    // (GenerateOnTrigger: its tiles are laid from the seed when a player enters it).
+    // (GenerateOnTrigger: its tiles are laid from the seed when a player enters it) with its entrance, vault, socket and
+    // piece.
     public static class InstancePrefabs
     {
         public static GameObject PortalGenerator(PlayerControls controls)
@@ -64,7 +65,9 @@ namespace SpaceCraft.Host
             Type dataType = field.FieldType.GetElementType();
             object wreck = Activator.CreateInstance(dataType);
             GroupData container = assets.Groups["WreckContainer"];
-            Serialized.Set(wreck, "generator", WreckGenerator(container, Tile("WreckFloor", 0.2f, container), Tile("WreckWall", 3, container)));
+            GameObject generator = WreckGenerator(container, Tile("WreckFloor", 0.2f, container), Tile("WreckWall", 3, container));
+            WreckParts(generator, assets.Groups["WreckSocket"], assets.Groups["WreckPilar1"]);
+            Serialized.Set(wreck, "generator", generator);
             Array generators = Array.CreateInstance(dataType, 1);
             generators.SetValue(wreck, 0);
             field.SetValue(instances, generators);
@@ -111,10 +114,49 @@ namespace SpaceCraft.Host
                 Serialized.Set(loot, "someTimesGroups", new List<GroupData> { assets.Item("Cobalt"), assets.Item("Titanium") });
                 Serialized.Set(loot, "terraStageLootAdded", 4);
                 Serialized.Set(loot, "hasWorldInstanceLoot", true);
+                InventoryLootDependingOnGameSettings randomOresLoot = root.AddComponent<InventoryLootDependingOnGameSettings>();
+                randomOresLoot.activateOnRandomizeOres = true;
+                randomOresLoot.increaseSize = 2;
+                randomOresLoot.groupsToAddRandomly = new List<GroupData> { assets.Item("Cobalt"), assets.Item("Silicon") };
+                randomOresLoot.chanceForEachGroup = 50;
             });
             GroupDataItem container = GroupAssets.Item("WreckContainer", prefab);
             container.inventorySize = 8;
             return container;
+        }
+
+        // The socket of wrecks (an item: the world holds it in a network container with its inventory of one): filled, it
+        // tells the wreck generator's EventDispatcher (InventoryEventIfFull), which opens the wreck's vault.
+        public static GroupDataItem WreckSocket()
+        {
+            GameObject prefab = Objects.CreatePrefab("WreckSocket", root =>
+            {
+                WorldPrefabs.AddModel(root, new Vector3(0.6f, 1, 0.6f));
+                BoxCollider box = root.AddComponent<BoxCollider>();
+                box.size = new Vector3(0.6f, 1, 0.6f);
+                box.center = new Vector3(0, 0.5f, 0);
+                root.AddComponent<ActionOpenable>();
+                root.AddComponent<InventoryAssociated>();
+                root.AddComponent<InventoryEventIfFull>().audioOnFull = root.AddComponent<AudioSource>();
+            });
+            GroupDataItem socket = GroupAssets.Item("WreckSocket", prefab);
+            socket.inventorySize = 1;
+            return socket;
+        }
+
+        // A piece of wrecks: a building that the generation makes (the wreck's, not one the player built; its deconstruct
+        // icon shows when aimed at; the generation asks its id of its WorldObjectAssociatedProxy), deconstructed for its
+        // recipe.
+        public static GroupDataConstructible WreckPiece(GameAssets assets)
+        {
+            GameObject prefab = WorldPrefabs.Building("WreckPilar1", new Vector3(1, 3, 1), (root, model) =>
+            {
+                root.AddComponent<WorldObjectAssociatedProxy>();
+                BuildingPrefabs.Deconstructible(root, model);
+            });
+            GroupDataConstructible piece = GroupAssets.Constructible("WreckPilar1", prefab, DataConfig.GroupCategory.Null, assets.Item("Iron"), assets.Item("Cobalt"));
+            piece.hideInCrafter = true;
+            return piece;
         }
 
         // The loot of containers: by the first terraformation stage, and in world instances by their rarity.
@@ -178,6 +220,46 @@ namespace SpaceCraft.Host
                 limitedGroups.Add(limited);
                 limitedField.SetValue(generate, limitedGroups);
             });
+        }
+
+        // The wreck's own parts: its entrance (OpenDoorBasedOnGeneration: two doors slide apart as the wreck is generated, a
+        // blocker stands in the way until they are open), a vault door that its EventDispatcher opens while the socket
+        // is full, and the places of the socket and of a piece.
+        private static void WreckParts(GameObject generator, GroupData socket, GroupData piece)
+        {
+            GameObject entrance = new GameObject("Entrance");
+            entrance.transform.SetParent(generator.transform, false);
+            entrance.transform.localPosition = new Vector3(0, 0, -6.5f);
+            entrance.transform.localRotation = Quaternion.Euler(0, 90, 0); // the doors slide along its z, the wreck's x
+            OpenDoorBasedOnGeneration doors = entrance.AddComponent<OpenDoorBasedOnGeneration>();
+            Serialized.Set(doors, "_generator", generator.GetComponent<GenerateOnTrigger>());
+            Serialized.Set(doors, "_doorLeft", Part(entrance, "DoorLeft", new Vector3(0, 0, -1), new Vector3(0.2f, 3, 2)));
+            Serialized.Set(doors, "_doorRight", Part(entrance, "DoorRight", new Vector3(0, 0, 1), new Vector3(0.2f, 3, 2)));
+            Serialized.Set(doors, "_blocker", Part(entrance, "Blocker", Vector3.zero, new Vector3(0.5f, 3, 4), false));
+            Serialized.Set(doors, "_openOffset", 2f);
+
+            GameObject vault = Part(generator, "VaultDoor", new Vector3(2, 0, -4.5f), new Vector3(2, 3, 0.2f));
+            EventDispatcher dispatcher = generator.AddComponent<EventDispatcher>();
+            PersistentCalls.Add(dispatcher.onEventTrue, vault.SetActive, false);
+            PersistentCalls.Add(dispatcher.onEventFalse, vault.SetActive, true);
+            PropSpot(generator, new Vector3(-2, 0.1f, -4.5f), true, (100, socket.associatedGameObject));
+            PropSpot(generator, new Vector3(-4, 0.1f, 4), true, (100, piece.associatedGameObject));
+        }
+
+        // A solid part standing on the ground: its collider, and a model unless unseen.
+        private static GameObject Part(GameObject parent, string name, Vector3 position, Vector3 size, bool seen = true)
+        {
+            GameObject part = new GameObject(name);
+            part.transform.SetParent(parent.transform, false);
+            part.transform.localPosition = position;
+            if (seen)
+            {
+                WorldPrefabs.AddModel(part, size);
+            }
+            BoxCollider box = part.AddComponent<BoxCollider>();
+            box.size = size;
+            box.center = new Vector3(0, size.y / 2, 0);
+            return part;
         }
 
         // A wreck tile: a floor piece with a wall or without, and a place for a loot container in a corner.

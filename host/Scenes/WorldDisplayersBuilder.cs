@@ -3,7 +3,8 @@ using UnityEngine;
 namespace SpaceCraft.Host
 {
     // The texts shown in the world at what the player aims at (DisplayersHandler hands them out): the item name
-    // (ItemWorldDislpayer, written one character at a time) and the action hint (TextWorldDisplayer), hidden until shown.
+    // (ItemWorldDislpayer, written one character at a time), the action hint (TextWorldDisplayer) and the icon filling in
+    // on a wreck's piece (IconWorldDisplayer, shown by ActionTooltip), hidden until shown.
     public static class WorldDisplayersBuilder
     {
         public static void Build(DisplayersHandler displayers)
@@ -22,6 +23,13 @@ namespace SpaceCraft.Host
             text.background = Ui.Node("Background", textCanvas);
             textCanvas.SetActive(false);
             displayers.textWorldDisplayer = text;
+
+            GameObject iconCanvas = Ui.Canvas("IconWorldDisplayer", displayers.gameObject);
+            IconWorldDisplayer icon = iconCanvas.AddComponent<IconWorldDisplayer>();
+            icon.iconContainer = Ui.Image("Icon", iconCanvas);
+            icon.iconDeconstruct = GroupAssets.Icon("Deconstruct");
+            iconCanvas.SetActive(false);
+            displayers.iconWorldDisplayer = icon;
         }
     }
 }
