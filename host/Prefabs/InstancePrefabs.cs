@@ -99,14 +99,8 @@ namespace SpaceCraft.Host
         // it is generated: iron always, cobalt or titanium by chance, and loot by the terraformation stage and the instance.
         public static GroupDataItem WreckContainer(GameAssets assets)
         {
-            GameObject prefab = Objects.CreatePrefab("WreckContainer", root =>
+            return OpenableItem("WreckContainer", new Vector3(1, 2, 0.8f), 8, root =>
             {
-                WorldPrefabs.AddModel(root, new Vector3(1, 2, 0.8f));
-                BoxCollider box = root.AddComponent<BoxCollider>();
-                box.size = new Vector3(1, 2, 0.8f);
-                box.center = new Vector3(0, 1, 0);
-                root.AddComponent<ActionOpenable>();
-                root.AddComponent<InventoryAssociated>();
                 InventoryFromScene loot = root.AddComponent<InventoryFromScene>();
                 Serialized.Set(loot, "size", 8);
                 Serialized.Set(loot, "everyTimeGroups", new List<GroupData> { assets.Item("Iron") });
@@ -120,28 +114,16 @@ namespace SpaceCraft.Host
                 randomOresLoot.groupsToAddRandomly = new List<GroupData> { assets.Item("Cobalt"), assets.Item("Silicon") };
                 randomOresLoot.chanceForEachGroup = 50;
             });
-            GroupDataItem container = GroupAssets.Item("WreckContainer", prefab);
-            container.inventorySize = 8;
-            return container;
         }
 
         // The socket of wrecks (an item: the world holds it in a network container with its inventory of one): filled, it
         // tells the wreck generator's EventDispatcher (InventoryEventIfFull), which opens the wreck's vault.
         public static GroupDataItem WreckSocket()
         {
-            GameObject prefab = Objects.CreatePrefab("WreckSocket", root =>
+            return OpenableItem("WreckSocket", new Vector3(0.6f, 1, 0.6f), 1, root =>
             {
-                WorldPrefabs.AddModel(root, new Vector3(0.6f, 1, 0.6f));
-                BoxCollider box = root.AddComponent<BoxCollider>();
-                box.size = new Vector3(0.6f, 1, 0.6f);
-                box.center = new Vector3(0, 0.5f, 0);
-                root.AddComponent<ActionOpenable>();
-                root.AddComponent<InventoryAssociated>();
                 root.AddComponent<InventoryEventIfFull>().audioOnFull = root.AddComponent<AudioSource>();
             });
-            GroupDataItem socket = GroupAssets.Item("WreckSocket", prefab);
-            socket.inventorySize = 1;
-            return socket;
         }
 
         // A piece of wrecks: a building that the generation makes (the wreck's, not one the player built; its deconstruct
@@ -220,6 +202,25 @@ namespace SpaceCraft.Host
                 limitedGroups.Add(limited);
                 limitedField.SetValue(generate, limitedGroups);
             });
+        }
+
+        // An item of wrecks that the world holds in a network container with its inventory: its model and collider, opened
+        // by Action.
+        private static GroupDataItem OpenableItem(string id, Vector3 size, int inventorySize, Action<GameObject> parts)
+        {
+            GameObject prefab = Objects.CreatePrefab(id, root =>
+            {
+                WorldPrefabs.AddModel(root, size);
+                BoxCollider box = root.AddComponent<BoxCollider>();
+                box.size = size;
+                box.center = new Vector3(0, size.y / 2, 0);
+                root.AddComponent<ActionOpenable>();
+                root.AddComponent<InventoryAssociated>();
+                parts(root);
+            });
+            GroupDataItem item = GroupAssets.Item(id, prefab);
+            item.inventorySize = inventorySize;
+            return item;
         }
 
         // The wreck's own parts: its entrance (OpenDoorBasedOnGeneration: two doors slide apart as the wreck is generated, a
