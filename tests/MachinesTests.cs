@@ -101,6 +101,43 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
+        // Switched on in its container window (AutoDestroy), the destructor destroys all it holds as the item that fills
+        // it comes in; switched off it keeps what comes in, and its button destroys that.
+        [Fact]
+        public void DestructorEmptiesItselfWhenFullWithItsSwitchOnAndByItsButton()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("j20destructor", Save(0,
+                new[] { Wo(1, "Destructor1", "504,20,500", 10), Wo(2, "Iron", "0,0,0"), Wo(3, "Iron", "0,0,0"), Wo(4, "Iron", "0,0,0") },
+                Inv(10, 4, 2, 3, 4)));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(3f);
+            Inventory backpack = game.Player.GetPlayerBackpack().GetInventory();
+            InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId("Iron"), backpack);
+            InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId("Cobalt"), backpack);
+
+            game.Devices.Look(0, -150);
+            game.RunFor(0.5f);
+            game.Tap("Action");
+            Assert.True(game.Devices.Click("UiWindowContainer/AutoDestroy/On"));
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/Iron"));
+            game.RunFor(0.5f);
+            Assert.Empty(Contents(10));
+            Assert.True(game.Devices.Click("UiWindowContainer/AutoDestroy/Off"));
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/Cobalt"));
+            game.RunFor(0.5f);
+            Assert.Equal(new[] { "Cobalt" }, Contents(10));
+            game.Tap("Escape");
+            game.Devices.Look(0, 150);
+            game.RunFor(0.5f);
+            Assert.Contains("HoverText: Destroy the contents", game.Devices.Screen());
+            game.Tap("Action");
+            game.RunFor(0.5f);
+
+            Assert.Empty(Contents(10));
+            Assert.Contains("{\"id\":10,\"woIds\":\"\",\"size\":4}", SaveFromPauseMenu(game, "j20destructor"));
+            Assert.Empty(game.Exceptions);
+        }
+
         [Fact]
         public void OptimizerFusesBoostTheNearestMachinesInRangeUntilRemoved()
         {

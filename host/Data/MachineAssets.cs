@@ -3,9 +3,9 @@ using System.Collections.Generic;
 namespace SpaceCraft.Host
 {
     // The machines' groups and the items they use: ore extractors, an autocrafter, a disintegrator, an optimizer and
-    // its fuses, a food grower (its vegetable is grabbed), a tree spreader and its tree seed, an outside farm, an
-    // incubator, a beehive and bee larvae, a butterfly farm, butterfly larvae and their butterflies, the wild animals'
-    // herd. Added to the game's groups before the static objects list is made.
+    // its fuses, a destructor, a food grower (its vegetable is grabbed), a tree spreader and its tree seed, an outside
+    // farm, an incubator, a beehive and bee larvae, a butterfly farm, butterfly larvae and their butterflies, the wild
+    // animals' herd. Added to the game's groups before the static objects list is made.
     public static class MachineAssets
     {
         public static void Create(GameAssets assets)
@@ -27,6 +27,7 @@ namespace SpaceCraft.Host
             disintegrator.secondaryInventoriesSize = new List<int> { 4 };
             GroupDataConstructible optimizer = assets.Add(GroupAssets.Constructible("Optimizer1", MachinePrefabs.Optimizer(), DataConfig.GroupCategory.Machines, iron, silicon));
             optimizer.inventorySize = 2;
+            assets.Add(GroupAssets.Constructible("Destructor1", MachinePrefabs.Destructor(), DataConfig.GroupCategory.Machines, iron, cobalt)).inventorySize = 4;
 
             GroupDataConstructible grower = assets.Add(GroupAssets.Constructible("VegetableGrower1", MachinePrefabs.FoodGrower(), DataConfig.GroupCategory.Biomass, iron, silicon));
             Machine(grower, 1, -0.5f);

@@ -5,9 +5,9 @@ using UnityEngine.StandIn;
 namespace SpaceCraft.Host
 {
     // The machines' prefabs with the game's machine components: ore extractors (vein mining, terra-stage extras, a
-    // chosen ore), an autocrafter, a disintegrator, an optimizer, a food grower, a tree spreader and its tree, an outside
-    // farm, an incubator, a beehive and a butterfly farm with its insects. Each (but the last three) runs while its
-    // energy network has energy.
+    // chosen ore), an autocrafter, a disintegrator, an optimizer, a destructor, a food grower, a tree spreader and its
+    // tree, an outside farm, an incubator, a beehive and a butterfly farm with its insects. Each (but the destructor and
+    // the last three) runs while its energy network has energy.
     public static class MachinePrefabs
     {
         // Mines what the veins under it hold (one mining ray) and, once the terra stage is reached, its stage extras.
@@ -102,6 +102,32 @@ namespace SpaceCraft.Host
                 optimizer.pointerOnHover.name = "Pointer";
                 optimizer.materialOnHover = new Material(Shader.Find("Standard"));
                 model.AddComponent<ActionOpenable>();
+            }, false);
+        }
+
+        // A destructor: Action on its DestroyButton (its -x side at eye height) destroys what it holds; with its setting on
+        // (the container window's AutoDestroy switch) a full inventory is destroyed as it fills. Either plays the button.
+        public static GameObject Destructor()
+        {
+            return Machine("Destructor1", new Vector3(1, 2, 1), (root, model) =>
+            {
+                root.AddComponent<SettingProxy>();
+                model.AddComponent<ActionOpenable>().settingType = DataConfig.UiSettingType.AutoDestroy;
+                GameObject button = new GameObject("DestroyButton");
+                button.transform.SetParent(root.transform, false);
+                button.transform.localPosition = new Vector3(-0.6f, 1.2f, 0);
+                BoxCollider box = button.AddComponent<BoxCollider>();
+                box.size = new Vector3(0.2f, 0.8f, 0.5f);
+                box.center = new Vector3(0, 0.4f, 0);
+                button.AddComponent<ActionDestroyInventory>();
+                ActionnableInteractive interactive = button.AddComponent<ActionnableInteractive>();
+                interactive.enableOnHover = new List<GameObject>();
+                interactive.disableOnHover = new List<GameObject>();
+                interactive.soundsOnAction = new List<AudioSource> { root.AddComponent<AudioSource>() };
+                interactive.particlesOnAction = new List<ParticleSystem>();
+                interactive.enableOnAction = new List<GameObject>();
+                interactive.buttonsOnAction = new List<WorldButtonPress>();
+                root.AddComponent<MachineDestructInventoryIfFull>().actionnableInteractiveToAction = interactive;
             }, false);
         }
 

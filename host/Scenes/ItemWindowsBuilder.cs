@@ -30,20 +30,26 @@ namespace SpaceCraft.Host
         }
 
         // The container window: the backpack, the container, and the on/off switch of the setting its container has (the
-        // trade platform's launch when full).
+        // trade platform's launch when full, the destructor's destroy when full).
         private static void BuildContainer(GameObject windows)
         {
             UiWindowContainer container = Window<UiWindowContainer>("UiWindowContainer", windows, "Container");
             GameObject window = container.gameObject;
             container.playerInventoryContainer = Ui.Node("Backpack", window);
             container.containerInventoryContainer = Ui.Node("Container", window);
-            UiContainerSettingOnOffButton autoLaunch = Ui.Node("AutoLaunch", window, false).AddComponent<UiContainerSettingOnOffButton>();
-            autoLaunch.settingType = DataConfig.UiSettingType.AutoLaunchTradeRocket;
-            autoLaunch.localisationLabelIdentifier = "UI_auto_launch_when_full";
-            autoLaunch.localisationLabelText = Ui.Text("Label", autoLaunch.gameObject);
-            autoLaunch.uiOnOffButtons = autoLaunch.gameObject.AddComponent<UiOnOffButtons>();
-            autoLaunch.uiOnOffButtons.onCheckMark = Ui.Image("Check", Ui.Button("On", autoLaunch.gameObject, autoLaunch.uiOnOffButtons.OnClickOn, "On").gameObject);
-            autoLaunch.uiOnOffButtons.offCheckMark = Ui.Image("Check", Ui.Button("Off", autoLaunch.gameObject, autoLaunch.uiOnOffButtons.OnClickOff, "Off").gameObject);
+            OnOffSetting("AutoLaunch", window, DataConfig.UiSettingType.AutoLaunchTradeRocket, "UI_auto_launch_when_full");
+            OnOffSetting("AutoDestroy", window, DataConfig.UiSettingType.AutoDestroy, "UI_auto_destroy_when_full");
+        }
+
+        private static void OnOffSetting(string name, GameObject window, DataConfig.UiSettingType type, string label)
+        {
+            UiContainerSettingOnOffButton setting = Ui.Node(name, window, false).AddComponent<UiContainerSettingOnOffButton>();
+            setting.settingType = type;
+            setting.localisationLabelIdentifier = label;
+            setting.localisationLabelText = Ui.Text("Label", setting.gameObject);
+            setting.uiOnOffButtons = setting.gameObject.AddComponent<UiOnOffButtons>();
+            setting.uiOnOffButtons.onCheckMark = Ui.Image("Check", Ui.Button("On", setting.gameObject, setting.uiOnOffButtons.OnClickOn, "On").gameObject);
+            setting.uiOnOffButtons.offCheckMark = Ui.Image("Check", Ui.Button("Off", setting.gameObject, setting.uiOnOffButtons.OnClickOff, "Off").gameObject);
         }
 
         private static void BuildEquipment(GameObject windows)
