@@ -6,7 +6,7 @@ namespace SpaceCraft.Host
 {
     // What building a base needs: the placing rules a ghost checks (on a surface, not colliding), a room whose wall and
     // floor are panels, the panels' looks by subtype (PanelsResources), the window and glass floor panels built on them,
-    // and the recycler.
+    // the recycler and a floater.
     public static class ConstructionPrefabs
     {
         public const float RoomSize = 4;
@@ -92,6 +92,21 @@ namespace SpaceCraft.Host
                 ActionRecycle recycle = button.AddComponent<ActionRecycle>();
                 recycle.craftSpawn = plateZone;
                 recycle.tempCage = WorldPrefabs.AddModel(plate, new Vector3(1.5f, 0.6f, 1.5f));
+                BuildingPrefabs.Deconstructible(root, model);
+            });
+        }
+
+        // A floater: its ghost goes onto water; once built, MachineFloater keeps it on the surface of the water under it
+        // (a ray down to the water layer), bobbing a little.
+        public static GameObject Floater()
+        {
+            return WorldPrefabs.Building("Floater1", new Vector3(2, 0.5f, 2), (root, model) =>
+            {
+                root.GetComponent<ConstraintNotColliding>().collideWithWater = false;
+                MachineFloater floater = root.AddComponent<MachineFloater>();
+                floater.amplitude = 0.05f;
+                floater.speed = 0.05f;
+                floater.updateWaterSurfaceInterval = 1;
                 BuildingPrefabs.Deconstructible(root, model);
             });
         }
