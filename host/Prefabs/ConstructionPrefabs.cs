@@ -24,6 +24,13 @@ namespace SpaceCraft.Host
             box.center = new Vector3(0, size.y / 2 + 0.05f, 0);
         }
 
+        // A building whose screens and buttons stand on its -x side: its ghost turns that side to the player
+        // (ConstraintLookAtPlayer turns the ghost's +z to the player, then by its angle).
+        public static void FrontToPlayer(GameObject root)
+        {
+            root.AddComponent<ConstraintLookAtPlayer>().angle = 90;
+        }
+
         // A room on a grid: a floor and a wall, each a panel of its plain subtype (Panel shows the look PanelsResources gives);
         // a room's ghost snaps its left edge (SnapPoint) to the right edge (SnapReceiver) of a room it comes near.
         public static GameObject Room()
@@ -75,6 +82,7 @@ namespace SpaceCraft.Host
             Vector3 size = new Vector3(1.5f, 1.2f, 1.5f);
             return WorldPrefabs.Building("Recycler1", size, (root, model) =>
             {
+                FrontToPlayer(root);
                 root.AddComponent<InventoryAssociated>();
                 root.AddComponent<InventoryAssociatedProxy>();
                 model.AddComponent<ActionOpenable>();

@@ -15,6 +15,7 @@ namespace SpaceCraft.Host
         {
             return WorldPrefabs.Building("DroneStation1", new Vector3(1, 2, 1), (root, model) =>
             {
+                ConstructionPrefabs.FrontToPlayer(root);
                 MachineDroneStation station = root.AddComponent<MachineDroneStation>();
                 station.droneGroupsData = new List<GroupData> { drone };
                 station.soundOnEnter = root.AddComponent<AudioSource>();

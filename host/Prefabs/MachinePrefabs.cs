@@ -111,6 +111,7 @@ namespace SpaceCraft.Host
         {
             return Machine("Destructor1", new Vector3(1, 2, 1), (root, model) =>
             {
+                ConstructionPrefabs.FrontToPlayer(root);
                 root.AddComponent<SettingProxy>();
                 model.AddComponent<ActionOpenable>().settingType = DataConfig.UiSettingType.AutoDestroy;
                 GameObject button = new GameObject("DestroyButton");

@@ -8,7 +8,8 @@ namespace SpaceCraft.Host
 {
     // The prefabs of what goes to space: a rocket, its launch platform, the space multiplier that keeps the launched
     // rockets, the trade platform with its trade rocket and the departure platform. The parts a player uses stand on the
-    // platform's -x side at eye height (a launch button, a screen that opens the machine's window).
+    // platform's -x side at eye height (a launch button, a screen that opens the machine's window), which its ghost turns
+    // to the player.
     public static class SpacePrefabs
     {
         public static readonly string[] EndingIds = { "Sentinel", "Riley", "Wardens", "HumbleSentinel", "HumbleStarform", "HumbleSolo" };
@@ -32,6 +33,7 @@ namespace SpaceCraft.Host
         {
             return WorldPrefabs.Building("Launchpad1", new Vector3(4, 0.5f, 4), (root, model) =>
             {
+                ConstructionPrefabs.FrontToPlayer(root);
                 GameObject location = Child(root, "RocketLocation", true);
                 location.transform.localPosition = new Vector3(0, 0.5f, 0);
                 Part(root, "LaunchButton", -0.6f).AddComponent<ActionSendInSpace>().locationGameObject = location;
@@ -59,6 +61,7 @@ namespace SpaceCraft.Host
         {
             return WorldPrefabs.Building("TradePlatform1", new Vector3(4, 0.5f, 4), (root, model) =>
             {
+                ConstructionPrefabs.FrontToPlayer(root);
                 GameObject landing = Child(root, "Landing", true);
                 landing.transform.localPosition = new Vector3(0, 0.5f, 0);
                 GameObject rocket = Child(landing, "TradeRocket", true);
@@ -92,6 +95,7 @@ namespace SpaceCraft.Host
         {
             return WorldPrefabs.Building("DeparturePlatform", new Vector3(4, 0.5f, 4), (root, model) =>
             {
+                ConstructionPrefabs.FrontToPlayer(root);
                 MachineDeparturePlatform departure = root.AddComponent<MachineDeparturePlatform>();
                 root.AddComponent<CinemachineImpulseSource>();
                 root.AddComponent<InventoryAssociated>();

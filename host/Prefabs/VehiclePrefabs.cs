@@ -80,6 +80,7 @@ namespace SpaceCraft.Host
         {
             return WorldPrefabs.Building("VehicleGarage1", new Vector3(5, 0.2f, 6), (root, model) =>
             {
+                ConstructionPrefabs.FrontToPlayer(root);
                 root.AddComponent<VehicleBackToGarage>();
                 GameObject screen = Child(root, "GarageScreen", new Vector3(-2.7f, 1.2f, 0));
                 BoxCollider box = screen.AddComponent<BoxCollider>();
