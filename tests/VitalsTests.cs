@@ -28,7 +28,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // J39: the creative toggle, on then off, gives the drain back.
+        // J39: the creative toggle, on then off, gives the drain back; the same key opens the balancing window.
         [Fact]
         public void TheDrainFollowsTheSettingsModifierAndThePondFillsWaterUpToItsMaximum()
         {
@@ -38,6 +38,11 @@ namespace SpaceCraft.Tests
             game.Devices.Tap("TogglePlayMode");
             game.RunFor(0.5f);
             game.Devices.Tap("TogglePlayMode");
+            game.Devices.Tap("ToggleBalancing");
+            string balancing = game.Devices.Screen();
+            Assert.Contains("window UiWindowBalancing", balancing);
+            Assert.Contains("StageName: Blue sky", balancing);
+            game.Devices.Tap("Escape");
             game.Devices.Release("DevSecretKey");
             float water = gauges.GetPlayerThirstValue();
             float health = gauges.GetPlayerHealthValue();

@@ -33,6 +33,10 @@ namespace SpaceCraft.Host
             Add(player, "PressEnter", InputActionType.Button, "<Keyboard>/enter");
             Add(player, "DevSecretKey", InputActionType.Button, "<Keyboard>/f12");
             Add(player, "TogglePlayMode", InputActionType.Button, "<Keyboard>/f9");
+
+            // The balancing window, with DevSecretKey held.
+            Add(player, "ToggleBalancing", InputActionType.Button, "<Keyboard>/f8");
+
             Add(player, "SkipIntro", InputActionType.Button, "<Keyboard>/space");
             Add(player, "TogglePlayerNames", InputActionType.Button, "<Keyboard>/f2");
             Add(player, "AccessibilityKey", InputActionType.Button, "<Keyboard>/leftCtrl");

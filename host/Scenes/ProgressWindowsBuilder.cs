@@ -5,7 +5,8 @@ using UnityEngine.UI;
 namespace SpaceCraft.Host
 {
     // The progression's windows, hidden until opened: Blueprints (the chips in the backpack and their decoding),
-    // Messages (the received messages by type, near an antenna) and Reader (a readable's text).
+    // Messages (the received messages by type, near an antenna), Reader (a readable's text) and the developers'
+    // Balancing window.
     public class ProgressWindowsBuilder
     {
         private readonly GameAssets _assets;
@@ -17,6 +18,7 @@ namespace SpaceCraft.Host
 
         public void Build(GameObject windows)
         {
+            BuildBalancing(windows);
             BuildBlueprints(windows);
             BuildMessages(windows);
             BuildReader(windows);
@@ -98,6 +100,33 @@ namespace SpaceCraft.Host
                 block.notReadIcon = Ui.Node("NotRead", root);
                 block.readIcon = Ui.Node("Read", root, false);
             });
+        }
+
+        // Balancing (ToggleBalancing with DevSecretKey held): the water volumes' stages, each terra stage's start value, and
+        // the groups the terraformation unlocks by value with the terra stages between them.
+        private void BuildBalancing(GameObject windows)
+        {
+            GameObject window = Ui.Node("UiWindowBalancing", windows, false);
+            UiWindowBalancing balancing = window.AddComponent<UiWindowBalancing>();
+            balancing.title = Ui.Text("Title", window, "Balancing");
+            balancing.waterInfos = Ui.Text("WaterInfos", window);
+            balancing.terraStageMoreInfos = Ui.Text("TerraStageInfos", window);
+            balancing.terraStagesToList = _assets.TerraformStages;
+            GameObject node = Ui.Node("BalancingTerraformation", window);
+            BalancingGraph graph = node.AddComponent<BalancingGraph>();
+            graph.worldUnitType = DataConfig.WorldUnitType.Terraformation;
+            graph.unitLabel = Ui.Text("UnitLabel", node);
+            graph.unitIcon = Ui.Image("UnitIcon", node);
+            graph.groupDisplayer = InventoryPrefabs.GroupDisplayer();
+            graph.terraStageDisplayer = Objects.CreatePrefab("TerraStageDisplayer", root =>
+            {
+                root.AddComponent<RectTransform>();
+                TerraStageDisplayer displayer = root.AddComponent<TerraStageDisplayer>();
+                displayer.image = Ui.Image("StageImage", root);
+                displayer.nameText = Ui.Text("StageName", root);
+                displayer.terraValue = Ui.Text("StageValue", root);
+            });
+            graph.listRectTransform = Ui.Node("List", node).GetComponent<RectTransform>();
         }
     }
 }
