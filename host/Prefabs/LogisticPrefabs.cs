@@ -23,12 +23,7 @@ namespace SpaceCraft.Host
                 root.AddComponent<InventoryAssociated>();
                 root.AddComponent<InventoryAssociatedProxy>();
                 model.AddComponent<ActionOpenable>();
-                GameObject screen = new GameObject("LogisticsScreen");
-                screen.transform.SetParent(root.transform, false);
-                screen.transform.localPosition = new Vector3(-0.6f, 1.2f, 0);
-                BoxCollider box = screen.AddComponent<BoxCollider>();
-                box.size = new Vector3(0.2f, 0.8f, 0.8f);
-                box.center = new Vector3(0, 0.4f, 0);
+                GameObject screen = WorldPrefabs.Part(root, "LogisticsScreen", new Vector3(-0.6f, 1.2f, 0), new Vector3(0.2f, 0.8f, 0.8f));
                 Serialized.Set(screen.AddComponent<ActionOpenUi>(), "uiType", DataConfig.UiType.Logistics);
             });
         }

@@ -114,20 +114,9 @@ namespace SpaceCraft.Host
                 ConstructionPrefabs.FrontToPlayer(root);
                 root.AddComponent<SettingProxy>();
                 model.AddComponent<ActionOpenable>().settingType = DataConfig.UiSettingType.AutoDestroy;
-                GameObject button = new GameObject("DestroyButton");
-                button.transform.SetParent(root.transform, false);
-                button.transform.localPosition = new Vector3(-0.6f, 1.2f, 0);
-                BoxCollider box = button.AddComponent<BoxCollider>();
-                box.size = new Vector3(0.2f, 0.8f, 0.5f);
-                box.center = new Vector3(0, 0.4f, 0);
+                GameObject button = WorldPrefabs.Part(root, "DestroyButton", new Vector3(-0.6f, 1.2f, 0), new Vector3(0.2f, 0.8f, 0.5f));
                 button.AddComponent<ActionDestroyInventory>();
-                ActionnableInteractive interactive = button.AddComponent<ActionnableInteractive>();
-                interactive.enableOnHover = new List<GameObject>();
-                interactive.disableOnHover = new List<GameObject>();
-                interactive.soundsOnAction = new List<AudioSource> { root.AddComponent<AudioSource>() };
-                interactive.particlesOnAction = new List<ParticleSystem>();
-                interactive.enableOnAction = new List<GameObject>();
-                interactive.buttonsOnAction = new List<WorldButtonPress>();
+                ActionnableInteractive interactive = WorldPrefabs.Interactive(button, root.AddComponent<AudioSource>());
                 root.AddComponent<MachineDestructInventoryIfFull>().actionnableInteractiveToAction = interactive;
             }, false);
         }

@@ -41,13 +41,7 @@ namespace SpaceCraft.Host
             {
                 root.AddComponent<TextProxy>();
                 Serialized.Set(model.AddComponent<ActionOpenUi>(), "uiType", DataConfig.UiType.Teleporter);
-                ActionnableInteractive interactive = model.AddComponent<ActionnableInteractive>();
-                interactive.enableOnHover = new List<GameObject>();
-                interactive.disableOnHover = new List<GameObject>();
-                interactive.soundsOnAction = new List<AudioSource> { root.AddComponent<AudioSource>() };
-                interactive.particlesOnAction = new List<ParticleSystem>();
-                interactive.enableOnAction = new List<GameObject>();
-                interactive.buttonsOnAction = new List<WorldButtonPress>();
+                WorldPrefabs.Interactive(model, root.AddComponent<AudioSource>());
             });
         }
 

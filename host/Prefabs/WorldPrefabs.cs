@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Unity.Netcode;
 using Unity.Netcode.Components;
 using UnityEngine;
@@ -58,6 +59,31 @@ namespace SpaceCraft.Host
                 ConstructionPrefabs.Placeable(root, size);
                 parts?.Invoke(root, model);
             });
+        }
+
+        // A part of a building that the player aims at: a box of that size standing at that place.
+        public static GameObject Part(GameObject root, string name, Vector3 localPosition, Vector3 size)
+        {
+            GameObject part = new GameObject(name);
+            part.transform.SetParent(root.transform, false);
+            part.transform.localPosition = localPosition;
+            BoxCollider box = part.AddComponent<BoxCollider>();
+            box.size = size;
+            box.center = new Vector3(0, size.y / 2, 0);
+            return part;
+        }
+
+        // What plays when the player acts on that node (ActionnableInteractive): the sound.
+        public static ActionnableInteractive Interactive(GameObject node, AudioSource sound)
+        {
+            ActionnableInteractive interactive = node.AddComponent<ActionnableInteractive>();
+            interactive.enableOnHover = new List<GameObject>();
+            interactive.disableOnHover = new List<GameObject>();
+            interactive.soundsOnAction = new List<AudioSource> { sound };
+            interactive.particlesOnAction = new List<ParticleSystem>();
+            interactive.enableOnAction = new List<GameObject>();
+            interactive.buttonsOnAction = new List<WorldButtonPress>();
+            return interactive;
         }
 
         public static GameObject AddModel(GameObject parent, Vector3 size)
