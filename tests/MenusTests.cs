@@ -87,6 +87,25 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
+        // J39: a new game with the autocrafter's unlock toggle on starts with the autocrafter unlocked, and the planet's
+        // loaded callback runs through (no exception, the player free).
+        [Fact]
+        public void NewGameWithAnUnlockToggleStartsWithItsGroupUnlocked()
+        {
+            using GameSession game = GameSession.OpenMenu();
+            Assert.True(game.Devices.Click("Play"));
+            Assert.True(game.Devices.Click("NewGame"));
+            Assert.True(game.Devices.Click("UiButtonBool(Clone)#3/Button"));
+            Assert.True(game.Devices.Click("Validate"));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(1f);
+
+            Assert.Contains(GroupsHandler.GetGroupViaId("AutoCrafter1"), UnlockedGroupsHandler.Instance.GetUnlockedGroups());
+            Assert.DoesNotContain(GroupsHandler.GetGroupViaId("Teleporter1"), UnlockedGroupsHandler.Instance.GetUnlockedGroups());
+            Assert.Contains("\"unlockedAutocrafter\":true", File.ReadAllText(game.SaveFilePath("Survival-1")));
+            Assert.Empty(game.Exceptions);
+        }
+
         // The DLC planet is not owned (Steam not running, GOG not signed in): the menu shows it as a DLC, and its save
         // does not play: the session goes back to the menu.
         [Fact]

@@ -54,6 +54,10 @@ namespace SpaceCraft.Host
             managers.AddComponent<WorldUnitsHandler>();
             GameSettingsHandler settings = managers.AddComponent<GameSettingsHandler>();
             settings.groupsExtractors = new List<GroupData> { _assets.Groups["OreExtractor1"] };
+            settings.groupDrones = new List<GroupData> { _assets.Groups["DroneStation1"], _assets.Groups["Drone1"] };
+            settings.groupAutocrafter = _assets.Groups["AutoCrafter1"];
+            settings.groupTeleporters = _assets.Groups["Teleporter1"];
+            settings.groupSpaceTrading = _assets.Groups["TradePlatform1"];
             managers.AddComponent<StoryEventsHandler>().eventsTryEveryHour = 2;
             TerraformStagesHandler stages = managers.AddComponent<TerraformStagesHandler>();
             stages.allGlobalTerraStage = new List<TerraformStage>(_assets.TerraformStages);

@@ -38,7 +38,18 @@ namespace SpaceCraft.Host
             achievements.stageAmphibians = Stage("Amphibians", DataConfig.WorldUnitType.Animals, 100000);
             achievements.stageMammals = Stage("Mammals", DataConfig.WorldUnitType.Animals, 10000000);
             achievements.stageComplete = Stage("Complete", DataConfig.WorldUnitType.Terraformation, 10000000000);
+            achievements.groupPod = _assets.Groups["Room1"];
+            achievements.groupLaunchPlatform = _assets.Groups["Launchpad1"];
+            achievements.groupTreeSpreader = _assets.Groups["TreeSpreader1"];
+            achievements.groupFoodGrower = _assets.Groups["VegetableGrower1"];
+            achievements.groupDnamanipulator = _assets.Groups["DNASynthetizer1"];
+            achievements.groupFarm = _assets.Groups["ButterflyFarm1"];
             achievements.groupOreExtractor = _assets.Groups["OreExtractor1"];
+            achievements.groupDrone = _assets.Groups["Drone1"];
+            achievements.groupAutocrafter = _assets.Groups["AutoCrafter1"];
+            achievements.groupTradePlatform = _assets.Groups["TradePlatform1"];
+            achievements.groupIridium = _assets.Groups["Iridium"];
+            achievements.groupAnimalShelter = _assets.Groups["AnimalEnclosure1"];
             achievements.groupPortal = _assets.Groups["PortalGenerator1"];
             achievements.groupDNASequence = _assets.Groups["DNASequence"];
         }
