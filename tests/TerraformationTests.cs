@@ -127,6 +127,30 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
+        // J13: the energy screen opens the energy window: what the generators gain, what the machines spend, what is left,
+        // and a line for each group; with more spent than gained a warning instead of what is left.
+        [Fact]
+        public void EnergyScreenShowsTheEnergyGainedSpentAndLeftAndEachGroupsLine()
+        {
+            using GameSession game = Play("energy", "", "EnergyGenerator1", "EnergyGenerator1", "Heater1");
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("ScreenEnergy"), game.Player.transform.position + game.Player.transform.forward * 2, Quaternion.identity);
+            game.RunFor(3f);
+            game.Tap("Action");
+            string screen = game.Devices.Screen();
+            Assert.Contains("Gained: 2 kW\nSpent: 1 kW\nNet: 1 kW\n", screen);
+            Assert.Contains("Name: Wind turbine\nQuantity: 2\nLabel: 2 kW\nName: Heater\nQuantity: 1\nLabel: -1 kW\n", screen);
+
+            game.Tap("Escape");
+            Place("Heater1", 0);
+            Place("Heater1", 3);
+            game.RunFor(2f);
+            game.Tap("Action");
+            screen = game.Devices.Screen();
+            Assert.Contains("Spent: 3 kW\nNoEnergy: Not enough energy\n", screen);
+            Assert.Contains("Name: Heater\nQuantity: 3\nLabel: -3 kW\n", screen);
+            Assert.Empty(game.Exceptions);
+        }
+
         [Fact]
         public void MusicStartsAfterItsDelayWithATrackOfTheStageAndChangesAsCoded()
         {

@@ -5,7 +5,7 @@ using UnityEngine.StandIn;
 namespace SpaceCraft.Host
 {
     // The progression's assets: groups unlocked by the terraformation value (Desk1, Fabric1) or by blueprint chip
-    // tiers (Bed1, Chair1: UnlockingData), the blueprint chip, the screens that open the Blueprints and Messages
+    // tiers (Bed1, Chair1: UnlockingData), the blueprint chip, the screens that open the Blueprints, Messages and Energy
     // windows and the antenna the messages need; the messages (Resources "Messages/"), the planet's story events
     // and tutorial steps.
     public class ProgressAssets
@@ -44,6 +44,7 @@ namespace SpaceCraft.Host
             Antenna = assets.Add(GroupAssets.Constructible("Antenna1", WorldPrefabs.Building("Antenna1", new Vector3(1, 4, 1)), DataConfig.GroupCategory.BaseBuilding, iron, iron));
             assets.Add(GroupAssets.Constructible("ScreenUnlockables", Screen("ScreenUnlockables", DataConfig.UiType.Blueprints), DataConfig.GroupCategory.BaseBuilding, iron, silicon));
             assets.Add(GroupAssets.Constructible("ScreenMessage", Screen("ScreenMessage", DataConfig.UiType.Messages), DataConfig.GroupCategory.BaseBuilding, iron, silicon));
+            assets.Add(GroupAssets.Constructible("ScreenEnergy", Screen("ScreenEnergy", DataConfig.UiType.Energy), DataConfig.GroupCategory.Screens, iron, silicon));
 
             assets.Add(GroupAssets.Constructible("Desk1", WorldPrefabs.Building("Desk1", new Vector3(2, 1, 1)), DataConfig.GroupCategory.BaseBuilding, iron)).unlockingValue = 500;
             assets.Add(GroupAssets.WithRecipe(GroupAssets.Item("Fabric1", WorldPrefabs.Item("Fabric1")), silicon)).unlockingValue = 2000;
