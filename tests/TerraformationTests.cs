@@ -11,14 +11,14 @@ using Xunit;
 namespace SpaceCraft.Tests
 {
     // J12 and J13: the buildings' unit generation raises the world units while the base has energy, the stages follow the
-    // terraformation value, the HUD and the terraformation screen show them, the save keeps them; machines run on energy.
+    // terraformation value, the HUD and the terraformation screens show them, the save keeps them; machines run on energy.
     public class TerraformationTests
     {
         [Fact]
         public void BuildingsRaiseTheUnitsPastAStageThatTheHudShowsAndTheSaveKeeps()
         {
             using GameSession game = Play("j12", "\"unitHeatLevel\":174995",
-                "EnergyGenerator1", "EnergyGenerator1", "Heater1", "Drill1", "ScreenTerraStage");
+                "EnergyGenerator1", "EnergyGenerator1", "Heater1", "Drill1", "ScreenTerraStage", "ScreenTerraformation");
             game.RunFor(30f);
 
             WorldUnitsHandler units = Managers.GetManager<WorldUnitsHandler>();
@@ -27,6 +27,8 @@ namespace SpaceCraft.Tests
             Assert.Equal("175.01 kTi", Text("UnitTerraformation"));
             Assert.Equal("Blue sky", Text("CurrentStage"));
             Assert.Equal("Clouds", Text("NextStage"));
+            Assert.Equal("175.00 nK", Text("CanvasNoBiomass/LevelHeat"));
+            Assert.Null(PlayerDevices.FindUi("CanvasBiomass"));
 
             game.Tap("Escape");
             Assert.True(game.Devices.Click("UiWindowPause/Save"));

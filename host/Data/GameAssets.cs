@@ -179,6 +179,7 @@ namespace SpaceCraft.Host
             drill.unitGenerationPressure = 0.2f;
             drill.unitGenerationEnergy = -0.5f;
             Add(GroupAssets.Constructible("ScreenTerraStage", TerraformPrefabs.TerraformationScreen(), DataConfig.GroupCategory.Screens, iron));
+            Add(GroupAssets.Constructible("ScreenTerraformation", TerraformPrefabs.TerraformationLevelsScreen(), DataConfig.GroupCategory.Screens, iron));
 
             PlayerItems.Create(Groups, iron, silicon);
 
