@@ -39,6 +39,7 @@ namespace SpaceCraft.Tests
             Assert.True(game.Devices.Click("List/GroupList/Mask/Grid/Iridium"));
             Assert.Contains("Selected: item Iridium", game.Devices.Screen());
             game.Tap("Escape");
+            Assert.Contains("MachineScreen: item Iridium", game.Devices.Screen());
             game.RunFor(490f);
 
             Assert.Equal(new[] { "Iridium", "Iron", "Titanium" }, Contents(10).Distinct().OrderBy(id => id));
@@ -73,6 +74,7 @@ namespace SpaceCraft.Tests
             Assert.True(window.loadingAutoCrafterImage.gameObject.activeSelf);
             Assert.InRange(window.loadingAutoCrafterImage.fillAmount, 0.01f, 0.99f);
             game.Tap("Escape");
+            Assert.Contains("MachineScreen: item OxygenCapsule1", game.Devices.Screen());
             game.RunFor(40f);
 
             Assert.Equal(new[] { "OxygenCapsule1", "OxygenCapsule1", "OxygenCapsule1" }, Contents(10));

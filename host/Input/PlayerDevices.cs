@@ -193,14 +193,20 @@ namespace SpaceCraft.Host
             return node.name == name.Substring(0, hash) && name.Substring(hash + 1) == n.ToString();
         }
 
-        // The group an item display shows (its icon is named after the group): a group displayer, an inventory slot, or an
-        // icon that shows the group's infos on hover (the craft and construction windows); null for anything else.
+        // The group an item display shows (its icon is named after the group): a group displayer, an inventory slot, an
+        // icon that shows the group's infos on hover (the craft and construction windows), or a machine's screen showing
+        // its chosen group; null for anything else.
         private static string ItemShown(GameObject node)
         {
             Image icon = node.GetComponent<GroupDisplayer>()?.image ?? node.GetComponent<InventoryBlock>()?.groupImage;
             if (icon == null && node.GetComponent<EventHoverShowGroup>() != null)
             {
                 icon = node.GetComponent<Image>();
+            }
+            Image screen = node.GetComponent<ScreenShowLinkedGroup>()?.imageOnScreen;
+            if (icon == null && screen != null && screen.enabled)
+            {
+                icon = screen;
             }
             return icon != null && icon.sprite != null ? icon.sprite.name : null;
         }

@@ -38,6 +38,7 @@ namespace SpaceCraft.Host
                 ActionGroupSelector selector = root.AddComponent<ActionGroupSelector>();
                 selector.isOreExtractor = true;
                 selector.oreList = ores;
+                LinkedGroupScreen(model);
             });
         }
 
@@ -67,7 +68,15 @@ namespace SpaceCraft.Host
                 crafter.craftSpawn.transform.localPosition = new Vector3(0, 2, 0);
                 root.AddComponent<LinkedGroupsProxy>();
                 model.AddComponent<ActionGroupSelector>().isAutoCrafter = true;
+                LinkedGroupScreen(model);
             });
+        }
+
+        // The screen of a machine with a group selector: the icon of the group chosen (ScreenShowLinkedGroup).
+        private static void LinkedGroupScreen(GameObject model)
+        {
+            GameObject canvas = Ui.Canvas("MachineScreen", model);
+            canvas.AddComponent<ScreenShowLinkedGroup>().imageOnScreen = Ui.Image("LinkedGroup", canvas);
         }
 
         // Breaks the items of its first inventory into ingredients put into its second (a secondary inventory of its group),
