@@ -43,7 +43,8 @@ namespace SpaceCraft.Tests
         }
 
         // J14: the unlockables graph shows the groups the terraformation unlocks, those under its value unlocked and the
-        // others locked; passing a group's value unlocks it there and pops it up as a new unlockable.
+        // others locked; passing a group's value unlocks it there and pops it up as a new unlockable; once there is biomass
+        // the window's switch opens the biomass' page with its value.
         [Fact]
         public void PassingAGroupsValueUnlocksItInTheGraphAndPopsItUp()
         {
@@ -61,6 +62,17 @@ namespace SpaceCraft.Tests
             game.RunFor(3f);
             Assert.Equal(new[] { ("Desk1", false), ("Fabric1", false) }, Graph());
             Assert.Contains("PopupText: New blueprint unlocked : Fabric", game.Devices.Screen());
+            Assert.Null(PlayerDevices.FindUi("UiWindowBlueprints/ButtonsSwitch"));
+
+            game.Tap("Escape");
+            Build("Vegetube1", PlanetSceneBuilder.SpawnPoint + new Vector3(-12, 0, 8));
+            game.RunFor(5f);
+            game.Tap("Action");
+            game.RunFor(0.5f);
+            Assert.True(game.Devices.Click("UiWindowBlueprints/ButtonsSwitch/Biomass"));
+            game.RunFor(0.5f);
+            Assert.Contains("window UiWindowBiodome\n", game.Devices.Screen());
+            Assert.Contains("UnitLabel: Biomass\nUnitValue: 1 g\n", game.Devices.Screen());
             Assert.Empty(game.Exceptions);
         }
 

@@ -60,6 +60,7 @@ namespace SpaceCraft.Host
             Add(ui, "Launch", InputActionType.Button, "<Gamepad>/start");
             Add(ui, "PriorityPlus", InputActionType.Button, "<Gamepad>/dpad/right");
             Add(ui, "PriorityMinus", InputActionType.Button, "<Gamepad>/dpad/left");
+            Add(ui, "SwitchBlueprints", InputActionType.Button, "<Gamepad>/dpad/up");
         }
 
         public InputActionAsset Asset { get; }

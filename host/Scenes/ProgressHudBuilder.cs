@@ -20,8 +20,8 @@ namespace SpaceCraft.Host
             managers.GetComponent<AudioResourcesHandler>().alertUnlockableUnlocked = Clip("AlertUnlockable");
             managers.GetComponent<GlobalAudioHandler>().checkTutorial = Clip("CheckTutorial");
             VisualsResourcesHandler visuals = managers.GetComponent<VisualsResourcesHandler>();
-            visuals.unitTypes = new List<DataConfig.WorldUnitType> { DataConfig.WorldUnitType.Terraformation };
-            visuals.unitSprites = new List<Sprite> { GroupAssets.Icon("UnitTerraformation") };
+            visuals.unitTypes = new List<DataConfig.WorldUnitType> { DataConfig.WorldUnitType.Terraformation, DataConfig.WorldUnitType.Biomass };
+            visuals.unitSprites = new List<Sprite> { GroupAssets.Icon("UnitTerraformation"), GroupAssets.Icon("UnitBiomass") };
 
             AchievementsHandler achievements = managers.AddComponent<AchievementsHandler>();
             achievements.stageSky = _assets.StageBlueSky;

@@ -4,7 +4,8 @@ using UnityEngine.UI;
 
 namespace SpaceCraft.Host
 {
-    // The progression's windows, hidden until opened: Blueprints (the chips in the backpack and their decoding),
+    // The progression's windows, hidden until opened: Blueprints (the chips in the backpack and their decoding, the
+    // groups the terraformation unlocks, the switch to the biomass' page), Biodome (that page: what the biomass unlocks),
     // Messages (the received messages by type, near an antenna) and Reader (a readable's text).
     public class ProgressWindowsBuilder
     {
@@ -18,6 +19,7 @@ namespace SpaceCraft.Host
         public void Build(GameObject windows)
         {
             BuildBlueprints(windows);
+            BuildBiodome(windows);
             BuildMessages(windows);
             BuildReader(windows);
         }
@@ -33,10 +35,33 @@ namespace SpaceCraft.Host
             blueprints.containerList = Ui.Node("Chips", window);
             blueprints.containerChipsGrid = Ui.Node("ChipsGrid", blueprints.containerList).AddComponent<GridLayoutGroup>();
             Ui.Button("Decode", blueprints.containerList, blueprints.DecodeBlueprint, "Decode");
-            blueprints.buttonsSwitch = Ui.Node("ButtonsSwitch", window, false);
+            blueprints.buttonsSwitch = ButtonsSwitch(window);
             blueprints.gamepadButtonDecode = Ui.Node("GamepadDecode", window, false);
             blueprints.inputDecode = _assets.Controls.Reference("Submit");
             UnlockablesGraph(window, DataConfig.WorldUnitType.Terraformation);
+        }
+
+        // The blueprints' page of the biomass (a generic window of type Biodome), with the switch back.
+        private void BuildBiodome(GameObject windows)
+        {
+            GameObject window = Ui.Node("UiWindowBiodome", windows, false);
+            UiWindowGeneric biodome = window.AddComponent<UiWindowGeneric>();
+            biodome.uiType = DataConfig.UiType.Biodome;
+            biodome.title = Ui.Text("Title", window, "Biomass");
+            ButtonsSwitch(window).SetActive(true);
+            UnlockablesGraph(window, DataConfig.WorldUnitType.Biomass);
+        }
+
+        // The switch between the blueprints' pages, hidden: a button for each, and the pad's action while its hint shows.
+        private GameObject ButtonsSwitch(GameObject window)
+        {
+            GameObject node = Ui.Node("ButtonsSwitch", window, false);
+            ButtonsSwitchBlueprints buttons = node.AddComponent<ButtonsSwitchBlueprints>();
+            Serialized.Set(buttons, "_gamepadSwitchButton", Ui.Node("GamepadSwitch", node, false));
+            Serialized.Set(buttons, "_inputSwitch", _assets.Controls.Reference("SwitchBlueprints"));
+            Ui.Button("Terraformation", node, buttons.DisplayTerraformation, "Terraformation");
+            Ui.Button("Biomass", node, buttons.DisplayBiomass, "Biomass");
+            return node;
         }
 
         // The groups a unit unlocks, by their unlocking value: those unlocked first, then the locked ones.
