@@ -11,14 +11,14 @@ using Xunit;
 namespace SpaceCraft.Tests
 {
     // J12 and J13: the buildings' unit generation raises the world units while the base has energy, the stages follow the
-    // terraformation value, the HUD and the terraformation screen show them, the save keeps them; machines run on energy.
+    // terraformation value, the HUD and the terraformation screens show them, the save keeps them; machines run on energy.
     public class TerraformationTests
     {
         [Fact]
         public void BuildingsRaiseTheUnitsPastAStageThatTheHudShowsAndTheSaveKeeps()
         {
             using GameSession game = Play("j12", "\"unitHeatLevel\":174995",
-                "EnergyGenerator1", "EnergyGenerator1", "Heater1", "Drill1", "ScreenTerraStage");
+                "EnergyGenerator1", "EnergyGenerator1", "Heater1", "Drill1", "ScreenTerraStage", "ScreenTerraformation");
             game.RunFor(30f);
 
             WorldUnitsHandler units = Managers.GetManager<WorldUnitsHandler>();
@@ -27,6 +27,8 @@ namespace SpaceCraft.Tests
             Assert.Equal("175.01 kTi", Text("UnitTerraformation"));
             Assert.Equal("Blue sky", Text("CurrentStage"));
             Assert.Equal("Clouds", Text("NextStage"));
+            Assert.Equal("175.00 nK", Text("CanvasNoBiomass/LevelHeat"));
+            Assert.Null(PlayerDevices.FindUi("CanvasBiomass"));
 
             game.Tap("Escape");
             Assert.True(game.Devices.Click("UiWindowPause/Save"));
@@ -124,6 +126,30 @@ namespace SpaceCraft.Tests
             game.RunFor(2.5f);
             Assert.Equal("Energy restored ", Text("HoverText"));
             Assert.True(lamp.enabled && !sound.mute && extractor.enabled);
+            Assert.Empty(game.Exceptions);
+        }
+
+        // J13: the energy screen opens the energy window: what the generators gain, what the machines spend, what is left,
+        // and a line for each group; with more spent than gained a warning instead of what is left.
+        [Fact]
+        public void EnergyScreenShowsTheEnergyGainedSpentAndLeftAndEachGroupsLine()
+        {
+            using GameSession game = Play("energy", "", "EnergyGenerator1", "EnergyGenerator1", "Heater1");
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("ScreenEnergy"), game.Player.transform.position + game.Player.transform.forward * 2, Quaternion.identity);
+            game.RunFor(3f);
+            game.Tap("Action");
+            string screen = game.Devices.Screen();
+            Assert.Contains("Gained: 2 kW\nSpent: 1 kW\nNet: 1 kW\n", screen);
+            Assert.Contains("Name: Wind turbine\nQuantity: 2\nLabel: 2 kW\nName: Heater\nQuantity: 1\nLabel: -1 kW\n", screen);
+
+            game.Tap("Escape");
+            Place("Heater1", 0);
+            Place("Heater1", 3);
+            game.RunFor(2f);
+            game.Tap("Action");
+            screen = game.Devices.Screen();
+            Assert.Contains("Spent: 3 kW\nNoEnergy: Not enough energy\n", screen);
+            Assert.Contains("Name: Heater\nQuantity: 3\nLabel: -3 kW\n", screen);
             Assert.Empty(game.Exceptions);
         }
 
