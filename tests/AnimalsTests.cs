@@ -130,7 +130,7 @@ namespace SpaceCraft.Tests
         }
 
         // The save with the host player in it, its backpack inventory 1 and equipment 2.
-        private static string WithPlayer(string save)
+        internal static string WithPlayer(string save)
         {
             return save.Replace("}@@{", "}@{\"id\":0,\"name\":\"Convict-1\",\"inventoryId\":1,\"equipmentId\":2,\"playerPosition\":\"500,20,500\","
                 + "\"playerRotation\":\"0,0.7071068,0,0.7071067\",\"playerGaugeOxygen\":100,\"playerGaugeThirst\":100,\"playerGaugeHealth\":100,\"host\":true}@{");
@@ -145,7 +145,13 @@ namespace SpaceCraft.Tests
         // A species trait of value 0 (the planet's animal), number n.
         private static string Species(int n)
         {
-            return MachinesTests.Wo(n, "GeneticTrait", "0,0,0").Replace("}", ",\"trtInd\":1,\"trtVal\":0}");
+            return Trait(n, DataConfig.GeneticTraitType.Species, 0);
+        }
+
+        // A trait of that type and value, number n.
+        internal static string Trait(int n, DataConfig.GeneticTraitType type, int value)
+        {
+            return MachinesTests.Wo(n, "GeneticTrait", "0,0,0").Replace("}", ",\"trtInd\":" + (int)type + ",\"trtVal\":" + value + "}");
         }
     }
 }

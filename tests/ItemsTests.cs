@@ -285,6 +285,23 @@ namespace SpaceCraft.Tests
             Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
         }
 
+        [Fact]
+        public void HoveringAGeneticTraitOrADnaSequenceShowsEachTraitsLine()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("j41traits", AnimalsTests.WithPlayer(MachinesTests.Save(0,
+                new[] { AnimalsTests.Trait(1, DataConfig.GeneticTraitType.ColorA, 0), MachinesTests.Wo(2, "DNASequence", "0,0,0", 11), AnimalsTests.Trait(3, DataConfig.GeneticTraitType.Size, 3) },
+                MachinesTests.Inv(11, 8, 3)).Replace("{\"id\":1,\"woIds\":\"\"", "{\"id\":1,\"woIds\":\"205000001,205000002\"")));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(1f);
+
+            game.Tap("OpenInventory");
+            Assert.True(game.Devices.Hover("Backpack/InventoryDisplayer(Clone)/Grid/GeneticTrait"));
+            Assert.Contains("TraitName: Color A", game.Devices.Screen());
+            Assert.True(game.Devices.Hover("Backpack/InventoryDisplayer(Clone)/Grid/DNASequence"));
+            Assert.Contains("TraitName: Size\nTraitValue: 3", game.Devices.Screen().Replace("\r", ""));
+            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+        }
+
         // Items given to the backpack as picked up, in this order.
         private static Inventory Backpack(GameSession game, params string[] groupIds)
         {

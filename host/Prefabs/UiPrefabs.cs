@@ -4,7 +4,8 @@ using UnityEngine.UI;
 
 namespace SpaceCraft.Host
 {
-    // UI prefabs that the HUD instantiates: an information line (tutorial steps, pinned recipes) with its group list.
+    // UI prefabs that the HUD instantiates: an information line (tutorial steps, pinned recipes) with its group list; a
+    // genetic trait's line in the item infos (its name, type icon, colour and value).
     public static class UiPrefabs
     {
         public static GameObject InformationDisplayer()
@@ -22,6 +23,19 @@ namespace SpaceCraft.Host
                 displayer.spriteTutorial = GroupAssets.Icon("Tutorial");
                 displayer.spritePin = GroupAssets.Icon("Pin");
                 displayer.groupList = GroupList(root);
+            });
+        }
+
+        public static GameObject GeneticTraitInfoDisplayer()
+        {
+            return Objects.CreatePrefab("GeneticTraitInfoDisplayer", root =>
+            {
+                root.AddComponent<RectTransform>();
+                GeneticTraitInfoDisplayer displayer = root.AddComponent<GeneticTraitInfoDisplayer>();
+                displayer.geneticsTraitNameText = Ui.Text("TraitName", root);
+                displayer.geneticsTraitTypeImage = Ui.Image("TraitType", root);
+                displayer.geneticsColorImage = Ui.Image("TraitColor", root);
+                displayer.geneticsTraitValue = Ui.Text("TraitValue", root);
             });
         }
 

@@ -121,6 +121,7 @@ namespace SpaceCraft.Host
             infos.imageImage = Ui.Image("Image", infos.imageBlock);
             infos.geneticsBlock = Ui.Node("Genetics", container);
             infos.geneticInfosContainer = Ui.Node("Traits", infos.geneticsBlock);
+            infos.geneticTraitTypeInfoDisplayer = UiPrefabs.GeneticTraitInfoDisplayer();
             infos.rectTransformToRefresh = new List<RectTransform> { infos.containerRectTransform };
             return infos;
         }
