@@ -302,6 +302,26 @@ namespace SpaceCraft.Tests
             Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
         }
 
+        [Fact]
+        public void TreeGrowerRefusesAnItemThatIsNotATreeSeed()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("j06authorized", AnimalsTests.WithPlayer(MachinesTests.Save(0,
+                new[] { MachinesTests.Wo(1, "TreeSpreader1", "503,20,500", 10), MachinesTests.Wo(2, "EnergyGenerator1", "510,20,490"), MachinesTests.Wo(3, "Iron", "0,0,0"), MachinesTests.Wo(4, "Tree0Seed", "0,0,0") },
+                MachinesTests.Inv(10, 1)).Replace("{\"id\":1,\"woIds\":\"\"", "{\"id\":1,\"woIds\":\"205000003,205000004\"")));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.Devices.Look(0, -300);
+            game.RunFor(1f);
+
+            game.Tap("Action");
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/Iron"));
+            game.RunFor(0.1f);
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/Tree0Seed"));
+            game.RunFor(0.1f);
+            Assert.Equal(new[] { "Iron" }, Ids(game.Player.GetPlayerBackpack().GetInventory()));
+            Assert.Equal(new[] { "Tree0Seed" }, Ids(InventoriesHandler.Instance.GetInventoryById(10)));
+            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+        }
+
         // Items given to the backpack as picked up, in this order.
         private static Inventory Backpack(GameSession game, params string[] groupIds)
         {

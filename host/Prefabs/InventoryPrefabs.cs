@@ -20,10 +20,19 @@ namespace SpaceCraft.Host
             visuals.ghostMaterialOverridden = Material("GhostOverridden");
             visuals.constructionMaterial = Material("Construction");
             visuals.deconstructionMaterial = Material("Deconstruction");
-            visuals.itemCategories = new List<DataConfig.ItemCategory> { DataConfig.ItemCategory.Equipment };
-            visuals.itemCategoriesSprites = new List<Sprite> { GroupAssets.Icon("CategoryEquipment") };
-            visuals.itemSubCategories = new List<DataConfig.ItemSubCategory>();
-            visuals.itemSubCategoriesSprites = new List<Sprite>();
+            visuals.itemCategories = new List<DataConfig.ItemCategory> { DataConfig.ItemCategory.Equipment, DataConfig.ItemCategory.SeedTree, DataConfig.ItemCategory.SeedVegetable };
+            visuals.itemCategoriesSprites = visuals.itemCategories.ConvertAll(category => GroupAssets.Icon("Category" + category));
+            visuals.itemSubCategories = new List<DataConfig.ItemSubCategory>((DataConfig.ItemSubCategory[])System.Enum.GetValues(typeof(DataConfig.ItemSubCategory)));
+            visuals.itemSubCategories.Remove(DataConfig.ItemSubCategory.Null);
+            visuals.itemSubCategoriesSprites = visuals.itemSubCategories.ConvertAll(subCategory => GroupAssets.Icon("SubCategory" + subCategory));
+        }
+
+        // The inventory of that object takes only the items of these categories and sub-categories (its slots show their icon).
+        public static void AuthorizedGroups(GameObject target, List<DataConfig.ItemCategory> categories, List<DataConfig.ItemSubCategory> subCategories)
+        {
+            InventoryAuthorizedGroups authorized = target.AddComponent<InventoryAuthorizedGroups>();
+            Serialized.Set(authorized, "authorizedItemCategories", categories);
+            Serialized.Set(authorized, "authorizedItemSubCategories", subCategories);
         }
 
         public static GameObject InventoryDisplayer()

@@ -101,6 +101,11 @@ namespace SpaceCraft.Host
                 optimizer.pointerOnHover = WorldPrefabs.AddModel(root, new Vector3(0.2f, 0.5f, 0.2f));
                 optimizer.pointerOnHover.name = "Pointer";
                 optimizer.materialOnHover = new Material(Shader.Find("Standard"));
+                InventoryPrefabs.AuthorizedGroups(root, new List<DataConfig.ItemCategory>(), new List<DataConfig.ItemSubCategory>
+                {
+                    DataConfig.ItemSubCategory.FuseEnergy, DataConfig.ItemSubCategory.FuseProduction, DataConfig.ItemSubCategory.FuseHeat, DataConfig.ItemSubCategory.FuseOxygen,
+                    DataConfig.ItemSubCategory.FusePressure, DataConfig.ItemSubCategory.FusePlants, DataConfig.ItemSubCategory.FuseTradeRockets
+                });
                 model.AddComponent<ActionOpenable>();
             }, false);
         }
@@ -114,6 +119,7 @@ namespace SpaceCraft.Host
                 MachineGrower grower = Grower(root, model, 0.02f, 1.45f);
                 grower.chanceOfGettingSeedsOnHundred = 50;
                 grower.spawnWorldObjectWhenFullyGrow = true;
+                InventoryPrefabs.AuthorizedGroups(root, new List<DataConfig.ItemCategory> { DataConfig.ItemCategory.SeedVegetable }, new List<DataConfig.ItemSubCategory>());
             });
         }
 
@@ -124,6 +130,7 @@ namespace SpaceCraft.Host
             return Machine("TreeSpreader1", new Vector3(2, 1, 2), (root, model) =>
             {
                 Grower(root, model, 0.01f, 1).isTree = true;
+                InventoryPrefabs.AuthorizedGroups(root, new List<DataConfig.ItemCategory> { DataConfig.ItemCategory.SeedTree }, new List<DataConfig.ItemSubCategory>());
             });
         }
 
@@ -171,6 +178,7 @@ namespace SpaceCraft.Host
             {
                 root.AddComponent<WorldUnitGenerationViaInventory>().worldUnitType = DataConfig.WorldUnitType.Insects;
                 root.AddComponent<WorldUnitMultiplierViaInventory>().worldUnitType = DataConfig.WorldUnitType.Insects;
+                InventoryPrefabs.AuthorizedGroups(root, new List<DataConfig.ItemCategory>(), new List<DataConfig.ItemSubCategory> { DataConfig.ItemSubCategory.LarvaeBee });
                 model.AddComponent<ActionOpenable>();
             }, false);
         }
@@ -182,6 +190,7 @@ namespace SpaceCraft.Host
             {
                 MachineFlockSpawner spawner = root.AddComponent<MachineFlockSpawner>();
                 spawner.authorizedSubCategoryToSpawn = new List<DataConfig.ItemSubCategory> { DataConfig.ItemSubCategory.LarvaeButterfly };
+                InventoryPrefabs.AuthorizedGroups(root, new List<DataConfig.ItemCategory>(), spawner.authorizedSubCategoryToSpawn);
                 spawner.numberOfFlockChildPerItem = 3;
                 spawner.minimumCreatureIfPerformanced = 3;
                 GameObject area = new GameObject("FlockArea");

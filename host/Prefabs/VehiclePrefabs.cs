@@ -47,6 +47,7 @@ namespace SpaceCraft.Host
                 GameObject equipmentSlot = Part(root, "EquipmentSlot", BodySize.z / 2 + 0.2f);
                 Serialized.Set(equipmentSlot.AddComponent<InventoryAssociatedProxy>(), "_secondaryInventoryIndex", 0);
                 equipmentSlot.AddComponent<ActionOpenable>();
+                InventoryPrefabs.AuthorizedGroups(equipmentSlot, new List<DataConfig.ItemCategory>(), new List<DataConfig.ItemSubCategory> { DataConfig.ItemSubCategory.VehicleEquipment });
                 VehicleEquipment equipment = equipmentSlot.AddComponent<VehicleEquipment>();
                 Serialized.Set(equipment, "_storageOpenable", trunk);
                 FieldInfo models = typeof(VehicleEquipment).GetField("_equipmentModels", BindingFlags.Instance | BindingFlags.NonPublic);
