@@ -6,7 +6,7 @@ using Xunit;
 namespace SpaceCraft.Tests
 {
     // J23 animals: an enclosure in a save file spawns an animal for each DNA sequence inside (species 0, the planet's
-    // animal); the player opens it (its gate on its -x side) and takes sequences out or puts them in, fills a feeder
+    // animal, the bigger for its size trait); the player opens it (its gate on its -x side) and takes sequences out or puts them in, fills a feeder
     // for the hungry animals, and pets an animal.
     public class AnimalsTests
     {
@@ -14,11 +14,11 @@ namespace SpaceCraft.Tests
         public void EnclosureSpawnsAnAnimalForEachDnaSequenceUntilTakenOut()
         {
             using GameSession game = GameSession.StartWithSaveFile("enclosure", MachinesTests.Save(0,
-                new[] { MachinesTests.Wo(1, "AnimalEnclosure1", "506,20,500", 10), Sequence(2, 11, 80), Sequence(3, 12, 80), Species(4), Species(5) },
-                MachinesTests.Inv(10, 4, 2, 3), MachinesTests.Inv(11, 8, 4), MachinesTests.Inv(12, 8, 5)));
+                new[] { MachinesTests.Wo(1, "AnimalEnclosure1", "506,20,500", 10), Sequence(2, 11, 80), Sequence(3, 12, 80), Species(4), Species(5), Trait(6, DataConfig.GeneticTraitType.Size, 3) },
+                MachinesTests.Inv(10, 4, 2, 3), MachinesTests.Inv(11, 8, 4), MachinesTests.Inv(12, 8, 5, 6)));
             Assert.True(game.Boot.RunUntilPlayerJoined(60f));
             game.RunFor(3f);
-            Assert.Equal(2, Animals().Length);
+            Assert.Equal(new[] { 1f, 1.6f }, Animals().Select(animal => Mathf.Round(animal.GetComponentInChildren<MeshRenderer>().transform.localScale.x * 10) / 10).OrderBy(scale => scale));
             WorldUnit animals = Managers.GetManager<WorldUnitsHandler>().GetUnit(DataConfig.WorldUnitType.Animals);
             Assert.Equal(0.5f * 2, animals.GetCurrentValuePersSec(), 3);
 

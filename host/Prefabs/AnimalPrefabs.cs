@@ -5,7 +5,7 @@ using UnityEngine.StandIn;
 namespace SpaceCraft.Host
 {
     // The animals' prefabs: the enclosure (its gate, opened, on its -x side; its animals stand around its centre),
-    // the feeder and an animal that the player pets.
+    // the feeder and an animal that the player pets (its DNA's size, colours and pattern set on its model).
     public static class AnimalPrefabs
     {
         public static GameObject Enclosure(GroupData feeder)
@@ -37,12 +37,17 @@ namespace SpaceCraft.Host
             {
                 root.AddComponent<NetworkObject>();
                 root.AddComponent<WorldObjectAssociated>();
-                WorldPrefabs.AddModel(root, new Vector3(1.2f, 1.8f, 1.2f));
+                GameObject model = WorldPrefabs.AddModel(root, new Vector3(1.2f, 1.8f, 1.2f));
                 BoxCollider box = root.AddComponent<BoxCollider>();
                 box.size = new Vector3(1.2f, 1.8f, 1.2f);
                 box.center = new Vector3(0, 0.9f, 0);
                 Serialized.Set(root.AddComponent<AIAnimalStateController>(), "_wanderRadius", 0.5f);
                 root.AddComponent<ActionPet>();
+                AnimalCustomizationController looks = root.AddComponent<AnimalCustomizationController>();
+                Serialized.Set(looks, "_model", model);
+                Serialized.Set(looks, "_variants", new[] { model });
+                Serialized.Set(looks, "_patternMasks", new Texture[] { new Texture2D(64, 64) });
+                Serialized.Set(looks, "_material", new Material(Shader.Find("Standard")));
             });
         }
 
