@@ -7,7 +7,7 @@ namespace SpaceCraft.Host
 {
     // The report's wild animals line: each wild spawner spot, its herd's inventory and the DNA sequences in it, each with
     // its traits (species and value, colours); the larvae line: the larvae lying around the player; each grower's growth
-    // and what grows on it; each flock's children.
+    // and what grows on it; each flock's children; the plants each spawner on the floor spread.
     public static class MachinesReport
     {
         public static void Write(TextWriter output)
@@ -42,6 +42,17 @@ namespace SpaceCraft.Host
                 WorldObjectAssociated machine = flock.GetComponentInParent<WorldObjectAssociated>();
                 output.WriteLine($"[Host] flock of {(machine == null ? flock.name : machine.GetWorldObject().GetGroup().GetId() + " #" + machine.GetWorldObject().GetId())}: "
                     + $"{children.Count} children{(children.Count == 0 ? "" : " (" + string.Join(", ", children.GroupBy(id => id).Select(group => group.Key + " x" + group.Count())) + ")")}");
+            }
+            foreach (WorldAutoSpawnerOnFloor spawner in Object.FindObjectsByType<WorldAutoSpawnerOnFloor>(FindObjectsSortMode.None))
+            {
+                List<string> plants = new List<string>();
+                foreach (Transform plant in spawner.grownThingsContainer.transform)
+                {
+                    plants.Add(plant.name.Replace("(Clone)", ""));
+                }
+                Vector3 position = spawner.transform.position;
+                output.WriteLine($"[Host] spawner on the floor {spawner.name} at ({position.x:0}, {position.y:0}, {position.z:0}): {plants.Count} plants"
+                    + (plants.Count == 0 ? "" : " (" + string.Join(", ", plants.GroupBy(id => id).Select(group => group.Key + " x" + group.Count())) + ")"));
             }
             foreach (WorldAnimalSpawnerData spot in Object.FindObjectsByType<WorldAnimalSpawnerData>(FindObjectsSortMode.None))
             {

@@ -193,13 +193,13 @@ namespace SpaceCraft.Tests
                 Inv(10, 2, 2, 3)));
             Assert.True(game.Boot.RunUntilPlayerJoined(60f));
             game.RunFor(3f);
-            Assert.Equal(6, Object.FindObjectsByType<FlockChildInsect>(FindObjectsSortMode.None).Length);
+            Assert.Equal(6, ButterfliesAbout(new Vector3(503, 20, 500)));
 
             game.Tap("Action");
             Assert.True(game.Devices.Click("Container/InventoryDisplayer(Clone)/Grid/Butterfly1Larvae"));
             game.Tap("Escape");
             game.RunFor(1f);
-            Assert.Equal(3, Object.FindObjectsByType<FlockChildInsect>(FindObjectsSortMode.None).Length);
+            Assert.Equal(3, ButterfliesAbout(new Vector3(503, 20, 500)));
             Assert.Empty(game.Exceptions);
         }
 
@@ -328,6 +328,12 @@ namespace SpaceCraft.Tests
         private static int VegetablesOnTheGround()
         {
             return WorldObjectsHandler.Instance.GetAllWorldObjects().Values.Count(wo => wo.GetGroup().GetId() == "Vegetable0Growable" && wo.GetGameObject() != null);
+        }
+
+        // The butterflies flying within 10 m of that place (the planet's wild flock flies above the yard).
+        private static int ButterfliesAbout(Vector3 place)
+        {
+            return Object.FindObjectsByType<FlockChildInsect>(FindObjectsSortMode.None).Count(butterfly => Vector3.Distance(butterfly.transform.position, place) < 10);
         }
 
         // The player saves from the pause menu and goes back to the game; returns the save file's text.

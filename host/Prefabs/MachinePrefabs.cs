@@ -131,6 +131,7 @@ namespace SpaceCraft.Host
             {
                 Grower(root, model, 0.01f, 1).isTree = true;
                 InventoryPrefabs.AuthorizedGroups(root, new List<DataConfig.ItemCategory> { DataConfig.ItemCategory.SeedTree }, new List<DataConfig.ItemSubCategory>());
+                root.AddComponent<InventoryRegisterContent>().itemCategory = DataConfig.ItemCategory.SeedTree;
             });
         }
 
@@ -192,6 +193,7 @@ namespace SpaceCraft.Host
                 spawner.authorizedSubCategoryToSpawn = new List<DataConfig.ItemSubCategory> { DataConfig.ItemSubCategory.LarvaeButterfly };
                 InventoryPrefabs.AuthorizedGroups(root, new List<DataConfig.ItemCategory>(), spawner.authorizedSubCategoryToSpawn);
                 spawner.numberOfFlockChildPerItem = 3;
+                root.AddComponent<InventoryRegisterContent>().itemSubCategory = DataConfig.ItemSubCategory.LarvaeButterfly;
                 spawner.minimumCreatureIfPerformanced = 3;
                 GameObject area = new GameObject("FlockArea");
                 area.transform.SetParent(root.transform, false);

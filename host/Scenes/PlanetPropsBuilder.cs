@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace SpaceCraft.Host
@@ -6,7 +7,9 @@ namespace SpaceCraft.Host
     // YardPoint): a rock of iron to mine in front, a pond to drink at (with a water filter) and swim in behind, a
     // breathable area on the left, a damage zone on the right, a 30 m high spire beyond the breathable area, and a no-fly
     // zone (no jetpack) ahead on the left, 20 m high; far on the right (94 m south of the pod) a pit, a heightmap sample
-    // 12 m down, with the trigger under the terrain at its floor.
+    // 12 m down, with the trigger under the terrain at its floor. The wild life follows the player's farms: a flock of
+    // butterflies above the yard (the larvae the farms hold, else its default butterflies), and tree seeds that the
+    // growers hold spread on the floor behind the yard on the right.
     public class PlanetPropsBuilder
     {
         public static readonly Vector3 YardPoint = PlanetSceneBuilder.SpawnPoint + new Vector3(0, 0, 40);
@@ -24,6 +27,10 @@ namespace SpaceCraft.Host
         public static readonly Vector3 PitPosition = new Vector3(500, 8, 406.25f);
 
         public static readonly Vector3 SpireTop = YardPoint + new Vector3(0, 30, 20);
+
+        public static readonly Vector3 WildFlockPosition = YardPoint + new Vector3(0, 5, 0);
+
+        public static readonly Vector3 WildPlantsPosition = YardPoint + new Vector3(-10, 0, -15);
 
         private readonly GameAssets _assets;
 
@@ -66,6 +73,26 @@ namespace SpaceCraft.Host
             DamageZone damageZone = damage.AddComponent<DamageZone>();
             damageZone.damagePerHit = 10;
             damageZone.damageHitInterval = 1;
+
+            GameObject flock = Zone("WildFlock", WildFlockPosition, new Vector3(10, 4, 10), GameConfig.layerIgnoreRaycast, null);
+            FlockController flockController = flock.AddComponent<FlockController>();
+            flockController.areaCollider = flock.GetComponent<BoxCollider>();
+            flockController.sizeOfChildren = 1;
+            flockController.addFlockDependingOnPlayerBuilds = true;
+            flockController.typeOfFlockToAdd = DataConfig.ItemSubCategory.LarvaeButterfly;
+            flockController.defaultAddFlockChild = new List<GroupData> { _assets.Groups["Butterfly1"] };
+            flockController.numberAutoAdd = 4;
+
+            GameObject plants = new GameObject("WildPlants");
+            plants.transform.position = WildPlantsPosition;
+            WorldAutoSpawnerOnFloor spawner = plants.AddComponent<WorldAutoSpawnerOnFloor>();
+            spawner.radius = 4;
+            spawner.toSpawnObjects = new List<GameObject>();
+            spawner.categoryToAutoAdd = DataConfig.ItemCategory.SeedTree;
+            spawner.numberToAutoAdd = 3;
+            spawner.grownThingsContainer = new GameObject("GrownThings");
+            spawner.grownThingsContainer.transform.SetParent(plants.transform, false);
+            spawner.size = 1;
         }
 
         // A trigger box standing on the ground, tagged for PlayerDirectEnvironment when a tag is given.
