@@ -38,6 +38,7 @@ namespace SpaceCraft.Host
                 ActionGroupSelector selector = root.AddComponent<ActionGroupSelector>();
                 selector.isOreExtractor = true;
                 selector.oreList = ores;
+                LinkedGroupScreen(model);
             });
         }
 
@@ -67,7 +68,15 @@ namespace SpaceCraft.Host
                 crafter.craftSpawn.transform.localPosition = new Vector3(0, 2, 0);
                 root.AddComponent<LinkedGroupsProxy>();
                 model.AddComponent<ActionGroupSelector>().isAutoCrafter = true;
+                LinkedGroupScreen(model);
             });
+        }
+
+        // The screen of a machine with a group selector: the icon of the group chosen (ScreenShowLinkedGroup).
+        private static void LinkedGroupScreen(GameObject model)
+        {
+            GameObject canvas = Ui.Canvas("MachineScreen", model);
+            canvas.AddComponent<ScreenShowLinkedGroup>().imageOnScreen = Ui.Image("LinkedGroup", canvas);
         }
 
         // Breaks the items of its first inventory into ingredients put into its second (a secondary inventory of its group),
@@ -101,6 +110,11 @@ namespace SpaceCraft.Host
                 optimizer.pointerOnHover = WorldPrefabs.AddModel(root, new Vector3(0.2f, 0.5f, 0.2f));
                 optimizer.pointerOnHover.name = "Pointer";
                 optimizer.materialOnHover = new Material(Shader.Find("Standard"));
+                InventoryPrefabs.AuthorizedGroups(root, new List<DataConfig.ItemCategory>(), new List<DataConfig.ItemSubCategory>
+                {
+                    DataConfig.ItemSubCategory.FuseEnergy, DataConfig.ItemSubCategory.FuseProduction, DataConfig.ItemSubCategory.FuseHeat, DataConfig.ItemSubCategory.FuseOxygen,
+                    DataConfig.ItemSubCategory.FusePressure, DataConfig.ItemSubCategory.FusePlants, DataConfig.ItemSubCategory.FuseTradeRockets
+                });
                 model.AddComponent<ActionOpenable>();
             }, false);
         }
@@ -130,6 +144,7 @@ namespace SpaceCraft.Host
                 MachineGrower grower = Grower(root, model, 0.02f, 1.45f);
                 grower.chanceOfGettingSeedsOnHundred = 50;
                 grower.spawnWorldObjectWhenFullyGrow = true;
+                InventoryPrefabs.AuthorizedGroups(root, new List<DataConfig.ItemCategory> { DataConfig.ItemCategory.SeedVegetable }, new List<DataConfig.ItemSubCategory>());
             });
         }
 
@@ -140,6 +155,8 @@ namespace SpaceCraft.Host
             return Machine("TreeSpreader1", new Vector3(2, 1, 2), (root, model) =>
             {
                 Grower(root, model, 0.01f, 1).isTree = true;
+                InventoryPrefabs.AuthorizedGroups(root, new List<DataConfig.ItemCategory> { DataConfig.ItemCategory.SeedTree }, new List<DataConfig.ItemSubCategory>());
+                root.AddComponent<InventoryRegisterContent>().itemCategory = DataConfig.ItemCategory.SeedTree;
             });
         }
 
@@ -187,6 +204,7 @@ namespace SpaceCraft.Host
             {
                 root.AddComponent<WorldUnitGenerationViaInventory>().worldUnitType = DataConfig.WorldUnitType.Insects;
                 root.AddComponent<WorldUnitMultiplierViaInventory>().worldUnitType = DataConfig.WorldUnitType.Insects;
+                InventoryPrefabs.AuthorizedGroups(root, new List<DataConfig.ItemCategory>(), new List<DataConfig.ItemSubCategory> { DataConfig.ItemSubCategory.LarvaeBee });
                 model.AddComponent<ActionOpenable>();
             }, false);
         }
@@ -198,7 +216,9 @@ namespace SpaceCraft.Host
             {
                 MachineFlockSpawner spawner = root.AddComponent<MachineFlockSpawner>();
                 spawner.authorizedSubCategoryToSpawn = new List<DataConfig.ItemSubCategory> { DataConfig.ItemSubCategory.LarvaeButterfly };
+                InventoryPrefabs.AuthorizedGroups(root, new List<DataConfig.ItemCategory>(), spawner.authorizedSubCategoryToSpawn);
                 spawner.numberOfFlockChildPerItem = 3;
+                root.AddComponent<InventoryRegisterContent>().itemSubCategory = DataConfig.ItemSubCategory.LarvaeButterfly;
                 spawner.minimumCreatureIfPerformanced = 3;
                 GameObject area = new GameObject("FlockArea");
                 area.transform.SetParent(root.transform, false);
