@@ -312,7 +312,7 @@ namespace SpaceCraft.Host
             return settings;
         }
 
-        private static EnvironmentVolumeVariables Environment(string id, Color skyColor)
+        public static EnvironmentVolumeVariables Environment(string id, Color skyColor)
         {
             EnvironmentVolumeVariables environment = ScriptableObject.CreateInstance<EnvironmentVolumeVariables>();
             environment.name = id;

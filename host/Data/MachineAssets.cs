@@ -44,6 +44,7 @@ namespace SpaceCraft.Host
             GroupDataItem bees = assets.Add(GroupAssets.Item("Bee1Larvae", WorldPrefabs.Item("Bee1Larvae")));
             bees.itemSubCategory = DataConfig.ItemSubCategory.LarvaeBee;
             bees.unitMultiplierInsects = 200;
+            bees.chanceToSpawn = 50;
             assets.Add(GroupAssets.Constructible("ButterflyFarm1", MachinePrefabs.ButterflyFarm(), DataConfig.GroupCategory.Biomass, iron, silicon)).inventorySize = 2;
             GroupDataItem butterfly = assets.Add(GroupAssets.Item("Butterfly1", MachinePrefabs.Insect("Butterfly1")));
             butterfly.associatedGameObject.GetComponent<FlockChild>().flockGroup = butterfly;

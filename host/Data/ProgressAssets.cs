@@ -22,6 +22,8 @@ namespace SpaceCraft.Host
 
         public StoryEventData EventBlueSky { get; private set; }
 
+        public StoryEventData EventReceptacle { get; private set; }
+
         public static ProgressAssets Create(GameAssets assets)
         {
             ProgressAssets progress = new ProgressAssets();
@@ -70,6 +72,11 @@ namespace SpaceCraft.Host
             EventBlueSky.meteoDataEvent = assets.Planet.meteoEvents[0];
             EventBlueSky.unlockGroupOnReceive = Antenna;
             assets.Planet.availableStoryEvents.AddRange(new[] { EventLanding, EventBlueSky });
+
+            // The receptacle's event (StoryPlacesBuilder), a manual one: only its filled inventory launches it.
+            EventReceptacle = StoryEvent("StoryReceptacle", null, null, null);
+            assets.Planet.manualStoryEvents ??= new List<StoryEventData>();
+            assets.Planet.manualStoryEvents.Add(EventReceptacle);
         }
 
         // A wall screen whose model opens a window when the player acts on it.

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace SpaceCraft.Host
@@ -6,7 +7,9 @@ namespace SpaceCraft.Host
     // YardPoint): a rock of iron to mine in front, a pond to drink at (with a water filter) and swim in behind, a
     // breathable area on the left, a damage zone on the right, a 30 m high spire beyond the breathable area, and a no-fly
     // zone (no jetpack) ahead on the left, 20 m high; far on the right (94 m south of the pod) a pit, a heightmap sample
-    // 12 m down, with the trigger under the terrain at its floor.
+    // 12 m down, with the trigger under the terrain at its floor. The spire's foot takes the player to its top, a sign
+    // ahead on the left tells the blue sky's value, a zone behind on the left has its own environment, and far ahead two
+    // larvae zones: one without larvae on the right, one adding bees to the larvae on the left.
     public class PlanetPropsBuilder
     {
         public static readonly Vector3 YardPoint = PlanetSceneBuilder.SpawnPoint + new Vector3(0, 0, 40);
@@ -24,6 +27,14 @@ namespace SpaceCraft.Host
         public static readonly Vector3 PitPosition = new Vector3(500, 8, 406.25f);
 
         public static readonly Vector3 SpireTop = YardPoint + new Vector3(0, 30, 20);
+
+        public static readonly Vector3 StageSignPosition = YardPoint + new Vector3(3, 0, 3);
+
+        public static readonly Vector3 EnvironmentZonePosition = YardPoint + new Vector3(-8, 0, 10);
+
+        public static readonly Vector3 NoLarvaeZonePosition = YardPoint + new Vector3(20, 0, -10);
+
+        public static readonly Vector3 BeeLarvaeZonePosition = YardPoint + new Vector3(20, 0, 10);
 
         private readonly GameAssets _assets;
 
@@ -66,6 +77,74 @@ namespace SpaceCraft.Host
             DamageZone damageZone = damage.AddComponent<DamageZone>();
             damageZone.damagePerHit = 10;
             damageZone.damageHitInterval = 1;
+
+            SpireFoot(spire);
+            StageSign();
+            EnvironmentZone();
+            LarvaeZones();
+        }
+
+        // At the spire's foot (its side facing the yard): Action puts the player on its top.
+        private static void SpireFoot(GameObject spire)
+        {
+            GameObject top = new GameObject("SpireTopPoint");
+            top.transform.SetParent(spire.transform, false);
+            top.transform.position = SpireTop;
+            GameObject foot = new GameObject("SpireFoot");
+            foot.transform.SetParent(spire.transform, false);
+            foot.transform.localPosition = new Vector3(0, 0, -1.8f);
+            WorldPrefabs.AddModel(foot, new Vector3(1, 2, 0.6f));
+            BoxCollider box = foot.AddComponent<BoxCollider>();
+            box.size = new Vector3(1, 2, 0.6f);
+            box.center = new Vector3(0, 1, 0);
+            ActionMovePlayer climb = foot.AddComponent<ActionMovePlayer>();
+            climb.destination = top;
+            climb.uiLocalizationCode = "UI_Climb";
+        }
+
+        // A sign whose hover tells the blue sky stage's value.
+        private void StageSign()
+        {
+            GameObject sign = new GameObject("StageSign");
+            sign.transform.position = StageSignPosition;
+            WorldPrefabs.AddModel(sign, new Vector3(0.2f, 2, 1));
+            BoxCollider box = sign.AddComponent<BoxCollider>();
+            box.size = new Vector3(0.2f, 2, 1);
+            box.center = new Vector3(0, 1, 0);
+            ActionDisplayTextAndTerraValu text = sign.AddComponent<ActionDisplayTextAndTerraValu>();
+            text.localizedStringId = "TERRASTAGE_BlueSky";
+            text.terraStage = _assets.StageBlueSky;
+        }
+
+        // A zone with its own environment, a 6 m box (a unit box scaled, as its blending reads the scale) around the
+        // ground: a green fog close by and a dim light, blended in from its middle half.
+        private static void EnvironmentZone()
+        {
+            GameObject zone = new GameObject("EnvironmentZone");
+            zone.transform.position = EnvironmentZonePosition;
+            zone.transform.localScale = new Vector3(6, 6, 6);
+            zone.layer = LayerMask.NameToLayer(GameConfig.layerIgnoreRaycast);
+            zone.AddComponent<BoxCollider>().isTrigger = true;
+            EnvironmentVolume volume = zone.AddComponent<EnvironmentVolume>();
+            volume.blendDistance = 0.5f;
+            EnvironmentVolumeVariables environment = GameAssets.Environment("EnvYardZone", new Color(0.2f, 0.5f, 0.3f));
+            environment.priority = 10;
+            environment.changeFog = true;
+            environment.changeFogColor = true;
+            environment.changeMainLight = true;
+            environment.changeEnvironmentLighting = true;
+            environment.mainLightIntensity = 0.4f;
+            environment.fogStart = 5;
+            environment.fogEnd = 60;
+            volume.environmentVolumeVariables = environment;
+        }
+
+        // Larvae zones (PlayerLarvaeAround): no larvae around the player in one, bees among them in the other.
+        private void LarvaeZones()
+        {
+            Zone("NoLarvaeZone", NoLarvaeZonePosition, new Vector3(10, 6, 10), GameConfig.layerIgnoreRaycast, null).AddComponent<LarvaeZone>().noLarvaeZone = true;
+            Zone("BeeLarvaeZone", BeeLarvaeZonePosition, new Vector3(10, 6, 10), GameConfig.layerIgnoreRaycast, null).AddComponent<LarvaeZone>().larvaesToAddToPool =
+                new List<GroupDataItem> { _assets.Item("Bee1Larvae") };
         }
 
         // A trigger box standing on the ground, tagged for PlayerDirectEnvironment when a tag is given.
