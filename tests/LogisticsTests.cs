@@ -332,6 +332,25 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
+        // J28: the Warden device's trigger, after its delay, destroys it (its casing gone) and the Departure Platform window
+        // then offers Sentinel, with no save edit.
+        [Fact]
+        public void WardenDevicesTriggerDestroysItAndSentinelIsOffered()
+        {
+            using GameSession game = StartBeside("DeparturePlatform", out WorldObject platform);
+            game.Player.SetPlayerPlacement(StoryPlacesBuilder.WardenDevicePosition + new Vector3(3, 0, 0), Quaternion.Euler(0, -90, 0), true);
+            game.RunFor(0.5f);
+            Assert.Contains("HoverText: Trigger", game.Devices.Screen());
+            game.Tap("Action");
+            game.RunFor(3f);
+            Assert.False(GameObject.Find("WardenDevice").transform.Find("Casing").gameObject.activeSelf);
+
+            game.Player.SetPlayerPlacement(PlanetSceneBuilder.SpawnPoint, Quaternion.Euler(0, 90, 0), true);
+            game.RunFor(0.5f);
+            Assert.Equal("Sentinel", Endings(game));
+            Assert.Empty(game.Exceptions);
+        }
+
         // The endings the Departure Platform window shows, opened at the platform's screen.
         private static string Endings(GameSession game)
         {

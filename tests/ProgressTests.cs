@@ -124,6 +124,38 @@ namespace SpaceCraft.Tests
             Assert.Empty(second.Exceptions);
         }
 
+        // J15: the receptacle locks the iron put in after its time; filled, it closes its window and launches its story
+        // event: its door swings open and its lamp, blinking until then, stays lit.
+        [Fact]
+        public void FilledReceptacleLocksClosesAndOpensTheDoor()
+        {
+            using GameSession game = GameSession.Start("receptacle");
+            game.Player.SetPlayerPlacement(StoryPlacesBuilder.ReceptaclePosition + new Vector3(1.5f, 0, 0), Quaternion.Euler(0, -90, 0), true);
+            Inventory backpack = game.Player.GetPlayerBackpack().GetInventory();
+            InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId("Iron"), backpack);
+            InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId("Iron"), backpack);
+            GameObject light = GameObject.Find("ReceptacleLamp").transform.Find("Light").gameObject;
+            bool lit = light.activeSelf;
+            game.RunFor(0.6f);
+            Assert.NotEqual(lit, light.activeSelf);
+            game.Tap("Action");
+            game.RunFor(0.5f);
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/Iron"));
+            game.RunFor(9f);
+            Assert.True(game.Devices.Click("Container/InventoryDisplayer(Clone)/Grid/Iron"));
+            Assert.Single(backpack.GetInsideWorldObjects());
+
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/Iron"));
+            game.RunFor(3f);
+            Assert.DoesNotContain("window UiWindowContainer", game.Devices.Screen());
+            Assert.Equal(270f, GameObject.Find("ReceptacleDoor").transform.eulerAngles.y, 1);
+            Assert.True(light.activeSelf);
+            game.RunFor(0.6f);
+            Assert.True(light.activeSelf);
+            Assert.Contains("StoryReceptacle", Managers.GetManager<StoryEventsHandler>().GetTriggeredStoryEvents().Select(storyEvent => storyEvent.id));
+            Assert.Empty(game.Exceptions);
+        }
+
         // J15: a prologue shows its alert past its stage; without the landing's event the blue sky's does not come (nor the
         // landing's, past its stage); the note in the world opens the Reader and, read once, keeps its message, which
         // the Messages screen lists and shows among the world's.
