@@ -60,6 +60,17 @@ namespace SpaceCraft.Host
             });
         }
 
+        // A scene prop standing on its point: its model and a box collider of that size.
+        public static GameObject Prop(string name, Vector3 size)
+        {
+            GameObject prop = new GameObject(name);
+            AddModel(prop, size);
+            BoxCollider box = prop.AddComponent<BoxCollider>();
+            box.size = size;
+            box.center = new Vector3(0, size.y / 2, 0);
+            return prop;
+        }
+
         public static GameObject AddModel(GameObject parent, Vector3 size)
         {
             GameObject model = new GameObject("Model");

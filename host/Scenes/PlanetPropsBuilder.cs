@@ -90,13 +90,9 @@ namespace SpaceCraft.Host
             GameObject top = new GameObject("SpireTopPoint");
             top.transform.SetParent(spire.transform, false);
             top.transform.position = SpireTop;
-            GameObject foot = new GameObject("SpireFoot");
+            GameObject foot = WorldPrefabs.Prop("SpireFoot", new Vector3(1, 2, 0.6f));
             foot.transform.SetParent(spire.transform, false);
             foot.transform.localPosition = new Vector3(0, 0, -1.8f);
-            WorldPrefabs.AddModel(foot, new Vector3(1, 2, 0.6f));
-            BoxCollider box = foot.AddComponent<BoxCollider>();
-            box.size = new Vector3(1, 2, 0.6f);
-            box.center = new Vector3(0, 1, 0);
             ActionMovePlayer climb = foot.AddComponent<ActionMovePlayer>();
             climb.destination = top;
             climb.uiLocalizationCode = "UI_Climb";
@@ -105,12 +101,8 @@ namespace SpaceCraft.Host
         // A sign whose hover tells the blue sky stage's value.
         private void StageSign()
         {
-            GameObject sign = new GameObject("StageSign");
+            GameObject sign = WorldPrefabs.Prop("StageSign", new Vector3(0.2f, 2, 1));
             sign.transform.position = StageSignPosition;
-            WorldPrefabs.AddModel(sign, new Vector3(0.2f, 2, 1));
-            BoxCollider box = sign.AddComponent<BoxCollider>();
-            box.size = new Vector3(0.2f, 2, 1);
-            box.center = new Vector3(0, 1, 0);
             ActionDisplayTextAndTerraValu text = sign.AddComponent<ActionDisplayTextAndTerraValu>();
             text.localizedStringId = "TERRASTAGE_BlueSky";
             text.terraStage = _assets.StageBlueSky;

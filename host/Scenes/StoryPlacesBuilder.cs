@@ -80,12 +80,8 @@ namespace SpaceCraft.Host
         // A sign in the yard, 3 m ahead and 3 m right of the yard's point, with the crash site's coordinates.
         private static void CrashSiteCoordinates(GameObject crashSite)
         {
-            GameObject sign = new GameObject("CrashSiteSign");
+            GameObject sign = WorldPrefabs.Prop("CrashSiteSign", new Vector3(0.2f, 1.5f, 1));
             sign.transform.position = PlanetPropsBuilder.YardPoint + new Vector3(3, 0, -3);
-            WorldPrefabs.AddModel(sign, new Vector3(0.2f, 1.5f, 1));
-            BoxCollider box = sign.AddComponent<BoxCollider>();
-            box.size = new Vector3(0.2f, 1.5f, 1);
-            box.center = new Vector3(0, 0.75f, 0);
             AutoWriteCoordinates coordinates = sign.AddComponent<AutoWriteCoordinates>();
             coordinates.reference = crashSite;
             coordinates.textContainer = Ui.Text("Coordinates", Ui.Canvas("CrashSiteCanvas", sign));
@@ -98,12 +94,8 @@ namespace SpaceCraft.Host
             StoryEventData explosion = _assets.Logistics.WardenDeviceExplosion;
             GameObject device = new GameObject("WardenDevice");
             device.transform.position = WardenDevicePosition;
-            GameObject casing = new GameObject("Casing");
+            GameObject casing = WorldPrefabs.Prop("Casing", new Vector3(2, 3, 2));
             casing.transform.SetParent(device.transform, false);
-            WorldPrefabs.AddModel(casing, new Vector3(2, 3, 2));
-            BoxCollider casingBox = casing.AddComponent<BoxCollider>();
-            casingBox.size = new Vector3(2, 3, 2);
-            casingBox.center = new Vector3(0, 1.5f, 0);
             GameObject ruins = new GameObject("Ruins");
             ruins.transform.SetParent(device.transform, false);
             WorldPrefabs.AddModel(ruins, new Vector3(2, 0.5f, 2));
@@ -122,29 +114,21 @@ namespace SpaceCraft.Host
             sinking.endPosition = WardenDevicePosition + new Vector3(0, -1, 0);
             sinking.shakeForce = 0.1f;
 
-            GameObject trigger = new GameObject("Trigger");
+            GameObject trigger = WorldPrefabs.Prop("Trigger", new Vector3(0.2f, 0.8f, 0.5f));
             trigger.transform.SetParent(casing.transform, false);
             trigger.transform.localPosition = new Vector3(1.1f, 1.2f, 0);
-            WorldPrefabs.AddModel(trigger, new Vector3(0.2f, 0.8f, 0.5f));
-            BoxCollider triggerBox = trigger.AddComponent<BoxCollider>();
-            triggerBox.size = new Vector3(0.2f, 0.8f, 0.5f);
-            triggerBox.center = new Vector3(0, 0.4f, 0);
             ActionLaunchGameEvent launch = trigger.AddComponent<ActionLaunchGameEvent>();
             launch.gameEvent = sinking;
             launch.delayInSec = 2;
         }
 
         // A receptacle of two slots (its front on +x): what is put in locks, and filled it closes its window and
-        // launches its story event, which swings the door 3 m to its right (+z) open; its lamp blinks until then.
+        // launches its story event, which swings open the door on its +z side (2 to 4 m); its lamp blinks until then.
         private void Receptacle()
         {
             StoryEventData opening = _assets.Progress.EventReceptacle;
-            GameObject receptacle = new GameObject("Receptacle");
+            GameObject receptacle = WorldPrefabs.Prop("Receptacle", new Vector3(0.8f, 2, 0.8f));
             receptacle.transform.position = ReceptaclePosition;
-            WorldPrefabs.AddModel(receptacle, new Vector3(0.8f, 2, 0.8f));
-            BoxCollider box = receptacle.AddComponent<BoxCollider>();
-            box.size = new Vector3(0.8f, 2, 0.8f);
-            box.center = new Vector3(0, 1, 0);
             receptacle.AddComponent<ActionOpenable>();
             receptacle.AddComponent<WorldObjectAssociated>();
             receptacle.AddComponent<InventoryAssociated>();
@@ -155,13 +139,9 @@ namespace SpaceCraft.Host
 
             GameObject door = new GameObject("ReceptacleDoor");
             door.transform.position = ReceptaclePosition + new Vector3(0, 0, 2);
-            GameObject panel = new GameObject("Panel");
+            GameObject panel = WorldPrefabs.Prop("Panel", new Vector3(0.2f, 3, 2));
             panel.transform.SetParent(door.transform, false);
             panel.transform.localPosition = new Vector3(0, 0, 1);
-            WorldPrefabs.AddModel(panel, new Vector3(0.2f, 3, 2));
-            BoxCollider panelBox = panel.AddComponent<BoxCollider>();
-            panelBox.size = new Vector3(0.2f, 3, 2);
-            panelBox.center = new Vector3(0, 1.5f, 0);
             GameEventRotate swing = door.AddComponent<GameEventRotate>();
             swing.linkedStoryEvent = opening;
             swing.eventSpeed = 0.5f;
