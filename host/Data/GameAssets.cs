@@ -313,7 +313,7 @@ namespace SpaceCraft.Host
             return settings;
         }
 
-        private static EnvironmentVolumeVariables Environment(string id, Color skyColor)
+        public static EnvironmentVolumeVariables Environment(string id, Color skyColor)
         {
             EnvironmentVolumeVariables environment = ScriptableObject.CreateInstance<EnvironmentVolumeVariables>();
             environment.name = id;
