@@ -154,8 +154,8 @@ namespace SpaceCraft.Host
             GroupAssets.WithRecipe(oxygenTank, iron, cobalt);
 
             Add(GroupAssets.Item("BlueprintT1", WorldPrefabs.Item("BlueprintT1")));
-            Add(GroupAssets.Item("GeneticTrait", WorldPrefabs.Item("GeneticTrait"), DataConfig.ItemCategory.GeneticTrait));
-            GroupDataItem dnaSequence = Add(GroupAssets.Item("DNASequence", WorldPrefabs.Item("DNASequence"), DataConfig.ItemCategory.DNASequence));
+            GroupAssets.Internal(Add(GroupAssets.Item("GeneticTrait", WorldPrefabs.Item("GeneticTrait"), DataConfig.ItemCategory.GeneticTrait)));
+            GroupDataItem dnaSequence = GroupAssets.Internal(Add(GroupAssets.Item("DNASequence", WorldPrefabs.Item("DNASequence"), DataConfig.ItemCategory.DNASequence)));
             dnaSequence.inventorySize = 8;
 
             Add(GroupAssets.Constructible(GameConfig.groupIdForEscapePod, BuildingPrefabs.EscapePod(), DataConfig.GroupCategory.Misc));

@@ -41,6 +41,13 @@ namespace SpaceCraft.Host
             return group;
         }
 
+        // A group of the game's own that drones are not asked for (not in the logistics selector).
+        public static GroupDataItem Internal(GroupDataItem item)
+        {
+            item.displayInLogisticType = DataConfig.LogisticDisplayType.AlwaysHide;
+            return item;
+        }
+
         public static Sprite Icon(string name)
         {
             Sprite sprite = Sprite.Create(new Texture2D(64, 64), new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));

@@ -5,10 +5,10 @@ using UnityEngine.StandIn;
 namespace SpaceCraft.Host
 {
     // The groups and data of the genetics, logistics, space and trade machines: the traits of a bee and two flowers, the
-    // DNA machines and the larvae the incubator grows; the drone, its station and a container; a rocket
-    // that raises the oxygen multiplier from space, its launch platform and the space multiplier that keeps the launched
-    // rockets, the planet's model in the space view, the trade platform with the trade values of the ores, and the
-    // departure platform with the items and the story event its endings ask for.
+    // DNA machines and the larvae the incubator grows; the drone, its station and a container (the next tier of
+    // Container1); a rocket that raises the oxygen multiplier from space, its launch platform and the space multiplier
+    // that keeps the launched rockets, the planet's model in the space view, the trade platform with the trade values of
+    // the ores, and the departure platform with the items and the story event its endings ask for.
     public class LogisticsAssets
     {
         public const int TokensForRiley = 1000;
@@ -61,7 +61,7 @@ namespace SpaceCraft.Host
             assets.Add(GroupAssets.Constructible("Launchpad1", SpacePrefabs.LaunchPlatform(), DataConfig.GroupCategory.Machines, iron, iron));
         }
 
-        // Iron is bought and sold; cobalt is only sold (a valuable).
+        // Iron is bought and sold; cobalt is only sold (a valuable); an ore of the DLC planet is bought from it (interplanetary).
         private void CreateTradeGroups(GameAssets assets)
         {
             GroupDataItem iron = assets.Item("Iron");
@@ -72,6 +72,10 @@ namespace SpaceCraft.Host
             cobalt.tradeValue = 10;
             GroupDataConstructible platform = assets.Add(GroupAssets.Constructible("TradePlatform1", SpacePrefabs.TradePlatform(), DataConfig.GroupCategory.Machines, iron, iron, cobalt));
             platform.inventorySize = 4;
+            GroupDataItem humbleOre = assets.Add(GroupAssets.Item("HumbleOre", WorldPrefabs.Item("HumbleOre")));
+            humbleOre.tradeCategory = DataConfig.TradeCategory.interplanetary;
+            humbleOre.tradeValue = 20;
+            humbleOre.availableOnlyInPlanets = new List<PlanetData> { assets.DlcPlanet };
         }
 
         private void CreateLogisticGroups(GameAssets assets)
@@ -84,6 +88,7 @@ namespace SpaceCraft.Host
             station.inventorySize = 2;
             GroupDataConstructible container = assets.Add(GroupAssets.Constructible("Container2", LogisticPrefabs.Container(), DataConfig.GroupCategory.BaseBuilding, iron, iron));
             container.inventorySize = 10;
+            ((GroupDataConstructible)assets.Groups["Container1"]).nextTierGroup = container;
         }
 
         // A bee gives the species trait, two flowers the colours; the incubator grows bee larvae from a DNA sequence.

@@ -3,9 +3,10 @@ using System.Collections.Generic;
 namespace SpaceCraft.Host
 {
     // The machines' groups and the items they use: ore extractors, an autocrafter, a disintegrator, an optimizer and
-    // its fuses, a food grower (its vegetable is grabbed), a tree spreader and its tree seed, an outside farm, an
-    // incubator, a beehive and bee larvae, a butterfly farm, butterfly larvae and their butterflies, the wild animals'
-    // herd. Added to the game's groups before the static objects list is made.
+    // its fuses (the unit ones but heat crafted at the craft station), a food grower (its vegetable is grabbed), a tree
+    // spreader and its tree seed, an outside farm, an incubator, a beehive and bee larvae, a butterfly farm, butterfly
+    // larvae and their butterflies, the wild animals' herd (the tree, the butterflies and the herd hidden from the
+    // logistics lists). Added to the game's groups before the static objects list is made.
     public static class MachineAssets
     {
         public static void Create(GameAssets assets)
@@ -33,7 +34,7 @@ namespace SpaceCraft.Host
             GroupDataConstructible treeGrower = assets.Add(GroupAssets.Constructible("TreeSpreader1", MachinePrefabs.TreeGrower(), DataConfig.GroupCategory.Biomass, iron, silicon));
             Machine(treeGrower, 1, -0.5f);
             GroupDataItem treeSeed = assets.Add(GroupAssets.Item("Tree0Seed", WorldPrefabs.Item("Tree0Seed"), DataConfig.ItemCategory.SeedTree));
-            treeSeed.growableGroup = assets.Add(GroupAssets.Item("Tree0", MachinePrefabs.Tree("Tree0")));
+            treeSeed.growableGroup = GroupAssets.Internal(assets.Add(GroupAssets.Item("Tree0", MachinePrefabs.Tree("Tree0"))));
             GroupDataConstructible outsideGrower = assets.Add(GroupAssets.Constructible("OutsideGrower1", MachinePrefabs.OutsideGrower(), DataConfig.GroupCategory.Biomass, iron, silicon));
             Machine(outsideGrower, 2, -0.5f);
             GroupDataConstructible incubator = assets.Add(GroupAssets.Constructible("SeedIncubator1", MachinePrefabs.Incubator(), DataConfig.GroupCategory.Biomass, iron, cobalt));
@@ -45,7 +46,7 @@ namespace SpaceCraft.Host
             bees.itemSubCategory = DataConfig.ItemSubCategory.LarvaeBee;
             bees.unitMultiplierInsects = 200;
             assets.Add(GroupAssets.Constructible("ButterflyFarm1", MachinePrefabs.ButterflyFarm(), DataConfig.GroupCategory.Biomass, iron, silicon)).inventorySize = 2;
-            GroupDataItem butterfly = assets.Add(GroupAssets.Item("Butterfly1", MachinePrefabs.Insect("Butterfly1")));
+            GroupDataItem butterfly = GroupAssets.Internal(assets.Add(GroupAssets.Item("Butterfly1", MachinePrefabs.Insect("Butterfly1"))));
             butterfly.associatedGameObject.GetComponent<FlockChild>().flockGroup = butterfly;
             GroupDataItem butterflyLarvae = assets.Add(GroupAssets.Item("Butterfly1Larvae", WorldPrefabs.Item("Butterfly1Larvae")));
             butterflyLarvae.itemSubCategory = DataConfig.ItemSubCategory.LarvaeButterfly;
@@ -53,11 +54,13 @@ namespace SpaceCraft.Host
             butterflyLarvae.chanceToSpawn = 50;
             assets.Item("Vegetable0Growable").associatedGameObject.AddComponent<ActionGrabable>();
 
-            assets.Add(GroupAssets.Item("WildAnimalSpawner", WorldPrefabs.Item("WildAnimalSpawner")));
+            GroupAssets.Internal(assets.Add(GroupAssets.Item("WildAnimalSpawner", WorldPrefabs.Item("WildAnimalSpawner"))));
 
-            GroupDataItem fuseHeat = assets.Add(GroupAssets.Item("FuseHeat1", WorldPrefabs.Item("FuseHeat1")));
-            fuseHeat.itemSubCategory = DataConfig.ItemSubCategory.FuseHeat;
-            fuseHeat.unitMultiplierHeat = 200;
+            Fuse(assets, "FuseHeat1", DataConfig.ItemSubCategory.FuseHeat).unitMultiplierHeat = 200;
+            Fuse(assets, "FuseOxygen1", DataConfig.ItemSubCategory.FuseOxygen, iron, silicon).unitMultiplierOxygen = 200;
+            Fuse(assets, "FusePressure1", DataConfig.ItemSubCategory.FusePressure, iron, silicon).unitMultiplierPressure = 200;
+            Fuse(assets, "FusePlants1", DataConfig.ItemSubCategory.FusePlants, iron, silicon).unitMultiplierPlants = 200;
+            Fuse(assets, "FuseEnergy1", DataConfig.ItemSubCategory.FuseEnergy, iron, silicon).unitMultiplierEnergy = 200;
             GroupDataItem fuseProduction = assets.Add(GroupAssets.Item("FuseProduction1", WorldPrefabs.Item("FuseProduction1")));
             fuseProduction.itemSubCategory = DataConfig.ItemSubCategory.FuseProduction;
             fuseProduction.value = 100;
@@ -76,6 +79,18 @@ namespace SpaceCraft.Host
             larvae.maxLarvaeToSpawn = 10;
             larvae.radius = 20;
             larvae.updateInterval = 1;
+        }
+
+        // A fuse of that kind; with a recipe, crafted at the craft station.
+        private static GroupDataItem Fuse(GameAssets assets, string id, DataConfig.ItemSubCategory kind, params GroupDataItem[] recipe)
+        {
+            GroupDataItem fuse = assets.Add(GroupAssets.Item(id, WorldPrefabs.Item(id)));
+            fuse.itemSubCategory = kind;
+            if (recipe.Length > 0)
+            {
+                GroupAssets.WithRecipe(fuse, recipe).craftableInList.Add(DataConfig.CraftableIn.CraftStationT1);
+            }
+            return fuse;
         }
 
         private static void Machine(GroupDataConstructible machine, int inventorySize, float energy)

@@ -4,7 +4,7 @@ namespace SpaceCraft.Host
 {
     // The vehicles' groups: a vehicle, crafted in the world at a vehicle crafter, with its storage (its inventory) and its
     // equipment (its secondary inventory), the garage that vehicles are brought back to, and the chips that equip it: more storage, more equipment slots, more speed
-    // (in percent). Added to the game's groups before the static objects list is made.
+    // (in percent), the logistics of its storage. Added to the game's groups before the static objects list is made.
     public static class VehicleAssets
     {
         public static void Create(GameAssets assets)
@@ -22,15 +22,16 @@ namespace SpaceCraft.Host
             Chip(assets, "VehicleStorage1", DataConfig.EquipableType.BackpackIncrease, 4, iron, iron);
             Chip(assets, "VehicleExpansion1", DataConfig.EquipableType.EquipmentIncrease, 1, iron, cobalt);
             Chip(assets, "VehicleSpeed1", DataConfig.EquipableType.Speed, 30, cobalt, cobalt);
+            Chip(assets, "VehicleLogistics1", DataConfig.EquipableType.LogisticChip, 0, iron, cobalt).craftableInList.Add(DataConfig.CraftableIn.CraftStationT1);
         }
 
-        private static void Chip(GameAssets assets, string id, DataConfig.EquipableType type, int value, params GroupDataItem[] recipe)
+        private static GroupDataItem Chip(GameAssets assets, string id, DataConfig.EquipableType type, int value, params GroupDataItem[] recipe)
         {
             GroupDataItem chip = GroupAssets.WithRecipe(GroupAssets.Item(id, WorldPrefabs.Item(id), DataConfig.ItemCategory.Equipment), recipe);
             chip.itemSubCategory = DataConfig.ItemSubCategory.VehicleEquipment;
             chip.equipableType = type;
             chip.value = value;
-            assets.Add(chip);
+            return assets.Add(chip);
         }
     }
 }

@@ -25,7 +25,8 @@ namespace SpaceCraft.Host
         }
 
         // A room on a grid: a floor and a wall, each a panel of its plain subtype (Panel shows the look PanelsResources gives);
-        // a room's ghost snaps its left edge (SnapPoint) to the right edge (SnapReceiver) of a room it comes near.
+        // a room's ghost snaps its left edge (SnapPoint) to the right edge (SnapReceiver) of a room it comes near; a room
+        // with a machine in it is not deconstructed.
         public static GameObject Room()
         {
             Vector3 size = new Vector3(RoomSize, 0.2f, RoomSize);
@@ -39,6 +40,7 @@ namespace SpaceCraft.Host
                 receiver.AddComponent<SnapReceiver>().snapReceiverIdentifiers = new List<DataConfig.SnapsIdentifier> { DataConfig.SnapsIdentifier.Foundation };
                 new GameObject("Anchor").transform.SetParent(receiver.transform, false);
                 BuildingPrefabs.Deconstructible(root, model);
+                root.GetComponentInChildren<ActionDeconstructible>().checkInsideBeforeDeconstruction = true;
             });
         }
 

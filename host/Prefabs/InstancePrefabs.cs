@@ -101,7 +101,7 @@ namespace SpaceCraft.Host
                 Serialized.Set(loot, "terraStageLootAdded", 4);
                 Serialized.Set(loot, "hasWorldInstanceLoot", true);
             });
-            GroupDataItem container = GroupAssets.Item("WreckContainer", prefab);
+            GroupDataItem container = GroupAssets.Internal(GroupAssets.Item("WreckContainer", prefab));
             container.inventorySize = 8;
             return container;
         }

@@ -64,6 +64,7 @@ namespace SpaceCraft.Host
                 PlayerGaugesHandler gauges = root.AddComponent<PlayerGaugesHandler>();
                 gauges.startBreathMoreStage = assets.StageBreathMore;
                 gauges.noNeedForOxygenStage = assets.StageBreathable;
+                gauges.oxygenRebreatherGroupData = assets.Groups["Rebreather1"];
                 root.AddComponent<PlayerBackpack>();
                 root.AddComponent<PlayerCanAct>();
                 PlayerAudio audio = root.AddComponent<PlayerAudio>();

@@ -11,8 +11,9 @@ using UnityEngine.StandIn;
 namespace SpaceCraft.Host
 {
     // The prefabs of vehicles: a vehicle that the player drives (its EVP controller moves its body; acting on the body
-    // takes control), with a trunk (its storage) at the back and an equipment slot at the front whose chips change it;
-    // and the garage pad, whose screen on its -x side opens the back-to-garage window.
+    // takes control), with a trunk (its storage, its logistics shown only with a logistics chip) at the back and an
+    // equipment slot at the front whose chips change it; and the garage pad, whose screen on its -x side opens the
+    // back-to-garage window.
     public static class VehiclePrefabs
     {
         private static readonly Vector3 BodySize = new Vector3(2, 2, 4);
@@ -44,6 +45,7 @@ namespace SpaceCraft.Host
                 body.size = BodySize;
                 body.center = new Vector3(0, BodySize.y / 2, 0);
                 ActionOpenable trunk = Part(root, "Trunk", -BodySize.z / 2 - 0.2f).AddComponent<ActionOpenable>();
+                trunk.hideLogistics = true;
                 GameObject equipmentSlot = Part(root, "EquipmentSlot", BodySize.z / 2 + 0.2f);
                 Serialized.Set(equipmentSlot.AddComponent<InventoryAssociatedProxy>(), "_secondaryInventoryIndex", 0);
                 equipmentSlot.AddComponent<ActionOpenable>();
