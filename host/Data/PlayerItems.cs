@@ -5,7 +5,7 @@ namespace SpaceCraft.Host
 {
     // The player's own items: the equipment (water filter, jetpack, multitool chips, compass and map chips, and crafted at
     // the craft station: rebreather, mining speed chip, speed boots, equipment expansion, clean construction chip), foods
-    // with an effect on the player, items used from the backpack (tokens, a flare dropped, a flag placed), the canister
+    // with an effect on the player, items used from the backpack (tokens, a flare dropped, a flag placed where aimed as a building's ghost is), the canister
     // that PlayerStatus drops the lost items into when the player dies, and an explosive charge that the player triggers
     // (its setting, 3 once triggered, shows its blown state).
     public static class PlayerItems
@@ -33,7 +33,9 @@ namespace SpaceCraft.Host
 
             Usable(groups, "TokenCrate1", WorldPrefabs.Item("TokenCrate1"), DataConfig.UsableType.AquireTokens, 50, cobalt, cobalt);
             Usable(groups, "Flare1", WorldPrefabs.Item("Flare1"), DataConfig.UsableType.ConsumeByDroping, 0, silicon);
-            Usable(groups, "Flag1", WorldPrefabs.Building("Flag1", new Vector3(0.2f, 1.5f, 0.2f)), DataConfig.UsableType.Buildable, 0, iron);
+            GameObject flag = WorldPrefabs.Item("Flag1");
+            ConstructionPrefabs.Placeable(flag, new Vector3(0.3f, 0.3f, 0.3f));
+            Usable(groups, "Flag1", flag, DataConfig.UsableType.Buildable, 0, iron);
 
             GameObject canister = WorldPrefabs.Building("Canister", new Vector3(0.6f, 0.8f, 0.6f), (root, model) =>
             {
