@@ -2,9 +2,11 @@ using System.Collections.Generic;
 
 namespace SpaceCraft.Host
 {
-    // The vehicles' groups: a vehicle, crafted in the world at a vehicle crafter, with its storage (its inventory) and its
-    // equipment (its secondary inventory), the garage that vehicles are brought back to, and the chips that equip it: more storage, more equipment slots, more speed
-    // (in percent), the logistics of its storage. Added to the game's groups before the static objects list is made.
+    // The vehicles' groups: a vehicle, crafted in the world at a vehicle crafter (a buildable item: counted among the
+    // constructed objects, which the drones' tasks look their inventories up in), with its storage (its inventory) and
+    // its equipment (its secondary inventory), the garage that vehicles are brought back to, and the chips that equip it:
+    // more storage, more equipment slots, more speed (in percent), the logistics of its storage. Added to the game's
+    // groups before the static objects list is made.
     public static class VehicleAssets
     {
         public static void Create(GameAssets assets)
@@ -14,6 +16,7 @@ namespace SpaceCraft.Host
             GroupDataItem vehicle = GroupAssets.WithRecipe(GroupAssets.Item("Vehicle1", VehiclePrefabs.Vehicle("Vehicle1", assets.Controls)), iron, iron, cobalt);
             vehicle.craftableInList = new List<DataConfig.CraftableIn> { DataConfig.CraftableIn.CraftVehicleT1 };
             vehicle.craftedInWorld = true;
+            vehicle.usableType = DataConfig.UsableType.Buildable;
             vehicle.inventorySize = 8;
             vehicle.secondaryInventoriesSize = new List<int> { 2 };
             assets.Add(vehicle);
