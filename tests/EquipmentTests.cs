@@ -77,6 +77,37 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
+        // Halfway from the thin atmosphere to the breathable one (1.8 GTi), the rebreather halves the outside drain (1.9/s).
+        [Fact]
+        public void TheRebreatherHalvesTheOutsideOxygenDrainHalfwayToABreathableAtmosphere()
+        {
+            string save = PlayerSave.Text(PlanetPropsBuilder.YardPoint, 100, 100, 100, new[] { "Rebreather1" }, new string[0]);
+            using GameSession game = GameSession.StartWithSaveFile("rebreather", save.Replace("\"unitHeatLevel\":0.0", "\"unitHeatLevel\":1800000000.0"));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(1.5f);
+            game.Devices.Tap("OpenInventory");
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/Rebreather1"));
+            game.Devices.Tap("Escape");
+            float withRebreather = OxygenDrainedIn10Seconds(game);
+            game.Devices.Tap("OpenInventory");
+            Assert.True(game.Devices.Click("Equipment/InventoryDisplayer(Clone)/Grid/Rebreather1"));
+            game.Devices.Tap("Escape");
+            float without = OxygenDrainedIn10Seconds(game);
+
+            Assert.InRange(withRebreather, 0.95f * 10 * 0.8f, 0.95f * 10 + 0.2f);
+            Assert.InRange(without, 1.9f * 10 * 0.8f, 1.9f * 10 + 0.2f);
+            Assert.Empty(game.Exceptions);
+        }
+
+        // The oxygen lost in ten seconds outside (the gauges tick every 0.2 s: four or five ticks a second, as frames fall).
+        private static float OxygenDrainedIn10Seconds(GameSession game)
+        {
+            game.RunFor(1f);
+            float oxygen = game.Player.GetGaugesHandler().GetPlayerOxygenValue();
+            game.RunFor(10f);
+            return oxygen - game.Player.GetGaugesHandler().GetPlayerOxygenValue();
+        }
+
         // Jumps, presses jump again in the air and holds it for two seconds; how high the player got above the ground.
         internal static float JumpAndJetpack(GameSession game)
         {

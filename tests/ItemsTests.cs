@@ -233,6 +233,44 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
+        public void DeconstructionRefusesARoomWithAMachineInside()
+        {
+            using GameSession game = GameSession.Start("j11room");
+            Inventory backpack = Backpack(game, "MultiDeconstruct");
+            Vector3 room = game.Player.transform.position + game.Player.transform.forward * 6;
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Room1"), room, Quaternion.identity);
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Heater1"), room + new Vector3(1.5f, 0.2f, 1.5f), Quaternion.identity);
+            Equip(game, "MultiDeconstruct");
+
+            game.Devices.Scroll(1);
+            game.Devices.Look(0, -150);
+            game.RunFor(0.5f);
+            game.Tap("Action");
+            game.RunFor(2f);
+
+            Assert.Contains("HoverText: Something is built inside", game.Devices.Screen());
+            Assert.Single(WorldObjectsHandler.Instance.GetConstructedWorldObjects(), wo => wo.GetGroup().GetId() == "Room1");
+            Assert.Empty(backpack.GetInsideWorldObjects());
+            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+        }
+
+        [Fact]
+        public void UsingATokenCrateFromTheBackpackGivesItsTerraTokens()
+        {
+            using GameSession game = GameSession.Start("j06tokens");
+            Inventory backpack = Backpack(game, "TokenCrate1");
+            game.RunFor(3f);
+            game.Tap("OpenInventory");
+            Assert.True(game.Devices.RightClick("Backpack/InventoryDisplayer(Clone)/Grid/TokenCrate1"));
+            game.RunFor(0.5f);
+
+            Assert.Contains("PopupText: Terra tokens gained : 50", game.Devices.Screen());
+            Assert.Equal(50, TokensHandler.Instance.GetTokensNumber());
+            Assert.Empty(backpack.GetInsideWorldObjects());
+            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+        }
+
+        [Fact]
         public void RecyclerTurnsTheItemPutInItIntoItsIngredientsAndTakesOneAtATime()
         {
             using GameSession game = GameSession.Start("j11recycler");

@@ -110,13 +110,15 @@ namespace SpaceCraft.Tests
                     Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "EnergyGenerator1", "512,20,490"), Wo(3, "EnergyGenerator1", "514,20,490"), Wo(4, "EnergyGenerator1", "516,20,490"),
                     Wo(5, "Optimizer1", "503,20,500", 10), Wo(6, "FuseHeat1", "0,0,0"), Wo(7, "FuseProduction1", "0,0,0"),
                     Wo(8, "Heater1", "505,20,503"), Wo(9, "Heater1", "507,20,503"), Wo(10, "Heater1", "515,20,503"),
-                    Wo(11, "OreExtractor1", "503,20,506", 11), Wo(12, "OreExtractor1", "503,20,525", 12)
+                    Wo(11, "OreExtractor1", "503,20,506", 11), Wo(12, "OreExtractor1", "503,20,525", 12),
+                    Wo(13, "Optimizer1", "503,20,470", 14), Wo(14, "FusePressure1", "0,0,0"), Wo(15, "Drill1", "506,20,470")
                 },
-                Inv(10, 2, 6, 7), Inv(11, 12), Inv(12, 12)));
+                Inv(10, 2, 6, 7), Inv(11, 12), Inv(12, 12), Inv(14, 2, 14)));
             game.RunFor(110f);
 
             WorldUnit heat = Managers.GetManager<WorldUnitsHandler>().GetUnit(DataConfig.WorldUnitType.Heat);
             Assert.Equal(0.3f * 2 * 2 + 0.3f, heat.GetCurrentValuePersSec(), 3);
+            Assert.Equal(0.2f * 2, Managers.GetManager<WorldUnitsHandler>().GetUnit(DataConfig.WorldUnitType.Pressure).GetCurrentValuePersSec(), 3);
             Assert.Equal(5, Contents(11).Count);
             Assert.Equal(2, Contents(12).Count);
 
