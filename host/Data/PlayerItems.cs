@@ -5,9 +5,9 @@ namespace SpaceCraft.Host
 {
     // The player's own items: the equipment (water filter, jetpack, multitool chips, compass and map chips, and crafted at
     // the craft station: rebreather, mining speed chip, speed boots, equipment expansion, clean construction chip), foods
-    // with an effect on the player, items used from the backpack (tokens, a flare dropped, a flag placed where aimed as a building's ghost is), the canister
-    // that PlayerStatus drops the lost items into when the player dies, and an explosive charge that the player triggers
-    // (its setting, 3 once triggered, shows its blown state).
+    // with an effect on the player, items used from the backpack (tokens, a flare dropped, a flag placed where aimed as a
+    // building's ghost is), the canister that PlayerStatus drops the lost items into when the player dies, and an
+    // explosive charge that the player triggers (its setting, 3 once triggered, shows its blown state).
     public static class PlayerItems
     {
         public static void Create(Dictionary<string, GroupData> groups, GroupDataItem iron, GroupDataItem silicon)
