@@ -43,7 +43,8 @@ namespace SpaceCraft.Tests
         }
 
         // J14: the unlockables graph shows the groups the terraformation unlocks, those under its value unlocked and the
-        // others locked; passing a group's value unlocks it there and pops it up as a new unlockable.
+        // others locked; passing a group's value unlocks it there and pops it up as a new unlockable; once there is biomass
+        // the window's switch opens the biomass' page with its value.
         [Fact]
         public void PassingAGroupsValueUnlocksItInTheGraphAndPopsItUp()
         {
@@ -61,6 +62,17 @@ namespace SpaceCraft.Tests
             game.RunFor(3f);
             Assert.Equal(new[] { ("Desk1", false), ("Fabric1", false) }, Graph());
             Assert.Contains("PopupText: New blueprint unlocked : Fabric", game.Devices.Screen());
+            Assert.Null(PlayerDevices.FindUi("UiWindowBlueprints/ButtonsSwitch"));
+
+            game.Tap("Escape");
+            Build("Vegetube1", PlanetSceneBuilder.SpawnPoint + new Vector3(-12, 0, 8));
+            game.RunFor(5f);
+            game.Tap("Action");
+            game.RunFor(0.5f);
+            Assert.True(game.Devices.Click("UiWindowBlueprints/ButtonsSwitch/Biomass"));
+            game.RunFor(0.5f);
+            Assert.Contains("window UiWindowBiodome\n", game.Devices.Screen());
+            Assert.Contains("UnitLabel: Biomass\nUnitValue: 1 g\n", game.Devices.Screen());
             Assert.Empty(game.Exceptions);
         }
 
@@ -122,6 +134,38 @@ namespace SpaceCraft.Tests
             Assert.True(MessagesHandler.Instance.GetReceivedMessage(1).GetIsRead());
             Assert.Equal(new[] { "StoryLanding", "StoryBlueSky" }, Managers.GetManager<StoryEventsHandler>().GetTriggeredStoryEvents().Select(storyEvent => storyEvent.id));
             Assert.Empty(second.Exceptions);
+        }
+
+        // J15: the receptacle locks the iron put in after its time; filled, it closes its window and launches its story
+        // event: its door swings open and its lamp, blinking until then, stays lit.
+        [Fact]
+        public void FilledReceptacleLocksClosesAndOpensTheDoor()
+        {
+            using GameSession game = GameSession.Start("receptacle");
+            game.Player.SetPlayerPlacement(StoryPlacesBuilder.ReceptaclePosition + new Vector3(1.5f, 0, 0), Quaternion.Euler(0, -90, 0), true);
+            Inventory backpack = game.Player.GetPlayerBackpack().GetInventory();
+            InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId("Iron"), backpack);
+            InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId("Iron"), backpack);
+            GameObject light = GameObject.Find("ReceptacleLamp").transform.Find("Light").gameObject;
+            bool lit = light.activeSelf;
+            game.RunFor(0.6f);
+            Assert.NotEqual(lit, light.activeSelf);
+            game.Tap("Action");
+            game.RunFor(0.5f);
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/Iron"));
+            game.RunFor(9f);
+            Assert.True(game.Devices.Click("Container/InventoryDisplayer(Clone)/Grid/Iron"));
+            Assert.Single(backpack.GetInsideWorldObjects());
+
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/Iron"));
+            game.RunFor(3f);
+            Assert.DoesNotContain("window UiWindowContainer", game.Devices.Screen());
+            Assert.Equal(270f, GameObject.Find("ReceptacleDoor").transform.eulerAngles.y, 1);
+            Assert.True(light.activeSelf);
+            game.RunFor(0.6f);
+            Assert.True(light.activeSelf);
+            Assert.Contains("StoryReceptacle", Managers.GetManager<StoryEventsHandler>().GetTriggeredStoryEvents().Select(storyEvent => storyEvent.id));
+            Assert.Empty(game.Exceptions);
         }
 
         // J15: a prologue shows its alert past its stage; without the landing's event the blue sky's does not come (nor the

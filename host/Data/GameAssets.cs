@@ -157,8 +157,8 @@ namespace SpaceCraft.Host
             GroupAssets.WithRecipe(oxygenTank, iron, cobalt);
 
             Add(GroupAssets.Item("BlueprintT1", WorldPrefabs.Item("BlueprintT1")));
-            Add(GroupAssets.Item("GeneticTrait", WorldPrefabs.Item("GeneticTrait"), DataConfig.ItemCategory.GeneticTrait));
-            GroupDataItem dnaSequence = Add(GroupAssets.Item("DNASequence", WorldPrefabs.Item("DNASequence"), DataConfig.ItemCategory.DNASequence));
+            GroupAssets.Internal(Add(GroupAssets.Item("GeneticTrait", WorldPrefabs.Item("GeneticTrait"), DataConfig.ItemCategory.GeneticTrait)));
+            GroupDataItem dnaSequence = GroupAssets.Internal(Add(GroupAssets.Item("DNASequence", WorldPrefabs.Item("DNASequence"), DataConfig.ItemCategory.DNASequence)));
             dnaSequence.inventorySize = 8;
 
             Add(GroupAssets.Constructible(GameConfig.groupIdForEscapePod, BuildingPrefabs.EscapePod(), DataConfig.GroupCategory.Misc));
@@ -182,6 +182,7 @@ namespace SpaceCraft.Host
             drill.unitGenerationPressure = 0.2f;
             drill.unitGenerationEnergy = -0.5f;
             Add(GroupAssets.Constructible("ScreenTerraStage", TerraformPrefabs.TerraformationScreen(), DataConfig.GroupCategory.Screens, iron));
+            Add(GroupAssets.Constructible("ScreenTerraformation", TerraformPrefabs.TerraformationLevelsScreen(), DataConfig.GroupCategory.Screens, iron));
 
             PlayerItems.Create(Groups, iron, silicon);
 
@@ -318,7 +319,7 @@ namespace SpaceCraft.Host
             return settings;
         }
 
-        private static EnvironmentVolumeVariables Environment(string id, Color skyColor)
+        public static EnvironmentVolumeVariables Environment(string id, Color skyColor)
         {
             EnvironmentVolumeVariables environment = ScriptableObject.CreateInstance<EnvironmentVolumeVariables>();
             environment.name = id;

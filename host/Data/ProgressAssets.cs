@@ -5,7 +5,7 @@ using UnityEngine.StandIn;
 namespace SpaceCraft.Host
 {
     // The progression's assets: groups unlocked by the terraformation value (Desk1, Fabric1) or by blueprint chip
-    // tiers (Bed1, Chair1: UnlockingData), the blueprint chip, the screens that open the Blueprints and Messages
+    // tiers (Bed1, Chair1: UnlockingData), the blueprint chip, the screens that open the Blueprints, Messages and Energy
     // windows and the antenna the messages need; the messages (Resources "Messages/"), the planet's story events
     // and tutorial steps.
     public class ProgressAssets
@@ -21,6 +21,8 @@ namespace SpaceCraft.Host
         public StoryEventData EventLanding { get; private set; }
 
         public StoryEventData EventBlueSky { get; private set; }
+
+        public StoryEventData EventReceptacle { get; private set; }
 
         public static ProgressAssets Create(GameAssets assets)
         {
@@ -44,6 +46,7 @@ namespace SpaceCraft.Host
             Antenna = assets.Add(GroupAssets.Constructible("Antenna1", WorldPrefabs.Building("Antenna1", new Vector3(1, 4, 1)), DataConfig.GroupCategory.BaseBuilding, iron, iron));
             assets.Add(GroupAssets.Constructible("ScreenUnlockables", Screen("ScreenUnlockables", DataConfig.UiType.Blueprints), DataConfig.GroupCategory.BaseBuilding, iron, silicon));
             assets.Add(GroupAssets.Constructible("ScreenMessage", Screen("ScreenMessage", DataConfig.UiType.Messages), DataConfig.GroupCategory.BaseBuilding, iron, silicon));
+            assets.Add(GroupAssets.Constructible("ScreenEnergy", Screen("ScreenEnergy", DataConfig.UiType.Energy), DataConfig.GroupCategory.Screens, iron, silicon));
 
             assets.Add(GroupAssets.Constructible("Desk1", WorldPrefabs.Building("Desk1", new Vector3(2, 1, 1)), DataConfig.GroupCategory.BaseBuilding, iron)).unlockingValue = 500;
             assets.Add(GroupAssets.WithRecipe(GroupAssets.Item("Fabric1", WorldPrefabs.Item("Fabric1")), silicon)).unlockingValue = 2000;
@@ -70,6 +73,11 @@ namespace SpaceCraft.Host
             EventBlueSky.meteoDataEvent = assets.Planet.meteoEvents[0];
             EventBlueSky.unlockGroupOnReceive = Antenna;
             assets.Planet.availableStoryEvents.AddRange(new[] { EventLanding, EventBlueSky });
+
+            // The receptacle's event (StoryPlacesBuilder), a manual one: only its filled inventory launches it.
+            EventReceptacle = StoryEvent("StoryReceptacle", null, null, null);
+            assets.Planet.manualStoryEvents ??= new List<StoryEventData>();
+            assets.Planet.manualStoryEvents.Add(EventReceptacle);
         }
 
         // A wall screen whose model opens a window when the player acts on it.

@@ -6,7 +6,7 @@ namespace SpaceCraft.Host
 {
     // What building a base needs: the placing rules a ghost checks (on a surface, not colliding), a room whose wall and
     // floor are panels, the panels' looks by subtype (PanelsResources), the window and glass floor panels built on them,
-    // and the recycler.
+    // the recycler and a floater.
     public static class ConstructionPrefabs
     {
         public const float RoomSize = 4;
@@ -24,8 +24,16 @@ namespace SpaceCraft.Host
             box.center = new Vector3(0, size.y / 2 + 0.05f, 0);
         }
 
+        // A building whose screens and buttons stand on its -x side: its ghost turns that side to the player
+        // (ConstraintLookAtPlayer turns the ghost's +z to the player, then by its angle).
+        public static void FrontToPlayer(GameObject root)
+        {
+            root.AddComponent<ConstraintLookAtPlayer>().angle = 90;
+        }
+
         // A room on a grid: a floor and a wall, each a panel of its plain subtype (Panel shows the look PanelsResources gives);
-        // a room's ghost snaps its left edge (SnapPoint) to the right edge (SnapReceiver) of a room it comes near.
+        // a room's ghost snaps its left edge (SnapPoint) to the right edge (SnapReceiver) of a room it comes near; a room
+        // with a machine in it is not deconstructed.
         public static GameObject Room()
         {
             Vector3 size = new Vector3(RoomSize, 0.2f, RoomSize);
@@ -39,6 +47,7 @@ namespace SpaceCraft.Host
                 receiver.AddComponent<SnapReceiver>().snapReceiverIdentifiers = new List<DataConfig.SnapsIdentifier> { DataConfig.SnapsIdentifier.Foundation };
                 new GameObject("Anchor").transform.SetParent(receiver.transform, false);
                 BuildingPrefabs.Deconstructible(root, model);
+                root.GetComponentInChildren<ActionDeconstructible>().checkInsideBeforeDeconstruction = true;
             });
         }
 
@@ -75,6 +84,7 @@ namespace SpaceCraft.Host
             Vector3 size = new Vector3(1.5f, 1.2f, 1.5f);
             return WorldPrefabs.Building("Recycler1", size, (root, model) =>
             {
+                FrontToPlayer(root);
                 root.AddComponent<InventoryAssociated>();
                 root.AddComponent<InventoryAssociatedProxy>();
                 model.AddComponent<ActionOpenable>();
@@ -92,6 +102,21 @@ namespace SpaceCraft.Host
                 ActionRecycle recycle = button.AddComponent<ActionRecycle>();
                 recycle.craftSpawn = plateZone;
                 recycle.tempCage = WorldPrefabs.AddModel(plate, new Vector3(1.5f, 0.6f, 1.5f));
+                BuildingPrefabs.Deconstructible(root, model);
+            });
+        }
+
+        // A floater: its ghost goes onto water; once built, MachineFloater keeps it on the surface of the water under it
+        // (a ray down to the water layer), bobbing a little.
+        public static GameObject Floater()
+        {
+            return WorldPrefabs.Building("Floater1", new Vector3(2, 0.5f, 2), (root, model) =>
+            {
+                root.GetComponent<ConstraintNotColliding>().collideWithWater = false;
+                MachineFloater floater = root.AddComponent<MachineFloater>();
+                floater.amplitude = 0.05f;
+                floater.speed = 0.05f;
+                floater.updateWaterSurfaceInterval = 1;
                 BuildingPrefabs.Deconstructible(root, model);
             });
         }

@@ -218,7 +218,7 @@ namespace SpaceCraft.Host
                 root.AddComponent<InventoryAssociated>();
                 parts(root);
             });
-            GroupDataItem item = GroupAssets.Item(id, prefab);
+            GroupDataItem item = GroupAssets.Internal(GroupAssets.Item(id, prefab));
             item.inventorySize = inventorySize;
             return item;
         }
@@ -234,12 +234,12 @@ namespace SpaceCraft.Host
             entrance.transform.localRotation = Quaternion.Euler(0, 90, 0); // the doors slide along its z, the wreck's x
             OpenDoorBasedOnGeneration doors = entrance.AddComponent<OpenDoorBasedOnGeneration>();
             Serialized.Set(doors, "_generator", generator.GetComponent<GenerateOnTrigger>());
-            Serialized.Set(doors, "_doorLeft", Part(entrance, "DoorLeft", new Vector3(0, 0, -1), new Vector3(0.2f, 3, 2)));
-            Serialized.Set(doors, "_doorRight", Part(entrance, "DoorRight", new Vector3(0, 0, 1), new Vector3(0.2f, 3, 2)));
-            Serialized.Set(doors, "_blocker", Part(entrance, "Blocker", Vector3.zero, new Vector3(0.5f, 3, 4), false));
+            Serialized.Set(doors, "_doorLeft", Door(entrance, "DoorLeft", new Vector3(0, 0, -1), new Vector3(0.2f, 3, 2)));
+            Serialized.Set(doors, "_doorRight", Door(entrance, "DoorRight", new Vector3(0, 0, 1), new Vector3(0.2f, 3, 2)));
+            Serialized.Set(doors, "_blocker", WorldPrefabs.Part(entrance, "Blocker", Vector3.zero, new Vector3(0.5f, 3, 4)));
             Serialized.Set(doors, "_openOffset", 2f);
 
-            GameObject vault = Part(generator, "VaultDoor", new Vector3(2, 0, -4.5f), new Vector3(2, 3, 0.2f));
+            GameObject vault = Door(generator, "VaultDoor", new Vector3(2, 0, -4.5f), new Vector3(2, 3, 0.2f));
             EventDispatcher dispatcher = generator.AddComponent<EventDispatcher>();
             PersistentCalls.Add(dispatcher.onEventTrue, vault.SetActive, false);
             PersistentCalls.Add(dispatcher.onEventFalse, vault.SetActive, true);
@@ -247,20 +247,12 @@ namespace SpaceCraft.Host
             PropSpot(generator, new Vector3(-4, 0.1f, 4), true, (100, piece.associatedGameObject));
         }
 
-        // A solid part standing on the ground: its collider, and a model unless unseen.
-        private static GameObject Part(GameObject parent, string name, Vector3 position, Vector3 size, bool seen = true)
+        // A door of the wreck: its model and collider.
+        private static GameObject Door(GameObject parent, string name, Vector3 position, Vector3 size)
         {
-            GameObject part = new GameObject(name);
-            part.transform.SetParent(parent.transform, false);
-            part.transform.localPosition = position;
-            if (seen)
-            {
-                WorldPrefabs.AddModel(part, size);
-            }
-            BoxCollider box = part.AddComponent<BoxCollider>();
-            box.size = size;
-            box.center = new Vector3(0, size.y / 2, 0);
-            return part;
+            GameObject door = WorldPrefabs.Part(parent, name, position, size);
+            WorldPrefabs.AddModel(door, size);
+            return door;
         }
 
         // A wreck tile: a floor piece with a wall or without, and a place for a loot container in a corner.

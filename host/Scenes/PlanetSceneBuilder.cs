@@ -6,7 +6,7 @@ namespace SpaceCraft.Host
 {
     // The planet scene named by the PlanetData (loaded additively by PlanetLoader): PlanetScene, the ground as
     // terrain tiles (one around the spawn point, with the yard's pit, one far away), an ore vein, a wild animals' spot, a
-    // wreck's place 70 m west of the spawn point, and a decoration far from the spawn point that switches itself off while
+    // wreck's place 100 m west of the spawn point, and a decoration far from the spawn point that switches itself off while
     // the player is far (PerformancerDisableIfFarAway).
     public class PlanetSceneBuilder
     {
@@ -18,7 +18,7 @@ namespace SpaceCraft.Host
 
         public static readonly Vector3 OreVeinPosition = new Vector3(530, GroundHeight - 1.5f, 500);
 
-        public static readonly Vector3 WreckPosition = new Vector3(430, GroundHeight, 500);
+        public static readonly Vector3 WreckPosition = new Vector3(400, GroundHeight, 500);
 
         public static readonly Vector3 FarRockPosition = new Vector3(620, GroundHeight, 500);
 

@@ -4,8 +4,10 @@ using UnityEngine.UI;
 
 namespace SpaceCraft.Host
 {
-    // The progression's windows, hidden until opened: Blueprints (the chips in the backpack and their decoding),
-    // Messages (the received messages by type, near an antenna) and Reader (a readable's text).
+    // The progression's windows, hidden until opened: Blueprints (the chips in the backpack and their decoding, the
+    // groups the terraformation unlocks, the switch to the biomass' page), Biodome (that page: what the biomass unlocks),
+    // Messages (the received messages by type, near an antenna), Reader (a readable's text) and the developers'
+    // Balancing window.
     public class ProgressWindowsBuilder
     {
         private readonly GameAssets _assets;
@@ -17,7 +19,9 @@ namespace SpaceCraft.Host
 
         public void Build(GameObject windows)
         {
+            BuildBalancing(windows);
             BuildBlueprints(windows);
+            BuildBiodome(windows);
             BuildMessages(windows);
             BuildReader(windows);
         }
@@ -33,10 +37,33 @@ namespace SpaceCraft.Host
             blueprints.containerList = Ui.Node("Chips", window);
             blueprints.containerChipsGrid = Ui.Node("ChipsGrid", blueprints.containerList).AddComponent<GridLayoutGroup>();
             Ui.Button("Decode", blueprints.containerList, blueprints.DecodeBlueprint, "Decode");
-            blueprints.buttonsSwitch = Ui.Node("ButtonsSwitch", window, false);
+            blueprints.buttonsSwitch = ButtonsSwitch(window);
             blueprints.gamepadButtonDecode = Ui.Node("GamepadDecode", window, false);
             blueprints.inputDecode = _assets.Controls.Reference("Submit");
             UnlockablesGraph(window, DataConfig.WorldUnitType.Terraformation);
+        }
+
+        // The blueprints' page of the biomass (a generic window of type Biodome), with the switch back.
+        private void BuildBiodome(GameObject windows)
+        {
+            GameObject window = Ui.Node("UiWindowBiodome", windows, false);
+            UiWindowGeneric biodome = window.AddComponent<UiWindowGeneric>();
+            biodome.uiType = DataConfig.UiType.Biodome;
+            biodome.title = Ui.Text("Title", window, "Biomass");
+            ButtonsSwitch(window).SetActive(true);
+            UnlockablesGraph(window, DataConfig.WorldUnitType.Biomass);
+        }
+
+        // The switch between the blueprints' pages, hidden: a button for each, and the pad's action while its hint shows.
+        private GameObject ButtonsSwitch(GameObject window)
+        {
+            GameObject node = Ui.Node("ButtonsSwitch", window, false);
+            ButtonsSwitchBlueprints buttons = node.AddComponent<ButtonsSwitchBlueprints>();
+            Serialized.Set(buttons, "_gamepadSwitchButton", Ui.Node("GamepadSwitch", node, false));
+            Serialized.Set(buttons, "_inputSwitch", _assets.Controls.Reference("SwitchBlueprints"));
+            Ui.Button("Terraformation", node, buttons.DisplayTerraformation, "Terraformation");
+            Ui.Button("Biomass", node, buttons.DisplayBiomass, "Biomass");
+            return node;
         }
 
         // The groups a unit unlocks, by their unlocking value: those unlocked first, then the locked ones.
@@ -98,6 +125,33 @@ namespace SpaceCraft.Host
                 block.notReadIcon = Ui.Node("NotRead", root);
                 block.readIcon = Ui.Node("Read", root, false);
             });
+        }
+
+        // Balancing (ToggleBalancing with DevSecretKey held): the water volumes' stages, each terra stage's start value, and
+        // the groups the terraformation unlocks by value with the terra stages between them.
+        private void BuildBalancing(GameObject windows)
+        {
+            GameObject window = Ui.Node("UiWindowBalancing", windows, false);
+            UiWindowBalancing balancing = window.AddComponent<UiWindowBalancing>();
+            balancing.title = Ui.Text("Title", window, "Balancing");
+            balancing.waterInfos = Ui.Text("WaterInfos", window);
+            balancing.terraStageMoreInfos = Ui.Text("TerraStageInfos", window);
+            balancing.terraStagesToList = _assets.TerraformStages;
+            GameObject node = Ui.Node("BalancingTerraformation", window);
+            BalancingGraph graph = node.AddComponent<BalancingGraph>();
+            graph.worldUnitType = DataConfig.WorldUnitType.Terraformation;
+            graph.unitLabel = Ui.Text("UnitLabel", node);
+            graph.unitIcon = Ui.Image("UnitIcon", node);
+            graph.groupDisplayer = InventoryPrefabs.GroupDisplayer();
+            graph.terraStageDisplayer = Objects.CreatePrefab("TerraStageDisplayer", root =>
+            {
+                root.AddComponent<RectTransform>();
+                TerraStageDisplayer displayer = root.AddComponent<TerraStageDisplayer>();
+                displayer.image = Ui.Image("StageImage", root);
+                displayer.nameText = Ui.Text("StageName", root);
+                displayer.terraValue = Ui.Text("StageValue", root);
+            });
+            graph.listRectTransform = Ui.Node("List", node).GetComponent<RectTransform>();
         }
     }
 }

@@ -40,11 +40,9 @@ namespace SpaceCraft.Host
         // A heap of debris that the scene's variation shows or not, by the instance's seed.
         private static WorldVariationObject Debris(GameObject root, int number, Vector3 position)
         {
-            GameObject debris = Child(root, "Debris" + number, position);
-            WorldPrefabs.AddModel(debris, new Vector3(2, 1.5f, 2));
-            BoxCollider box = debris.AddComponent<BoxCollider>();
-            box.size = new Vector3(2, 1.5f, 2);
-            box.center = new Vector3(0, 0.75f, 0);
+            GameObject debris = WorldPrefabs.Prop("Debris" + number, new Vector3(2, 1.5f, 2));
+            debris.transform.SetParent(root.transform, false);
+            debris.transform.localPosition = position;
             return debris.AddComponent<WorldVariationObject>();
         }
 
