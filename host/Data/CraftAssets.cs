@@ -12,6 +12,11 @@ namespace SpaceCraft.Host
             {
                 assets.Item(id).craftableInList.Add(DataConfig.CraftableIn.CraftStationT1);
             }
+            // The tools, equipment and food of the pod's crafter (a craft station from the start).
+            foreach (string id in new[] { "MultiBuild", "MultiDeconstruct", "MultiToolLight2", "WaterFilter", "HudCompass", "MapChip", "Jetpack1", "Astrofood" })
+            {
+                assets.Item(id).craftableInList.Add(DataConfig.CraftableIn.CraftStationT1);
+            }
             GroupDataItem iron = assets.Item("Iron");
             GroupDataItem pinChip = Add(assets, GroupAssets.Item("PinChip1", WorldPrefabs.Item("PinChip1"), DataConfig.ItemCategory.Equipment), iron);
             pinChip.equipableType = DataConfig.EquipableType.PinChip;

@@ -80,6 +80,7 @@ namespace SpaceCraft.Host
             Drone = assets.Add(GroupAssets.Item("Drone1", LogisticPrefabs.Drone()));
             Drone.inventorySize = 1;
             GroupAssets.WithRecipe(Drone, iron, iron);
+            Drone.craftableInList.Add(DataConfig.CraftableIn.CraftStationT1);
             GroupDataConstructible station = assets.Add(GroupAssets.Constructible("DroneStation1", LogisticPrefabs.DroneStation(Drone), DataConfig.GroupCategory.Machines, iron, iron));
             station.inventorySize = 2;
             GroupDataConstructible container = assets.Add(GroupAssets.Constructible("Container2", LogisticPrefabs.Container(), DataConfig.GroupCategory.BaseBuilding, iron, iron));

@@ -64,6 +64,11 @@ namespace SpaceCraft.Host
             GroupDataItem fuseTrade = assets.Add(GroupAssets.Item("FuseTradeRocketsSpeed1", WorldPrefabs.Item("FuseTradeRocketsSpeed1")));
             fuseTrade.itemSubCategory = DataConfig.ItemSubCategory.FuseTradeRockets;
             fuseTrade.value = 100;
+            // The fuses are crafted at a craft station.
+            foreach (GroupDataItem fuse in new[] { GroupAssets.WithRecipe(fuseHeat, iron, cobalt), GroupAssets.WithRecipe(fuseProduction, cobalt, silicon), GroupAssets.WithRecipe(fuseTrade, cobalt, titanium) })
+            {
+                fuse.craftableInList.Add(DataConfig.CraftableIn.CraftStationT1);
+            }
         }
 
         // Larvae appear on the ground around the player outside, from blue sky on, more of them up to the rain.

@@ -47,6 +47,7 @@ namespace SpaceCraft.Host
 
             assets.Add(GroupAssets.Constructible("Desk1", WorldPrefabs.Building("Desk1", new Vector3(2, 1, 1)), DataConfig.GroupCategory.BaseBuilding, iron)).unlockingValue = 500;
             assets.Add(GroupAssets.WithRecipe(GroupAssets.Item("Fabric1", WorldPrefabs.Item("Fabric1")), silicon)).unlockingValue = 2000;
+            assets.Item("Fabric1").craftableInList.Add(DataConfig.CraftableIn.CraftStationT1);
             GroupDataConstructible bed = assets.Add(GroupAssets.Constructible("Bed1", WorldPrefabs.Building("Bed1", new Vector3(2, 1, 1)), DataConfig.GroupCategory.BaseBuilding, iron));
             GroupDataConstructible chair = assets.Add(GroupAssets.Constructible("Chair1", WorldPrefabs.Building("Chair1", new Vector3(1, 1, 1)), DataConfig.GroupCategory.BaseBuilding, iron));
             bed.unlockingWorldUnit = DataConfig.WorldUnitType.Null;

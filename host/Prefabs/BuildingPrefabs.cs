@@ -5,7 +5,7 @@ using UnityEngine.StandIn;
 
 namespace SpaceCraft.Host
 {
-    // The buildings' prefabs with the game's machine components: the escape pod, a container, a craft station,
+    // The buildings' prefabs with the game's machine components: the escape pod (with a crafter), a container, a craft station,
     // an energy generator, an ore extractor, a heater and a vegetube.
     public static class BuildingPrefabs
     {
@@ -29,6 +29,14 @@ namespace SpaceCraft.Host
                 insideZone.size = new Vector3(3, 3, 3);
                 insideZone.center = new Vector3(0, 1.5f, 0);
                 inside.AddComponent<HomemadeTag>().homemadeTag = DataConfig.HomemadeTag.IsInsideLivable;
+                // The pod's crafter, on the player's right as the game starts: a craft station.
+                GameObject crafter = new GameObject("Crafter");
+                crafter.transform.SetParent(root.transform, false);
+                crafter.transform.localPosition = new Vector3(1.2f, 0, 0);
+                BoxCollider crafterBox = crafter.AddComponent<BoxCollider>();
+                crafterBox.size = new Vector3(0.5f, 1.8f, 1);
+                crafterBox.center = new Vector3(0, 0.9f, 0);
+                Crafter(crafter, DataConfig.CraftableIn.CraftStationT1, null);
             });
         }
 
@@ -47,14 +55,26 @@ namespace SpaceCraft.Host
         {
             return WorldPrefabs.Building("CraftStation1", new Vector3(1.5f, 1, 1), (root, model) =>
             {
-                ActionCrafter crafter = model.AddComponent<ActionCrafter>();
-                crafter.craftableIdentifier = DataConfig.CraftableIn.CraftStationT1;
-                crafter.craftSpawn = WorldPrefabs.AddModel(model, new Vector3(0.3f, 0.3f, 0.3f));
-                crafter.craftSpawn.name = "CraftSpawn";
-                crafter.craftSpawn.transform.localPosition = new Vector3(0, 1, 0);
-                crafter.audioOnCraft = root.AddComponent<AudioSource>();
+                Crafter(model, DataConfig.CraftableIn.CraftStationT1, null);
                 Deconstructible(root, model);
             });
+        }
+
+        // The crafter of a part that the player acts on: what it crafts in the world appears at the spawn (a model, whose
+        // renderer the craft animation reads), by default a small one 1 m above the part.
+        public static ActionCrafter Crafter(GameObject part, DataConfig.CraftableIn identifier, GameObject spawn)
+        {
+            ActionCrafter crafter = part.AddComponent<ActionCrafter>();
+            crafter.craftableIdentifier = identifier;
+            if (spawn == null)
+            {
+                spawn = WorldPrefabs.AddModel(part, new Vector3(0.3f, 0.3f, 0.3f));
+                spawn.name = "CraftSpawn";
+                spawn.transform.localPosition = new Vector3(0, 1, 0);
+            }
+            crafter.craftSpawn = spawn;
+            crafter.audioOnCraft = part.AddComponent<AudioSource>();
+            return crafter;
         }
 
         public static GameObject EnergyGenerator()

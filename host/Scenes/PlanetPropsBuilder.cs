@@ -34,15 +34,7 @@ namespace SpaceCraft.Host
 
         public void Build()
         {
-            GameObject rock = new GameObject("RockIron");
-            rock.transform.position = RockPosition;
-            WorldPrefabs.AddModel(rock, new Vector3(1, 2.4f, 1));
-            BoxCollider rockCollider = rock.AddComponent<BoxCollider>();
-            rockCollider.size = new Vector3(1, 2.4f, 1);
-            rockCollider.center = new Vector3(0, 1.2f, 0);
-            Serialized.Set(rock.AddComponent<WorldUniqueId>(), "worldUniqueId", 101000001);
-            rock.AddComponent<WorldObjectFromScene>().SetGroupData(_assets.Groups["Iron"]);
-            rock.AddComponent<ActionMinable>();
+            PlanetSourcesBuilder.Minable("RockIron", RockPosition, 101000001, _assets.Groups["Iron"]);
 
             GameObject spire = new GameObject("Spire");
             spire.transform.position = SpireTop - new Vector3(0, 30, 0);

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 namespace SpaceCraft.Host
 {
     // The planet scene named by the PlanetData (loaded additively by PlanetLoader): PlanetScene, the ground as
-    // terrain tiles (one around the spawn point, with the yard's pit, one far away), an ore vein, a wild animals' spot, and a decoration far
+    // terrain tiles (one around the spawn point, with the yard's pit, one far away), an ore vein, a wild animals' spot, the sources behind the pod, and a decoration far
     // from the spawn point that switches itself off while the player is far (PerformancerDisableIfFarAway).
     public class PlanetSceneBuilder
     {
@@ -45,6 +45,7 @@ namespace SpaceCraft.Host
 
             MachinePrefabs.OreVein(OreVeinPosition, new List<GroupData> { _assets.Groups["Iridium"] });
             new PlanetPropsBuilder(_assets).Build();
+            new PlanetSourcesBuilder(_assets).Build();
             WildAnimalPrefabs.Spot();
             new StoryPlacesBuilder(_assets).Build();
         }
