@@ -30,6 +30,7 @@ namespace SpaceCraft.Host
             chip.itemSubCategory = DataConfig.ItemSubCategory.VehicleEquipment;
             chip.equipableType = type;
             chip.value = value;
+            chip.craftableInList.Add(DataConfig.CraftableIn.CraftVehicleT1);
             assets.Add(chip);
         }
     }

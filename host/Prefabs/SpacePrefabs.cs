@@ -27,15 +27,18 @@ namespace SpaceCraft.Host
             });
         }
 
-        // Launch platform: the rocket stands on its RocketLocation; LaunchButton sends it, RocketsScreen opens the Rockets window.
+        // Launch platform: RocketCrafter crafts a rocket onto its RocketLocation (none while one stands there); LaunchButton
+        // sends it, RocketsScreen opens the Rockets window.
         public static GameObject LaunchPlatform()
         {
             return WorldPrefabs.Building("Launchpad1", new Vector3(4, 0.5f, 4), (root, model) =>
             {
-                GameObject location = Child(root, "RocketLocation", true);
+                GameObject location = WorldPrefabs.AddModel(root, new Vector3(0.3f, 0.3f, 0.3f));
+                location.name = "RocketLocation";
                 location.transform.localPosition = new Vector3(0, 0.5f, 0);
                 Part(root, "LaunchButton", -0.6f).AddComponent<ActionSendInSpace>().locationGameObject = location;
                 OpenUi(root, "RocketsScreen", 0.6f, DataConfig.UiType.Rockets);
+                BuildingPrefabs.Crafter(Part(root, "RocketCrafter", 0), DataConfig.CraftableIn.CraftRocket, location).cantCraftIfSpawnContainsObject = true;
             });
         }
 

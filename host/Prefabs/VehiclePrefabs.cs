@@ -75,7 +75,8 @@ namespace SpaceCraft.Host
             });
         }
 
-        // The pad a vehicle is brought back onto (VehicleBackToGarage); GarageScreen on its -x side opens the window.
+        // The pad a vehicle is brought back onto (VehicleBackToGarage); GarageScreen on its -x side opens the window, and
+        // VehicleCrafter beside it (1.2 m left) crafts vehicles onto the pad's middle and their chips.
         public static GameObject Garage()
         {
             return WorldPrefabs.Building("VehicleGarage1", new Vector3(5, 0.2f, 6), (root, model) =>
@@ -86,6 +87,14 @@ namespace SpaceCraft.Host
                 box.size = new Vector3(0.4f, 0.8f, 0.5f);
                 box.center = new Vector3(0, 0.4f, 0);
                 Serialized.Set(screen.AddComponent<ActionOpenUi>(), "uiType", DataConfig.UiType.VehicleBackToGarage);
+                GameObject spawn = WorldPrefabs.AddModel(root, new Vector3(0.3f, 0.3f, 0.3f));
+                spawn.name = "VehicleSpawn";
+                spawn.transform.localPosition = new Vector3(0, 0.2f, 0);
+                GameObject crafter = Child(root, "VehicleCrafter", new Vector3(-2.7f, 1.2f, 1.2f));
+                BoxCollider crafterBox = crafter.AddComponent<BoxCollider>();
+                crafterBox.size = new Vector3(0.4f, 0.8f, 0.5f);
+                crafterBox.center = new Vector3(0, 0.4f, 0);
+                BuildingPrefabs.Crafter(crafter, DataConfig.CraftableIn.CraftVehicleT1, spawn).cantCraftIfSpawnContainsObject = true;
             });
         }
 
