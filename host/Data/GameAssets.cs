@@ -158,7 +158,7 @@ namespace SpaceCraft.Host
             GroupDataItem dnaSequence = Add(GroupAssets.Item("DNASequence", WorldPrefabs.Item("DNASequence"), DataConfig.ItemCategory.DNASequence));
             dnaSequence.inventorySize = 8;
 
-            Add(GroupAssets.Constructible(GameConfig.groupIdForEscapePod, BuildingPrefabs.EscapePod(), DataConfig.GroupCategory.Misc));
+            Add(GroupAssets.Constructible(GameConfig.groupIdForEscapePod, BuildingPrefabs.EscapePod(), DataConfig.GroupCategory.Null));
             GroupDataConstructible container = Add(GroupAssets.Constructible("Container1", BuildingPrefabs.Container(), DataConfig.GroupCategory.BaseBuilding, iron, iron));
             container.inventorySize = 16;
             Add(GroupAssets.Constructible("CraftStation1", BuildingPrefabs.CraftStation(), DataConfig.GroupCategory.BaseBuilding, iron, silicon));

@@ -54,7 +54,7 @@ namespace SpaceCraft.Host
             Rocket.unitMultiplierOxygen = 100;
             GroupAssets.WithRecipe(Rocket, iron, iron, iron);
             GroupDataConstructible multiplier = assets.Add(GroupAssets.Constructible(GameConfig.spaceGlobalMultipliersGroupIds[DataConfig.WorldUnitType.Oxygen],
-                SpacePrefabs.SpaceMultiplier(DataConfig.WorldUnitType.Oxygen), DataConfig.GroupCategory.Misc));
+                SpacePrefabs.SpaceMultiplier(DataConfig.WorldUnitType.Oxygen), DataConfig.GroupCategory.Null));
             multiplier.inventorySize = 1000;
             multiplier.worlUnitMultiplied = DataConfig.WorldUnitType.Oxygen;
             multiplier.hideInCrafter = true;

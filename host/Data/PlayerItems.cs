@@ -34,7 +34,7 @@ namespace SpaceCraft.Host
                 root.AddComponent<InventoryAssociatedProxy>();
                 model.AddComponent<ActionOpenable>();
             });
-            Add(groups, GroupAssets.Constructible("Canister", canister, DataConfig.GroupCategory.Misc)).inventorySize = 15;
+            Add(groups, GroupAssets.Constructible("Canister", canister, DataConfig.GroupCategory.Null)).inventorySize = 15;
 
             GameObject charge = WorldPrefabs.Building("ExplosiveCharge", new Vector3(0.8f, 1, 0.8f), (root, model) =>
             {
@@ -44,7 +44,7 @@ namespace SpaceCraft.Host
                 root.AddComponent<WorldObjectMultipleStates>().states = new List<GameObject> { model, blown };
                 model.AddComponent<ActionExplodable>();
             });
-            Add(groups, GroupAssets.Constructible("ExplosiveCharge", charge, DataConfig.GroupCategory.Misc));
+            Add(groups, GroupAssets.Constructible("ExplosiveCharge", charge, DataConfig.GroupCategory.Null));
         }
 
         private static void Equipment(Dictionary<string, GroupData> groups, string id, DataConfig.EquipableType type, int value, params GroupDataItem[] recipe)

@@ -76,7 +76,7 @@ namespace SpaceCraft.Host
             UiWindowConstruction construction = Window<UiWindowConstruction>("UiWindowConstruction", windows, "Construction");
             construction.uiButtonToggleTiers = Object.Instantiate(GameSettingsPrefabs.ButtonBool(), construction.transform).GetComponent<UiButtonBool>();
             construction.uiButtonToggleTiers.name = "ToggleTiers";
-            foreach (DataConfig.GroupCategory category in new[] { DataConfig.GroupCategory.BaseBuilding, DataConfig.GroupCategory.Machines, DataConfig.GroupCategory.Biomass, DataConfig.GroupCategory.Misc })
+            foreach (DataConfig.GroupCategory category in new[] { DataConfig.GroupCategory.BaseBuilding, DataConfig.GroupCategory.Machines, DataConfig.GroupCategory.Screens, DataConfig.GroupCategory.Biomass, DataConfig.GroupCategory.Misc })
             {
                 GameObject part = Ui.Node(category.ToString(), construction.gameObject);
                 GroupListGridDisplayer grid = Ui.Node("Grid", part).AddComponent<GroupListGridDisplayer>();
