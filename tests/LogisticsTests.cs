@@ -14,7 +14,7 @@ namespace SpaceCraft.Tests
     {
         // J24: the extractor turns a bee and two flowers into traits; the synthesizer combines the species and both
         // colours (not fewer) into a DNA sequence holding them; the incubator analyses it to bee larvae, grows them with
-        // energy, locks its inventory while they grow, and the player cancels.
+        // energy, locks its inventory while they grow, and the player cancels; analysed again, grown, they are larvae.
         [Fact]
         public void TraitsBecomeADnaSequenceThatTheIncubatorGrowsUntilCancelled()
         {
@@ -70,6 +70,13 @@ namespace SpaceCraft.Tests
             Assert.Empty(incubator.GetGameObject().GetComponent<LinkedGroupsProxy>().GetLinkedGroups());
             Move(game, "Container", "DNASequence", 1);
             Assert.Empty(Contents(incubator));
+
+            Move(game, "Backpack", "DNASequence", 1);
+            game.RunFor(1f);
+            Assert.True(game.Devices.Click("Analyse"));
+            game.RunFor(5f);
+            game.Tap("Escape");
+            Assert.True(game.RunUntil(() => Contents(incubator).SequenceEqual(new[] { "Bee1Larvae" }), 70f), "the incubator holds " + string.Join(",", Contents(incubator)));
             Assert.Empty(game.Exceptions);
         }
 

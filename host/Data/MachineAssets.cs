@@ -38,6 +38,8 @@ namespace SpaceCraft.Host
             Machine(outsideGrower, 2, -0.5f);
             GroupDataConstructible incubator = assets.Add(GroupAssets.Constructible("SeedIncubator1", MachinePrefabs.Incubator(), DataConfig.GroupCategory.Biomass, iron, cobalt));
             Machine(incubator, 2, -0.5f);
+            GroupDataItem seed = GroupAssets.WithRecipe(assets.Item("Vegetable0Seed"), assets.Item("Vegetable0Growable"));
+            seed.craftableInList.Add(DataConfig.CraftableIn.CraftGeneticT1);
             GroupDataConstructible beehive = assets.Add(GroupAssets.Constructible("Beehive1", MachinePrefabs.Beehive(), DataConfig.GroupCategory.Biomass, iron, silicon));
             Machine(beehive, 2, 0);
             beehive.unitGenerationInsects = 0.5f;

@@ -4,7 +4,8 @@ using UnityEngine;
 namespace SpaceCraft.Host
 {
     // The genetics machines: the DNA extractor (items to traits), the synthesizer (traits to a DNA sequence) and the
-    // incubator (its Genetics window analyses the ingredients to a recipe and grows it with energy); the trait icons.
+    // incubator (its Genetics window analyses the ingredients to a recipe and grows it with energy, then swaps them for
+    // what it grew); the trait icons.
     public static class GeneticsPrefabs
     {
         public static GameObject Machine(string name, DataConfig.UiType uiType)
@@ -21,6 +22,7 @@ namespace SpaceCraft.Host
                     root.AddComponent<GrowthProxy>();
                     root.AddComponent<LinkedGroupsProxy>();
                     root.AddComponent<MachineGrowerIfLinkedGroup>().timeToGrow = 1;
+                    root.AddComponent<MachineConvertRecipe>();
                     root.AddComponent<RequireEnergy>();
                 }
             });

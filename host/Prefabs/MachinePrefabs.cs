@@ -151,7 +151,8 @@ namespace SpaceCraft.Host
             });
         }
 
-        // Grows while it has a linked group (chosen in the genetics window), then swaps its contents for that group.
+        // Grows while it has a linked group (analysed in its genetics window from the recipes of CraftGeneticT1: a seed from
+        // its vegetable), then swaps its contents for that group.
         public static GameObject Incubator()
         {
             return Machine("SeedIncubator1", new Vector3(2, 2, 2), (root, model) =>
@@ -160,7 +161,9 @@ namespace SpaceCraft.Host
                 root.AddComponent<MachineConvertRecipe>();
                 root.AddComponent<GrowthProxy>();
                 root.AddComponent<LinkedGroupsProxy>();
-                model.AddComponent<ActionOpenable>();
+                ActionOpenable openable = model.AddComponent<ActionOpenable>();
+                openable.uiType = DataConfig.UiType.Genetics;
+                openable.craftableType = DataConfig.CraftableIn.CraftGeneticT1;
             });
         }
 
