@@ -82,7 +82,8 @@ namespace SpaceCraft.Host
         }
 
         // The loot container of wrecks (an item: the world holds it in a network container with its inventory), filled when
-        // it is generated: iron always, cobalt or titanium by chance, and loot by the terraformation stage and the instance.
+        // it is generated: iron and a blueprint chip always, cobalt or titanium by chance, and loot by the terraformation
+        // stage and the instance.
         public static GroupDataItem WreckContainer(GameAssets assets)
         {
             GameObject prefab = Objects.CreatePrefab("WreckContainer", root =>
@@ -95,7 +96,7 @@ namespace SpaceCraft.Host
                 root.AddComponent<InventoryAssociated>();
                 InventoryFromScene loot = root.AddComponent<InventoryFromScene>();
                 Serialized.Set(loot, "size", 8);
-                Serialized.Set(loot, "everyTimeGroups", new List<GroupData> { assets.Item("Iron") });
+                Serialized.Set(loot, "everyTimeGroups", new List<GroupData> { assets.Item("Iron"), assets.Item("BlueprintT1") });
                 Serialized.Set(loot, "chanceForEachGroup", 50);
                 Serialized.Set(loot, "someTimesGroups", new List<GroupData> { assets.Item("Cobalt"), assets.Item("Titanium") });
                 Serialized.Set(loot, "terraStageLootAdded", 4);
@@ -106,11 +107,13 @@ namespace SpaceCraft.Host
             return container;
         }
 
-        // The loot of containers: by the first terraformation stage, and in world instances by their rarity.
+        // The loot of containers: by the first terraformation stage, and in world instances by their rarity (very rare: the
+        // endings' warden key and golden effigy).
         public static void SetLoot(InventoryLootHandler loot, GameAssets assets)
         {
             loot.lootTerraStages = new List<InventoryLootStage> { LootStage(assets.TerraformStages[0], assets.Item("Iron"), assets.Item("Cobalt"), assets.Item("Silicon")) };
             loot.lootWorldInstances = LootStage(null, assets.Item("Silicon"), assets.Item("Titanium"), assets.Item("Iridium"));
+            loot.lootWorldInstances.veryRareItems = new List<GroupData> { assets.Logistics.WardenKey, assets.Logistics.GoldenEffigy };
         }
 
         // A place where the generation puts a prop by its chance, from the seed (as a world object when networkObjects).
