@@ -37,5 +37,38 @@ namespace SpaceCraft.Tests
             Assert.Contains(Object.FindObjectsByType<TextMeshProUGUI>(FindObjectsSortMode.None), text => text.text.StartsWith("Reach a blue sky"));
             Assert.Empty(game.Exceptions);
         }
+
+        // A new game's player mines the rock behind the pod, crafts a MultiBuild at the pod's crafter (on the right),
+        // equips it and opens the construction window.
+        [Fact]
+        public void ANewGamesPlayerMinesCraftsAMultiBuildAtThePodAndOpensTheConstructionWindow()
+        {
+            using GameSession game = GameSession.Start("newmultibuild");
+            game.Devices.Look(1500, 0);
+            game.Devices.Move(0, 1);
+            game.RunFor(1f);
+            game.Devices.Move(0, 0);
+            game.Tap("Action");
+            game.RunFor(2f);
+            game.Devices.Look(1500, 0);
+            game.Devices.Move(0, 1);
+            Assert.True(game.RunUntil(() => game.Player.transform.position.x >= PlanetSceneBuilder.SpawnPoint.x, 5f));
+            game.Devices.Move(0, 0);
+            game.Devices.Look(750, 0);
+            game.RunFor(0.5f);
+            game.Tap("Action");
+            game.RunFor(0.5f);
+            Assert.True(game.Devices.Click("Grid/MultiBuild"), game.Devices.Screen());
+            game.RunFor(1f);
+            game.Tap("OpenInventory");
+            game.RunFor(0.5f);
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/MultiBuild"));
+            game.Tap("Escape");
+            game.RunFor(0.5f);
+            game.Tap("OpenConstruction");
+            game.RunFor(0.5f);
+            Assert.Contains("window UiWindowConstruction", game.Devices.Screen());
+            Assert.Empty(game.Exceptions);
+        }
     }
 }
