@@ -38,7 +38,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // A new game's player mines the rock behind the pod, crafts a MultiBuild at the pod's crafter (on the right),
+        // A new game's player mines the rock behind the pod, crafts a MultiBuild at the pod's crafter (on the right, up),
         // equips it and opens the construction window.
         [Fact]
         public void ANewGamesPlayerMinesCraftsAMultiBuildAtThePodAndOpensTheConstructionWindow()
@@ -46,15 +46,15 @@ namespace SpaceCraft.Tests
             using GameSession game = GameSession.Start("newmultibuild");
             game.Devices.Look(1500, 0);
             game.Devices.Move(0, 1);
-            game.RunFor(1f);
+            game.RunFor(2.5f);
             game.Devices.Move(0, 0);
             game.Tap("Action");
             game.RunFor(2f);
             game.Devices.Look(1500, 0);
             game.Devices.Move(0, 1);
-            Assert.True(game.RunUntil(() => game.Player.transform.position.x >= PlanetSceneBuilder.SpawnPoint.x, 5f));
+            Assert.True(game.RunUntil(() => game.Player.transform.position.x >= PlanetSceneBuilder.SpawnPoint.x, 10f));
             game.Devices.Move(0, 0);
-            game.Devices.Look(750, 0);
+            game.Devices.Look(750, 230);
             game.RunFor(0.5f);
             game.Tap("Action");
             game.RunFor(0.5f);

@@ -29,13 +29,14 @@ namespace SpaceCraft.Host
                 insideZone.size = new Vector3(3, 3, 3);
                 insideZone.center = new Vector3(0, 1.5f, 0);
                 inside.AddComponent<HomemadeTag>().homemadeTag = DataConfig.HomemadeTag.IsInsideLivable;
-                // The pod's crafter, on the player's right as the game starts: a craft station.
+                // The pod's crafter, on the player's right as the game starts, above head height (the player walks under it):
+                // a craft station.
                 GameObject crafter = new GameObject("Crafter");
                 crafter.transform.SetParent(root.transform, false);
                 crafter.transform.localPosition = new Vector3(1.2f, 0, 0);
                 BoxCollider crafterBox = crafter.AddComponent<BoxCollider>();
-                crafterBox.size = new Vector3(0.5f, 1.8f, 1);
-                crafterBox.center = new Vector3(0, 0.9f, 0);
+                crafterBox.size = new Vector3(0.5f, 0.7f, 1);
+                crafterBox.center = new Vector3(0, 2.25f, 0);
                 Crafter(crafter, DataConfig.CraftableIn.CraftStationT1, null);
             });
         }

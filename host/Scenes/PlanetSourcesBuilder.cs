@@ -1,16 +1,13 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace SpaceCraft.Host
 {
-    // What a new game finds behind the pod (the player faces +x from the spawn point), world objects from the scene, once
+    // What a new game finds 10 m behind the pod (the player faces +x from the spawn point), world objects from the scene, once
     // each: a row of rocks along -x to mine (iron, cobalt, silicon: the first crafts and buildings, until an ore extractor
-    // runs), and beside it a wreck container holding seeds, a bee and two flowers (growers, genetics).
+    // runs), then seeds, a bee and two flowers lying in that row to grab (growers, genetics).
     public class PlanetSourcesBuilder
     {
-        public static readonly Vector3 RocksStart = PlanetSceneBuilder.SpawnPoint + new Vector3(-4, 0, 0);
-
-        public static readonly Vector3 CratePosition = PlanetSceneBuilder.SpawnPoint + new Vector3(-4, 0, 3);
+        public static readonly Vector3 RocksStart = PlanetSceneBuilder.SpawnPoint + new Vector3(-10, 0, 0);
 
         private readonly GameAssets _assets;
 
@@ -27,19 +24,12 @@ namespace SpaceCraft.Host
                 Minable("Rock" + ores[i], RocksStart - new Vector3(1.1f * i, 0, 0), 101000201 + i, _assets.Groups[ores[i]]);
             }
 
-            GameObject crate = FromScene("SupplyCrate", CratePosition, new Vector3(1, 1, 1), 101000220, _assets.Groups["WreckContainer"]);
-            crate.AddComponent<InventoryAssociated>();
-            InventoryFromScene loot = crate.AddComponent<InventoryFromScene>();
-            Serialized.Set(loot, "size", 8);
-            List<GroupData> groups = new List<GroupData>();
-            foreach (string id in new[] { "Vegetable0Seed", "Tree0Seed", "Bee1", "FlowerRed", "FlowerBlue" })
+            string[] items = { "Vegetable0Seed", "Tree0Seed", "Bee1", "FlowerRed", "FlowerBlue" };
+            for (int i = 0; i < items.Length; i++)
             {
-                groups.Add(_assets.Groups[id]);
+                Vector3 position = RocksStart - new Vector3(7.4f + i, 0, 0);
+                FromScene(items[i], position, new Vector3(0.3f, 0.3f, 0.3f), 101000211 + i, _assets.Groups[items[i]]).AddComponent<ActionGrabable>();
             }
-            Serialized.Set(loot, "everyTimeGroups", groups);
-            Serialized.Set(loot, "someTimesGroups", new List<GroupData>());
-            Serialized.Set(loot, "chanceForEachGroup", 1);
-            crate.AddComponent<ActionOpenable>();
         }
 
         // A rock the player mines into the group's item.
