@@ -77,7 +77,7 @@ namespace SpaceCraft.Tests
 
             Assert.Equal(new[] { "OxygenCapsule1", "OxygenCapsule1", "OxygenCapsule1" }, Contents(10));
             Assert.Empty(Contents(11));
-            Assert.Single(WorldObjectsHandler.Instance.GetAllWorldObjects().Values, wo => wo.GetGroup().GetId() == "Silicon");
+            Assert.Single(WorldObjectsHandler.Instance.GetAllWorldObjects().Values, wo => wo.GetGroup().GetId() == "Silicon" && wo.GetId() >= 200000000); // not the planet's rocks
             Assert.Contains("\"craftedObjects\":3", SaveFromPauseMenu(game, "j19"));
             Assert.Empty(game.Exceptions);
         }

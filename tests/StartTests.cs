@@ -38,21 +38,25 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // A new game's player mines the rock behind the pod, crafts a MultiBuild at the pod's crafter (on the right, up),
+        // A new game's player mines a rock of the row behind the pod, crafts a MultiBuild at the pod's crafter (on the right, up),
         // equips it and opens the construction window.
         [Fact]
         public void ANewGamesPlayerMinesCraftsAMultiBuildAtThePodAndOpensTheConstructionWindow()
         {
             using GameSession game = GameSession.Start("newmultibuild");
             game.Devices.Look(1500, 0);
+            game.Devices.Move(-1, 0);
+            Assert.True(game.RunUntil(() => game.Player.transform.position.z <= PlanetSourcesBuilder.RocksStart.z, 5f));
             game.Devices.Move(0, 1);
-            game.RunFor(2.5f);
+            game.RunFor(3.6f);
             game.Devices.Move(0, 0);
             game.Tap("Action");
             game.RunFor(2f);
             game.Devices.Look(1500, 0);
             game.Devices.Move(0, 1);
             Assert.True(game.RunUntil(() => game.Player.transform.position.x >= PlanetSceneBuilder.SpawnPoint.x, 10f));
+            game.Devices.Move(-1, 0);
+            Assert.True(game.RunUntil(() => game.Player.transform.position.z >= PlanetSceneBuilder.SpawnPoint.z, 5f));
             game.Devices.Move(0, 0);
             game.Devices.Look(750, 230);
             game.RunFor(0.5f);

@@ -2,12 +2,13 @@ using UnityEngine;
 
 namespace SpaceCraft.Host
 {
-    // What a new game finds 10 m behind the pod (the player faces +x from the spawn point), world objects from the scene, once
-    // each: a row of rocks along -x to mine (iron, cobalt, silicon: the first crafts and buildings, until an ore extractor
-    // runs), then seeds, a bee and two flowers lying in that row to grab (growers, genetics).
+    // What a new game finds behind the pod on the right (the player faces +x from the spawn point; the row starts 18 m behind
+    // and 10 m right), world objects from the scene, once each: a row of rocks along -x to mine (iron, cobalt, silicon: the
+    // first crafts and buildings, until an ore extractor runs), then seeds, a bee and two flowers lying in that row to grab
+    // (growers, genetics).
     public class PlanetSourcesBuilder
     {
-        public static readonly Vector3 RocksStart = PlanetSceneBuilder.SpawnPoint + new Vector3(-10, 0, 0);
+        public static readonly Vector3 RocksStart = PlanetSceneBuilder.SpawnPoint + new Vector3(-18, 0, -10);
 
         private readonly GameAssets _assets;
 
@@ -27,7 +28,7 @@ namespace SpaceCraft.Host
             string[] items = { "Vegetable0Seed", "Tree0Seed", "Bee1", "FlowerRed", "FlowerBlue" };
             for (int i = 0; i < items.Length; i++)
             {
-                Vector3 position = RocksStart - new Vector3(7.4f + i, 0, 0);
+                Vector3 position = RocksStart - new Vector3(7.4f + 0.45f * i, 0, 0);
                 FromScene(items[i], position, new Vector3(0.3f, 0.3f, 0.3f), 101000211 + i, _assets.Groups[items[i]]).AddComponent<ActionGrabable>();
             }
         }
