@@ -45,6 +45,9 @@ namespace SpaceCraft.Host
                 PlayerLookable look = player.GetPlayerLookable();
                 UnityEngine.Camera camera = player.GetComponentInChildren<UnityEngine.Camera>();
                 output.WriteLine($"[Host] view: field of view {camera.fieldOfView:0.#}, mouse sensitivity {look.GetMouseSensitivity():0.###}, gamepad sensitivity {look.GetGamepadSensitivity():0.#}, camera at {camera.transform.localPosition} (shaken when off its place)");
+                bool smoothing = (bool)Serialized.Get(look, "_cameraSmoothingActivated");
+                TerrainPerformanceHandler terrains = Managers.GetManager<TerrainPerformanceHandler>();
+                output.WriteLine($"[Host] dev toggles: hand {(player.transform.Find("Camera/Body").gameObject.activeSelf ? "shown" : "hidden")}, camera smoothing {(smoothing ? "on" : "off")}, terrain frustum culling {(terrains != null && terrains.frustrumActivated ? "on" : "off")}");
                 PlayerGaugesHandler gauges = player.GetPlayerGaugesHandler();
                 output.WriteLine($"[Host] gauges: oxygen {gauges.GetPlayerOxygenValue():0.#}, water {gauges.GetPlayerThirstValue():0.#}, health {gauges.GetPlayerHealthValue():0.#}");
             }

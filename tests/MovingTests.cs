@@ -7,7 +7,8 @@ namespace SpaceCraft.Tests
     // J08: the look input turns the player and tilts the camera by the options' mouse sensitivity and axis inversion; the
     // move and run inputs carry the player's CharacterController at PlayerMovable's speeds; in the pond the player swims;
     // the emote input shows the player in third person (PlayerThirdPersonView) until the back input; the jetpack does not
-    // lift in a no-fly zone; a rocket's lift-off shakes the camera (PlayerCameraShake) as far as the screen shake option says.
+    // lift in a no-fly zone; Unstuck lifts the player 2.5 m; the dev toggles (the HUD's) act only with the dev key held;
+    // a rocket's lift-off shakes the camera (PlayerCameraShake) as far as the screen shake option says.
     public class MovingTests
     {
         [Fact]
@@ -67,6 +68,33 @@ namespace SpaceCraft.Tests
             game.RunFor(1.5f);
             game.Devices.Move(0, 0);
             Assert.True(EquipmentTests.JumpAndJetpack(game) > 3f);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void UnstuckLiftsThePlayerTwoAndAHalfMetres()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("unstuck", PlayerSave.Text(PlanetPropsBuilder.YardPoint, 100, 100, 100, new string[0], new string[0]));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(1f);
+            float ground = game.Player.transform.position.y;
+            game.Devices.Tap("Unstuck");
+            Assert.InRange(game.Player.transform.position.y - ground, 2.45f, 2.5f);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void TheDevTogglesActOnlyWithTheDevKeyHeld()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("devkey", PlayerSave.Text(PlanetPropsBuilder.YardPoint, 100, 100, 100, new string[0], new string[0]));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(1f);
+            game.Devices.Tap("ToggleUi");
+            Assert.Contains("UnitOxygen:", game.Devices.Screen());
+            game.Devices.Press("DevSecretKey");
+            game.Devices.Tap("ToggleUi");
+            Assert.DoesNotContain("UnitOxygen:", game.Devices.Screen());
+            game.Devices.Release("DevSecretKey");
             Assert.Empty(game.Exceptions);
         }
 

@@ -41,6 +41,17 @@ namespace SpaceCraft.Host
             Add(player, "Brake", InputActionType.Value, "<Gamepad>/leftTrigger");
             Add(player, "ResetVehicle", InputActionType.Button, "<Keyboard>/r");
             Add(player, "SwitchView", InputActionType.Button, "<Keyboard>/v");
+            // The player's other keys (PlayerInputDispatcher's OnUnstuck...; the dev toggles act with DevSecretKey held).
+            Add(player, "Unstuck", InputActionType.Button, "<Keyboard>/u");
+            Add(player, "PhotoMode", InputActionType.Button, "<Keyboard>/f3");
+            Add(player, "ShowFeedback", InputActionType.Button, "<Keyboard>/f8");
+            Add(player, "RotateObjectKey", InputActionType.Button, "<Keyboard>/x");
+            Add(player, "RotateObjectKey2", InputActionType.Button, "<Keyboard>/z");
+            Add(player, "PressWishlist", InputActionType.Button, "<Keyboard>/f10");
+            Add(player, "ToggleUi", InputActionType.Button, "<Keyboard>/f4");
+            Add(player, "ToggleHand", InputActionType.Button, "<Keyboard>/f5");
+            Add(player, "ToggleTerrainPerf", InputActionType.Button, "<Keyboard>/f6");
+            Add(player, "ToggleCameraSmoothing", InputActionType.Button, "<Keyboard>/f7");
             InputActionMap ui = Asset.AddActionMap("UI");
             Add(ui, "Navigate", InputActionType.Value, "<Gamepad>/leftStick");
             Add(ui, "Submit", InputActionType.Button, "<Gamepad>/buttonSouth");

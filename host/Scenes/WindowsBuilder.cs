@@ -41,13 +41,14 @@ namespace SpaceCraft.Host
             new LogisticsWindowsBuilder(_assets).Build(windows, ui);
         }
 
-        // While a window is open the gameplay actions are off but the pause action (it closes the window), Enter and the
-        // accessibility key (held, a click in a window chains crafts or moves all items of a group).
+        // While a window is open the gameplay actions are off but the pause action (it closes the window), Enter, the
+        // accessibility key (held, a click in a window chains crafts or moves all items of a group) and the feedback key
+        // (it toggles the feedback window).
         private void BuildGamepadHandler(GameObject windows)
         {
             PlayerControls controls = _assets.Controls;
             WindowsGamepadHandler gamepad = windows.AddComponent<WindowsGamepadHandler>();
-            Serialized.Set(gamepad, "_gameplayInputsActiveInUI", new[] { controls.Reference("Escape"), controls.Reference("PressEnter"), controls.Reference("AccessibilityKey") });
+            Serialized.Set(gamepad, "_gameplayInputsActiveInUI", new[] { controls.Reference("Escape"), controls.Reference("PressEnter"), controls.Reference("AccessibilityKey"), controls.Reference("ShowFeedback") });
             Serialized.Set(gamepad, "_inputMap", controls.Asset);
             Serialized.Set(gamepad, "_inputUISubmit", controls.Reference("Submit"));
             Serialized.Set(gamepad, "_inputUIPin", controls.Reference("Pin"));
