@@ -1,12 +1,13 @@
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 
 namespace SpaceCraft.Host
 {
     // The prefabs that the new-game settings window (GameSettingsUi) instantiates for each setting: a drop-down (its
-    // label, arrow and list template), an on/off button and a slider, each with its label and its tooltip.
+    // label, arrow and list template with its item), an on/off button and a slider, each with its label and its tooltip.
     public static class GameSettingsPrefabs
     {
         public static GameObject DropDown()
@@ -20,7 +21,13 @@ namespace SpaceCraft.Host
                 PersistentCalls.Add(list.onValueChanged, dropDown.OnSelectionChanged);
                 Ui.Text("Label", list.gameObject);
                 Ui.Node("Arrow", list.gameObject);
-                Ui.Node("Template", list.gameObject, false);
+                // The list's item: a hover on it shows its option's description.
+                GameObject item = Ui.Text("Item", Ui.Node("Template", list.gameObject, false)).gameObject;
+                EventTrigger hover = item.AddComponent<EventTrigger>();
+                hover.triggers.Add(new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter });
+                PersistentCalls.Add(hover.triggers[0].callback, dropDown.OnHoverElement, item);
+                hover.triggers.Add(new EventTrigger.Entry { eventID = EventTriggerType.PointerExit });
+                PersistentCalls.Add(hover.triggers[1].callback, dropDown.OnHoverOutElement);
                 dropDown.uiTooltip = Tooltip(root);
             });
         }

@@ -1,10 +1,12 @@
 using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
 
 namespace SpaceCraft.Host
 {
     // The map window (UiWindowMap): the map camera high above the planet, the map rockets it reads, the zoom indicator,
-    // the rocket icons, the camera view (or the text shown without a map rocket), the move arrows and the gamepad's zoom
-    // hint; and the map's displayer (MapDisplayerHandler), shown with the window, holding the markers.
+    // the rocket icons, the camera view (or the text shown without a map rocket), the move arrows (shown with a fourth
+    // tier map rocket) and the gamepad's zoom hint; and the map's displayer (MapDisplayerHandler), shown with the window, holding the markers.
     public static class MapWindowBuilder
     {
         public static void Build(GameObject windows, GameAssets assets)
@@ -30,6 +32,11 @@ namespace SpaceCraft.Host
             map.cameraView = Ui.Node("CameraView", window);
             map.noCameraView = Ui.Text("NoCameraView", window, "Send a map rocket to space to see the planet from above").gameObject;
             map.moveArrowsObject = Ui.Node("MoveArrows", window);
+            map.groupRocketMapT4 = assets.Groups["RocketMap4"];
+            Arrow("Up", map.moveArrowsObject, map.OnChangeUpDown, true, "^");
+            Arrow("Down", map.moveArrowsObject, map.OnChangeUpDown, false, "v");
+            Arrow("Left", map.moveArrowsObject, map.OnChangeLeftRight, false, "<");
+            Arrow("Right", map.moveArrowsObject, map.OnChangeLeftRight, true, ">");
             map.inputNavigate = assets.Controls.Reference("Navigate");
             map.inputZoom = assets.Controls.Reference("MapZoom");
             map.gamepadButtonZoom = Ui.Node("GamepadZoom", window, false);
@@ -38,6 +45,13 @@ namespace SpaceCraft.Host
             MapDisplayerHandler displayer = displayerObject.AddComponent<MapDisplayerHandler>();
             displayer.uiContainer = Ui.Node("Markers", displayerObject);
             displayer.mapMarkerGameObject = MapPrefabs.Marker();
+        }
+
+        private static void Arrow(string name, GameObject parent, UnityEngine.Events.UnityAction<bool> onClick, bool direction, string label)
+        {
+            Button button = Ui.Node(name, parent).AddComponent<Button>();
+            PersistentCalls.Add(button.onClick, onClick, direction);
+            Ui.Text("Label", button.gameObject, label);
         }
     }
 }

@@ -69,7 +69,8 @@ namespace SpaceCraft.Host
             Serialized.Set(gamepad, "_gamepadMoveAllButton", Ui.Node("MoveAll", containerHints, false));
         }
 
-        // The pause menu: save (shown to the host only), back to game, and the multiplayer invites (Steam only).
+        // The pause menu: save (shown to the host only), back to game, options, feedback, the store page (wishlist), quit, and
+        // the multiplayer invites (Steam only).
         private void BuildPause(GameObject windows)
         {
             GameObject window = Ui.Node("UiWindowPause", windows, false);
@@ -82,6 +83,7 @@ namespace SpaceCraft.Host
             Ui.Button("BackToGame", window, pause.OnBackToGame, "Back to game");
             Ui.Button("Options", window, pause.OnOptions, "Options");
             Ui.Button("Feedback", window, pause.OnFeedback, "Feedback");
+            Ui.Button("Wishlist", window, pause.OnWhishlist, "Wishlist");
             Ui.Button("Quit", window, pause.OnQuit, "Quit");
             pause.multiMargin = Ui.Node("MultiMargin", window);
             pause.inviteButton = Ui.Button("Invite", window, pause.OnFriendInvite, "Invite").gameObject;

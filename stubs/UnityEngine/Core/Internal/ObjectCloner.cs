@@ -251,7 +251,7 @@ namespace UnityEngine
                 }
                 else if (target is StandIn.PersistentCalls.IArgumentCall withArgument)
                 {
-                    kept.Add(withArgument.With(Rebind(withArgument.Call, map)));
+                    kept.Add(withArgument.With(Rebind(withArgument.Call, map), map));
                 }
             }
             return Delegate.Combine(kept.ToArray());

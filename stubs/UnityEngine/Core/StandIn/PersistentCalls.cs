@@ -26,18 +26,19 @@ namespace UnityEngine.StandIn
             unityEvent.AddPersistentCall(call ?? throw new ArgumentNullException(nameof(call)));
         }
 
-        // A call with its argument set in the editor (a persistent call's static parameter).
-        public static void Add<T0>(UnityEvent unityEvent, UnityAction<T0> call, T0 argument)
+        // A call with its argument set in the editor (a persistent call's static parameter; on any event, whose value is
+        // not passed on).
+        public static void Add<T0>(UnityEventBase unityEvent, UnityAction<T0> call, T0 argument)
         {
-            Add(unityEvent, new ArgumentCall<T0>(call ?? throw new ArgumentNullException(nameof(call)), argument).Invoke);
+            unityEvent.AddPersistentCall(new UnityAction(new ArgumentCall<T0>(call ?? throw new ArgumentNullException(nameof(call)), argument).Invoke));
         }
 
-        /// <summary>A call and its argument; Instantiate binds the call to the clone as it binds the other calls.</summary>
+        /// <summary>A call and its argument; Instantiate binds the call (and an object argument) to the clone as it binds the other calls.</summary>
         internal interface IArgumentCall
         {
             Delegate Call { get; }
 
-            Delegate With(Delegate call);
+            Delegate With(Delegate call, System.Collections.Generic.Dictionary<object, object> clones);
         }
 
         private sealed class ArgumentCall<T0> : IArgumentCall
@@ -53,9 +54,11 @@ namespace UnityEngine.StandIn
 
             public Delegate Call => _call;
 
-            public Delegate With(Delegate call)
+            // An argument of the copied hierarchy becomes its clone, as Unity points an object argument at the clone.
+            public Delegate With(Delegate call, System.Collections.Generic.Dictionary<object, object> clones)
             {
-                return new UnityAction(new ArgumentCall<T0>((UnityAction<T0>)call, _argument).Invoke);
+                T0 argument = _argument is Object && clones.TryGetValue(_argument, out object clone) ? (T0)clone : _argument;
+                return new UnityAction(new ArgumentCall<T0>((UnityAction<T0>)call, argument).Invoke);
             }
 
             public void Invoke()
