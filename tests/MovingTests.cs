@@ -6,8 +6,8 @@ namespace SpaceCraft.Tests
 {
     // J08: the look input turns the player and tilts the camera by the options' mouse sensitivity and axis inversion; the
     // move and run inputs carry the player's CharacterController at PlayerMovable's speeds; in the pond the player swims;
-    // the emote input shows the player in third person (PlayerThirdPersonView) until the back input; the jetpack does not
-    // lift in a no-fly zone; Unstuck lifts the player 2.5 m; the dev toggles (the HUD's) act only with the dev key held;
+    // the emote input shows the player in third person (PlayerThirdPersonView) until the back input, as a chair's Action
+    // does (sitting on its seat); the jetpack does not lift in a no-fly zone; Unstuck lifts the player 2.5 m; the dev toggles (the HUD's) act only with the dev key held;
     // a rocket's lift-off shakes the camera (PlayerCameraShake) as far as the screen shake option says.
     public class MovingTests
     {
@@ -68,6 +68,26 @@ namespace SpaceCraft.Tests
             game.RunFor(1.5f);
             game.Devices.Move(0, 0);
             Assert.True(EquipmentTests.JumpAndJetpack(game) > 3f);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void ThePlayerSitsOnAChairAndGetsUp()
+        {
+            using GameSession game = GameSession.Start("chair");
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Chair1"), game.Player.transform.position + game.Player.transform.forward * 2, Quaternion.identity);
+            Vector3 seat = game.Player.transform.position + game.Player.transform.forward * 2 + new Vector3(0, 0.5f, 0);
+            game.Devices.Look(0, -150);
+            game.RunFor(0.3f);
+            game.Devices.Tap("Action");
+            game.RunFor(0.5f);
+            Assert.True(Vector3.Distance(seat, game.Player.transform.position) < 0.01f, "at " + game.Player.transform.position);
+            Assert.True(game.Player.GetPlayerThirdPersonView().GetIsActive());
+            game.Devices.Tap("CloseUi");
+            Assert.False(game.Player.GetPlayerThirdPersonView().GetIsActive());
+            game.Devices.Move(0, 1);
+            game.RunFor(0.5f);
+            Assert.True(Vector3.Distance(seat, game.Player.transform.position) > 2f, "at " + game.Player.transform.position);
             Assert.Empty(game.Exceptions);
         }
 

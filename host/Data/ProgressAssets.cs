@@ -47,8 +47,8 @@ namespace SpaceCraft.Host
 
             assets.Add(GroupAssets.Constructible("Desk1", WorldPrefabs.Building("Desk1", new Vector3(2, 1, 1)), DataConfig.GroupCategory.BaseBuilding, iron)).unlockingValue = 500;
             assets.Add(GroupAssets.WithRecipe(GroupAssets.Item("Fabric1", WorldPrefabs.Item("Fabric1")), silicon)).unlockingValue = 2000;
-            GroupDataConstructible bed = assets.Add(GroupAssets.Constructible("Bed1", WorldPrefabs.Building("Bed1", new Vector3(2, 1, 1)), DataConfig.GroupCategory.BaseBuilding, iron));
-            GroupDataConstructible chair = assets.Add(GroupAssets.Constructible("Chair1", WorldPrefabs.Building("Chair1", new Vector3(1, 1, 1)), DataConfig.GroupCategory.BaseBuilding, iron));
+            GroupDataConstructible bed = assets.Add(GroupAssets.Constructible("Bed1", BuildingPrefabs.Furniture("Bed1", new Vector3(2, 1, 1), 12, new Vector3(0, 1, 0)), DataConfig.GroupCategory.BaseBuilding, iron));
+            GroupDataConstructible chair = assets.Add(GroupAssets.Constructible("Chair1", BuildingPrefabs.Furniture("Chair1", new Vector3(1, 1, 1), 11, new Vector3(0, 0.5f, 0)), DataConfig.GroupCategory.BaseBuilding, iron));
             bed.unlockingWorldUnit = DataConfig.WorldUnitType.Null;
             chair.unlockingWorldUnit = DataConfig.WorldUnitType.Null;
             assets.UnlockingData.tier1GroupToUnlock.Add(bed);

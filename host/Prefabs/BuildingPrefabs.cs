@@ -5,8 +5,8 @@ using UnityEngine.StandIn;
 
 namespace SpaceCraft.Host
 {
-    // The buildings' prefabs with the game's machine components: the escape pod, a container, a craft station,
-    // an energy generator, an ore extractor, a heater and a vegetube.
+    // The buildings' prefabs with the game's machine components: the escape pod, a container, furniture, a craft
+    // station, an energy generator, an ore extractor, a heater and a vegetube.
     public static class BuildingPrefabs
     {
         // The landing pod: a floor to stand on and a livable inside where the player breathes.
@@ -40,6 +40,23 @@ namespace SpaceCraft.Host
                 root.AddComponent<InventoryAssociatedProxy>();
                 model.AddComponent<ActionOpenable>();
                 Deconstructible(root, model);
+            });
+        }
+
+        // A chair or a bed: Action on it plays the emote (sitting, lying) with the player set on its seat, which is locked
+        // while used; its collider is off meanwhile.
+        public static GameObject Furniture(string name, Vector3 size, int emoteIndex, Vector3 seatPosition)
+        {
+            return WorldPrefabs.Building(name, size, (root, model) =>
+            {
+                GameObject seat = new GameObject("Seat");
+                seat.transform.SetParent(root.transform, false);
+                seat.transform.localPosition = seatPosition;
+                seat.AddComponent<LockNetworkPlayerPosition>();
+                ActionPlayEmote emote = model.AddComponent<ActionPlayEmote>();
+                Serialized.Set(emote, "_emoteIndex", emoteIndex);
+                Serialized.Set(emote, "_targetPosition", seat.transform);
+                Serialized.Set(emote, "_colliders", new Collider[] { model.GetComponent<BoxCollider>() });
             });
         }
 
