@@ -53,10 +53,15 @@ namespace SpaceCraft.Tests
             return session;
         }
 
-        // Starts the game in a new temporary folder, on the main menu.
-        public static GameSession OpenMenu()
+        // Starts the game in a new temporary folder (holding <save>.json with the given text, when given), on the main menu.
+        public static GameSession OpenMenu(string saveName = null, string saveFileText = null)
         {
             GameSession session = new GameSession(NewDataPath(), true);
+            if (saveName != null)
+            {
+                Directory.CreateDirectory(session.DataPath);
+                File.WriteAllText(session.SaveFilePath(saveName), saveFileText);
+            }
             session.Open();
             Engine.Step();
             return session;

@@ -5,19 +5,32 @@ using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // J42: with a pad plugged in and used, GamepadConfig switches to controller mode, selects the open window's first
-    // button and shows the back hint; the pad's back action closes the window; unplugging the pad pauses the game and a
-    // key press goes back to keyboard and mouse; in the equipment window the stick moves the selection from slot to slot
-    // (the input module and the selectables' navigation) and the submit button equips the selected item.
+    // J42: with a pad plugged in and used, GamepadConfig switches to controller mode, selects the main menu page's or the
+    // open window's first button and shows the back hint; the main menu is played into a save by the pad alone; the
+    // pad's back action closes the window; unplugging the pad pauses the game and a key press goes back to keyboard and
+    // mouse; in the equipment window the stick moves the selection from slot to slot (the input module and the
+    // selectables' navigation) and the submit button equips the selected item.
     public class GamepadTests
     {
         [Fact]
         public void APluggedPadSwitchesToControllerModeBacksOutOfThePauseMenuAndUnpluggingPauses()
         {
-            using GameSession game = GameSession.Start("gamepad");
-            game.RunFor(1.5f);
-            Assert.False(GamepadConfig.Instance.GetIsUsingController());
+            using GameSession game = GameSession.OpenMenu("gamepad", PlayerSave.Text(PlanetPropsBuilder.YardPoint, 100, 100, 100, new string[0], new string[0]));
             game.Devices.Gamepad(true);
+            game.Tap("Submit");
+            game.RunFor(0.2f);
+            Assert.Equal("Play", EventSystem.current.currentSelectedGameObject.name);
+            game.Tap("Submit");
+            game.RunFor(0.2f);
+            Assert.Equal("gamepad", EventSystem.current.currentSelectedGameObject.name);
+            game.Tap("Back");
+            game.RunFor(0.2f);
+            Assert.Null(PlayerDevices.FindUi("SaveFilesContainer"));
+            Assert.Equal("Play", EventSystem.current.currentSelectedGameObject.name);
+            game.Tap("Submit");
+            game.Tap("Submit");
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(1.5f);
             game.Devices.Tap("Escape");
             game.RunFor(0.2f);
             Assert.True(GamepadConfig.Instance.GetIsUsingController());

@@ -28,6 +28,7 @@ namespace SpaceCraft.Host
             InputSystemUIInputModule module = eventSystem.AddComponent<InputSystemUIInputModule>();
             module.move = controls.Reference("Navigate");
             module.submit = controls.Reference("Submit");
+            module.cancel = controls.Reference("Back");
         }
     }
 }

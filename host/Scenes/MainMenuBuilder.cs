@@ -7,12 +7,13 @@ namespace SpaceCraft.Host
     // The main menu's pages and their buttons, as the Intro scene wires them to Intro: the base page (play, options,
     // multiplayer, quit, the newsletter, the DLC planet shown until owned), the social corner's links, the saves list (a new game),
     // the options page and the multiplayer page (join by address; a failed join's reason shows back on the base page),
-    // each with its back button.
+    // each with its back button; with a pad, each page's first selection and its back (SelectOnEnable).
     public static class MainMenuBuilder
     {
         public static void Build(Intro intro, GameAssets assets)
         {
-            Localized(Ui.Button("Play", intro.baseContainer, intro.ShowSaveFilesList), "Menu_Play");
+            Button play = Ui.Button("Play", intro.baseContainer, intro.ShowSaveFilesList);
+            Localized(play, "Menu_Play");
             Localized(Ui.Button("Options", intro.baseContainer, intro.ShowOptionsMenu), "Menu_Options");
             PersistentCalls.Add(intro.multiplayerButton.AddComponent<Button>().onClick, intro.ShowMultiplayerMenu);
             Localized(Ui.Button("Quit", intro.baseContainer, intro.OnQuit), "Menu_Quit");
@@ -38,6 +39,26 @@ namespace SpaceCraft.Host
             join.saveFilesSelector = intro.saveFileSelector;
             Ui.Button("Join", intro.multiplayerMenu, join.OnClickJoin, "Join");
             Serialized.Set(Ui.Text("ConnectionError", intro.baseContainer).gameObject.AddComponent<ConnectionErrorDisplayer>(), "_text", intro.baseContainer.transform.Find("ConnectionError").GetComponent<TMPro.TMP_Text>());
+
+            SelectOnEnable(intro.baseContainer, play, null);
+            SelectOnEnable(intro.saveFilesContainer, null, intro.ShowMainMenu);
+            SelectOnEnable(intro.optionsMenu, null, intro.ShowMainMenu);
+            SelectOnEnable(intro.multiplayerMenu, join.addressInput, intro.ShowMainMenu);
+        }
+
+        // With a pad, the page selects the given selectable (or its first) when shown, and the pad's back does what the
+        // page's Back button does.
+        private static void SelectOnEnable(GameObject page, Selectable toSelect, UnityEngine.Events.UnityAction back)
+        {
+            SelectOnEnable select = page.AddComponent<SelectOnEnable>();
+            Serialized.Set(select, "_toSelectOnEnable", toSelect);
+            Serialized.Set(select, "_selectFirstSelectable", toSelect == null);
+            UnityEngine.Events.UnityEvent backEvent = new UnityEngine.Events.UnityEvent();
+            if (back != null)
+            {
+                PersistentCalls.Add(backEvent, back);
+            }
+            Serialized.Set(select, "_backEvent", backEvent);
         }
 
         // The newsletter's form (a mail field and a submit button), and the thanks shown once it is sent.

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.InputSystem.UI.InputSystemUIInputModule (Unity's Input System): beside the event system, it
 // hands the UI actions to the selected object: a push of the move action (the pad's stick) moves the selection to the
-// neighbour that way (Selectable's navigation), the submit action presses the selected button.
+// neighbour that way (Selectable's navigation), the submit action presses the selected button; while enabled, it keeps
+// the actions it uses (move, submit, cancel) enabled.
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -10,6 +11,8 @@ namespace UnityEngine.InputSystem.UI
     {
         private InputActionReference _move;
         private InputActionReference _submit;
+        private InputActionReference _cancel;
+        private readonly System.Collections.Generic.List<InputAction> _enabledActions = new System.Collections.Generic.List<InputAction>();
 
         public InputActionReference move
         {
@@ -31,7 +34,45 @@ namespace UnityEngine.InputSystem.UI
             }
         }
 
-        private static void Hook(InputActionReference previous, InputActionReference next, System.Action<InputAction.CallbackContext> handler)
+        // Held only (the selected object gets no cancel event here); enabled with the others.
+        public InputActionReference cancel
+        {
+            get { return _cancel; }
+            set
+            {
+                _cancel = value;
+                EnableActions();
+            }
+        }
+
+        // Like the module, the actions it uses are enabled while it is (those it found off go off with it).
+        private void OnEnable()
+        {
+            EnableActions();
+        }
+
+        private void OnDisable()
+        {
+            foreach (InputAction action in _enabledActions)
+            {
+                action.Disable();
+            }
+            _enabledActions.Clear();
+        }
+
+        private void EnableActions()
+        {
+            foreach (InputActionReference reference in new[] { _move, _submit, _cancel })
+            {
+                if (isActiveAndEnabled && reference != null && !reference.action.enabled)
+                {
+                    reference.action.Enable();
+                    _enabledActions.Add(reference.action);
+                }
+            }
+        }
+
+        private void Hook(InputActionReference previous, InputActionReference next, System.Action<InputAction.CallbackContext> handler)
         {
             if (previous != null)
             {
@@ -41,12 +82,14 @@ namespace UnityEngine.InputSystem.UI
             {
                 next.action.performed += handler;
             }
+            EnableActions();
         }
 
         private void OnDestroy()
         {
             move = null;
             submit = null;
+            cancel = null;
         }
 
         private static Selectable Selected()
