@@ -6,7 +6,7 @@ namespace SpaceCraft.Host
 {
     // The game's input actions asset: the "Player" map whose actions PlayerInput sends as OnXxx messages and that
     // PlayerInputDispatcher reads, and the "UI" map of the menus (navigate, submit, click, back, and the gamepad's
-    // inventory actions that WindowsGamepadHandler listens to).
+    // inventory actions that WindowsGamepadHandler listens to), and the "Intro" map of the main menu's keys.
     public class PlayerControls
     {
         private readonly Dictionary<string, InputActionReference> _references = new Dictionary<string, InputActionReference>();
@@ -71,6 +71,9 @@ namespace SpaceCraft.Host
             Add(ui, "Launch", InputActionType.Button, "<Gamepad>/start");
             Add(ui, "PriorityPlus", InputActionType.Button, "<Gamepad>/dpad/right");
             Add(ui, "PriorityMinus", InputActionType.Button, "<Gamepad>/dpad/left");
+            // The main menu's keys (IntroPressKeys).
+            InputActionMap intro = Asset.AddActionMap("Intro");
+            Add(intro, "PressF1", InputActionType.Button, "<Keyboard>/f1");
         }
 
         public InputActionAsset Asset { get; }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -9,8 +10,8 @@ namespace SpaceCraft.Host
 {
     // The main menu scene "Intro": the menu (Intro and the containers it shows and hides), the save choice
     // (SaveFilesSelector: its list and the prefab of a save's button) with its new-game settings window (GameSettingsUi),
-    // the gamepad's GamepadConfig and the handlers the game keeps across scenes (SavedDataHandler, StaticDataHandler,
-    // SteamRichPresence: a Steam invite's join).
+    // the gamepad's GamepadConfig, the menu's keys (IntroPressKeys: F1 opens the data folder) and the handlers the game
+    // keeps across scenes (SavedDataHandler, StaticDataHandler, SteamRichPresence: a Steam invite's join).
     public class IntroSceneBuilder
     {
         public const string SceneName = "Intro";
@@ -31,6 +32,11 @@ namespace SpaceCraft.Host
 
             GamepadConfigBuilder.EventSystem(_assets.Controls);
             new GameObject("SteamRichPresence").AddComponent<SteamRichPresence>();
+            GameObject pressKeys = new GameObject("IntroPressKeys");
+            pressKeys.AddComponent<IntroPressKeys>();
+            PlayerInput keys = pressKeys.AddComponent<PlayerInput>();
+            keys.defaultActionMap = "Intro";
+            keys.actions = _assets.Controls.Asset;
 
             GameObject canvas = Ui.Canvas("Canvas");
             GameObject loading = Ui.Node("LoadingContainer", canvas, false);
