@@ -57,7 +57,9 @@ namespace SpaceCraft.Host
             {
                 Ui.Text(hint, hints, hint).gameObject.SetActive(false);
             }
-            Serialized.Set(hints.AddComponent<HideForGamepad>(), "_toHide", Ui.Text("Escape", hints, "Escape").gameObject);
+            TMPro.TextMeshProUGUI escape = Ui.Text("Escape", hints);
+            Serialized.Set(escape.gameObject.AddComponent<UpdateInputBindingText>(), "_action", _assets.Controls.Reference("Escape"));
+            Serialized.Set(hints.AddComponent<HideForGamepad>(), "_toHide", escape.gameObject);
             IntroVideoBuilder.Build(ui, hud, _assets);
             new ProgressHudBuilder(_assets).Build(ui);
 
