@@ -23,11 +23,8 @@ namespace SpaceCraft.Host
                 Ui.Node("Arrow", list.gameObject);
                 // The list's item: a hover on it shows its option's description.
                 GameObject item = Ui.Text("Item", Ui.Node("Template", list.gameObject, false)).gameObject;
-                EventTrigger hover = item.AddComponent<EventTrigger>();
-                hover.triggers.Add(new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter });
-                PersistentCalls.Add(hover.triggers[0].callback, dropDown.OnHoverElement, item);
-                hover.triggers.Add(new EventTrigger.Entry { eventID = EventTriggerType.PointerExit });
-                PersistentCalls.Add(hover.triggers[1].callback, dropDown.OnHoverOutElement);
+                PersistentCalls.Add(Ui.Trigger(item, EventTriggerType.PointerEnter), dropDown.OnHoverElement, item);
+                PersistentCalls.Add(Ui.Trigger(item, EventTriggerType.PointerExit), dropDown.OnHoverOutElement);
                 dropDown.uiTooltip = Tooltip(root);
             });
         }

@@ -82,6 +82,7 @@ namespace SpaceCraft.Host
                 root.AddComponent<InventoryAssociatedProxy>();
                 ActionOpenable openable = Part(root, "TradeContainer", 0).AddComponent<ActionOpenable>();
                 openable.settingType = DataConfig.UiSettingType.AutoLaunchTradeRocket;
+                openable.infosHoverLocalizationId = "UI_Infos_TradePlatform";
                 OpenUi(root, "TradeScreen", 0.6f, DataConfig.UiType.Trade);
                 Part(root, "LaunchButton", -0.6f).AddComponent<ActionSendTradeRocket>();
             });

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
 using UnityEngine.UI;
 
 namespace SpaceCraft.Host
@@ -37,6 +39,14 @@ namespace SpaceCraft.Host
             GameObject window = container.gameObject;
             container.playerInventoryContainer = Ui.Node("Backpack", window);
             container.containerInventoryContainer = Ui.Node("Container", window);
+            // The opened machine's help (ActionOpenable.infosHoverLocalizationId), its box shown while hovered.
+            GameObject infosHover = Ui.Node("InfosHover", window, false);
+            container.uIInfosHover = infosHover.AddComponent<UiShowGameObjectsOnHover>();
+            GameObject infosBox = Ui.Node("InfosBox", infosHover);
+            Ui.Text("InfosText", infosBox).gameObject.AddComponent<LocalizedText>();
+            container.uIInfosHover.hoverContent = new List<GameObject> { infosBox };
+            PersistentCalls.Add(Ui.Trigger(infosHover, EventTriggerType.PointerEnter), container.uIInfosHover.SetInfosBoxVisibility, true);
+            PersistentCalls.Add(Ui.Trigger(infosHover, EventTriggerType.PointerExit), container.uIInfosHover.SetInfosBoxVisibility, false);
             UiContainerSettingOnOffButton autoLaunch = Ui.Node("AutoLaunch", window, false).AddComponent<UiContainerSettingOnOffButton>();
             autoLaunch.settingType = DataConfig.UiSettingType.AutoLaunchTradeRocket;
             autoLaunch.localisationLabelIdentifier = "UI_auto_launch_when_full";

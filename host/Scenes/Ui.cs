@@ -1,12 +1,14 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 
 namespace SpaceCraft.Host
 {
-    // Small makers of UI objects (a RectTransform under a parent, with a text, an image, a slider or a button).
+    // Small makers of UI objects (a RectTransform under a parent, with a text, an image, a slider or a button) and of
+    // their pointer events.
     public static class Ui
     {
         public static GameObject Node(string name, GameObject parent, bool active = true)
@@ -46,6 +48,19 @@ namespace SpaceCraft.Host
         }
 
         // A button whose onClick calls onClick (a call set in the editor), with its label as a child text.
+        // A pointer event of the node (EventTrigger): its calls are added to the returned event.
+        public static EventTrigger.TriggerEvent Trigger(GameObject node, EventTriggerType type)
+        {
+            EventTrigger trigger = node.GetComponent<EventTrigger>();
+            if (trigger == null)
+            {
+                trigger = node.AddComponent<EventTrigger>();
+            }
+            EventTrigger.Entry entry = new EventTrigger.Entry { eventID = type };
+            trigger.triggers.Add(entry);
+            return entry.callback;
+        }
+
         public static Button Button(string name, GameObject parent, UnityAction onClick, string label = "")
         {
             Button button = Node(name, parent).AddComponent<Button>();
