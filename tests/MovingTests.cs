@@ -94,8 +94,7 @@ namespace SpaceCraft.Tests
         [Fact]
         public void UnstuckLiftsThePlayerTwoAndAHalfMetres()
         {
-            using GameSession game = GameSession.StartWithSaveFile("unstuck", PlayerSave.Text(PlanetPropsBuilder.YardPoint, 100, 100, 100, new string[0], new string[0]));
-            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            using GameSession game = GameSession.Start("unstuck");
             game.RunFor(1f);
             float ground = game.Player.transform.position.y;
             game.Devices.Tap("Unstuck");
@@ -106,8 +105,7 @@ namespace SpaceCraft.Tests
         [Fact]
         public void TheDevTogglesActOnlyWithTheDevKeyHeld()
         {
-            using GameSession game = GameSession.StartWithSaveFile("devkey", PlayerSave.Text(PlanetPropsBuilder.YardPoint, 100, 100, 100, new string[0], new string[0]));
-            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            using GameSession game = GameSession.Start("devkey");
             game.RunFor(1f);
             game.Devices.Tap("ToggleUi");
             Assert.Contains("UnitOxygen:", game.Devices.Screen());
