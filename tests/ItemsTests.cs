@@ -233,6 +233,44 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
+        public void DeconstructionRefusesARoomWithAMachineInside()
+        {
+            using GameSession game = GameSession.Start("j11room");
+            Inventory backpack = Backpack(game, "MultiDeconstruct");
+            Vector3 room = game.Player.transform.position + game.Player.transform.forward * 6;
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Room1"), room, Quaternion.identity);
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Heater1"), room + new Vector3(1.5f, 0.2f, 1.5f), Quaternion.identity);
+            Equip(game, "MultiDeconstruct");
+
+            game.Devices.Scroll(1);
+            game.Devices.Look(0, -150);
+            game.RunFor(0.5f);
+            game.Tap("Action");
+            game.RunFor(2f);
+
+            Assert.Contains("HoverText: Something is built inside", game.Devices.Screen());
+            Assert.Single(WorldObjectsHandler.Instance.GetConstructedWorldObjects(), wo => wo.GetGroup().GetId() == "Room1");
+            Assert.Empty(backpack.GetInsideWorldObjects());
+            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+        }
+
+        [Fact]
+        public void UsingATokenCrateFromTheBackpackGivesItsTerraTokens()
+        {
+            using GameSession game = GameSession.Start("j06tokens");
+            Inventory backpack = Backpack(game, "TokenCrate1");
+            game.RunFor(3f);
+            game.Tap("OpenInventory");
+            Assert.True(game.Devices.RightClick("Backpack/InventoryDisplayer(Clone)/Grid/TokenCrate1"));
+            game.RunFor(0.5f);
+
+            Assert.Contains("PopupText: Terra tokens gained : 50", game.Devices.Screen());
+            Assert.Equal(50, TokensHandler.Instance.GetTokensNumber());
+            Assert.Empty(backpack.GetInsideWorldObjects());
+            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+        }
+
+        [Fact]
         public void RecyclerTurnsTheItemPutInItIntoItsIngredientsAndTakesOneAtATime()
         {
             using GameSession game = GameSession.Start("j11recycler");
@@ -282,6 +320,43 @@ namespace SpaceCraft.Tests
             Assert.Contains("Ingredient0: item Silicon\n", game.Devices.Screen().Replace("\r", ""));
             Assert.True(game.Devices.Hover("UiWindowCraft/Grid/OxygenTank1"));
             Assert.Contains("Ingredient1: item Cobalt (greyed)", game.Devices.Screen());
+            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+        }
+
+        [Fact]
+        public void HoveringAGeneticTraitOrADnaSequenceShowsEachTraitsLine()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("j41traits", AnimalsTests.WithPlayer(MachinesTests.Save(0,
+                new[] { AnimalsTests.Trait(1, DataConfig.GeneticTraitType.ColorA, 0), MachinesTests.Wo(2, "DNASequence", "0,0,0", 11), AnimalsTests.Trait(3, DataConfig.GeneticTraitType.Size, 3) },
+                MachinesTests.Inv(11, 8, 3)).Replace("{\"id\":1,\"woIds\":\"\"", "{\"id\":1,\"woIds\":\"205000001,205000002\"")));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(1f);
+
+            game.Tap("OpenInventory");
+            Assert.True(game.Devices.Hover("Backpack/InventoryDisplayer(Clone)/Grid/GeneticTrait"));
+            Assert.Contains("TraitName: Color A", game.Devices.Screen());
+            Assert.True(game.Devices.Hover("Backpack/InventoryDisplayer(Clone)/Grid/DNASequence"));
+            Assert.Contains("TraitName: Size\nTraitValue: 3", game.Devices.Screen().Replace("\r", ""));
+            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+        }
+
+        [Fact]
+        public void TreeGrowerRefusesAnItemThatIsNotATreeSeed()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("j06authorized", AnimalsTests.WithPlayer(MachinesTests.Save(0,
+                new[] { MachinesTests.Wo(1, "TreeSpreader1", "503,20,500", 10), MachinesTests.Wo(2, "EnergyGenerator1", "510,20,490"), MachinesTests.Wo(3, "Iron", "0,0,0"), MachinesTests.Wo(4, "Tree0Seed", "0,0,0") },
+                MachinesTests.Inv(10, 1)).Replace("{\"id\":1,\"woIds\":\"\"", "{\"id\":1,\"woIds\":\"205000003,205000004\"")));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.Devices.Look(0, -300);
+            game.RunFor(1f);
+
+            game.Tap("Action");
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/Iron"));
+            game.RunFor(0.1f);
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/Tree0Seed"));
+            game.RunFor(0.1f);
+            Assert.Equal(new[] { "Iron" }, Ids(game.Player.GetPlayerBackpack().GetInventory()));
+            Assert.Equal(new[] { "Tree0Seed" }, Ids(InventoriesHandler.Instance.GetInventoryById(10)));
             Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
         }
 

@@ -39,6 +39,7 @@ namespace SpaceCraft.Tests
             Assert.True(game.Devices.Click("List/GroupList/Mask/Grid/Iridium"));
             Assert.Contains("Selected: item Iridium", game.Devices.Screen());
             game.Tap("Escape");
+            Assert.Contains("MachineScreen: item Iridium", game.Devices.Screen());
             game.RunFor(490f);
 
             Assert.Equal(new[] { "Iridium", "Iron", "Titanium" }, Contents(10).Distinct().OrderBy(id => id));
@@ -73,6 +74,7 @@ namespace SpaceCraft.Tests
             Assert.True(window.loadingAutoCrafterImage.gameObject.activeSelf);
             Assert.InRange(window.loadingAutoCrafterImage.fillAmount, 0.01f, 0.99f);
             game.Tap("Escape");
+            Assert.Contains("MachineScreen: item OxygenCapsule1", game.Devices.Screen());
             game.RunFor(40f);
 
             Assert.Equal(new[] { "OxygenCapsule1", "OxygenCapsule1", "OxygenCapsule1" }, Contents(10));
@@ -101,6 +103,43 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
+        // Switched on in its container window (AutoDestroy), the destructor destroys all it holds as the item that fills
+        // it comes in; switched off it keeps what comes in, and its button destroys that.
+        [Fact]
+        public void DestructorEmptiesItselfWhenFullWithItsSwitchOnAndByItsButton()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("j20destructor", Save(0,
+                new[] { Wo(1, "Destructor1", "504,20,500", 10), Wo(2, "Iron", "0,0,0"), Wo(3, "Iron", "0,0,0"), Wo(4, "Iron", "0,0,0") },
+                Inv(10, 4, 2, 3, 4)));
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(3f);
+            Inventory backpack = game.Player.GetPlayerBackpack().GetInventory();
+            InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId("Iron"), backpack);
+            InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId("Cobalt"), backpack);
+
+            game.Devices.Look(0, -150);
+            game.RunFor(0.5f);
+            game.Tap("Action");
+            Assert.True(game.Devices.Click("UiWindowContainer/AutoDestroy/On"));
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/Iron"));
+            game.RunFor(0.5f);
+            Assert.Empty(Contents(10));
+            Assert.True(game.Devices.Click("UiWindowContainer/AutoDestroy/Off"));
+            Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/Cobalt"));
+            game.RunFor(0.5f);
+            Assert.Equal(new[] { "Cobalt" }, Contents(10));
+            game.Tap("Escape");
+            game.Devices.Look(0, 150);
+            game.RunFor(0.5f);
+            Assert.Contains("HoverText: Destroy the contents", game.Devices.Screen());
+            game.Tap("Action");
+            game.RunFor(0.5f);
+
+            Assert.Empty(Contents(10));
+            Assert.Contains("{\"id\":10,\"woIds\":\"\",\"size\":4}", SaveFromPauseMenu(game, "j20destructor"));
+            Assert.Empty(game.Exceptions);
+        }
+
         [Fact]
         public void OptimizerFusesBoostTheNearestMachinesInRangeUntilRemoved()
         {
@@ -110,13 +149,15 @@ namespace SpaceCraft.Tests
                     Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "EnergyGenerator1", "512,20,490"), Wo(3, "EnergyGenerator1", "514,20,490"), Wo(4, "EnergyGenerator1", "516,20,490"),
                     Wo(5, "Optimizer1", "503,20,500", 10), Wo(6, "FuseHeat1", "0,0,0"), Wo(7, "FuseProduction1", "0,0,0"),
                     Wo(8, "Heater1", "505,20,503"), Wo(9, "Heater1", "507,20,503"), Wo(10, "Heater1", "515,20,503"),
-                    Wo(11, "OreExtractor1", "503,20,506", 11), Wo(12, "OreExtractor1", "503,20,525", 12)
+                    Wo(11, "OreExtractor1", "503,20,506", 11), Wo(12, "OreExtractor1", "503,20,525", 12),
+                    Wo(13, "Optimizer1", "503,20,470", 14), Wo(14, "FusePressure1", "0,0,0"), Wo(15, "Drill1", "506,20,470")
                 },
-                Inv(10, 2, 6, 7), Inv(11, 12), Inv(12, 12)));
+                Inv(10, 2, 6, 7), Inv(11, 12), Inv(12, 12), Inv(14, 2, 14)));
             game.RunFor(110f);
 
             WorldUnit heat = Managers.GetManager<WorldUnitsHandler>().GetUnit(DataConfig.WorldUnitType.Heat);
             Assert.Equal(0.3f * 2 * 2 + 0.3f, heat.GetCurrentValuePersSec(), 3);
+            Assert.Equal(0.2f * 2, Managers.GetManager<WorldUnitsHandler>().GetUnit(DataConfig.WorldUnitType.Pressure).GetCurrentValuePersSec(), 3);
             Assert.Equal(5, Contents(11).Count);
             Assert.Equal(2, Contents(12).Count);
 
@@ -193,13 +234,13 @@ namespace SpaceCraft.Tests
                 Inv(10, 2, 2, 3)));
             Assert.True(game.Boot.RunUntilPlayerJoined(60f));
             game.RunFor(3f);
-            Assert.Equal(6, Object.FindObjectsByType<FlockChildInsect>(FindObjectsSortMode.None).Length);
+            Assert.Equal(6, ButterfliesAbout(new Vector3(503, 20, 500)));
 
             game.Tap("Action");
             Assert.True(game.Devices.Click("Container/InventoryDisplayer(Clone)/Grid/Butterfly1Larvae"));
             game.Tap("Escape");
             game.RunFor(1f);
-            Assert.Equal(3, Object.FindObjectsByType<FlockChildInsect>(FindObjectsSortMode.None).Length);
+            Assert.Equal(3, ButterfliesAbout(new Vector3(503, 20, 500)));
             Assert.Empty(game.Exceptions);
         }
 
@@ -328,6 +369,12 @@ namespace SpaceCraft.Tests
         private static int VegetablesOnTheGround()
         {
             return WorldObjectsHandler.Instance.GetAllWorldObjects().Values.Count(wo => wo.GetGroup().GetId() == "Vegetable0Growable" && wo.GetGameObject() != null);
+        }
+
+        // The butterflies flying within 10 m of that place (the planet's wild flock flies above the yard).
+        private static int ButterfliesAbout(Vector3 place)
+        {
+            return Object.FindObjectsByType<FlockChildInsect>(FindObjectsSortMode.None).Count(butterfly => Vector3.Distance(butterfly.transform.position, place) < 10);
         }
 
         // The player saves from the pause menu and goes back to the game; returns the save file's text.

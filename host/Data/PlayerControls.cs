@@ -6,7 +6,7 @@ namespace SpaceCraft.Host
 {
     // The game's input actions asset: the "Player" map whose actions PlayerInput sends as OnXxx messages and that
     // PlayerInputDispatcher reads, and the "UI" map of the menus (navigate, submit, click, back, and the gamepad's
-    // inventory actions that WindowsGamepadHandler listens to).
+    // inventory actions that WindowsGamepadHandler listens to), and the "Intro" map of the main menu's keys.
     public class PlayerControls
     {
         private readonly Dictionary<string, InputActionReference> _references = new Dictionary<string, InputActionReference>();
@@ -33,6 +33,10 @@ namespace SpaceCraft.Host
             Add(player, "PressEnter", InputActionType.Button, "<Keyboard>/enter");
             Add(player, "DevSecretKey", InputActionType.Button, "<Keyboard>/f12");
             Add(player, "TogglePlayMode", InputActionType.Button, "<Keyboard>/f9");
+
+            // The balancing window, with DevSecretKey held.
+            Add(player, "ToggleBalancing", InputActionType.Button, "<Keyboard>/f11");
+
             Add(player, "SkipIntro", InputActionType.Button, "<Keyboard>/space");
             Add(player, "TogglePlayerNames", InputActionType.Button, "<Keyboard>/f2");
             Add(player, "AccessibilityKey", InputActionType.Button, "<Keyboard>/leftCtrl");
@@ -41,6 +45,17 @@ namespace SpaceCraft.Host
             Add(player, "Brake", InputActionType.Value, "<Gamepad>/leftTrigger");
             Add(player, "ResetVehicle", InputActionType.Button, "<Keyboard>/r");
             Add(player, "SwitchView", InputActionType.Button, "<Keyboard>/v");
+            // The player's other keys (PlayerInputDispatcher's OnUnstuck...; the dev toggles act with DevSecretKey held).
+            Add(player, "Unstuck", InputActionType.Button, "<Keyboard>/u");
+            Add(player, "PhotoMode", InputActionType.Button, "<Keyboard>/f3");
+            Add(player, "ShowFeedback", InputActionType.Button, "<Keyboard>/f8");
+            Add(player, "RotateObjectKey", InputActionType.Button, "<Keyboard>/x");
+            Add(player, "RotateObjectKey2", InputActionType.Button, "<Keyboard>/z");
+            Add(player, "PressWishlist", InputActionType.Button, "<Keyboard>/f10");
+            Add(player, "ToggleUi", InputActionType.Button, "<Keyboard>/f4");
+            Add(player, "ToggleHand", InputActionType.Button, "<Keyboard>/f5");
+            Add(player, "ToggleTerrainPerf", InputActionType.Button, "<Keyboard>/f6");
+            Add(player, "ToggleCameraSmoothing", InputActionType.Button, "<Keyboard>/f7");
             InputActionMap ui = Asset.AddActionMap("UI");
             Add(ui, "Navigate", InputActionType.Value, "<Gamepad>/leftStick");
             Add(ui, "Submit", InputActionType.Button, "<Gamepad>/buttonSouth");
@@ -60,6 +75,10 @@ namespace SpaceCraft.Host
             Add(ui, "Launch", InputActionType.Button, "<Gamepad>/start");
             Add(ui, "PriorityPlus", InputActionType.Button, "<Gamepad>/dpad/right");
             Add(ui, "PriorityMinus", InputActionType.Button, "<Gamepad>/dpad/left");
+            Add(ui, "SwitchBlueprints", InputActionType.Button, "<Gamepad>/dpad/up");
+            // The main menu's keys (IntroPressKeys).
+            InputActionMap intro = Asset.AddActionMap("Intro");
+            Add(intro, "PressF1", InputActionType.Button, "<Keyboard>/f1");
         }
 
         public InputActionAsset Asset { get; }

@@ -5,9 +5,9 @@ using UnityEngine.StandIn;
 namespace SpaceCraft.Host
 {
     // The machines' prefabs with the game's machine components: ore extractors (vein mining, terra-stage extras, a
-    // chosen ore), an autocrafter, a disintegrator, an optimizer, a food grower, a tree spreader and its tree, an outside
-    // farm, an incubator, a beehive and a butterfly farm with its insects. Each (but the last three) runs while its
-    // energy network has energy.
+    // chosen ore), an autocrafter, a disintegrator, an optimizer, a destructor, a food grower, a tree spreader and its
+    // tree, an outside farm, an incubator, a beehive and a butterfly farm with its insects. Each (but the destructor and
+    // the last three) runs while its energy network has energy.
     public static class MachinePrefabs
     {
         // Mines what the veins under it hold (one mining ray) and, once the terra stage is reached, its stage extras.
@@ -38,6 +38,7 @@ namespace SpaceCraft.Host
                 ActionGroupSelector selector = root.AddComponent<ActionGroupSelector>();
                 selector.isOreExtractor = true;
                 selector.oreList = ores;
+                LinkedGroupScreen(model);
             });
         }
 
@@ -67,7 +68,15 @@ namespace SpaceCraft.Host
                 crafter.craftSpawn.transform.localPosition = new Vector3(0, 2, 0);
                 root.AddComponent<LinkedGroupsProxy>();
                 model.AddComponent<ActionGroupSelector>().isAutoCrafter = true;
+                LinkedGroupScreen(model);
             });
+        }
+
+        // The screen of a machine with a group selector: the icon of the group chosen (ScreenShowLinkedGroup).
+        private static void LinkedGroupScreen(GameObject model)
+        {
+            GameObject canvas = Ui.Canvas("MachineScreen", model);
+            canvas.AddComponent<ScreenShowLinkedGroup>().imageOnScreen = Ui.Image("LinkedGroup", canvas);
         }
 
         // Breaks the items of its first inventory into ingredients put into its second (a secondary inventory of its group),
@@ -101,7 +110,28 @@ namespace SpaceCraft.Host
                 optimizer.pointerOnHover = WorldPrefabs.AddModel(root, new Vector3(0.2f, 0.5f, 0.2f));
                 optimizer.pointerOnHover.name = "Pointer";
                 optimizer.materialOnHover = new Material(Shader.Find("Standard"));
+                InventoryPrefabs.AuthorizedGroups(root, new List<DataConfig.ItemCategory>(), new List<DataConfig.ItemSubCategory>
+                {
+                    DataConfig.ItemSubCategory.FuseEnergy, DataConfig.ItemSubCategory.FuseProduction, DataConfig.ItemSubCategory.FuseHeat, DataConfig.ItemSubCategory.FuseOxygen,
+                    DataConfig.ItemSubCategory.FusePressure, DataConfig.ItemSubCategory.FusePlants, DataConfig.ItemSubCategory.FuseTradeRockets
+                });
                 model.AddComponent<ActionOpenable>();
+            }, false);
+        }
+
+        // A destructor: Action on its DestroyButton (its -x side at eye height) destroys what it holds; with its setting on
+        // (the container window's AutoDestroy switch) a full inventory is destroyed as it fills. Either plays the button.
+        public static GameObject Destructor()
+        {
+            return Machine("Destructor1", new Vector3(1, 2, 1), (root, model) =>
+            {
+                ConstructionPrefabs.FrontToPlayer(root);
+                root.AddComponent<SettingProxy>();
+                model.AddComponent<ActionOpenable>().settingType = DataConfig.UiSettingType.AutoDestroy;
+                GameObject button = WorldPrefabs.Part(root, "DestroyButton", new Vector3(-0.6f, 1.2f, 0), new Vector3(0.2f, 0.8f, 0.5f));
+                button.AddComponent<ActionDestroyInventory>();
+                ActionnableInteractive interactive = WorldPrefabs.Interactive(button, root.AddComponent<AudioSource>());
+                root.AddComponent<MachineDestructInventoryIfFull>().actionnableInteractiveToAction = interactive;
             }, false);
         }
 
@@ -114,6 +144,7 @@ namespace SpaceCraft.Host
                 MachineGrower grower = Grower(root, model, 0.02f, 1.45f);
                 grower.chanceOfGettingSeedsOnHundred = 50;
                 grower.spawnWorldObjectWhenFullyGrow = true;
+                InventoryPrefabs.AuthorizedGroups(root, new List<DataConfig.ItemCategory> { DataConfig.ItemCategory.SeedVegetable }, new List<DataConfig.ItemSubCategory>());
             });
         }
 
@@ -124,6 +155,8 @@ namespace SpaceCraft.Host
             return Machine("TreeSpreader1", new Vector3(2, 1, 2), (root, model) =>
             {
                 Grower(root, model, 0.01f, 1).isTree = true;
+                InventoryPrefabs.AuthorizedGroups(root, new List<DataConfig.ItemCategory> { DataConfig.ItemCategory.SeedTree }, new List<DataConfig.ItemSubCategory>());
+                root.AddComponent<InventoryRegisterContent>().itemCategory = DataConfig.ItemCategory.SeedTree;
             });
         }
 
@@ -174,6 +207,7 @@ namespace SpaceCraft.Host
             {
                 root.AddComponent<WorldUnitGenerationViaInventory>().worldUnitType = DataConfig.WorldUnitType.Insects;
                 root.AddComponent<WorldUnitMultiplierViaInventory>().worldUnitType = DataConfig.WorldUnitType.Insects;
+                InventoryPrefabs.AuthorizedGroups(root, new List<DataConfig.ItemCategory>(), new List<DataConfig.ItemSubCategory> { DataConfig.ItemSubCategory.LarvaeBee });
                 model.AddComponent<ActionOpenable>();
             }, false);
         }
@@ -185,7 +219,9 @@ namespace SpaceCraft.Host
             {
                 MachineFlockSpawner spawner = root.AddComponent<MachineFlockSpawner>();
                 spawner.authorizedSubCategoryToSpawn = new List<DataConfig.ItemSubCategory> { DataConfig.ItemSubCategory.LarvaeButterfly };
+                InventoryPrefabs.AuthorizedGroups(root, new List<DataConfig.ItemCategory>(), spawner.authorizedSubCategoryToSpawn);
                 spawner.numberOfFlockChildPerItem = 3;
+                root.AddComponent<InventoryRegisterContent>().itemSubCategory = DataConfig.ItemSubCategory.LarvaeButterfly;
                 spawner.minimumCreatureIfPerformanced = 3;
                 GameObject area = new GameObject("FlockArea");
                 area.transform.SetParent(root.transform, false);
