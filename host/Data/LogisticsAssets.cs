@@ -54,7 +54,7 @@ namespace SpaceCraft.Host
             Rocket.unitMultiplierOxygen = 100;
             GroupAssets.WithRecipe(Rocket, iron, iron, iron);
             GroupDataConstructible multiplier = assets.Add(GroupAssets.Constructible(GameConfig.spaceGlobalMultipliersGroupIds[DataConfig.WorldUnitType.Oxygen],
-                SpacePrefabs.SpaceMultiplier(DataConfig.WorldUnitType.Oxygen), DataConfig.GroupCategory.Misc));
+                SpacePrefabs.SpaceMultiplier(DataConfig.WorldUnitType.Oxygen), DataConfig.GroupCategory.Null));
             multiplier.inventorySize = 1000;
             multiplier.worlUnitMultiplied = DataConfig.WorldUnitType.Oxygen;
             multiplier.hideInCrafter = true;
@@ -84,6 +84,7 @@ namespace SpaceCraft.Host
             Drone = assets.Add(GroupAssets.Item("Drone1", LogisticPrefabs.Drone()));
             Drone.inventorySize = 1;
             GroupAssets.WithRecipe(Drone, iron, iron);
+            Drone.craftableInList.Add(DataConfig.CraftableIn.CraftStationT1);
             GroupDataConstructible station = assets.Add(GroupAssets.Constructible("DroneStation1", LogisticPrefabs.DroneStation(Drone), DataConfig.GroupCategory.Machines, iron, iron));
             station.inventorySize = 2;
             GroupDataConstructible container = assets.Add(GroupAssets.Constructible("Container2", LogisticPrefabs.Container(), DataConfig.GroupCategory.BaseBuilding, iron, iron));

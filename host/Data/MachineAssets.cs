@@ -40,6 +40,8 @@ namespace SpaceCraft.Host
             Machine(outsideGrower, 2, -0.5f);
             GroupDataConstructible incubator = assets.Add(GroupAssets.Constructible("SeedIncubator1", MachinePrefabs.Incubator(), DataConfig.GroupCategory.Biomass, iron, cobalt));
             Machine(incubator, 2, -0.5f);
+            GroupDataItem seed = GroupAssets.WithRecipe(assets.Item("Vegetable0Seed"), assets.Item("Vegetable0Growable"));
+            seed.craftableInList.Add(DataConfig.CraftableIn.CraftGeneticT1);
             GroupDataConstructible beehive = assets.Add(GroupAssets.Constructible("Beehive1", MachinePrefabs.Beehive(), DataConfig.GroupCategory.Biomass, iron, silicon));
             Machine(beehive, 2, 0);
             beehive.unitGenerationInsects = 0.5f;
@@ -58,17 +60,13 @@ namespace SpaceCraft.Host
 
             GroupAssets.Internal(assets.Add(GroupAssets.Item("WildAnimalSpawner", WorldPrefabs.Item("WildAnimalSpawner"))));
 
-            Fuse(assets, "FuseHeat1", DataConfig.ItemSubCategory.FuseHeat).unitMultiplierHeat = 200;
+            Fuse(assets, "FuseHeat1", DataConfig.ItemSubCategory.FuseHeat, iron, cobalt).unitMultiplierHeat = 200;
             Fuse(assets, "FuseOxygen1", DataConfig.ItemSubCategory.FuseOxygen, iron, silicon).unitMultiplierOxygen = 200;
             Fuse(assets, "FusePressure1", DataConfig.ItemSubCategory.FusePressure, iron, silicon).unitMultiplierPressure = 200;
             Fuse(assets, "FusePlants1", DataConfig.ItemSubCategory.FusePlants, iron, silicon).unitMultiplierPlants = 200;
             Fuse(assets, "FuseEnergy1", DataConfig.ItemSubCategory.FuseEnergy, iron, silicon).unitMultiplierEnergy = 200;
-            GroupDataItem fuseProduction = assets.Add(GroupAssets.Item("FuseProduction1", WorldPrefabs.Item("FuseProduction1")));
-            fuseProduction.itemSubCategory = DataConfig.ItemSubCategory.FuseProduction;
-            fuseProduction.value = 100;
-            GroupDataItem fuseTrade = assets.Add(GroupAssets.Item("FuseTradeRocketsSpeed1", WorldPrefabs.Item("FuseTradeRocketsSpeed1")));
-            fuseTrade.itemSubCategory = DataConfig.ItemSubCategory.FuseTradeRockets;
-            fuseTrade.value = 100;
+            Fuse(assets, "FuseProduction1", DataConfig.ItemSubCategory.FuseProduction, cobalt, silicon).value = 100;
+            Fuse(assets, "FuseTradeRocketsSpeed1", DataConfig.ItemSubCategory.FuseTradeRockets, cobalt, titanium).value = 100;
         }
 
         // Larvae appear on the ground around the player outside, from blue sky on, more of them up to the rain.

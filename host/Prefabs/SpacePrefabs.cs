@@ -28,16 +28,19 @@ namespace SpaceCraft.Host
             });
         }
 
-        // Launch platform: the rocket stands on its RocketLocation; LaunchButton sends it, RocketsScreen opens the Rockets window.
+        // Launch platform: RocketCrafter crafts a rocket onto its RocketLocation (none while one stands there); LaunchButton
+        // sends it, RocketsScreen opens the Rockets window.
         public static GameObject LaunchPlatform()
         {
             return WorldPrefabs.Building("Launchpad1", new Vector3(4, 0.5f, 4), (root, model) =>
             {
                 ConstructionPrefabs.FrontToPlayer(root);
-                GameObject location = Child(root, "RocketLocation", true);
+                GameObject location = WorldPrefabs.AddModel(root, new Vector3(0.3f, 0.3f, 0.3f));
+                location.name = "RocketLocation";
                 location.transform.localPosition = new Vector3(0, 0.5f, 0);
                 Part(root, "LaunchButton", -0.6f).AddComponent<ActionSendInSpace>().locationGameObject = location;
                 OpenUi(root, "RocketsScreen", 0.6f, DataConfig.UiType.Rockets);
+                BuildingPrefabs.Crafter(Part(root, "RocketCrafter", 0), DataConfig.CraftableIn.CraftRocket, location).cantCraftIfSpawnContainsObject = true;
             });
         }
 
@@ -85,6 +88,7 @@ namespace SpaceCraft.Host
                 root.AddComponent<InventoryAssociatedProxy>();
                 ActionOpenable openable = Part(root, "TradeContainer", 0).AddComponent<ActionOpenable>();
                 openable.settingType = DataConfig.UiSettingType.AutoLaunchTradeRocket;
+                openable.infosHoverLocalizationId = "UI_Infos_TradePlatform";
                 OpenUi(root, "TradeScreen", 0.6f, DataConfig.UiType.Trade);
                 Part(root, "LaunchButton", -0.6f).AddComponent<ActionSendTradeRocket>();
             });

@@ -5,9 +5,9 @@ using UnityEngine.SceneManagement;
 namespace SpaceCraft.Host
 {
     // The planet scene named by the PlanetData (loaded additively by PlanetLoader): PlanetScene, the ground as
-    // terrain tiles (one around the spawn point, with the yard's pit, one far away), an ore vein, a wild animals' spot, a
-    // wreck's place 100 m west of the spawn point, and a decoration far from the spawn point that switches itself off while
-    // the player is far (PerformancerDisableIfFarAway).
+    // terrain tiles (one around the spawn point, with the yard's pit, one far away), an ore vein, a wild animals' spot, the
+    // sources behind the pod, a wreck's place 100 m west of the spawn point, and a decoration far from the spawn point that
+    // switches itself off while the player is far (PerformancerDisableIfFarAway).
     public class PlanetSceneBuilder
     {
         public const string SceneName = "Prime";
@@ -48,6 +48,7 @@ namespace SpaceCraft.Host
 
             MachinePrefabs.OreVein(OreVeinPosition, new List<GroupData> { _assets.Groups["Iridium"] });
             new PlanetPropsBuilder(_assets).Build();
+            new PlanetSourcesBuilder(_assets).Build();
             WildAnimalPrefabs.Spot();
             InstancePrefabs.PlanetWreck(WreckPosition, _assets.Groups["ProceduralInstanceGenerator"]);
             new StoryPlacesBuilder(_assets).Build();

@@ -41,13 +41,14 @@ namespace SpaceCraft.Host
             new LogisticsWindowsBuilder(_assets).Build(windows, ui);
         }
 
-        // While a window is open the gameplay actions are off but the pause action (it closes the window), Enter and the
-        // accessibility key (held, a click in a window chains crafts or moves all items of a group).
+        // While a window is open the gameplay actions are off but the pause action (it closes the window), Enter, the
+        // accessibility key (held, a click in a window chains crafts or moves all items of a group) and the feedback key
+        // (it toggles the feedback window).
         private void BuildGamepadHandler(GameObject windows)
         {
             PlayerControls controls = _assets.Controls;
             WindowsGamepadHandler gamepad = windows.AddComponent<WindowsGamepadHandler>();
-            Serialized.Set(gamepad, "_gameplayInputsActiveInUI", new[] { controls.Reference("Escape"), controls.Reference("PressEnter"), controls.Reference("AccessibilityKey") });
+            Serialized.Set(gamepad, "_gameplayInputsActiveInUI", new[] { controls.Reference("Escape"), controls.Reference("PressEnter"), controls.Reference("AccessibilityKey"), controls.Reference("ShowFeedback") });
             Serialized.Set(gamepad, "_inputMap", controls.Asset);
             Serialized.Set(gamepad, "_inputUISubmit", controls.Reference("Submit"));
             Serialized.Set(gamepad, "_inputUIPin", controls.Reference("Pin"));
@@ -68,7 +69,8 @@ namespace SpaceCraft.Host
             Serialized.Set(gamepad, "_gamepadMoveAllButton", Ui.Node("MoveAll", containerHints, false));
         }
 
-        // The pause menu: save (shown to the host only), back to game, and the multiplayer invites (Steam only).
+        // The pause menu: save (shown to the host only), back to game, options, feedback, the store page (wishlist), quit, and
+        // the multiplayer invites (Steam only).
         private void BuildPause(GameObject windows)
         {
             GameObject window = Ui.Node("UiWindowPause", windows, false);
@@ -81,6 +83,7 @@ namespace SpaceCraft.Host
             Ui.Button("BackToGame", window, pause.OnBackToGame, "Back to game");
             Ui.Button("Options", window, pause.OnOptions, "Options");
             Ui.Button("Feedback", window, pause.OnFeedback, "Feedback");
+            Ui.Button("Wishlist", window, pause.OnWhishlist, "Wishlist");
             Ui.Button("Quit", window, pause.OnQuit, "Quit");
             pause.multiMargin = Ui.Node("MultiMargin", window);
             pause.inviteButton = Ui.Button("Invite", window, pause.OnFriendInvite, "Invite").gameObject;
