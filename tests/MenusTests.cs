@@ -94,7 +94,8 @@ namespace SpaceCraft.Tests
         {
             string save = PlayerSave.Text(PlanetPropsBuilder.RockPosition - new Vector3(1.5f, 0, 0), 100, 100, 100, new string[0], new string[0]);
             using GameSession game = GameSession.StartWithSaveFile("randomores", save.Replace("\"randomizeMineables\":false", "\"randomizeMineables\":true"));
-            game.RunFor(3f);
+            Assert.True(game.Boot.RunUntilPlayerJoined(60f));
+            game.RunFor(1.5f);
             game.Devices.Look(0, -400);
             game.RunFor(1f);
             Assert.Contains("ItemName: Iridium", game.Devices.Screen());
