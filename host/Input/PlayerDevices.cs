@@ -156,7 +156,8 @@ namespace SpaceCraft.Host
         }
 
         // The first active UI object, in the canvases' order, of that name or whose last parents' names end that path;
-        // the last name may also be the item the object shows (Grid/Iron: the first slot of that grid holding iron);
+        // a name may also be the item the object shows (Grid/Iron: the first slot of that grid holding iron; Grid/Iron/Drop:
+        // its drop icon);
         // NAME#N names the Nth active object of that name among its parent's children.
         public static GameObject FindUi(string nameOrPath)
         {
@@ -165,7 +166,7 @@ namespace SpaceCraft.Host
             {
                 Transform current = node.transform;
                 int i = names.Length - 1;
-                while (i >= 0 && current != null && (Named(current, names[i]) || (i == names.Length - 1 && ItemShown(current.gameObject) == names[i])))
+                while (i >= 0 && current != null && (Named(current, names[i]) || ItemShown(current.gameObject) == names[i]))
                 {
                     current = current.parent;
                     i--;
