@@ -14,7 +14,11 @@ namespace SpaceCraft.Host
             {
                 root.AddComponent<InventoryAssociated>();
                 root.AddComponent<InventoryAssociatedProxy>();
-                ActionOpenable openable = model.AddComponent<ActionOpenable>();
+                // Opened by its front, which the ghost leaves out (DestroyIfGhost): the synthesizer's ActionOpenable asks for
+                // the placed machine's inventory as it starts.
+                GameObject front = WorldPrefabs.Part(root, "Front", Vector3.zero, new Vector3(1.02f, 2, 1.02f));
+                front.AddComponent<DestroyIfGhost>();
+                ActionOpenable openable = front.AddComponent<ActionOpenable>();
                 openable.uiType = uiType;
                 if (uiType == DataConfig.UiType.Genetics)
                 {
