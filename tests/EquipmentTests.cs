@@ -10,17 +10,20 @@ namespace SpaceCraft.Tests
     // the map input opens the map only with the map chip on.
     public class EquipmentTests
     {
+        // The equipment expansion leaves room for one more piece beyond its own slot: the compass after the four others.
         [Fact]
         public void EquippingGrowsTheBackpackAndOxygenAddsTheDeconstructModeAndTheLightThatGoesWithItsChip()
         {
-            using GameSession game = Join("Backpack1", "OxygenTank1", "MultiDeconstruct", "MultiToolLight2");
+            string[] items = { "EquipmentIncrease1", "Backpack1", "OxygenTank1", "MultiDeconstruct", "MultiToolLight2", "HudCompass" };
+            using GameSession game = Join(items);
             PlayerMainController player = game.Player;
             game.Devices.Tap("OpenInventory");
-            foreach (string item in new[] { "Backpack1", "OxygenTank1", "MultiDeconstruct", "MultiToolLight2" })
+            foreach (string item in items)
             {
                 Assert.True(game.Devices.Click("Backpack/InventoryDisplayer(Clone)/Grid/" + item));
                 game.RunFor(0.2f);
             }
+            Assert.NotNull(PlayerDevices.FindUi("CompassBand"));
             Assert.Equal(16, player.GetPlayerBackpack().GetInventory().GetSize());
             Assert.Equal(125f, PlayerGauge<PlayerGaugeOxygen>.Instance.gaugeSlider.maxValue);
             game.Devices.Tap("Escape");

@@ -28,7 +28,8 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // J39: the creative toggle, on then off, gives the drain back; the same key opens the balancing window.
+        // J39: the creative toggle, on then off, gives the drain back; the same key opens the balancing window (the lake with
+        // its stages).
         [Fact]
         public void TheDrainFollowsTheSettingsModifierAndThePondFillsWaterUpToItsMaximum()
         {
@@ -42,6 +43,7 @@ namespace SpaceCraft.Tests
             string balancing = game.Devices.Screen();
             Assert.Contains("window UiWindowBalancing", balancing);
             Assert.Contains("StageName: Blue sky", balancing);
+            Assert.Contains("WaterInfos: LakeWater : Liquid water > Moss", balancing);
             game.Devices.Tap("Escape");
             game.Devices.Release("DevSecretKey");
             float water = gauges.GetPlayerThirstValue();

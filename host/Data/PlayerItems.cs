@@ -23,7 +23,7 @@ namespace SpaceCraft.Host
             Crafted(Equipment(groups, "Rebreather1", DataConfig.EquipableType.AirFilter, 0, silicon, cobalt));
             Crafted(Equipment(groups, "MultiToolMineSpeed1", DataConfig.EquipableType.MultiToolMineSpeed, 50, iron, cobalt));
             Crafted(Equipment(groups, "BootsSpeed1", DataConfig.EquipableType.Speed, 20, iron, silicon));
-            Crafted(Equipment(groups, "EquipmentIncrease1", DataConfig.EquipableType.EquipmentIncrease, 1, iron, iron));
+            Crafted(Equipment(groups, "EquipmentIncrease1", DataConfig.EquipableType.EquipmentIncrease, 2, iron, iron));
             Crafted(Equipment(groups, "MultiToolCleanConstruction", DataConfig.EquipableType.MultiToolCleanConstruction, 0, silicon, silicon));
 
             Food(groups, "Astrofood", DataConfig.EffectOnPlayerType.ReduceOxygenConsumption);

@@ -86,6 +86,7 @@ namespace SpaceCraft.Host
         {
             return WorldPrefabs.Building(name, new Vector3(1, 2.5f, 0.2f), (root, model) =>
             {
+                ConstructionPrefabs.FrontToPlayer(root, 0);
                 Serialized.Set(model.AddComponent<ActionOpenUi>(), "uiType", window);
             });
         }

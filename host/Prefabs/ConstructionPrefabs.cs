@@ -24,11 +24,11 @@ namespace SpaceCraft.Host
             box.center = new Vector3(0, size.y / 2 + 0.05f, 0);
         }
 
-        // A building whose screens and buttons stand on its -x side: its ghost turns that side to the player
-        // (ConstraintLookAtPlayer turns the ghost's +z to the player, then by its angle).
-        public static void FrontToPlayer(GameObject root)
+        // A building whose screens and buttons stand on its -x side (angle 0: a wall screen's face on z): its ghost turns
+        // that side to the player (ConstraintLookAtPlayer turns the ghost's +z to the player, then by its angle).
+        public static void FrontToPlayer(GameObject root, float angle = 90)
         {
-            root.AddComponent<ConstraintLookAtPlayer>().angle = 90;
+            root.AddComponent<ConstraintLookAtPlayer>().angle = angle;
         }
 
         // A room on a grid: a floor and a wall, each a panel of its plain subtype (Panel shows the look PanelsResources gives);

@@ -29,6 +29,7 @@ namespace SpaceCraft.Host
         {
             return WorldPrefabs.Building("ScreenTerraStage", new Vector3(1, 1.5f, 0.2f), (root, model) =>
             {
+                ConstructionPrefabs.FrontToPlayer(root, 0);
                 GameObject canvas = Ui.Canvas("ScreenTerraStageCanvas", model);
                 ScreenTerraStage screen = canvas.AddComponent<ScreenTerraStage>();
                 screen.updateInterval = 1;
@@ -47,6 +48,7 @@ namespace SpaceCraft.Host
         {
             return WorldPrefabs.Building("ScreenTerraformation", new Vector3(1, 1.5f, 0.2f), (root, model) =>
             {
+                ConstructionPrefabs.FrontToPlayer(root, 0);
                 ScreenTerraLevels screen = model.AddComponent<ScreenTerraLevels>();
                 screen.canvasNoBiomass = LevelsCanvas("CanvasNoBiomass", model, DataConfig.WorldUnitType.Terraformation, DataConfig.WorldUnitType.Oxygen,
                     DataConfig.WorldUnitType.Heat, DataConfig.WorldUnitType.Pressure);

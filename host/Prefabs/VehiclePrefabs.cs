@@ -48,7 +48,7 @@ namespace SpaceCraft.Host
                 trunk.hideLogistics = true;
                 GameObject equipmentSlot = Part(root, "EquipmentSlot", BodySize.z / 2 + 0.2f);
                 Serialized.Set(equipmentSlot.AddComponent<InventoryAssociatedProxy>(), "_secondaryInventoryIndex", 0);
-                equipmentSlot.AddComponent<ActionOpenable>();
+                equipmentSlot.AddComponent<ActionOpenable>().hideLogistics = true;
                 InventoryPrefabs.AuthorizedGroups(equipmentSlot, new List<DataConfig.ItemCategory>(), new List<DataConfig.ItemSubCategory> { DataConfig.ItemSubCategory.VehicleEquipment });
                 VehicleEquipment equipment = equipmentSlot.AddComponent<VehicleEquipment>();
                 Serialized.Set(equipment, "_storageOpenable", trunk);

@@ -30,6 +30,7 @@ namespace SpaceCraft
             for (int i = 0; i < waterVolumes.Length; i++)
             {
                 WaterVolume waterVolume = waterVolumes[i];
+                _waterVolumes.Add(waterVolume.gameObject);
                 if (waterVolume.GetIgnoreForEnergyDetection() == false)
                 {
                     _waterColliders.Add(waterVolume.gameObject.GetComponentInChildren<BoxCollider>());
