@@ -127,7 +127,7 @@ namespace SpaceCraft.Tests
         [Fact]
         public void VehicleEquipmentChipsEnlargeItsInventoriesAndRaiseItsSpeed()
         {
-            string[] chips = { "VehicleStorage1", "VehicleExpansion1", "VehicleSpeed1" };
+            string[] chips = { "VehicleStorage1", "VehicleExpansion1", "VehicleSpeed1", "VehicleLogistics1" };
             using GameSession game = GameSession.StartWithSaveFile("j38", PlayerSave.Text(new Vector3(500, 20, 500), 100, 100, 100, chips, new string[0]));
             Assert.True(game.Boot.RunUntilPlayerJoined(60f));
             Transform player = game.Player.transform;
@@ -143,8 +143,9 @@ namespace SpaceCraft.Tests
             WorldObject worldObject = vehicle.GetComponent<WorldObjectAssociated>().GetWorldObject();
             Assert.Equal(12, InventoriesHandler.Instance.GetInventoryById(worldObject.GetLinkedInventoryId()).GetSize());
             Inventory equipment = InventoriesHandler.Instance.GetInventoryById(worldObject.GetSecondaryInventoriesId()[0]);
-            Assert.Equal(3, equipment.GetSize());
-            Assert.Equal(3, equipment.GetInsideWorldObjects().Count);
+            // The expansion's room beyond its own slot: 2 slots grow to 4, all the chips in.
+            Assert.Equal(4, equipment.GetSize());
+            Assert.Equal(4, equipment.GetInsideWorldObjects().Count);
 
             // A step aside, off the equipment slot, to the body: 35 m/s at full throttle (27 without the speed chip).
             game.Devices.Move(1, 0);

@@ -23,7 +23,7 @@ namespace SpaceCraft.Host
             GroupDataConstructible garage = GroupAssets.Constructible("VehicleGarage1", VehiclePrefabs.Garage(), DataConfig.GroupCategory.Machines, iron, iron, cobalt);
             assets.Add(garage);
             Chip(assets, "VehicleStorage1", DataConfig.EquipableType.BackpackIncrease, 4, iron, iron);
-            Chip(assets, "VehicleExpansion1", DataConfig.EquipableType.EquipmentIncrease, 1, iron, cobalt);
+            Chip(assets, "VehicleExpansion1", DataConfig.EquipableType.EquipmentIncrease, 2, iron, cobalt);
             Chip(assets, "VehicleSpeed1", DataConfig.EquipableType.Speed, 30, cobalt, cobalt);
             Chip(assets, "VehicleLogistics1", DataConfig.EquipableType.LogisticChip, 0, iron, cobalt).craftableInList.Add(DataConfig.CraftableIn.CraftStationT1);
         }
