@@ -148,7 +148,8 @@ namespace SpaceCraft.Tests
             }
         }
 
-        // Quits as the game does (Application.quitting) and leaves nothing running.
+        // Unplugs the session's pad and leaves controller mode off, quits as the game does (Application.quitting) and leaves
+        // nothing running.
         private void Close()
         {
             if (_closed)
@@ -157,6 +158,11 @@ namespace SpaceCraft.Tests
             }
             _closed = true;
             Engine.LogMessage -= OnLog;
+            Devices?.Gamepad(false);
+            if (GamepadConfig.Instance != null)
+            {
+                GamepadConfig.Instance.SetIsUsingController(false);
+            }
             Application.Quit();
             Engine.Shutdown();
             Engine.Reset();
