@@ -26,14 +26,20 @@ namespace SpaceCraft.Host
                 return;
             }
             int tiles = 0;
-            foreach (TesseraGenerator wreck in Object.FindObjectsByType<TesseraGenerator>(FindObjectsSortMode.None))
+            foreach (GenerateOnTrigger wreck in Object.FindObjectsByType<GenerateOnTrigger>(FindObjectsSortMode.None))
             {
-                tiles += wreck.transform.childCount;
+                if (wreck.GetOwner() == opened.GetSeed())
+                {
+                    tiles += wreck.GetComponentInChildren<TesseraGenerator>().transform.childCount;
+                }
             }
             int generated = 0;
             foreach (GenerateOnTrigger wreck in Object.FindObjectsByType<GenerateOnTrigger>(FindObjectsSortMode.None))
             {
-                generated += wreck.GetGeneratedNetworkObjectIds().Count;
+                if (wreck.GetOwner() == opened.GetSeed())
+                {
+                    generated += wreck.GetGeneratedNetworkObjectIds().Count;
+                }
             }
             List<string> layout = new List<string>();
             foreach (WorldVariationObject shown in Object.FindObjectsByType<WorldVariationObject>(FindObjectsInactive.Include, FindObjectsSortMode.None))
