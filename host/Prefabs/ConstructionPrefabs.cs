@@ -152,7 +152,8 @@ namespace SpaceCraft.Host
             {
                 if (subType != DataConfig.BuildPanelSubType.WallNull)
                 {
-                    WorldPrefabs.AddModel(root, new Vector3(0.2f, 3, RoomSize));
+                    bool floor = subType == DataConfig.BuildPanelSubType.FloorPlain || subType == DataConfig.BuildPanelSubType.FloorGlass;
+                    WorldPrefabs.AddModel(root, floor ? new Vector3(RoomSize, 0.2f, RoomSize) : new Vector3(0.2f, 3, RoomSize));
                 }
             }));
             panels.panelsGroupItems.Add(group);
