@@ -116,7 +116,7 @@ namespace SpaceCraft.Host
                     DataConfig.ItemSubCategory.FusePressure, DataConfig.ItemSubCategory.FusePlants, DataConfig.ItemSubCategory.FuseTradeRockets
                 });
                 model.AddComponent<ActionOpenable>();
-            }, false);
+            });
         }
 
         // A destructor: Action on its DestroyButton (its -x side at eye height) destroys what it holds; with its setting on
