@@ -36,11 +36,10 @@ namespace SpaceCraft
             enabled = true;
             gameObject.SetActive (true);
 
-            Vector2 oldSizeDelta = textContainer.GetComponent<RectTransform>().sizeDelta;
             float width = Mathf.Max (2f, textContainer.preferredWidth + 0.5f);
             float height = textContainer.preferredHeight + 0.35f;
             textContainer.GetComponent<RectTransform>().sizeDelta = new Vector2 (width, Mathf.Max (0.5f, height));
-            background.GetComponent<RectTransform>().sizeDelta = oldSizeDelta;
+            background.GetComponent<RectTransform>().sizeDelta = textContainer.GetComponent<RectTransform>().sizeDelta;
         }
 
         void Update()
