@@ -67,6 +67,10 @@ namespace SpaceCraft
                     case NetworkListEvent<PlayerData>.EventType.Add:
                         AddMapMarker(evt.Value);
                         break;
+                    case NetworkListEvent<PlayerData>.EventType.Remove:
+                    case NetworkListEvent<PlayerData>.EventType.RemoveAt:
+                        RemoveMapMarker(evt.Value.id);
+                        break;
                 }
             };
 
@@ -127,6 +131,18 @@ namespace SpaceCraft
                 marker.GetComponentInChildren<TMPro.TMP_Text>().text = data.name.ToString();
                 marker.transform.GetChild(0).transform.localRotation = Quaternion.Euler(90, 0, -90);
                 _mapMarkers[data.id] = marker;
+            }
+        }
+
+        private void RemoveMapMarker(ulong id)
+        {
+            if (_mapMarkers.TryGetValue(id, out GameObject marker))
+            {
+                _mapMarkers.Remove(id);
+                if (marker != null)
+                {
+                    Destroy(marker);
+                }
             }
         }
 
