@@ -200,9 +200,16 @@ namespace SpaceCraft
                     return;
                 }
             }
-            AsyncOperation asyncOp = SceneManager.LoadSceneAsync(worldInstanceData.GetSceneName(), LoadSceneMode.Additive);
+            string sceneName = worldInstanceData.GetSceneName();
+            AsyncOperation asyncOp = SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
             StartCoroutine("ReduceTimeOpenedWorldInstance", 1f);
-            asyncOp.completed += HandleDataAfterLoad;
+            asyncOp.completed += obj => {
+                if (_openedWorldInstanceData.Value == null) {
+                    StartCoroutine(UnloadSceneAfterAFewFrames(sceneName));
+                    return;
+                }
+                HandleDataAfterLoad(obj);
+            };
         }
 
         private void HandleDataAfterLoad(AsyncOperation obj)
