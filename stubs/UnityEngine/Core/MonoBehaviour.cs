@@ -81,6 +81,11 @@ namespace UnityEngine
             _invokes.Clear();
         }
 
+        public void CancelInvoke(string methodName)
+        {
+            _invokes.RemoveAll(i => i.method == methodName);
+        }
+
         internal bool HasScheduledWork => _coroutines.Count > 0 || _invokes.Count > 0;
 
         internal void StepCoroutines(bool endOfFrame)

@@ -155,6 +155,7 @@ namespace SpaceCraft
         {
             timeMineStoped = Time.time;
             StopAllCoroutines();
+            CancelInvoke("FinishMining");
             OnDestroy();
 
             base.OnHoverOut();
