@@ -57,16 +57,16 @@ namespace SpaceCraft
 
         public void UpdateRotation()
         {
-            _mouseDelta = Vector2.Scale(_mouseDelta, new Vector2(sensitivity.x * 3f, sensitivity.y * 3f));
+            Vector2 scaledDelta = Vector2.Scale(_mouseDelta, new Vector2(sensitivity.x * 3f, sensitivity.y * 3f));
 
             if (_cameraSmoothingActivated)
             {
-                _smoothMouse.x = Mathf.Lerp(_smoothMouse.x, _mouseDelta.x, _smoothingValue / 3f);
-                _smoothMouse.y = Mathf.Lerp(_smoothMouse.y, _mouseDelta.y, _smoothingValue / 3f);
+                _smoothMouse.x = Mathf.Lerp(_smoothMouse.x, scaledDelta.x, _smoothingValue / 3f);
+                _smoothMouse.y = Mathf.Lerp(_smoothMouse.y, scaledDelta.y, _smoothingValue / 3f);
             }
             else
             {
-                _smoothMouse = _mouseDelta;
+                _smoothMouse = scaledDelta;
             }
 
             _pitch = Mathf.Clamp(_pitch - 0.02f * PitchSpeed * _smoothMouse.y, -MaxPitch, MaxPitch);
