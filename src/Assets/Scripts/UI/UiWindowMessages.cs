@@ -65,7 +65,15 @@ namespace SpaceCraft
                 }
             }
             
-            ClickOnItem(Mathf.Max(firstListed, 0)); // This also calls MarkAsRead on the Message data
+            if (firstListed >= 0)
+            {
+                ClickOnItem(firstListed); // This also calls MarkAsRead on the Message data
+            }
+            else
+            {
+                textContent.text = "";
+                yearContent.text = "";
+            }
             autoScroll.Refresh();
         }
         
