@@ -20,7 +20,7 @@ namespace SpaceCraft
         {
             StopAllCoroutines();
             Time.timeScale = 1f;
-            base.OnOpen();
+            base.OnClose();
         }
 
         public void OnApplySettings()
