@@ -78,7 +78,7 @@ namespace SpaceCraft
         {
             StopAllCoroutines();
             Time.timeScale = 1f;
-            base.OnOpen();
+            base.OnClose();
         }
 
         public void OnQuit()
