@@ -166,6 +166,7 @@ namespace SpaceCraft
                     {
                         if (meteoEvent.environmentVolume != null)
                         {
+                            Destroy(_referenceEnvDataMeteoEvent);
                             _referenceEnvDataMeteoEvent =
                                 Instantiate(meteoEvent.environmentVolume);
                             
