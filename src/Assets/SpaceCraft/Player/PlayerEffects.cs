@@ -11,6 +11,7 @@ namespace SpaceCraft
         GameObject listOfEffects;
         GameObject effectVisualContainer;
         int decreaseEffectsEvery = 1;
+        Coroutine decreaseEffectsRoutine;
 
         void Start()
         {
@@ -31,9 +32,9 @@ namespace SpaceCraft
             activeEffects.Add(newEffect);
             CreateNewEffectUi(_effectOnPlayer);
 
-            if (activeEffects.Count == 1)
+            if (decreaseEffectsRoutine == null)
             {
-                StartCoroutine(DecreaseEffects(decreaseEffectsEvery));
+                decreaseEffectsRoutine = StartCoroutine(DecreaseEffects(decreaseEffectsEvery));
             }
         }
 
@@ -43,6 +44,7 @@ namespace SpaceCraft
             {
                 if (activeEffects.Count == 0)
                 {
+                    decreaseEffectsRoutine = null;
                     StopAllCoroutines();
                 }
 
