@@ -290,6 +290,10 @@ namespace SpaceCraft
             {
                 foreach (var generated in instance.Value)
                 {
+                    if (generated.Item2 == null)
+                    {
+                        continue;
+                    }
                     var generateOnTrigger = generated.Item2.GetComponent<GenerateOnTrigger>();
                     if (generateOnTrigger.IsGeneratedByThisInstance(id))
                     {
@@ -328,6 +332,10 @@ namespace SpaceCraft
             {
                 foreach (var generated in instance.Value)
                 {
+                    if (generated.Item2 == null)
+                    {
+                        continue;
+                    }
                     var generateOnTrigger = generated.Item2.GetComponent<GenerateOnTrigger>();
                     if (generateOnTrigger.IsInsideTriggers(wo.GetPosition()))
                     {
@@ -370,6 +378,10 @@ namespace SpaceCraft
             {
                 foreach (var generated in instance.Value)
                 {
+                    if (generated.Item2 == null)
+                    {
+                        continue;
+                    }
                     var generateOnTrigger = generated.Item2.GetComponent<GenerateOnTrigger>();
 
                     instancesData.Add(new JsonableProceduralInstance(instance.Key, generated.Item1, generateOnTrigger.GetSeed(), generateOnTrigger.GetHasGeneratedWorldObjects(), GetListToString(generateOnTrigger.GetGeneratedNetworkObjectIds()), GetListToString(generateOnTrigger.GetDroppedNetworkObjectIds()), DataTreatments.Vector3ToString(generateOnTrigger.transform.position)
