@@ -26,6 +26,7 @@ namespace SpaceCraft
 
         public void StartAutoFill(float _speedFill)
         {
+            speedFill = _speedFill;
             enabled = true;
         }
     }
