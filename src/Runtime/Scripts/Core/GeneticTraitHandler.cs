@@ -67,7 +67,7 @@ namespace SpaceCraft
             for (int i = 0; i < 1000; i++)
             {
                 var traitData = _availableGeneticsTraitsForLoot[Random.Range(0, _availableGeneticsTraitsForLoot.Count)];
-                if (traitData.GetCanBeLooted() && Random.Range(0, 100) >= traitData.GetLootChance())
+                if (traitData.GetCanBeLooted() && Random.Range(0, 100) < traitData.GetLootChance())
                 {
                     return traitData;
                 }
