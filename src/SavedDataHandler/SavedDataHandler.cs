@@ -266,6 +266,7 @@ namespace SpaceCraft
         //This method removes the playerstate data by player.id
         public void RemovePlayerStateData(ulong id)
         {
+            if (_playersData == null) _playersData = new List<JsonablePlayerState>();
             foreach (JsonablePlayerState playerData in _playersData)
             {
                 if (playerData.id == id)
