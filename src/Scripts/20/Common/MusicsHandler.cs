@@ -67,6 +67,10 @@ namespace SpaceCraft
 
         public void PlayMusicTrack(MusicData musicData, float delay = 0f, float playAtTime = 0f)
         {
+            if (musicData == null)
+            {
+                return;
+            }
             _audioSource.clip = musicData.GetMusicAudioClip();
             _audioSource.time = playAtTime;
             _audioSource.PlayDelayed(delay);
