@@ -91,6 +91,10 @@ namespace SpaceCraft
             }
 
             // Cancel snapping if both position and direction are near
+            if (_playerAimController == null)
+            {
+                return;
+            }
             aimedPoint = _playerAimController.GetAimRay().GetPoint(_distanceHitLimit);
             bool gridDetectAlmostNeaded = gameObject.transform.rotation == _lastRotation;
             if (gridDetectAlmostNeaded && isConstraintRespected && _snapped && math.distance(_lastAimDirection, aimedPoint) < 7.5f)
