@@ -32,7 +32,7 @@ namespace SpaceCraft
                     Vector3 targetDirection = (gameObject.transform.position - playerAimController.gameObject.transform.position) - aimedDirection;
                     Vector3 newDir = new Vector3(0, targetDirection.y, 0);
                     Quaternion rotation = Quaternion.FromToRotation(transform.right, newDir);
-                    gameObject.transform.rotation = rotation;
+                    gameObject.transform.rotation = rotation * gameObject.transform.rotation;
                 }
             }
         }
