@@ -96,7 +96,7 @@ namespace SpaceCraft
             if (groupsIdString == null)
                 return groups;
             var groupsId = groupsIdString.Split(
-                ',');
+                new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
             foreach (var groupId in groupsId)
             {
                 if (GetGroupViaId(groupId.Trim()) != null)
