@@ -77,6 +77,11 @@ namespace SpaceCraft
                 openedContainerUi.SetUsefullInfos(gameObject, craftableType);
             }
 
+            if (openedContainerUi == null)
+            {
+                return;
+            }
+
             if (groupLoading != null)
             {
                 //get energy direction:
