@@ -107,6 +107,12 @@ namespace SpaceCraft
                 {
                     InventoriesHandler.Instance.AddItemToInventory(group, playerInventory, (bool success, int _) =>
                     {
+                        if (!success)
+                        {
+                            WorldObjectsHandler.Instance.CreateAndDropOnFloor(group, playerMultitool.gameObject.transform.position + new Vector3(0f, 1f, 0f));
+                            informationsDisplayer.AddInformation(informationTime, Readable.GetGroupName(group), DataConfig.UiInformationsType.DropOnFloor, group.GetImage());
+                            return;
+                        }
                         informationsDisplayer.AddInformation(informationTime, Readable.GetGroupName(group), DataConfig.UiInformationsType.InInventory, group.GetImage());
                     });
                 }
