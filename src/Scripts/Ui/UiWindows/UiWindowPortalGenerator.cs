@@ -111,6 +111,7 @@ namespace SpaceCraft
 
         void OnScanForInstances(InputAction.CallbackContext context)
         {
+            if (Managers.GetManager<WorldInstanceHandler>().GetOpenedWorldInstanceData() != null) return;
             OnScanForInstances();
         }
 
