@@ -37,6 +37,7 @@ namespace SpaceCraft
         private int _insideTriggerCount;
         private bool _generating;
         private bool _generatedFromTrigger;
+        private bool _holdingGenerationSaveLock;
         private Coroutine _unloadCheck;
 
         private float _progress;
@@ -74,6 +75,15 @@ namespace SpaceCraft
             if (_generating && ProceduralInstancesHandler.Instance != null)
             {
                 ProceduralInstancesHandler.Instance.DecrementGeneratingCount();
+            }
+            if (_holdingGenerationSaveLock)
+            {
+                _holdingGenerationSaveLock = false;
+                SavedDataHandler savedDataHandler = Managers.GetManager<SavedDataHandler>();
+                if (savedDataHandler != null)
+                {
+                    savedDataHandler.DecrementSaveLock();
+                }
             }
             if (!IsServer && ProceduralInstancesHandler.Instance != null)
             {
@@ -259,6 +269,7 @@ namespace SpaceCraft
             if (IsServer && !_networkObjectGenerated.Value)
             {
                 Managers.GetManager<SavedDataHandler>().IncrementSaveLock();
+                _holdingGenerationSaveLock = true;
 
                 // limited
                 Dictionary<Group, List<(RandomizePropData.RandomData, Matrix4x4)>> currentlyLimited = new Dictionary<Group, List<(RandomizePropData.RandomData, Matrix4x4)>>();
@@ -318,6 +329,7 @@ namespace SpaceCraft
                 _networkObjectGenerated.Value = true;
 
                 Managers.GetManager<SavedDataHandler>().DecrementSaveLock();
+                _holdingGenerationSaveLock = false;
             }
             _serverBuffer.Clear();
 
