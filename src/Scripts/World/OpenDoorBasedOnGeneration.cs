@@ -21,8 +21,14 @@ namespace SpaceCraft
         [SerializeField]
         private float _openOffset;
 
+        private Vector3 _doorLeftClosedPosition;
+        private Vector3 _doorRightClosedPosition;
+
         private void Start()
         {
+            _doorLeftClosedPosition = _doorLeft.transform.localPosition;
+            _doorRightClosedPosition = _doorRight.transform.localPosition;
+
             void OpenDoors()
             {
                 StopAllCoroutines();
@@ -67,8 +73,8 @@ namespace SpaceCraft
 
         private void CloseDoors()
         {
-            _doorLeft.transform.localPosition += new Vector3(0f, 0f, _openOffset);
-            _doorRight.transform.localPosition -= new Vector3(0f, 0f, _openOffset);
+            _doorLeft.transform.localPosition = _doorLeftClosedPosition;
+            _doorRight.transform.localPosition = _doorRightClosedPosition;
             _blocker.SetActive(true);
         }
     }
