@@ -35,7 +35,7 @@ namespace SpaceCraft
 
         void OnDisable()
         {
-            if(_additive)
+            if(_additive && _added && GamepadConfig.Instance != null)
                 GamepadConfig.Instance.PopCurrentStartOnInputChange();
             _added = false;
         }
