@@ -32,6 +32,7 @@ namespace SpaceCraft
         private float _targetViewAngleY;
         private Transform _targetPosition;
         private bool _uiHidden;
+        private bool _visualsToggled;
         private Action _emoteFinishedCallback;
         private bool _blockOtherEmotes;
 
@@ -130,6 +131,7 @@ namespace SpaceCraft
             InitInputs();
 
             _uiHidden = hideUI;
+            _visualsToggled = !visualsToggler.IsHidden();
 
             if (!visualsToggler.IsHidden())
             {
@@ -277,7 +279,7 @@ namespace SpaceCraft
             _cinemachineBrain.transform.localRotation = _savedCameraRotation;
             if (_targetPosition != null) {
                 transform.SetPositionAndRotation(
-                    _targetPosition.position + _savedPlayerPosition, 
+                    _targetPosition.position - _savedPlayerPosition, 
                     _savedPlayerRotation
                 );
             } else {
@@ -293,13 +295,16 @@ namespace SpaceCraft
                 action.action.Enable();
             }
 
-            if (visualsToggler.IsHidden())
+            if (_visualsToggled)
             {
-                visualsToggler.ToggleUi();
-            }
+                if (visualsToggler.IsHidden())
+                {
+                    visualsToggler.ToggleUi();
+                }
 
-            visualsToggler.TogglePlayerNames();
-            visualsToggler.ToggleHand();
+                visualsToggler.TogglePlayerNames();
+                visualsToggler.ToggleHand();
+            }
             _fullModel.SetActive(false);
 
             // Restore camera orbits
