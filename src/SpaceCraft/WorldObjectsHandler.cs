@@ -436,10 +436,16 @@ namespace SpaceCraft
             {
                 if (_allWorldObjects.Remove(worldObject.GetId()))
                 {
-                    _constructedWorldObjects.Remove(worldObject);
+                    bool wasConstructed = _constructedWorldObjects.Remove(worldObject);
                     _itemsPickablesWorldObjects.Remove(worldObject);
-                    UpdateNetworkList(_constructedWorldObjectsGroups, worldObject.GetGroup().stableHashCode);
-                    UpdateNetworkList(_allWorldObjectsGroups, worldObject.GetGroup().stableHashCode);
+                    if (wasConstructed)
+                    {
+                        UpdateNetworkList(_constructedWorldObjectsGroups, worldObject.GetGroup().stableHashCode);
+                    }
+                    if (!worldObject.GetDontSaveMe())
+                    {
+                        UpdateNetworkList(_allWorldObjectsGroups, worldObject.GetGroup().stableHashCode);
+                    }
 
                     if (worldObject.HasLinkedInventory())
                     {
@@ -721,6 +727,13 @@ namespace SpaceCraft
                         InventoriesHandler.Instance.AddItemToInventory(recipeGroupWorldObj, playerInventory);
                         groupsStoredHash.Add(recipesWOGroup.stableHashCode);
                     }
+                }
+            }
+            else
+            {
+                foreach (WorldObject recipeGroupWorldObj in allRecipesGroupWorldObjects)
+                {
+                    DestroyWorldObject(recipeGroupWorldObj);
                 }
             }
 
