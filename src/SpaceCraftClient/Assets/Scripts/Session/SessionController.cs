@@ -59,10 +59,14 @@ namespace SpaceCraft
                 {
                     var addressText = Managers.GetManager<SavedDataHandler>().serverJoinAddress;
                     var port = GameConfig.defaultMultiplayerPort;
-                    if (addressText.LastIndexOf(':') > 0)
+                    var portSeparator = addressText.LastIndexOf(':');
+                    if (portSeparator > 0 && (addressText.IndexOf(':') == portSeparator || addressText[portSeparator - 1] == ']'))
                     {
-                        port = ushort.Parse(addressText.Substring(addressText.LastIndexOf(':') + 1));
-                        addressText = addressText.Substring(0, addressText.LastIndexOf(':'));
+                        if (ushort.TryParse(addressText.Substring(portSeparator + 1), out var parsedPort))
+                        {
+                            port = parsedPort;
+                        }
+                        addressText = addressText.Substring(0, portSeparator);
                     }
 
                     NetworkManager.Singleton.GetComponent<UnityTransport>().ConnectionData.Port = port;
