@@ -136,7 +136,7 @@ namespace SpaceCraft
       RectTransform listRectTransform = this.listRectTransform;
       listRectTransform.position = listRectTransform.position + new Vector3(x, 0.0f, 0.0f);
       this._clicksArrowNum += isRight ? 1 : -1;
-      this._clicksArrowNum = Mathf.Clamp(this._clicksArrowNum, 0, this._selectables.Count);
+      this._clicksArrowNum = Mathf.Clamp(this._clicksArrowNum, 0, Mathf.Max(0, this._selectables.Count - 1));
       this.arrowLeft.SetActive(this._clicksArrowNum > 0);
       this.arrowRight.SetActive(this._clicksArrowNum < this._totalItems - 3);
     }
