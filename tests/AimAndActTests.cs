@@ -29,6 +29,25 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
+        // Looking away stops the mining: the rock mined again takes the whole mining time from its new start.
+        [Fact]
+        public void MiningAgainAfterLookingAwayTakesTheWholeMiningTime()
+        {
+            using GameSession game = StartAtTheRockWithCobaltOnTheGround();
+            game.Devices.Tap("Action");
+            game.RunFor(0.2f);
+            game.Devices.Look(1500, 0);
+            game.RunFor(0.1f);
+            game.Devices.Look(-1500, 0);
+            game.RunFor(0.1f);
+            game.Devices.Tap("Action");
+            game.RunFor(0.6f);
+            Assert.Empty(Backpack(game));
+            game.RunFor(0.5f);
+            Assert.Equal(new[] { "Iron" }, Backpack(game));
+            Assert.Empty(game.Exceptions);
+        }
+
         [Fact]
         public void AFullBackpackRefusesTheRockAndTheItemWithItsMessage()
         {

@@ -84,8 +84,8 @@ namespace SpaceCraft.Tests
             Assert.Empty(second.Exceptions);
         }
 
-        // J36: with the map chip on, the map input opens the map with the other players' markers; a first-tier map rocket
-        // in space gives the camera view and lets the zoom go one step out, no further.
+        // J36: with the map chip on, the map input opens the map with the other players' markers (a leaving player's goes);
+        // a first-tier map rocket in space gives the camera view and lets the zoom go one step out, no further.
         [Fact]
         public void MapShowsThePlayersMarkersAndZoomsAsFarAsItsRocketsAllow()
         {
@@ -103,6 +103,9 @@ namespace SpaceCraft.Tests
             game.Tap("MapZoom");
             Assert.Equal(512.5f, map.cameraMap.orthographicSize);
             Assert.Contains(PlayersDataManager.Instance.GetComponentsInChildren<TMP_Text>(), text => text.text == "Bob");
+            Assert.True(RemoteClients.Leave("Bob"));
+            game.RunFor(0.5f);
+            Assert.DoesNotContain(PlayersDataManager.Instance.GetComponentsInChildren<TMP_Text>(), text => text.text == "Bob");
             Assert.Empty(game.Exceptions);
         }
 

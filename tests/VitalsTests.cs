@@ -86,6 +86,20 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
+        // A food eaten just as the last effect ends gets its whole minute.
+        [Fact]
+        public void AFoodEatenAsTheLastEffectEndsLastsItsWholeMinute()
+        {
+            using GameSession game = Join(PlayerSave.Text(PlanetPropsBuilder.YardPoint, 100, 100, 50, new[] { "Astrofood", "Astrofood" }, new string[0]));
+            game.Devices.Tap("OpenInventory");
+            Assert.True(game.Devices.RightClick("Backpack/InventoryDisplayer(Clone)/Grid/Astrofood"));
+            Assert.True(game.RunUntil(() => PlayerDevices.FindUi("EffectVisual(Clone)") == null, 65f));
+            Assert.True(game.Devices.RightClick("Backpack/InventoryDisplayer(Clone)/Grid/Astrofood"));
+            game.RunFor(45f);
+            Assert.NotNull(PlayerDevices.FindUi("EffectVisual(Clone)"));
+            Assert.Empty(game.Exceptions);
+        }
+
         private static GameSession Join(string saveText)
         {
             GameSession game = GameSession.StartWithSaveFile("vitals", saveText);
