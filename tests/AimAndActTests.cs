@@ -5,7 +5,7 @@ using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // J05: what the player aims at (PlayerAimController's ray from the camera) shows its name; the action input mines
+    // What the player aims at (PlayerAimController's ray from the camera) shows its name; the action input mines
     // the rock after the multitool's mining time and grabs an item from the ground, unless the backpack is full; it
     // triggers an explosive charge (ActionExplodable), which then shows its blown state.
     public class AimAndActTests

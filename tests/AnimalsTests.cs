@@ -5,7 +5,7 @@ using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // J23 animals: an enclosure in a save file spawns an animal for each DNA sequence inside (species 0, the planet's
+    // Animals: an enclosure in a save file spawns an animal for each DNA sequence inside (species 0, the planet's
     // animal, the bigger for its size trait); the player opens it (its gate on its -x side) and takes sequences out or puts them in, fills a feeder
     // for the hungry animals, and pets an animal.
     public class AnimalsTests

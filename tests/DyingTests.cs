@@ -7,7 +7,7 @@ using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // J04: a fall from high enough hurts, a damage zone hurts each second, a gauge at zero kills after the dying time;
+    // A fall from high enough hurts, a damage zone hurts each second, a gauge at zero kills after the dying time;
     // DyingConsequencesHandler then applies the setting and the player respawns in the pod with the gauges it sets.
     public class DyingTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // J07: an item put into the equipment changes what it changes (PlayerEquipment), and taking it out reverts it;
+    // An item put into the equipment changes what it changes (PlayerEquipment), and taking it out reverts it;
     // the multitool's mode cycles with the scroll input, its light toggles with its input while a light chip allows;
     // the map input opens the map only with the map chip on.
     public class EquipmentTests

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // J42: with a pad plugged in and used, GamepadConfig switches to controller mode, selects the main menu page's or the
+    // With a pad plugged in and used, GamepadConfig switches to controller mode, selects the main menu page's or the
     // open window's first button and shows the back hint; the main menu is played into a save by the pad alone; the
     // pad's back action closes the window; unplugging the pad pauses the game and a key press goes back to keyboard and
     // mouse; in the equipment window the stick moves the selection from slot to slot (the input module and the

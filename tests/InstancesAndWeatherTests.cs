@@ -5,7 +5,7 @@ using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // J29, J30: procedural instances and their portals; weather events and meteor showers.
+    // Procedural instances and their portals; weather events and meteor showers.
     public class InstancesAndWeatherTests
     {
         // The wreck's entrance is open once the wreck is generated.

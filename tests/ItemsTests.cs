@@ -6,7 +6,7 @@ using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // J06 inventories, J09 crafting, J10 building, J11 deconstructing, J41 item infos: the windows as the player uses them.
+    // Inventories, crafting, building, deconstructing and item infos: the windows as the player uses them.
     public class ItemsTests
     {
         [Fact]

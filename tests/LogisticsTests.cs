@@ -8,11 +8,11 @@ using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // Issue 12: genetics, logistics drones, trade, rockets to space and the departure endings, tried by a player at the
+    // Genetics, logistics drones, trade, rockets to space and the departure endings, tried by a player at the
     // machines placed in front of the spawn point (the player faces +x; a machine's parts stand on its -x side).
     public class LogisticsTests
     {
-        // J24: the extractor turns a bee and two flowers into traits; the synthesizer combines the species and both
+        // The extractor turns a bee and two flowers into traits; the synthesizer combines the species and both
         // colours (not fewer) into a DNA sequence holding them; the incubator analyses it to bee larvae, grows them with
         // energy, locks its inventory while they grow, and the player cancels; analysed again, grown, they are larvae.
         [Fact]
@@ -90,7 +90,7 @@ namespace SpaceCraft.Tests
             }
         }
 
-        // J25: the player sets one container to supply iron and another to demand it; the drone leaves its station,
+        // The player sets one container to supply iron and another to demand it; the drone leaves its station,
         // carries the iron across and comes back; the Logistics window counts them; the settings are saved and loaded.
         [Fact]
         public void DronesCarrySupplyToDemandAndTheSettingsAreSaved()
@@ -151,7 +151,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // J26: in the Trade window the player (5 tokens) adds two iron to buy and launches; the rocket flies while its
+        // In the Trade window the player (5 tokens) adds two iron to buy and launches; the rocket flies while its
         // counter runs, sells the cobalt in the platform for tokens, buys the iron with them and lands back.
         [Fact]
         public void TradeRocketSellsForTokensBuysTheChosenGroupsAndLands()
@@ -259,7 +259,7 @@ namespace SpaceCraft.Tests
             return inventory.GetInsideWorldObjects().Select(wo => wo.GetGroup().GetId()).ToArray();
         }
 
-        // J27: the launch button sends the rocket standing on the platform: it flies off and despawns, its item goes to the
+        // The launch button sends the rocket standing on the platform: it flies off and despawns, its item goes to the
         // space multiplier, whose oxygen multiplier rises; the Rockets window counts it; with nothing left it says so.
         [Fact]
         public void LaunchedRocketRaisesTheOxygenMultiplierAndIsListed()
@@ -292,7 +292,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // J28: the Departure Platform window offers the Wardens ending when the platform holds the warden key; starting
+        // The Departure Platform window offers the Wardens ending when the platform holds the warden key; starting
         // it seats the player in the rising rocket, shows the ending's text, then the logos on the black screen and
         // returns to "Intro".
         [Fact]
@@ -339,7 +339,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // J28: the Warden device's trigger, after its delay, destroys it (its casing gone) and the Departure Platform window
+        // The Warden device's trigger, after its delay, destroys it (its casing gone) and the Departure Platform window
         // then offers Sentinel, with no save edit.
         [Fact]
         public void WardenDevicesTriggerDestroysItAndSentinelIsOffered()

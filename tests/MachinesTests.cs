@@ -8,7 +8,7 @@ using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // J18-J23: machines placed in a save file run from the start on the energy of the save's generators; the player
+    // Machines placed in a save file run from the start on the energy of the save's generators; the player
     // opens them and saves from the pause menu.
     public class MachinesTests : System.IDisposable
     {

@@ -14,10 +14,10 @@ using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // Issue 14: the main menu, the options and language, the new-game settings, the pause menu, feedback and newsletter.
+    // The main menu, the options and language, the new-game settings, the pause menu, feedback and newsletter.
     public class MenusTests
     {
-        // J33: options changed in the main menu's page and in the game's window write their keys, reach the player,
+        // Options changed in the main menu's page and in the game's window write their keys, reach the player,
         // re-translate the texts, and are there again at the next start.
         [Fact]
         public void OptionsAreKeptAppliedToThePlayerAndTranslateTheMenus()
@@ -54,7 +54,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(next.Exceptions);
         }
 
-        // J39: the new-game screen's settings come from the presets; choosing Creative, then another start location,
+        // The new-game screen's settings come from the presets; choosing Creative, then another start location,
         // makes the settings Custom; validating writes them in the new save and the game plays by them.
         [Fact]
         public void NewGameSettingsEditedToCustomArePlayedAndSaved()
@@ -87,7 +87,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // J39: in a game with random ores (a new-game setting) the yard's iron rock is the ore the world seed chose in its
+        // In a game with random ores (a new-game setting) the yard's iron rock is the ore the world seed chose in its
         // place: the player mines that ore.
         [Fact]
         public void RandomOresPutAnotherOreInPlaceOfTheYardRock()
@@ -105,7 +105,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // J39: a new game with the autocrafter's unlock toggle on starts with the autocrafter unlocked, and the planet's
+        // A new game with the autocrafter's unlock toggle on starts with the autocrafter unlocked, and the planet's
         // loaded callback runs through (no exception, the player free).
         [Fact]
         public void NewGameWithAnUnlockToggleStartsWithItsGroupUnlocked()
@@ -137,7 +137,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // J40: the main menu's pages and links, the newsletter, the landing video of a new save (skipped), the feedback
+        // The main menu's pages and links, the newsletter, the landing video of a new save (skipped), the feedback
         // form sent from the pause menu, then save and quit to the menu; the next session on the save has no video.
         [Fact]
         public void MenuPagesNewsletterIntroVideoFeedbackAndPauseQuit()

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // J08: the look input turns the player and tilts the camera by the options' mouse sensitivity and axis inversion; the
+    // The look input turns the player and tilts the camera by the options' mouse sensitivity and axis inversion; the
     // move and run inputs carry the player's CharacterController at PlayerMovable's speeds; in the pond the player swims;
     // the emote input shows the player in third person (PlayerThirdPersonView) until the back input, as a chair's Action
     // does (sitting on its seat); the jetpack does not lift in a no-fly zone; Unstuck lifts the player 2.5 m; the dev toggles (the HUD's) act only with the dev key held;

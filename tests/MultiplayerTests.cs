@@ -7,10 +7,10 @@ using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // Issue 15: other machines' players joining and leaving the host, and the chat.
+    // Other machines' players joining and leaving the host, and the chat.
     public class MultiplayerTests
     {
-        // J35: a second player joins with the game's version and the session id: it gets a player object where it was saved,
+        // A second player joins with the game's version and the session id: it gets a player object where it was saved,
         // is listed with a map marker, and does not see the host's player while far; leaving keeps its state for the save.
         [Fact]
         public void ASecondPlayerJoinsIsListedAndCulledAndLeavingKeepsItsState()
@@ -38,7 +38,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // J34: the chat input opens the chat; typed messages, the commands' answers and the join and leave messages show in it.
+        // The chat input opens the chat; typed messages, the commands' answers and the join and leave messages show in it.
         [Fact]
         public void ChatShowsMessagesCommandsAndJoinAndLeave()
         {
@@ -84,7 +84,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(second.Exceptions);
         }
 
-        // J36: with the map chip on, the map input opens the map with the other players' markers (a leaving player's goes);
+        // With the map chip on, the map input opens the map with the other players' markers (a leaving player's goes);
         // a first-tier map rocket in space gives the camera view and lets the zoom go one step out, no further.
         [Fact]
         public void MapShowsThePlayersMarkersAndZoomsAsFarAsItsRocketsAllow()
@@ -109,7 +109,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // J35: the multiplayer page's address joined, no server answers: the menu comes back with the reason.
+        // The multiplayer page's address joined, no server answers: the menu comes back with the reason.
         [Fact]
         public void JoinByAddressWithNoServerBringsTheMenuBackWithTheReason()
         {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // J43: the performance managers switch far things by the player's distance: a far decoration
+    // The performance managers switch far things by the player's distance: a far decoration
     // (PerformancerDisableIfFarAway) is off and comes back on when the player gets near; a far terrain tile is drawn coarser.
     public class PerformanceCullingTests
     {

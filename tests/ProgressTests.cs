@@ -9,10 +9,10 @@ using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // J14 unlocking, J15 story events and messages, J16 achievements, J17 tutorial: what the player sees of them.
+    // Unlocking, story events and messages, achievements and the tutorial: what the player sees of them.
     public class ProgressTests
     {
-        // J14: a blueprint chip decoded in the Blueprints window, opened at its screen, unlocks a group of the first tier
+        // A blueprint chip decoded in the Blueprints window, opened at its screen, unlocks a group of the first tier
         // (the construction window then lists it), is used up and says so; the unlocked group is saved and loaded.
         [Fact]
         public void ChipDecodedAtTheBlueprintsScreenUnlocksAGroupThatIsSavedAndLoaded()
@@ -42,7 +42,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(second.Exceptions);
         }
 
-        // J14: the unlockables graph shows the groups the terraformation unlocks, those under its value unlocked and the
+        // The unlockables graph shows the groups the terraformation unlocks, those under its value unlocked and the
         // others locked; passing a group's value unlocks it there and pops it up as a new unlockable; once there is biomass
         // the window's switch opens the biomass' page with its value.
         [Fact]
@@ -76,7 +76,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // J14: a chip linked to a group unlocks that one; a plain chip unlocks the first tier before the second; with
+        // A chip linked to a group unlocks that one; a plain chip unlocks the first tier before the second; with
         // nothing left to unlock a chip says so and stays.
         [Fact]
         public void ChipsUnlockTheirLinkedGroupThenTheTiersInOrderThenSayNothingIsLeft()
@@ -101,7 +101,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // J15: at the blue sky, once the landing's event has been, the server launches the blue sky's event: its message
+        // At the blue sky, once the landing's event has been, the server launches the blue sky's event: its message
         // pops up, its weather comes, it unlocks the antenna and the crash site's event plays; the Messages screen lists
         // the messages, a click shows one's text and marks it read; launched events and messages are saved and loaded.
         [Fact]
@@ -136,7 +136,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(second.Exceptions);
         }
 
-        // J15: the receptacle locks the iron put in after its time; filled, it closes its window and launches its story
+        // The receptacle locks the iron put in after its time; filled, it closes its window and launches its story
         // event: its door swings open and its lamp, blinking until then, stays lit.
         [Fact]
         public void FilledReceptacleLocksClosesAndOpensTheDoor()
@@ -168,7 +168,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // J15: a prologue shows its alert past its stage; without the landing's event the blue sky's does not come (nor the
+        // A prologue shows its alert past its stage; without the landing's event the blue sky's does not come (nor the
         // landing's, past its stage); the note in the world opens the Reader and, read once, keeps its message, which
         // the Messages screen lists and shows among the world's.
         [Fact]
@@ -203,7 +203,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // J16: the achievements of the stage reached, a building built and a place walked into are asked of the platforms
+        // The achievements of the stage reached, a building built and a place walked into are asked of the platforms
         // (Steam is not running: not asked; GOG has no one signed in: refused, and the game goes on). The DNA sequence's
         // is left out: the wild herd's sequences ask it in every game, whatever the player does.
         [Fact]
@@ -222,7 +222,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // J17: the planet's tutorial lines tick as the player gets an oxygen tank, equips it and a container stands in
+        // The planet's tutorial lines tick as the player gets an oxygen tank, equips it and a container stands in
         // the world; a tick is heard once the tutorial has run a while.
         [Fact]
         public void TutorialTicksItsLinesAsThePlayerGetsAndEquipsATankAndBuilds()
@@ -246,7 +246,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // J17: a building in the world ticks its line at once (no sound so early); a blue sky ends the tutorial.
+        // A building in the world ticks its line at once (no sound so early); a blue sky ends the tutorial.
         [Fact]
         public void TutorialTicksABuildingAtOnceAndEndsWithTheBlueSky()
         {

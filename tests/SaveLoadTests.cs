@@ -8,7 +8,7 @@ using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // J02: the pause menu's save and the autosave write <persistentDataPath>/<save>.json in its ten chunks, and a new
+    // The pause menu's save and the autosave write <persistentDataPath>/<save>.json in its ten chunks, and a new
     // session on that save has back what the player had; a corrupt save file chosen in the menu goes the game's own way.
     public class SaveLoadTests
     {

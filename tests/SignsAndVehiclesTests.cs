@@ -6,7 +6,7 @@ using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // J37, J38: the player writes on a sign, colours lamps, teleports, hides the beacons; drives a vehicle and sends it
+    // The player writes on a sign, colours lamps, teleports, hides the beacons; drives a vehicle and sends it
     // back to its garage.
     public class SignsAndVehiclesTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // J01: from the main menu, a new game hosts the session, loads the static data and the planet, creates the world,
+    // From the main menu, a new game hosts the session, loads the static data and the planet, creates the world,
     // starts the managers and places the player at the planet's spawn point with a backpack and an equipment inventory.
     public class StartTests
     {

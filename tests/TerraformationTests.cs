@@ -10,7 +10,7 @@ using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // J12 and J13: the buildings' unit generation raises the world units while the base has energy, the stages follow the
+    // The buildings' unit generation raises the world units while the base has energy, the stages follow the
     // terraformation value, the HUD and the terraformation screens show them, the save keeps them; machines run on energy.
     public class TerraformationTests
     {
@@ -129,7 +129,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // J13: the energy screen opens the energy window: what the generators gain, what the machines spend, what is left,
+        // The energy screen opens the energy window: what the generators gain, what the machines spend, what is left,
         // and a line for each group; with more spent than gained a warning instead of what is left.
         [Fact]
         public void EnergyScreenShowsTheEnergyGainedSpentAndLeftAndEachGroupsLine()

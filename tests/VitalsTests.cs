@@ -4,7 +4,7 @@ using Xunit;
 
 namespace SpaceCraft.Tests
 {
-    // J03: oxygen, water and health drain by GaugesConsumptionHandler's rates times the settings' modifier, the HUD
+    // Oxygen, water and health drain by GaugesConsumptionHandler's rates times the settings' modifier, the HUD
     // gauges and their alerts follow; a breathable area refills oxygen, the pond quenches thirst through a water filter.
     public class VitalsTests
     {
@@ -28,7 +28,7 @@ namespace SpaceCraft.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        // J39: the creative toggle, on then off, gives the drain back; the same key opens the balancing window (the lake with
+        // The creative toggle, on then off, gives the drain back; the same key opens the balancing window (the lake with
         // its stages).
         [Fact]
         public void TheDrainFollowsTheSettingsModifierAndThePondFillsWaterUpToItsMaximum()
