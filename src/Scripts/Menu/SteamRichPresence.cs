@@ -74,7 +74,7 @@ namespace SpaceCraft
             }
             else
             {
-                if ((UnityEngine.Object)Unity.Netcode.NetworkManager.Singleton == null || NetworkManager.Singleton.IsServer)
+                if (Unity.Netcode.NetworkManager.Singleton == null || NetworkManager.Singleton.IsServer)
                     Managers.GetManager<SavedDataHandler>().SaveWorldData(null);
 
                 Time.timeScale = 1f;
@@ -106,7 +106,7 @@ namespace SpaceCraft
 
         private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
         {
-            if ((UnityEngine.Object)this != null && string.CompareOrdinal(scene.name, _introSceneName) == 0)
+            if (this != null && string.CompareOrdinal(scene.name, _introSceneName) == 0)
             {
                 SteamFriends.SetRichPresence("connect", string.Empty);
                 // Check for a friend invite

@@ -25,18 +25,18 @@ namespace SpaceCraft
       while (true)
       {
         this.SetDisplayDependingOnBiomass();
-        yield return (object) new WaitForSeconds(this.coroutineInterval);
+        yield return new WaitForSeconds(this.coroutineInterval);
       }
     }
 
     private void SetDisplayDependingOnBiomass()
     {
-      if ((Object) ScreenTerraLevels.worldUnitsHandler == (Object) null)
+      if (ScreenTerraLevels.worldUnitsHandler == null)
         ScreenTerraLevels.worldUnitsHandler = Managers.GetManager<WorldUnitsHandler>();
-      if (!((Object) ScreenTerraLevels.worldUnitsHandler != (Object) null) || !ScreenTerraLevels.worldUnitsHandler.AreUnitsInited())
+      if (!(ScreenTerraLevels.worldUnitsHandler != null) || !ScreenTerraLevels.worldUnitsHandler.AreUnitsInited())
         return;
       this.coroutineInterval = this.checkIfBiomassHasChangedEvery;
-      bool flag = (double) ScreenTerraLevels.worldUnitsHandler.GetUnit(DataConfig.WorldUnitType.Biomass).GetValue() > 0.0;
+      bool flag = ScreenTerraLevels.worldUnitsHandler.GetUnit(DataConfig.WorldUnitType.Biomass).GetValue() > 0.0;
       this.canvasBiomass.SetActive(flag);
       this.canvasNoBiomass.SetActive(!flag);
       if (!flag)

@@ -22,7 +22,7 @@ namespace SpaceCraft
     void OnEnable()
     {
       this.terraformStagesHandler = Managers.GetManager<TerraformStagesHandler>();
-      if ((double) this.updateInterval <= 0.100000001490116)
+      if (this.updateInterval <= 0.100000001490116)
         this.updateInterval = 0.1f;
       this.StartCoroutine(this.RefreshDisplay(this.updateInterval));
     }
@@ -32,7 +32,7 @@ namespace SpaceCraft
       while (true)
       {
         this.RefreshDisplay();
-        yield return (object) new WaitForSeconds(timeRepeat);
+        yield return new WaitForSeconds(timeRepeat);
       }
     }
 
@@ -41,11 +41,11 @@ namespace SpaceCraft
       TerraformStage globalStage1 = this.terraformStagesHandler.GetCurrentGlobalStage();
       TerraformStage globalStage2 = this.terraformStagesHandler.GetNextGlobalStage();
       this.percentageProcess.text = this.terraformStagesHandler.GetNextGlobalStageCompletion().ToString("F2") + "%";
-      if (!((Object) globalStage1 != (Object) this.previousCurrentStage))
+      if (!(globalStage1 != this.previousCurrentStage))
         return;
-      this.evolutionContainer.SetActive((Object) globalStage2 != (Object) null);
-      this.doneContainer.SetActive((Object) globalStage2 == (Object) null);
-      if ((Object) globalStage2 != (Object) null)
+      this.evolutionContainer.SetActive(globalStage2 != null);
+      this.doneContainer.SetActive(globalStage2 == null);
+      if (globalStage2 != null)
       {
         this.previousCurrentStage = globalStage1;
         this.currentStageImage.sprite = globalStage1.GetStageImage();

@@ -49,10 +49,10 @@ namespace SpaceCraft
       this.unitLabel.text = Readable.GetWorldUnitLabel(this.worldUnitType);
       this._unlockingHandler = Managers.GetManager<UnlockingHandler>();
       this._selectables.Clear();
-      if ((Object) UnlockablesGraph._visualsResourcesHandler == (Object) null)
+      if (UnlockablesGraph._visualsResourcesHandler == null)
         UnlockablesGraph._visualsResourcesHandler = Managers.GetManager<VisualsResourcesHandler>();
       this.unitIcon.sprite = UnlockablesGraph._visualsResourcesHandler.GetUnitSprite(this.worldUnitType);
-      if ((Object) UnlockablesGraph._worldUnitsHandler == (Object) null)
+      if (UnlockablesGraph._worldUnitsHandler == null)
         UnlockablesGraph._worldUnitsHandler = Managers.GetManager<WorldUnitsHandler>();
       GameObjects.DestroyAllChildren(this.listRectTransform.gameObject);
       List<Group> underUnit = this._unlockingHandler.GetUnlockableGroupsUnderUnit(this.worldUnitType);
@@ -70,11 +70,11 @@ namespace SpaceCraft
       {
         GameObject gameObject = Object.Instantiate<GameObject>(this.groupDisplayer, this.listRectTransform);
         gameObject.GetComponent<GroupDisplayer>().SetGroupAndUpdateDisplay(key, false);
-        Vector3 vector3 = new Vector3(this._distanceBetweenGroups * (float) this._unlockedCounter, 0.0f, 0.0f);
+        Vector3 vector3 = new Vector3(this._distanceBetweenGroups * this._unlockedCounter, 0.0f, 0.0f);
         gameObject.GetComponent<RectTransform>().localPosition = vector3;
         gameObject.AddComponent<EventHoverShowGroup>().SetHoverGroupEvent(key, blocksToDisplay);
-        gameObject.AddComponent<EventGamepadAction>().SetEventGamepadAction((System.Action<WorldObject, Group, int>) null);
-        gameObject.AddComponent<EventGamepadHover>().SetEventGamepadHover(new System.Action<WorldObject, Group, int>(this.OnGroupHoverViaGamepad), (Group) null, (WorldObject) null, this._unlockedCounter);
+        gameObject.AddComponent<EventGamepadAction>().SetEventGamepadAction(null);
+        gameObject.AddComponent<EventGamepadHover>().SetEventGamepadHover(this.OnGroupHoverViaGamepad, null, null, this._unlockedCounter);
         manager.SelectForController(gameObject, true, false);
         this._selectables.Add(gameObject.GetComponentInChildren<UnityEngine.UI.Selectable>());
         ++this._unlockedCounter;
@@ -89,12 +89,12 @@ namespace SpaceCraft
         GameObject gameObject = Object.Instantiate<GameObject>(this.groupDisplayer, this.listRectTransform);
         gameObject.GetComponent<GroupDisplayer>().SetGroupAndUpdateDisplay(current, true, false, true);
         gameObject.AddComponent<EventHoverShowGroup>().SetHoverGroupEvent(current, blocksToDisplay1);
-        gameObject.AddComponent<EventGamepadAction>().SetEventGamepadAction((System.Action<WorldObject, Group, int>) null);
-        gameObject.AddComponent<EventGamepadHover>().SetEventGamepadHover(new System.Action<WorldObject, Group, int>(this.OnGroupHoverViaGamepad), (Group) null, (WorldObject) null, num + this._unlockedCounter);
+        gameObject.AddComponent<EventGamepadAction>().SetEventGamepadAction(null);
+        gameObject.AddComponent<EventGamepadHover>().SetEventGamepadHover(this.OnGroupHoverViaGamepad, null, null, num + this._unlockedCounter);
         this._allLockedGroupDisplayersByGroup[current] = gameObject.GetComponent<GroupDisplayer>();
-        Vector3 vector3 = new Vector3((float) underUnit.Count * this._distanceBetweenGroups + this._distanceBetweenGroups * (float) num, 0.0f, 0.0f);
+        Vector3 vector3 = new Vector3(underUnit.Count * this._distanceBetweenGroups + this._distanceBetweenGroups * num, 0.0f, 0.0f);
         gameObject.GetComponent<RectTransform>().localPosition = vector3;
-        this._selectables.Add((UnityEngine.UI.Selectable) gameObject.GetComponentInChildren<UnityEngine.UI.Selectable>());
+        this._selectables.Add(gameObject.GetComponentInChildren<UnityEngine.UI.Selectable>());
         if (this._unlockedCounter == 0 && num == 0)
           manager.SelectForController(gameObject, true, false);
         ++num;
@@ -124,7 +124,7 @@ namespace SpaceCraft
           if (this._allLockedGroupDisplayersByGroup.ContainsKey(current))
             this._allLockedGroupDisplayersByGroup[current].SetLockedDisplay(false);
         }
-        yield return (object) wait;
+        yield return wait;
       }
     }
 
