@@ -36,10 +36,10 @@ namespace SpaceCraft
       if (!(ScreenTerraLevels.worldUnitsHandler != null) || !ScreenTerraLevels.worldUnitsHandler.AreUnitsInited())
         return;
       this.coroutineInterval = this.checkIfBiomassHasChangedEvery;
-      bool flag = ScreenTerraLevels.worldUnitsHandler.GetUnit(DataConfig.WorldUnitType.Biomass).GetValue() > 0.0;
-      this.canvasBiomass.SetActive(flag);
-      this.canvasNoBiomass.SetActive(!flag);
-      if (!flag)
+      bool hasBiomass = ScreenTerraLevels.worldUnitsHandler.GetUnit(DataConfig.WorldUnitType.Biomass).GetValue() > 0.0;
+      this.canvasBiomass.SetActive(hasBiomass);
+      this.canvasNoBiomass.SetActive(!hasBiomass);
+      if (!hasBiomass)
         return;
       this.StopAllCoroutines();
     }

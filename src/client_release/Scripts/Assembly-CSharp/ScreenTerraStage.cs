@@ -38,20 +38,20 @@ namespace SpaceCraft
 
     private void RefreshDisplay()
     {
-      TerraformStage globalStage1 = this.terraformStagesHandler.GetCurrentGlobalStage();
-      TerraformStage globalStage2 = this.terraformStagesHandler.GetNextGlobalStage();
+      TerraformStage currentStage = this.terraformStagesHandler.GetCurrentGlobalStage();
+      TerraformStage nextStage = this.terraformStagesHandler.GetNextGlobalStage();
       this.percentageProcess.text = this.terraformStagesHandler.GetNextGlobalStageCompletion().ToString("F2") + "%";
-      if (!(globalStage1 != this.previousCurrentStage))
+      if (!(currentStage != this.previousCurrentStage))
         return;
-      this.evolutionContainer.SetActive(globalStage2 != null);
-      this.doneContainer.SetActive(globalStage2 == null);
-      if (globalStage2 != null)
+      this.evolutionContainer.SetActive(nextStage != null);
+      this.doneContainer.SetActive(nextStage == null);
+      if (nextStage != null)
       {
-        this.previousCurrentStage = globalStage1;
-        this.currentStageImage.sprite = globalStage1.GetStageImage();
-        this.currentStageName.text = Readable.GetTerraformStageName(globalStage1);
-        this.nextStageImage.sprite = globalStage2.GetStageImage();
-        this.nextStageName.text = Readable.GetTerraformStageName(globalStage2);
+        this.previousCurrentStage = currentStage;
+        this.currentStageImage.sprite = currentStage.GetStageImage();
+        this.currentStageName.text = Readable.GetTerraformStageName(currentStage);
+        this.nextStageImage.sprite = nextStage.GetStageImage();
+        this.nextStageName.text = Readable.GetTerraformStageName(nextStage);
       }
       else
         this.StopAllCoroutines();

@@ -45,6 +45,6 @@ namespace SpaceCraft
 
     public void UpdateQuantity(int quantity) => this.quantityText.text = quantity.ToString();
 
-    public void OnClickPlusMinus(int offset) => this._callback((UiGroupLine) this, this._group, offset);
+    public void OnClickPlusMinus(int offset) => this._callback(this, this._group, offset);
   }
 }

@@ -12,8 +12,8 @@ namespace SpaceCraft
 
     public void SetInfosBoxVisibility(bool show)
     {
-      foreach (GameObject gameObject in this.hoverContent)
-        gameObject.SetActive(show);
+      foreach (GameObject content in this.hoverContent)
+        content.SetActive(show);
     }
   }
 }

@@ -60,45 +60,43 @@ namespace SpaceCraft
       this._totalItems = underUnit.Count + overUnit.Count;
       if (this._totalItems <= this._hideRightArrowIfLessThan)
         this.arrowRight.SetActive(false);
-      GroupInfosDisplayerBlocksSwitches blocksToDisplay = new GroupInfosDisplayerBlocksSwitches();
-      blocksToDisplay.showDescription = true;
-      blocksToDisplay.showUnits = true;
-      blocksToDisplay.showMultipliers = true;
-      WindowsGamepadHandler manager = Managers.GetManager<WindowsGamepadHandler>();
+      GroupInfosDisplayerBlocksSwitches unlockedBlocksToDisplay = new GroupInfosDisplayerBlocksSwitches();
+      unlockedBlocksToDisplay.showDescription = true;
+      unlockedBlocksToDisplay.showUnits = true;
+      unlockedBlocksToDisplay.showMultipliers = true;
+      WindowsGamepadHandler windowsGamepadHandler = Managers.GetManager<WindowsGamepadHandler>();
       this._unlockedCounter = 0;
-      foreach (Group key in underUnit)
+      foreach (Group group in underUnit)
       {
-        GameObject gameObject = Object.Instantiate<GameObject>(this.groupDisplayer, this.listRectTransform);
-        gameObject.GetComponent<GroupDisplayer>().SetGroupAndUpdateDisplay(key, false);
-        Vector3 vector3 = new Vector3(this._distanceBetweenGroups * this._unlockedCounter, 0.0f, 0.0f);
-        gameObject.GetComponent<RectTransform>().localPosition = vector3;
-        gameObject.AddComponent<EventHoverShowGroup>().SetHoverGroupEvent(key, blocksToDisplay);
-        gameObject.AddComponent<EventGamepadAction>().SetEventGamepadAction(null);
-        gameObject.AddComponent<EventGamepadHover>().SetEventGamepadHover(this.OnGroupHoverViaGamepad, null, null, this._unlockedCounter);
-        manager.SelectForController(gameObject, true, false);
-        this._selectables.Add(gameObject.GetComponentInChildren<UnityEngine.UI.Selectable>());
+        GameObject displayer = Object.Instantiate<GameObject>(this.groupDisplayer, this.listRectTransform);
+        displayer.GetComponent<GroupDisplayer>().SetGroupAndUpdateDisplay(group, false);
+        displayer.GetComponent<RectTransform>().localPosition = new Vector3(this._distanceBetweenGroups * this._unlockedCounter, 0.0f, 0.0f);
+        displayer.AddComponent<EventHoverShowGroup>().SetHoverGroupEvent(group, unlockedBlocksToDisplay);
+        displayer.AddComponent<EventGamepadAction>().SetEventGamepadAction(null);
+        displayer.AddComponent<EventGamepadHover>().SetEventGamepadHover(this.OnGroupHoverViaGamepad, null, null, this._unlockedCounter);
+        windowsGamepadHandler.SelectForController(displayer, true, false);
+        this._selectables.Add(displayer.GetComponentInChildren<UnityEngine.UI.Selectable>());
         ++this._unlockedCounter;
       }
-      GroupInfosDisplayerBlocksSwitches blocksToDisplay1 = new GroupInfosDisplayerBlocksSwitches();
-      blocksToDisplay1.showDescription = true;
-      blocksToDisplay1.showUnlockables = true;
-      int num = 0;
+      GroupInfosDisplayerBlocksSwitches lockedBlocksToDisplay = new GroupInfosDisplayerBlocksSwitches();
+      lockedBlocksToDisplay.showDescription = true;
+      lockedBlocksToDisplay.showUnlockables = true;
+      int lockedCounter = 0;
       this._allLockedGroupDisplayersByGroup = new Dictionary<Group, GroupDisplayer>();
-      foreach (Group current in overUnit)
+      foreach (Group group in overUnit)
       {
-        GameObject gameObject = Object.Instantiate<GameObject>(this.groupDisplayer, this.listRectTransform);
-        gameObject.GetComponent<GroupDisplayer>().SetGroupAndUpdateDisplay(current, true, false, true);
-        gameObject.AddComponent<EventHoverShowGroup>().SetHoverGroupEvent(current, blocksToDisplay1);
-        gameObject.AddComponent<EventGamepadAction>().SetEventGamepadAction(null);
-        gameObject.AddComponent<EventGamepadHover>().SetEventGamepadHover(this.OnGroupHoverViaGamepad, null, null, num + this._unlockedCounter);
-        this._allLockedGroupDisplayersByGroup[current] = gameObject.GetComponent<GroupDisplayer>();
-        Vector3 vector3 = new Vector3(underUnit.Count * this._distanceBetweenGroups + this._distanceBetweenGroups * num, 0.0f, 0.0f);
-        gameObject.GetComponent<RectTransform>().localPosition = vector3;
-        this._selectables.Add(gameObject.GetComponentInChildren<UnityEngine.UI.Selectable>());
-        if (this._unlockedCounter == 0 && num == 0)
-          manager.SelectForController(gameObject, true, false);
-        ++num;
-        if (num == this._numberOfNextToUnlockDisplayed)
+        GameObject displayer = Object.Instantiate<GameObject>(this.groupDisplayer, this.listRectTransform);
+        displayer.GetComponent<GroupDisplayer>().SetGroupAndUpdateDisplay(group, true, false, true);
+        displayer.AddComponent<EventHoverShowGroup>().SetHoverGroupEvent(group, lockedBlocksToDisplay);
+        displayer.AddComponent<EventGamepadAction>().SetEventGamepadAction(null);
+        displayer.AddComponent<EventGamepadHover>().SetEventGamepadHover(this.OnGroupHoverViaGamepad, null, null, lockedCounter + this._unlockedCounter);
+        this._allLockedGroupDisplayersByGroup[group] = displayer.GetComponent<GroupDisplayer>();
+        displayer.GetComponent<RectTransform>().localPosition = new Vector3(underUnit.Count * this._distanceBetweenGroups + this._distanceBetweenGroups * lockedCounter, 0.0f, 0.0f);
+        this._selectables.Add(displayer.GetComponentInChildren<UnityEngine.UI.Selectable>());
+        if (this._unlockedCounter == 0 && lockedCounter == 0)
+          windowsGamepadHandler.SelectForController(displayer, true, false);
+        ++lockedCounter;
+        if (lockedCounter == this._numberOfNextToUnlockDisplayed)
           break;
       }
       this.StartCoroutine(this.UpdateUnitsValuesAndDisplay(0.1f));
@@ -119,10 +117,10 @@ namespace SpaceCraft
       while (true)
       {
         this.unitValue.text = UnlockablesGraph._worldUnitsHandler.GetUnit(this.worldUnitType).GetValueString();
-        foreach (Group current in this._unlockingHandler.GetUnlockableGroupsUnderUnit(this.worldUnitType))
+        foreach (Group group in this._unlockingHandler.GetUnlockableGroupsUnderUnit(this.worldUnitType))
         {
-          if (this._allLockedGroupDisplayersByGroup.ContainsKey(current))
-            this._allLockedGroupDisplayersByGroup[current].SetLockedDisplay(false);
+          if (this._allLockedGroupDisplayersByGroup.ContainsKey(group))
+            this._allLockedGroupDisplayersByGroup[group].SetLockedDisplay(false);
         }
         yield return wait;
       }
@@ -133,8 +131,7 @@ namespace SpaceCraft
       float x = this.listRectTransform.transform.GetChild(0).transform.lossyScale.x * 120f;
       if (isRight)
         x = -x;
-      RectTransform listRectTransform = this.listRectTransform;
-      listRectTransform.position = listRectTransform.position + new Vector3(x, 0.0f, 0.0f);
+      this.listRectTransform.position = this.listRectTransform.position + new Vector3(x, 0.0f, 0.0f);
       this._clicksArrowNum += isRight ? 1 : -1;
       this._clicksArrowNum = Mathf.Clamp(this._clicksArrowNum, 0, Mathf.Max(0, this._selectables.Count - 1));
       this.arrowLeft.SetActive(this._clicksArrowNum > 0);
