@@ -26,18 +26,12 @@ namespace SpaceCraft.Host
                 return;
             }
             int tiles = 0;
-            foreach (GenerateOnTrigger wreck in Object.FindObjectsByType<GenerateOnTrigger>(FindObjectsSortMode.None))
-            {
-                if (wreck.GetOwner() == opened.GetSeed())
-                {
-                    tiles += wreck.GetComponentInChildren<TesseraGenerator>().transform.childCount;
-                }
-            }
             int generated = 0;
             foreach (GenerateOnTrigger wreck in Object.FindObjectsByType<GenerateOnTrigger>(FindObjectsSortMode.None))
             {
                 if (wreck.GetOwner() == opened.GetSeed())
                 {
+                    tiles += wreck.GetComponentInChildren<TesseraGenerator>().transform.childCount;
                     generated += wreck.GetGeneratedNetworkObjectIds().Count;
                 }
             }
