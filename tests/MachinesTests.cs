@@ -171,6 +171,26 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
+        public void TakingTheOptimizersLastFuseOutTakesItsBoostOffTheEnergyAtOnce()
+        {
+            using GameSession game = GameSession.StartWithSaveFile("lastfuse", Save(0,
+                new[]
+                {
+                    Wo(1, "EnergyGenerator1", "510,20,490"), Wo(2, "Optimizer1", "503,20,500", 10), Wo(3, "FuseEnergy1", "0,0,0"),
+                    Wo(4, "Heater1", "505,20,510"), Wo(5, "Heater1", "507,20,510")
+                },
+                Inv(10, 2, 3)));
+            game.RunFor(10f);
+            Assert.True(Managers.GetManager<RequireEnergyHandler>().HasEnoughEnergy());
+
+            game.Tap("Action");
+            Assert.True(game.Devices.Click("Container/InventoryDisplayer(Clone)/Grid/FuseEnergy1"));
+            game.Tap("Escape");
+            Assert.False(Managers.GetManager<RequireEnergyHandler>().HasEnoughEnergy());
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
         public void GrowersGrowAGrabbedVegetableConvertAtFullGrowthAndMakeInsectsFromTheirInventory()
         {
             using GameSession game = GameSession.StartWithSaveFile("j22", Save(0,

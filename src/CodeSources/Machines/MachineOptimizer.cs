@@ -98,11 +98,11 @@ namespace SpaceCraft
                         var worldObjectsOfGenerators = GetWorldObjectsOfGenerators<MachineTradePlatform>();
                         ApplyMultiplierToMachines(worldObjectsOfGenerators, fuseGroup, maxWorldObjectPerFuse);
                     }
+                }
 
-                    if (NetworkManager.Singleton.IsServer)
-                    {
-                        Managers.GetManager<RequireEnergyHandler>().UpdateAllEnergyRequester(!isInit);
-                    }
+                if (NetworkManager.Singleton.IsServer)
+                {
+                    Managers.GetManager<RequireEnergyHandler>().UpdateAllEnergyRequester(!isInit);
                 }
             });
         }
