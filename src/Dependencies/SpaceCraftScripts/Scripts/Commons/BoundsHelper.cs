@@ -35,7 +35,7 @@ namespace SpaceCraft
             );
         }
         
-        public static Vector3 RandomPointInBounds(Bounds bounds, Unity.Mathematics.Random random) {
+        public static Vector3 RandomPointInBounds(Bounds bounds, ref Unity.Mathematics.Random random) {
             return random.NextFloat3(bounds.min, bounds.max);
         }
     }

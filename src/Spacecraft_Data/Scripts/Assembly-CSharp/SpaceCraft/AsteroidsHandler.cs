@@ -136,7 +136,7 @@ namespace SpaceCraft
 
                 if (IsInAuthorizedBounds(position))
                 {
-                    var asteroid = Instantiate(asteroidEvent.asteroidGameObject, BoundsHelper.RandomPointInBounds(spawnBoxWithClosestDistance.bounds, _random), Quaternion.identity, transform);
+                    var asteroid = Instantiate(asteroidEvent.asteroidGameObject, BoundsHelper.RandomPointInBounds(spawnBoxWithClosestDistance.bounds, ref _random), Quaternion.identity, transform);
 
                     asteroid.transform.LookAt(position);
 
